@@ -1,0 +1,127 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Velrilix.Library.Analog.Enums;
+using VelrilixServices;
+
+public class LevelManager : SingletonMonoBehaviour<LevelManager>
+{
+	public enum TransitionScene
+	{
+		Loader,
+		InterstitialAd,
+		PvPLoader,
+		Splash
+	}
+
+	private AsyncOperation currentLoadSceneAsyncOperation;
+
+	public bool SceneLoadInProgress
+	{
+		get;
+		private set;
+	}
+
+	public float CurrentSceneLoadProgress
+	{
+		get
+		{
+			return (this.currentLoadSceneAsyncOperation != null) ? this.currentLoadSceneAsyncOperation.progress : ((!this.SceneLoadInProgress) ? 1f : 0f);
+		}
+	}
+
+	public void FadeInToNextLevel(string destinationScene, TransitionScene transitionScene = TransitionScene.Loader)
+	{
+		bool sceneLoadInProgress = this.SceneLoadInProgress;
+		if (!sceneLoadInProgress)
+		{
+			this.SceneLoadInProgress = true;
+			EventManager.ClearUnAwoken();
+			bool flag = transitionScene == TransitionScene.InterstitialAd && Ads.InterstitialAdIsReady && Ads.EligibleForInterstitialAd;
+			if (flag)
+			{
+				base.StartCoroutine(this.DoTransitionWithAd(destinationScene, 3f));
+			}
+			else
+			{
+				bool flag2 = transitionScene == TransitionScene.InterstitialAd;
+				if (flag2)
+				{
+					transitionScene = TransitionScene.Loader;
+				}
+				base.StartCoroutine(this.DoTransition(transitionScene, destinationScene));
+			}
+		}
+	}
+
+	private IEnumerator DoTransition(TransitionScene transitionScene, string destinationScene)
+	{
+		MillionaireLogger.Instance.LoadStart(destinationScene);
+		bool isNotTransitionScene = transitionScene != TransitionScene.Splash;
+		if (isNotTransitionScene)
+		{
+			yield return base.StartCoroutine(this.LoadTransitionScene(transitionScene));
+		}
+		yield return base.StartCoroutine(this.CleanupCurrentScene(destinationScene));
+		yield return base.StartCoroutine(this.LoadDestinationScene(destinationScene));
+		MillionaireLogger.Instance.LoadEnd(destinationScene);
+		yield break;
+	}
+
+	private IEnumerator DoTransitionWithAd(string destinationScene, float timeBeforeAd)
+	{
+		yield return base.StartCoroutine(this.LoadTransitionScene(TransitionScene.InterstitialAd));
+		yield return base.StartCoroutine(this.CleanupCurrentScene(destinationScene));
+		yield return new WaitForSeconds(timeBeforeAd);
+		MillionaireLogger.Instance.InterstitialAdRequest();
+		Ads.ShowInterstitialAdIfPossible(delegate(bool success)
+		{
+			MillionaireLogger.Instance.InterstitialAdResponse(success ? AdStatus.Ready : AdStatus.Failed);
+			base.StartCoroutine(this.AfterInterstitialAd(destinationScene));
+		});
+		yield break;
+	}
+
+	private IEnumerator LoadTransitionScene(TransitionScene transitionScene)
+	{
+		AsyncOperation loadLoadingScene = SceneManager.LoadSceneAsync(transitionScene.ToString());
+		loadLoadingScene.allowSceneActivation = false;
+		yield return new WaitForEndOfFrame();
+		loadLoadingScene.allowSceneActivation = true;
+		yield return loadLoadingScene;
+		yield break;
+	}
+
+	private IEnumerator AfterInterstitialAd(string destinationScene)
+	{
+		MillionaireLogger.Instance.LoadStart(destinationScene);
+		yield return base.StartCoroutine(this.LoadDestinationScene(destinationScene));
+		MillionaireLogger.Instance.LoadEnd(destinationScene);
+		yield break;
+	}
+
+	private IEnumerator CleanupCurrentScene(string destinationScene)
+	{
+		EventManager.ClearAllOnSceneLoad();
+		AsyncOperation unloading = Resources.UnloadUnusedAssets();
+		yield return unloading;
+		GC.Collect();
+		FTUEManager.ClearCallbacks();
+		bool flag = FTUEManager.ActiveFTUE != null;
+		if (flag)
+		{
+			Log.Exception("FTUE", FTUEManager.ActiveFTUE.Reference + " was active during scene transition to " + destinationScene);
+			FTUEManager.Abort();
+		}
+		yield break;
+	}
+
+	private IEnumerator LoadDestinationScene(string destinationScene)
+	{
+		yield return this.currentLoadSceneAsyncOperation = SceneManager.LoadSceneAsync(destinationScene);
+		this.SceneLoadInProgress = false;
+		this.currentLoadSceneAsyncOperation = null;
+		yield break;
+	}
+}

@@ -1,0 +1,13 @@
+public struct GoToStoreData
+{
+  public readonly MiniStoreData MiniStoreData;
+  public readonly LobbyStoreData? LobbyStoreData;
+  public bool PreferMiniStore;
+
+  public GoToStoreData(MiniStoreData miniStoreData, LobbyStoreData? lobbyStoreData, bool preferMiniStore)
+  {
+    MiniStoreData = miniStoreData;
+    LobbyStoreData = lobbyStoreData;
+    PreferMiniStore = preferMiniStore;
+  }
+}

@@ -1,0 +1,5 @@
+public class LeaguesInfoModal: GenericModal {
+  public void Initialize() {
+    SetCloseAndBackButtonAction(Dismiss);
+  }
+}

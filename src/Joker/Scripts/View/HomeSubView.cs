@@ -1,0 +1,4 @@
+public class HomeSubView : EventListeningBehaviour {
+  public virtual void OnShown() {
+  }
+}

@@ -1,0 +1,841 @@
+public class LobbyController : BaseController {
+    [UnityEngine.SerializeField]
+    private LobbyPanelController lobbyPanels;
+    [UnityEngine.SerializeField]
+    private LobbyModals lobbyModals;
+    [UnityEngine.SerializeField]
+    private MiniStoreController miniStoreController;
+    [UnityEngine.SerializeField]
+    private View.ObtainRewardsView obtainRewardsView;
+
+    private HomeView homePanel;
+    private CustomizationView customizationPanel;
+    private ExpertView expertPanel;
+    private GachaView gachaPanel;
+    private LobbyEventView eventPanel;
+    private StoreView storePanel;
+    private ActionQueue actionQueue = new ActionQueue();
+    private bool checkingForLeagueSeasonRollover;
+    private bool scheduledLeaguesUpdate;
+    private bool actionQueuePaused;
+
+    protected override string Name {
+        get {
+            return "lobby";
+        }
+    }
+
+    protected override BaseModals BaseModalsHandler {
+        get {
+            return lobbyModals;
+        }
+    }
+
+    protected override void Awake() {
+        base.Awake();
+        EventHelper.PerformSetupForEvents();
+        OfferHelper.PrepareAllContentForOffers();
+        FinigachaMachineStore.All(null).ForEach((System.Action<Model.FinigachaMachine>)((Model.FinigachaMachine machine) => {
+            machine.PrepareContent();
+            return;
+        }));
+        lobbyPanels.Initialize();
+    }
+
+    protected override bool HandleBackButtonPressed() {
+        if (miniStoreController.Showing) {
+            EventManager.Trigger(EventKeys.LeaveMiniStore, true);
+            return true;
+        }
+        return base.HandleBackButtonPressed() || (lobbyModals.NumberOfModalsOnStack == 0 && CloseSubView());
+    }
+
+    protected override void Start() {
+        base.Start();
+        Opencoding.CommandHandlerSystem.CommandHandlers.RegisterCommandHandlers((object)this);
+        TopBar.Initialize();
+        ObtainRewardsView = obtainRewardsView;
+        FillReferences();
+        Model.User user = Millionaire.Instance.User;
+        homePanel.Initialize(StageStore.GetMaxUnlockedStageIndex(user.Level), user.Level);
+        expertPanel.Initialize();
+        customizationPanel.InitializeCustomization();
+        expertPanel.UpdateDisplay();
+        gachaPanel.InitializeBoxes();
+        storePanel.InitializeStore();
+        obtainRewardsView.Initialize();
+        InitializeMiniStoreController();
+        if (ABTests.IsActive("event_tab") && (UnityEngine.Object)eventPanel != (UnityEngine.Object)null) {
+            eventPanel.InitializeEvents();
+        }
+        ((UnityEngine.Component)lobbyPanels.GetNavigationBarCell<GachaView>()).gameObject.tag = "ftue_lobby_gacha";
+        RegisterEventListeners();
+        RegisterIAPCallbacks("lobby");
+        Utilities.IAPManager.Instance.Load();
+        UpdateLeaderboards();
+        foreach (Model.IPlayerGoalScheduler current in Model.GoalPlacementSchedulerStore.All) {
+            current.UpdateIfNecessary(user, PlayerStats.GetUserInstance());
+        }
+        VelrilixServices.SingletonMonoBehaviour<SwrveManager>.Instance.SendCustomEvent("ui.lobby_screen_enter", null);
+        foreach (IEvent current2 in EventHelper.GetActiveEvents()) {
+            if (current2.FtueOrder != 0) {
+                VelrilixServices.SingletonMonoBehaviour<SwrveManager>.Instance.SendCustomEvent("event.ftue_" + current2.Reference, null);
+            }
+        }
+        Model.CollectionEvent activeCampaignCollectionEvent = EventHelper.GetActiveCampaignCollectionEvent();
+        if (activeCampaignCollectionEvent != null && activeCampaignCollectionEvent.Type == Model.CollectionEvent.Types.BasicCollection && !activeCampaignCollectionEvent.Progress.IntroSwrveSeen) {
+            VelrilixServices.SingletonMonoBehaviour<SwrveManager>.Instance.SendCustomEvent("event.feature." + activeCampaignCollectionEvent.FeatureReference, null);
+        }
+
+        VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.UIEvent("lobby_enter", null);
+        QueueEnterActions(user, PlayerStats.GetUserInstance());
+    }
+
+    private void RegisterEventListeners() {
+        this.Listen<Model.PlayerExpert>(EventKeys.ExpertUpgrade, new UnityEngine.Events.UnityAction<Model.PlayerExpert>(OnExpertUpgrade));
+        this.Listen<Model.Expert>(EventKeys.ShowExpertModal, new UnityEngine.Events.UnityAction<Model.Expert>(ShowExpertModal));
+        this.Listen(EventKeys.ShowLeaguesInfoModal, new UnityEngine.Events.UnityAction(ShowLeaguesInfoModal));
+        this.Listen<LeaguesAllTiersModal.Data>(EventKeys.ShowLeaguesAllTiersModal, new UnityEngine.Events.UnityAction<LeaguesAllTiersModal.Data>(ShowLeaguesAllTiersModal));
+        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowExpertInfoModal, new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(ShowExpertInfoModal));
+        this.Listen(EventKeys.ShowCustomizationInfoModal, new UnityEngine.Events.UnityAction(ShowCustomizationInfoModal));
+        this.Listen<CollectionEventCompletedModal.Data>(EventKeys.ShowCollectionEventCompletedModal, new UnityEngine.Events.UnityAction<CollectionEventCompletedModal.Data>(lobbyModals.ShowCollectionEventCompletedModal));
+        this.Listen<CollectionEventInfoModal.Data>(EventKeys.ShowCollectionEventInfoModal, new UnityEngine.Events.UnityAction<CollectionEventInfoModal.Data>(lobbyModals.ShowCollectionEventInfoModal));
+        this.Listen<CollectionEventInfoModal.Data>(EventKeys.ShowThemedEventInfoModal, new UnityEngine.Events.UnityAction<CollectionEventInfoModal.Data>(lobbyModals.ShowThemedEventInfoModal));
+        this.Listen<Game.PlayStageParameters>(EventKeys.PlayStage, (UnityEngine.Events.UnityAction<Game.PlayStageParameters>)((Game.PlayStageParameters parameters) => {
+            StartGame(parameters, null);
+        }));
+        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxCellPreview, new UnityEngine.Events.UnityAction<Model.GiftBoxCell>(OnGiftBoxCellPreview));
+        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxUnlock, new UnityEngine.Events.UnityAction<Model.GiftBoxCell>(OnGiftBoxUnlock));
+        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxCollect, new UnityEngine.Events.UnityAction<Model.GiftBoxCell>(OnGiftBoxCollect));
+        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxQuickComplete, new UnityEngine.Events.UnityAction<Model.GiftBoxCell>(OnGiftBoxQuickComplete));
+        this.Listen<MysteryBoxPreviewEventData>(EventKeys.MysteryBoxPreview, new UnityEngine.Events.UnityAction<MysteryBoxPreviewEventData>(OnMysteryBoxPreview));
+        this.Listen<BoxPreviewModal.BoxPurchaseData>(EventKeys.MysteryBoxPurchase, new UnityEngine.Events.UnityAction<BoxPreviewModal.BoxPurchaseData>(OnMysteryBoxPurchase));
+        this.Listen<BoxPurchaseModal.Data>(EventKeys.ShowBoxPurchase, new UnityEngine.Events.UnityAction<BoxPurchaseModal.Data>(OnShowBoxPurchase));
+        this.Listen(EventKeys.ExpertDataUpdated, new UnityEngine.Events.UnityAction(UpdateExpertPanel));
+        this.Listen(EventKeys.ExpertTimerUpdated, new UnityEngine.Events.UnityAction(UpdateExpertTimers));
+        this.Listen<GoToStoreData>(EventKeys.GoToStore, new UnityEngine.Events.UnityAction<GoToStoreData>(GoToStore));
+        this.Listen(EventKeys.LeaveMiniStore, new UnityEngine.Events.UnityAction(HideMiniStore));
+        this.Listen(EventKeys.LobbyStoreDisableAdsBanner, new UnityEngine.Events.UnityAction(storePanel.DisableAdsBanner));
+        this.Listen<string>(EventKeys.GoToPanel, new UnityEngine.Events.UnityAction<string>(GoToPanel));
+        this.Listen<FacebookSignInModal.Data>(EventKeys.ShowFacebookSignInModal, new UnityEngine.Events.UnityAction<FacebookSignInModal.Data>(lobbyModals.ShowFacebookSignInModal));
+        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowGoals, new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(homePanel.ShowGoalsView));
+        this.Listen<LockedFeatureModal.Data>(EventKeys.ShowLockedFeatureModal, (UnityEngine.Events.UnityAction<LockedFeatureModal.Data>)((LockedFeatureModal.Data data) => {
+            ShowLockedFeatureModal(data, null);
+        }));
+        this.Listen<LTOModal.Data>(EventKeys.ShowLTOModal, (UnityEngine.Events.UnityAction<LTOModal.Data>)((LTOModal.Data data) => {
+            ShowLTOModal(data, null);
+        }));
+        this.Listen(EventKeys.ShowSettingsModal, new UnityEngine.Events.UnityAction(ShowSettingsModal));
+        this.Listen<bool>(EventKeys.ShowCalendarModal, (UnityEngine.Events.UnityAction<bool>)((bool autoTrigger) => {
+            ShowCalendarModal(autoTrigger, null);
+        }));
+        this.Listen<VipUpsellModalData>(EventKeys.ShowVipUpsellModal, new UnityEngine.Events.UnityAction<VipUpsellModalData>(ShowVIPUpsellModal));
+        this.Listen(EventKeys.ShowStageView, new UnityEngine.Events.UnityAction(homePanel.ShowStageView));
+        this.Listen<string>(EventKeys.ShowStageViewWithSpecificFocus, (UnityEngine.Events.UnityAction<string>)((string stageRef) => {
+            homePanel.ShowStageViewWithSpecificFocus(stageRef);
+        }));
+        this.Listen<EventView.Data>(EventKeys.ShowEventView, new UnityEngine.Events.UnityAction<EventView.Data>(ShowEventView));
+        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowLeaderboards, new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(ShowLeaderboardsView));
+        this.Listen<LeaguesHelper.LeagueSeasonRolloverData>(EventKeys.LeagueSeasonRollover, new UnityEngine.Events.UnityAction<LeaguesHelper.LeagueSeasonRolloverData>(OnLeagueSeasonRollover));
+        this.Listen(EventKeys.LeaguesUpdated, new UnityEngine.Events.UnityAction(OnLeaguesUpdated));
+        this.Listen(EventKeys.OnReAuth, (UnityEngine.Events.UnityAction)delegate {
+            TransitionToScene("Lobby", LevelManager.TransitionScene.Loader);
+        });
+        this.Listen<Model.TugOfWarBoardInfo.RewardData>(EventKeys.OnTugOfWarRewardsGranted, new UnityEngine.Events.UnityAction<Model.TugOfWarBoardInfo.RewardData>(ShowTugOfWarResults));
+        this.Listen(UtilitiesEventKeys.ServerTimeStateChange, new UnityEngine.Events.UnityAction(OnServerStateChanged));
+        this.Listen(EventKeys.AuthUpdate, new UnityEngine.Events.UnityAction(OnAuthUpdate));
+        this.Listen(EventKeys.EventBecameActiveOrInactive, new UnityEngine.Events.UnityAction(OnEventsUpdate));
+        this.Listen<RivalEventRewardsModal.Data>(EventKeys.ShowRivalEventRewardsModal, new UnityEngine.Events.UnityAction<RivalEventRewardsModal.Data>(ShowRivalEventRewardsModal));
+        this.Listen<ShopEventHelper.ShopItem>(EventKeys.ShopEventBeginPurchaseFlow, new UnityEngine.Events.UnityAction<ShopEventHelper.ShopItem>(ShopEventBeginPurchaseFlow));
+        this.Listen<Model.EquippableItem>(EventKeys.CosmeticItemBeginPurchaseFlow, new UnityEngine.Events.UnityAction<Model.EquippableItem>(CosmeticItemBeginPurchaseFlow));
+        this.Listen<string>(EventKeys.NewEquippapleItemRecieved, new UnityEngine.Events.UnityAction<string>(UpdateCustomizationPanel));
+        this.Listen(EventKeys.NewItemEquiped, new UnityEngine.Events.UnityAction(UpdateCustomizationPanelNotifications));
+        this.Listen<InactiveEventModal.Data>(EventKeys.ShowInactiveEventModal, new UnityEngine.Events.UnityAction<InactiveEventModal.Data>(lobbyModals.ShowInactiveEventModal));
+        this.Listen<View.StageUnlock.Data>(EventKeys.ShowStageUnlock, new UnityEngine.Events.UnityAction<View.StageUnlock.Data>(homePanel.ShowStageUnlock));
+        this.Listen(EventKeys.ShowGiftBoxGrindInfoModal, new UnityEngine.Events.UnityAction(lobbyModals.ShowGiftBoxGrindInfoModal));
+        this.Listen(EventKeys.ShowAdTheatreInfoModal, new UnityEngine.Events.UnityAction(lobbyModals.ShowAdTheatreInfoModal));
+        this.Listen<FinigachaInfoModal.Data>(EventKeys.ShowFinigachaInfoModal, new UnityEngine.Events.UnityAction<FinigachaInfoModal.Data>(lobbyModals.ShowFinigachaInfoModal));
+    }
+
+    protected override void OnDestroy() {
+        base.OnDestroy();
+        UnregisterIAPCallbacks("lobby");
+        Opencoding.CommandHandlerSystem.CommandHandlers.UnregisterCommandHandlers((object)this);
+    }
+
+    protected override void ShowBoxOpenView(BoxOpenView.Data data) {
+        actionQueue.Pause();
+        data.OnClose = (UnityEngine.Events.UnityAction)System.Delegate.Combine((System.Delegate)data.OnClose, (System.Delegate)new UnityEngine.Events.UnityAction(actionQueue.Unpause));
+        base.ShowBoxOpenView(data);
+    }
+
+    protected override CosmeticItemReceivedModal.Data GetCosmeticItemRecievedModalData() {
+        CosmeticItemReceivedModal.Data cosmeticItemRecievedModalData = base.GetCosmeticItemRecievedModalData();
+        if (cosmeticItemRecievedModalData.ItemReferences != null && cosmeticItemRecievedModalData.ItemReferences.Count > 1) {
+            cosmeticItemRecievedModalData.EquipAction = (UnityEngine.Events.UnityAction)delegate {
+                GoToPanel(customizationPanel.PanelName);
+                VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.CustomizeMenuAppear("item_unlocked_modal");
+            };
+        }
+        return cosmeticItemRecievedModalData;
+    }
+
+    private void InitializeMiniStoreController() {
+        miniStoreController.Initialize(false, true, null, null);
+    }
+
+    private void OnServerStateChanged() {
+        if (SystemTime.HasServerTime) {
+            UpdateLeaderboards();
+        }
+    }
+
+    private void UpdateLeaderboards() {
+        if (!AuthenticationStore.IsAuthenticated) {
+            return;
+        }
+        UpdateFriendsAndLeaderboards();
+        LeaderboardHelper.CheckForRewards();
+        LeaguesHelper.UpdateLeagues();
+        StartPeriodicallyUpdatingLeagues();
+    }
+
+    private void OnLeaguesUpdated() {
+        StartCheckingForLeagueSeasonRollover();
+    }
+
+    private void OnLeagueSeasonRollover(LeaguesHelper.LeagueSeasonRolloverData rolloverData) {
+        if (lobbyModals.NumberOfModalsOnStack > 0 || FTUEManager.IsActive(null) || this.BoxOpenView.IsActive) {
+            return;
+        }
+        bool flag = homePanel.CloseLeaderboardsViewIfActive();
+        if (flag) {
+            ShowLeagueSeasonResultsFlow(rolloverData, null);
+        }
+    }
+
+    private void ShowLeagueSeasonResultsFlow(LeaguesHelper.LeagueSeasonRolloverData rolloverData, UnityEngine.Events.UnityAction onComplete = null) {
+        System.Collections.Generic.Queue<UnityEngine.Events.UnityAction> resultsFlow = new System.Collections.Generic.Queue<UnityEngine.Events.UnityAction>();
+        if (rolloverData.PrevLeagueDisplayData.League != null && !rolloverData.DidNotParticipate) {
+            resultsFlow.Enqueue((UnityEngine.Events.UnityAction)delegate {
+                LeagueKioskModal.Data.RevealInfo value0 = new LeagueKioskModal.Data.RevealInfo(false);
+                GrantedRewards grantedRewards = LeaguesHelper.GrantRewards(rolloverData);
+                if (grantedRewards != null && !grantedRewards.Empty) {
+                    value0.GrantRewardsAction = delegate(UnityEngine.Events.UnityAction onClose) {
+                        ShowBoxOpenView(new BoxOpenView.Data(grantedRewards, PlacementActions.GetConfigForBoxOpenViewPlacement("leagues_result"), () => {
+                            value0.AllowBoxOpenViewRevealImmediately = true;
+                            onClose();
+                        }));
+                    };
+                    value0.DismissActionFinished = delegate(UnityEngine.Events.UnityAction onClose) {
+                        onClose();
+                        PlacementActions.TriggerPlacementAction("leagues_result");
+                    };
+                }
+                EventManager.Trigger(EventKeys.ShowLeagueKioskModal, new LeagueKioskModal.Data(rolloverData.PrevLeagueDisplayData, rolloverData, null, null, value0), true);
+            });
+        }
+        resultsFlow.Enqueue(() => {
+            LeaguesHelper.LeagueDisplayData nextLeague = LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.NextRank);
+            LeagueKioskModal.Data value = new LeagueKioskModal.Data(nextLeague, null, rolloverData.DidNotParticipate ? new LeagueKioskModal.Data.NewInfo(null, rolloverData.PlayerSummary.PlayerPoints.PointsValue) : new LeagueKioskModal.Data.NewInfo(rolloverData.RankChange, rolloverData.PlayerSummary.PlayerPoints.PointsValue), null, rolloverData.WouldHaveAdvancedRank > rolloverData.PrevLeagueDisplayData.Tier.Rank ? new LeagueKioskModal.Data.HypotheticalInfo(LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.WouldHaveAdvancedRank)) : null);
+            EventManager.Trigger(EventKeys.ShowLeagueKioskModal, value, true);
+        });
+        if (rolloverData.IsValid) {
+            resultsFlow.Enqueue(delegate {
+                ShowLeagueSeasonResultsAndGrantRewards(rolloverData, () => {
+                    resultsFlow.ConsumeFully();
+                });
+            });
+        }
+        if (onComplete != null) {
+            resultsFlow.EnqueueImmediateConsuming(onComplete);
+        }
+        resultsFlow.Consume();
+    }
+
+    private void ShowLeagueSeasonResultsAndGrantRewards(LeaguesHelper.LeagueSeasonRolloverData rolloverData, UnityEngine.Events.UnityAction onComplete) {
+        LeaguesHelper.GrantRewards(rolloverData);
+        if (rolloverData.GrantedRewards.GiftBoxRewards != null) {
+            onComplete = EventManager.Action<BoxOpenView.Data>(EventKeys.ShowBoxOpenView, new BoxOpenView.Data(rolloverData.GrantedRewards, null, onComplete), true);
+        }
+        if (rolloverData.IsValid) {
+            VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.LeagueSeasonRollover(LeaguesHelper.SeasonLoggingReference(rolloverData.PrevSeasonEndTime), rolloverData);
+            lobbyModals.ShowLeagueSeasonResultsModal(rolloverData, (UnityEngine.Events.UnityAction)delegate {
+                UnityActionExtensions.SafeInvoke(onComplete);
+            });
+        }
+        else {
+            UnityActionExtensions.SafeInvoke(onComplete);
+        }
+    }
+
+    private void QueueEnterActions(Model.User user, PlayerStats playerGameStats) {
+        QueueStageUnlock(user);
+        QueueLeagueSeasonResult();
+        QueueLeaguesOrGoalsView(user, playerGameStats);
+        QueueDailyCalendarModal(user);
+        QueueVIPUpsellModal(user);
+        actionQueue.Enqueue(new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(QueueLobbyEnterFTUEs), null);
+        QueuePushNotificationModal();
+        QueueUnlockedFeatureModal();
+        QueueLTOs(user);
+        actionQueue.EnqueueImmediateConsuming((UnityEngine.Events.UnityAction)homePanel.FTUEPulsePlayButton, null);
+        QueueEventEndingSoonModal();
+        QueueActionqueueDependantActions();
+        actionQueue.Start();
+    }
+
+    private void QueueLeagueSeasonResult() {
+        actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+            LeaguesHelper.LeagueSeasonRolloverData leagueSeasonRolloverData = LeaguesHelper.SeasonRolloverData();
+            if (leagueSeasonRolloverData == null || !leagueSeasonRolloverData.IsValid) {
+                resume();
+                return;
+            }
+            ShowLeagueSeasonResultsFlow(leagueSeasonRolloverData, resume);
+        }, null);
+    }
+
+    private void QueueStageUnlock(Model.User user) {
+        if (StageUnlockHelper.CalculateDistanceToHus(user.Level) <= 0) {
+            return;
+        }
+        Model.Stage highestUnlockedStage = StageStore.GetMaxUnlockedStage(user.Level);
+        if (!ABTests.IsActive("stage_unlock_rewards")) {
+            actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+                homePanel.ShowStageUnlock(new View.StageUnlock.Data(highestUnlockedStage, resume));
+            }, null);
+            StageUnlockHelper.UpdateLastUnlockedStageToHUS(user.Level);
+        }
+        EventManager.Trigger<Model.Stage>(EventKeys.NewStageUnlocked, highestUnlockedStage, false);
+    }
+
+    private void QueueDailyCalendarModal(Model.User user) {
+        bool flag = DailyCalendarHelper.EligibleForCalendar(user) == DailyCalendarHelper.Eligibility.Eligible;
+        bool flag2 = DailyCalendarHelper.EligibleToClaimToday();
+        bool flag3 = !DailyCalendarHelper.CalendarModalAutomaticallyShownThisSession;
+        bool @bool = SettingsStore.GetBool("auto_show_daily_calendar");
+        if (!flag || !flag2 || !flag3 || !@bool) {
+            return;
+        }
+        actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+            DailyCalendarHelper.CalendarModalAutomaticallyShownThisSession = true;
+            ShowCalendarModal(true, resume);
+        }, null);
+    }
+
+    private void QueueVIPUpsellModal(Model.User user) {
+        bool renew = VIPHelper.ShouldShowVIPRenewPrompt;
+        bool upsell = VIPHelper.ShouldUpsellVIPPurchase(user);
+        if (!renew && !upsell) {
+            return;
+        }
+        actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+            Model.Purchase simpleVIPPurchase = VIPHelper.GetSimpleVIPPurchase();
+            if (simpleVIPPurchase == null) {
+                resume();
+                return;
+            }
+            string source = PurchaseExtensions.PriceString(simpleVIPPurchase);
+            VipUpsellModal.ShowReason reason = renew ? VipUpsellModal.ShowReason.Renew : VipUpsellModal.ShowReason.Upsell;
+            VipUpsellModalData obj = new VipUpsellModalData(renew ? VipUpsellModal.Type.Renew : VipUpsellModal.Type.Upsell, reason, source, VIPPurchaseData.ForPaidProduct(simpleVIPPurchase), resume, resume, resume);
+            ShowVIPUpsellModal(obj);
+        }, null);
+    }
+
+    private void QueueLeaguesOrGoalsView(Model.User user, PlayerStats playerGameStats) {
+        if (LeaguesHelper.ShouldShowLeaguesOnLobbyEnter(user.Level)) {
+            actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+                if (!SystemTime.HasServerTime) {
+                    resume();
+                } else {
+                    ShowLeaderboardsView(resume);
+                }
+            }, null);
+            return;
+        }
+        if (Utilities.GoalPlacementHelper.UpdateAndDetermineIfShouldShowCoreGoalsOnLobbyEnter(user, playerGameStats)) {
+            actionQueue.Enqueue(new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(homePanel.ShowGoalsView), null);
+        }
+    }
+
+    private void QueueLobbyEnterFTUEs(UnityEngine.Events.UnityAction resume) {
+        Model.User user = Millionaire.Instance.User;
+        int gameCount = PlayerStats.GetUserInstance().GameCount;
+        if (gameCount < 3) {
+            long num = Millionaire.Instance.User.ItemCount("soft_currency");
+            long num2 = ItemStore.Get("soft_currency").InitialValue - PlayerStats.GetUserInstance().GameCount * StageStore.Get("stage_01").GetEventAdjustedCost(user.Level).Amount("soft_currency");
+            if (num2 > num) {
+                user.UnsafeGrant("soft_currency", new TransactionData("ftue_min_currency", "lobby", null), num2 - num);
+                TopBar.UpdateValues(false);
+            }
+        }
+        FTUEManager.Trigger(Model.FTUE.Trigger.EnterLobby, -1, false);
+        if (Model.MoneyPot.IsReady && homePanel.FreeCoinsPanelActive) {
+            FTUEManager.Trigger(Model.FTUE.Trigger.BankReady, gameCount, false);
+        }
+        if (GiftBoxCellStore.All().Exists((System.Predicate<Model.GiftBoxCell>)((Model.GiftBoxCell cell) => {
+            return !cell.IsEmpty && !cell.HasStarted;
+        })) && !GiftBoxCellStore.HasActiveCell()) {
+            FTUEManager.Trigger(Model.FTUE.Trigger.LobbyWithGiftBox, -1, false);
+        }
+        Model.CollectionEvent activeCampaignCollectionEvent = EventHelper.GetActiveCampaignCollectionEvent();
+        if (activeCampaignCollectionEvent != null) {
+            FTUEManager.Trigger(Model.FTUE.Trigger.CollectionEventActive, -1, false);
+            if (activeCampaignCollectionEvent.Progress.UnAppliedProgress > 0) {
+                FTUEManager.Trigger(Model.FTUE.Trigger.LobbyWithCollectionPoints, -1, false);
+            }
+        }
+        if (FTUEManager.IsActive(null)) {
+            FTUEManager.SetOnAllComplete(resume);
+        } else {
+            resume();
+        }
+    }
+
+    private void QueuePushNotificationModal() {
+        if (!ABTests.IsActive("reduced_launch_new_users") || UserDataStore.GetBool("push_notification_modal_shown", (object)false) || PlayerStats.GetUserInstance().GameCount <= 1) {
+            return;
+        }
+        actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+            UserDataStore.Set("push_notification_modal_shown", (object)true, true);
+            lobbyModals.ShowPushNotificationModal(default(PushNotificationModal.Data), resume);
+        }, null);
+    }
+
+    private void QueueActionqueueDependantActions() {
+        QueueFacebookSignInModal();
+        QueueConnectModal();
+    }
+
+    private void QueueFacebookSignInModal() {
+        if (!StandAloneAuthHelper.ShouldShowFBIncentiveModal) {
+            return;
+        }
+        actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+            if (actionQueue.IsEmpty) {
+                lobbyModals.ShowFacebookSignInModal(new FacebookSignInModal.Data(StandAloneAuthHelper.PhoneFriendFBModalQueued, resume));
+                StandAloneAuthHelper.HasSeenFBIncentiveModal = true;
+                StandAloneAuthHelper.PhoneFriendFBModalQueued = false;
+            } else {
+                resume();
+            }
+        }, null);
+    }
+
+    private void QueueConnectModal() {
+        if (!StandAloneAuthHelper.ShouldShowConnectModal) {
+            return;
+        }
+        actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+            if (actionQueue.IsEmpty) {
+                lobbyModals.ShowConnectModal(new ConnectModal.Data(resume), null);
+                StandAloneAuthHelper.HasSeenConnectModalInCurrentSession = true;
+            } else {
+                resume();
+            }
+        }, null);
+    }
+
+    private void QueueUnlockedFeatureModal() {
+        System.Collections.Generic.List<Model.Feature> unlockedFeatures = FeatureManager.GetUnlockedFeatures();
+        foreach (var curFeature in unlockedFeatures) 
+        {
+            Model.Feature featureRef = curFeature;
+            actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+                ShowLockedFeatureModal(new LockedFeatureModal.Data(featureRef, resume), null);
+            }, null);
+        }
+    }
+
+    private void QueueLTOs(Model.User user) {
+        actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+            TriggerLTO(user, Model.OfferGroup.Trigger.EnterLobby, ABTests.IsActive("auto_lto_popup") && !BaseController.LTOModalAutomaticallyShownThisSession, resume, null);
+        }, null);
+    }
+
+    private void QueueEventEndingSoonModal() {
+        System.Collections.Generic.List<IEvent> list = EventHelper.GetActiveEvents().FindAll(new System.Predicate<IEvent>(EventHelper.EligibleToShowEventEndingSoonModal)).Sorted(new EventEndTimeComparer(true));
+        if (list.IsEmpty<IEvent>()) {
+            return;
+        }
+        IEvent eventToShowFor = list[0];
+        actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
+            ShowEventEndingSoonModal(eventToShowFor, resume);
+        }, null);
+    }
+    private void FillReferences() {
+        homePanel = lobbyPanels.GetPanel<HomeView>();
+        expertPanel = lobbyPanels.GetPanel<ExpertView>();
+        customizationPanel = lobbyPanels.GetPanel<CustomizationView>();
+        eventPanel = lobbyPanels.GetPanel<LobbyEventView>();
+        gachaPanel = lobbyPanels.GetPanel<GachaView>();
+        storePanel = lobbyPanels.GetPanel<StoreView>();
+    }
+
+    private bool CloseSubView() {
+        return (UnityEngine.Object)lobbyPanels.ActivePanel == (UnityEngine.Object)homePanel && homePanel.CloseSubView();
+    }
+
+    private void StartGame(Game.PlayStageParameters parameters, Game.IMode overrideMode = null) {
+        if (!VerifyStageUnlocked(parameters.Stage)) {
+            return;
+        }
+        Game.IMode iMode = overrideMode ?? new Game.ModeFactory(Millionaire.Instance.User, parameters.Stage, "carousel", PlayerStats.GetUserInstance().GameCount, parameters.Bet).Get();
+        if (!VerifyStageAffordable(iMode.Cost, iMode.Stage.Reference)) {
+            return;
+        }
+        Millionaire.Instance.GameParameters = new Game.Parameters(iMode);
+        TransitionToScene("Game", iMode.TransitionSceneWhenComingInFromLobby);
+    }
+
+    private bool VerifyStageUnlocked(Model.Stage stage) {
+        if (stage.UnlockLevel <= Millionaire.Instance.User.Level) {
+            return true;
+        }
+        ConfirmationModal.Data data = new ConfirmationModal.Data((string)TranslationStore.Get("locked"), TranslationStore.Format("stage_locked", new object[] {
+            stage.UnlockLevel
+        }), null, null, null, null);
+        ShowConfirmationModal(data);
+        return false;
+    }
+
+    private bool VerifyStageAffordable(Model.ItemAmounts cost, string stageReference) {
+        Model.User user = Millionaire.Instance.User;
+        if (user.CanAfford(cost)) {
+            return true;
+        }
+        System.Collections.Generic.ICollection<string> keys = cost.Keys;
+        foreach (string current in keys) {
+            if (user.ItemCount(current) < cost[current]) {
+                ShowOutOfCurrencyModal(OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost(current, OutOfCurrencyModal.Context.StageCost, stageReference, null, null));
+                break;
+            }
+        }
+        return false;
+    }
+
+    private void UpdateExpertPanel() {
+        expertPanel.UpdateDisplay();
+        lobbyPanels.UpdatePanelNotification(expertPanel.PanelIndex);
+    }
+
+    private void UpdateExpertTimers() {
+        expertPanel.RefreshTimersOnExperts();
+    }
+
+    private void UpdateCustomizationPanel(string newItemRef) {
+        customizationPanel.UpdatePanelForNewItem(newItemRef);
+        lobbyPanels.UpdatePanelNotification(customizationPanel.PanelIndex);
+    }
+
+    private void UpdateCustomizationPanelNotifications() {
+        customizationPanel.UpdateNotifications();
+        lobbyPanels.UpdatePanelNotification(customizationPanel.PanelIndex);
+    }
+
+    private void OnExpertUpgrade(Model.PlayerExpert expert) {
+        if (!expert.CanUpgrade(Millionaire.Instance.User)) {
+            ShowOutOfCurrencyModal(OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost("soft_currency", OutOfCurrencyModal.Context.ExpertUpgrade, expert.Reference, null, null));
+            return;
+        }
+        ExpertUpgradeView.UpgradeAnimationData upgradeAnimationData = new ExpertUpgradeView.UpgradeAnimationData(expert, (UnityEngine.Events.UnityAction)delegate {
+            expertPanel.UpdateDisplay();
+            TopBar.UpdateValues(true);
+        });
+        ShowExpertUpgradeView(upgradeAnimationData);
+        string text = (UnityEngine.Object)lobbyPanels.ActivePanel == (UnityEngine.Object)expertPanel ? "expert_tab" : " event_page";
+        expert.Upgrade(Millionaire.Instance.User, text);
+        TransactionData transactionData = new TransactionData("upgrade_expert_receive", expert.Reference, null);
+        transactionData.Data.SetLocation(text);
+        VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.Transaction(expert.Reference, 1L, 0L, transactionData);
+        EventManager.Trigger(EventKeys.ExpertDataUpdated, false);
+    }
+
+    private void ShowEventView(EventView.Data data) {
+        GoToPanel("Home");
+        homePanel.ShowEventView(data);
+    }
+
+    private void ShowLeaderboardsView(UnityEngine.Events.UnityAction onComplete = null) {
+        GoToPanel("Home");
+        homePanel.ShowLeaderboardsView(onComplete);
+    }
+
+    private void OnMysteryBoxPreview(MysteryBoxPreviewEventData data) {
+        int maxUnlockedStageIndex = StageStore.GetMaxUnlockedStageIndex(Millionaire.Instance.User.Level);
+        BoxPreviewModal.Data obj = new BoxPreviewModal.Data(data.GiftBox, null, BoxPreviewModal.GiftPreviewType.Buy, data.Source, data.Location, maxUnlockedStageIndex);
+        ShowBoxPreviewModal(obj, null);
+    }
+
+    private void OnMysteryBoxPurchase(BoxPreviewModal.BoxPurchaseData data) {
+        Model.GiftBox giftBox = data.giftBox;
+        Model.User user = Millionaire.Instance.User;
+        int num = giftBox.HardCurrencyCost;
+        if (FTUEManager.IsActive("ftue_lobby_gacha") || FTUEManager.IsActive("ftue_lobby_gacha_v2")) {
+            num = 0;
+            giftBox = GiftBoxStore.Get("ftue_shop_bronze");
+        }
+        if (user.CanAfford("hard_currency", (long)num)) {
+            GrantedRewards grantedRewards;
+            string boxId = System.Guid.NewGuid().ToString();
+            TransactionData transactionData = new TransactionData("convert_to_gift_box", giftBox.Reference, null);
+            transactionData.Data.SetBoxId(boxId);
+            TransactionData transactionData2 = new TransactionData("gift_box_purchase", "store", null);
+            transactionData2.Data.SetBoxId(boxId);
+            transactionData2.Data.SetLocation(data.loggingLocation);
+            using (Transaction transaction = new Transaction()) {
+                user.Consume("hard_currency", transactionData, (long)num);
+                grantedRewards = user.UnsafeGrant(giftBox.Reference, transactionData2, 1L);
+                transaction.Commit();
+            }
+            ShowBoxOpenView(new BoxOpenView.Data(grantedRewards, null, null));
+        } else {
+            ShowOutOfCurrencyModal(OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost("hard_currency", OutOfCurrencyModal.Context.BoxPurchase, giftBox.Reference, null, null));
+        }
+    }
+
+    private void GoToStore(GoToStoreData goToStoreData) {
+        if (this.BoxOpenView.IsActive || goToStoreData.PreferMiniStore) {
+            if (goToStoreData.MiniStoreData == null) {
+                return;
+            }
+            GoToMiniStore(goToStoreData.MiniStoreData);
+            return;
+        }
+        if (!goToStoreData.LobbyStoreData.HasValue) {
+            return;
+        }
+        GoToLobbyStore(goToStoreData.LobbyStoreData.Value);
+    }
+
+    private void GoToMiniStore(MiniStoreData miniStoreData) {
+        miniStoreData.SetLoggingLocationShown("lobby", null, null, null);
+        miniStoreController.Show(miniStoreData);
+    }
+
+    private void GoToLobbyStore(LobbyStoreData lobbyStoreData) {
+        if (!string.IsNullOrEmpty(lobbyStoreData.ItemReferenceToScrollTo)) {
+            storePanel.ScrollToItem(lobbyStoreData.ItemReferenceToScrollTo);
+        }
+        lobbyPanels.SelectLobbyPanel(storePanel.PanelIndex);
+    }
+
+    private void HideMiniStore() {
+        miniStoreController.Hide();
+    }
+
+    private void GoToPanel(string panelName) {
+        lobbyPanels.SelectLobbyPanel(panelName);
+    }
+
+    private void StartPeriodicallyUpdatingLeagues() {
+        if (scheduledLeaguesUpdate) {
+            return;
+        }
+        scheduledLeaguesUpdate = true;
+        MonoBehaviourExtensions.Schedule(this, SettingsStore.GetInt("lobby_leaderboard_update_period.seconds"), (UnityEngine.Events.UnityAction)delegate {
+            if (AuthenticationStore.IsAuthenticated) {
+                LeaguesHelper.UpdateLeagues();
+            }
+            scheduledLeaguesUpdate = false;
+            StartPeriodicallyUpdatingLeagues();
+        });
+    }
+
+    private void StartCheckingForLeagueSeasonRollover() {
+        if (checkingForLeagueSeasonRollover) {
+            return;
+        }
+        checkingForLeagueSeasonRollover = true;
+        MonoBehaviourExtensions.Schedule(this, 1f, new UnityEngine.Events.UnityAction(CheckLeagueSeasonRollover));
+    }
+
+    private void CheckLeagueSeasonRollover() {
+        if (LeaguesHelper.LeagueData.HasValue && LeaguesHelper.LeagueData.Value.SeasonEndTime <= SystemTime.Now || !AuthenticationStore.IsAuthenticated) {
+            checkingForLeagueSeasonRollover = false;
+            LeaguesHelper.UpdateLeagues();
+        } else {
+            MonoBehaviourExtensions.Schedule(this, 1f, new UnityEngine.Events.UnityAction(CheckLeagueSeasonRollover));
+        }
+    }
+
+    private void OnShowBoxPurchase(BoxPurchaseModal.Data data) {
+        lobbyModals.ShowBoxPurchaseModal(data);
+    }
+
+    private void ShowExpertModal(Model.Expert expert) {
+        lobbyModals.ShowExpertModal(expert);
+    }
+
+    private void ShowLeaguesInfoModal() {
+        lobbyModals.ShowLeaguesInfoModal();
+    }
+
+    private void ShowLeaguesAllTiersModal(LeaguesAllTiersModal.Data data) {
+        lobbyModals.ShowLeaguesAllTiersModal(data, null);
+    }
+
+    private void ShowLockedFeatureModal(LockedFeatureModal.Data data, UnityEngine.Events.UnityAction onClose = null) {
+        Model.Feature feature = data.Feature;
+        if (!feature.IntroduceWithModal) {
+            UnityActionExtensions.SafeInvoke(onClose);
+            return;
+        }
+        lobbyModals.ShowLockedFeatureModal(data, onClose);
+        if (feature.Available) {
+            FeatureManager.SetAsIntroduced(feature.Reference);
+        }
+        if (!string.IsNullOrEmpty(feature.ModalLogName)) {
+            string eventName = feature.Available ? "triggered" : "lobbyIcon";
+            VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.UIEvent(feature.ModalLogName, new EventData().SetSource(eventName));
+        }
+    }
+
+    private void ShowEventEndingSoonModal(IEvent evnt, UnityEngine.Events.UnityAction onCancel) {
+        EventHelper.EventEndingSoonModalRecordShown(evnt);
+        lobbyModals.ShowEventEndingSoonModal(new EventEndingSoonModal.Data(evnt, onCancel));
+    }
+
+    private void ShowSettingsModal() {
+        lobbyModals.ShowSettingsModal();
+    }
+
+    private void ShowCalendarModal(bool autoTrigger, UnityEngine.Events.UnityAction onClose = null) {
+        switch (DailyCalendarHelper.EligibleForCalendar(Millionaire.Instance.User)) {
+            case DailyCalendarHelper.Eligibility.NotEligible:
+                UnityActionExtensions.SafeInvoke(onClose);
+                break;
+            case DailyCalendarHelper.Eligibility.EligibleButOffline:
+                if (!autoTrigger) {
+                    EventManager.Trigger<OfflineModal.Data>(EventKeys.ShowOfflineModal, new OfflineModal.Data("daily_calendar", onClose), true);
+                } else {
+                    UnityActionExtensions.SafeInvoke(onClose);
+                }
+                break;
+            case DailyCalendarHelper.Eligibility.Eligible:
+                lobbyModals.ShowShowDailyCalendarModal(new DailyCalendarModal.Data(autoTrigger), onClose);
+                break;
+        }
+    }
+
+    private void ShowTugOfWarResults(Model.TugOfWarBoardInfo.RewardData rewardData) {
+        if (rewardData.Event == null) {
+            return;
+        }
+        ShowFullscreenOverlay();
+        GroupLock groupLock = new GroupLock();
+        rewardData.Event.LoadAssetBundle(groupLock.GetNewKey());
+        rewardData.Event.TugOfWarBoards.GetScores(rewardData.Event, groupLock.GetNewKey());
+        groupLock.OnUnlock += (UnityEngine.Events.UnityAction)delegate {
+            ShowTugOfWarRewardModal(rewardData);
+        };
+    }
+
+    private void ShowTugOfWarRewardModal(Model.TugOfWarBoardInfo.RewardData rewardData) {
+        HideFullscreenOverlay();
+        lobbyModals.ShowTugOfWarRewardsModal(rewardData);
+    }
+
+    private void ShowRivalEventRewardsModal(RivalEventRewardsModal.Data data) {
+        lobbyModals.ShowRivalEventRewardsModal(data);
+    }
+
+    private void ShowExpertInfoModal(UnityEngine.Events.UnityAction onClose = null) {
+        lobbyModals.ShowExpertInfoModal(onClose);
+    }
+
+    private void ShowVIPUpsellModal(VipUpsellModalData data) {
+        lobbyModals.ShowVipUpsellModal(data);
+    }
+
+    private void ShowCustomizationInfoModal() {
+        lobbyModals.ShowCustomizationInfoModal(null);
+    }
+
+    private void ShopEventBeginPurchaseFlow(ShopEventHelper.ShopItem shopItem) {
+        ShopEventHelper instance = ShopEventHelper.GetInstance(shopItem.AssociatedEvent);
+        OutOfCurrencyModal.Data dataForGenericItemCost = OutOfCurrencyModal.Data.Factory.GetDataForGenericItemCost(new Model.ItemAmountWithData("shop_event_item", shopItem.Cost), OutOfCurrencyModal.Context.ShopEventPurchase, "out_of_currency_modal.description.shop_event");
+        System.Func<GrantedRewards> purchaseAction = () => ShopEventHelper.GetInstance(shopItem.AssociatedEvent).MakePurchase(Millionaire.Instance.User, shopItem, true);
+        UnityEngine.Events.UnityAction onSuccess = (UnityEngine.Events.UnityAction)(() => {
+            EventManager.Trigger(EventKeys.ShopEventPurchaseSuccess, true);
+        });
+        PurchaseConfirmationModalData data = PurchaseConfirmationModalData.Builder.BuilderForGenericContext(new Model.ItemAmountWithData("shop_event_item", shopItem.Cost), shopItem.Reward).SetRemainingQuantity(((int?)(!shopItem.Stock.IsInfinite ? (int?)shopItem.Stock.RemainingStock : default(int?)))).SetPurchaseButtonActionForGenericContext(instance.CanAfford(shopItem), dataForGenericItemCost, purchaseAction, onSuccess).Build();
+        EventManager.Trigger<PurchaseConfirmationModalData>(EventKeys.ShowPurchaseConfirmationModal, data, true);
+    }
+
+    private void CosmeticItemBeginPurchaseFlow(Model.EquippableItem item) {
+        OutOfCurrencyModal.Data dataForCurrencyCost = OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost(item.PurchaseType, OutOfCurrencyModal.Context.CosmeticItemPurchase, item.Reference, null, null);
+        bool canAfford = Millionaire.Instance.User.CanAfford(item.PurchaseType, (long)item.PurchaseCost);
+        System.Func<GrantedRewards> purchaseAction = () => CosmeticItemHelper.MakePurchase(item);
+        PurchaseConfirmationModalData data = PurchaseConfirmationModalData.Builder.BuilderForGenericContext(new Model.ItemAmountWithData(item.PurchaseType, item.PurchaseCost), new Model.ItemAmountWithData(item.Reference, 1)).SetPurchaseButtonActionForGenericContext(canAfford, dataForCurrencyCost, purchaseAction, null).Build();
+        EventManager.Trigger<PurchaseConfirmationModalData>(EventKeys.ShowPurchaseConfirmationModal, data, true);
+    }
+
+    private void UpdateFriendsAndLeaderboards() {
+        if (!SystemTime.HasServerTime) {
+            return;
+        }
+        LeaderboardHelper.UpdateMillionDollarWinners();
+        if (AuthenticationStore.FullyAuthenticatedWith(FacebookManager.AuthProvider)) {
+            FriendManager.LoadFacebookFriendsIfAvailable(new System.Action(AfterFriendFetch), new System.Action(AfterFriendFetch), new System.Action(AfterFriendFetch));
+        } else {
+            AfterFriendFetch();
+        }
+    }
+
+    private void OnEventsUpdate() {
+        UpdateExpertPanel();
+        System.Collections.Generic.List<IEvent> activeEvents = EventHelper.GetActiveEvents();
+        System.Collections.Generic.List<Model.Stage> activeStages = StageStore.GetActiveStages(Millionaire.Instance.User.Level);
+        if (ABTests.IsActive("event_tab")) {
+            eventPanel.OnActiveEventsChanged();
+        } else {
+            homePanel.OnActiveEventsChanged(activeEvents, activeStages);
+        }
+    }
+
+    private void AfterFriendFetch() {
+        LeaderboardHelper.UpdateLeaderboardScores();
+        FriendExpertManager.UpdateFriendStats();
+    }
+
+    private void OnAuthUpdate() {
+        FriendManager.Reset();
+        FriendExpertManager.FriendExperts.Clear();
+        UpdateFriendsAndLeaderboards();
+    }
+
+    private void ShowGiftBoxGrindInfoModal() {
+        lobbyModals.ShowGiftBoxGrindInfoModal();
+    }
+
+    [Opencoding.CommandHandlerSystem.CommandHandler(Description = "Start a target blaster game with the specified number of questions. This is meant for debugging the mode separately from the event and is not guaranteed to work properly.")]
+    private void TargetBlasterStartGame(int numQuestions) {
+        Model.FlashEvent flashEvent = FlashEventStore.All((System.Predicate<Model.FlashEvent>)((Model.FlashEvent candidate) => candidate.Type == Model.FlashEvent.Types.TargetBlaster)).First<Model.FlashEvent>();
+        Model.Stage stage = flashEvent.AffectedStages[0].Stage;
+        Game.IMode targetBlasterMode = new Game.ModeFactory(Millionaire.Instance.User, stage, "debug", PlayerStats.GetUserInstance().GameCount, null).GetTargetBlasterMode(numQuestions, flashEvent);
+        StartGame(new Game.PlayStageParameters(stage, null), targetBlasterMode);
+    }
+
+    [Opencoding.CommandHandlerSystem.CommandHandler(Description = "Start a pvp game on the user's HUS. Optionally specify `overrideAILosingQuestionIndex` to choose which question the AI will lose on. The first question is index `0`.")]
+    private void PvPStartGame(int overrideAILosingQuestionIndex = -1) {
+        Model.Stage maxUnlockedStage = StageStore.GetMaxUnlockedStage(Millionaire.Instance.User.Level);
+        Game.IMode pvPMode = new Game.ModeFactory(Millionaire.Instance.User, maxUnlockedStage, "debug", PlayerStats.GetUserInstance().GameCount, null).GetPvPMode(overrideAILosingQuestionIndex < 0 ? default(int?) : (int?)overrideAILosingQuestionIndex);
+        StartGame(new Game.PlayStageParameters(maxUnlockedStage, null), pvPMode);
+    }
+
+    [Opencoding.CommandHandlerSystem.CommandHandler(Description = "Show the legendary expert upgrade view using the first legendary expert defined.")]
+    private void ShowLegendaryExpertUpgradeView() {
+        ShowLegendaryExpertUpgradeView(ItemStore.All((System.Predicate<Model.Item>)((Model.Item item) => item.Type == Model.Item.Types.Expert && ExpertStore.Get(item.Reference).Legendary)).First<Model.Item>().Reference, null);
+    }
+
+    [Opencoding.CommandHandlerSystem.CommandHandler(Description = "Show the expert unlock view.")]
+    private void ShowExpertUnlockView([Opencoding.CommandHandlerSystem.Autocomplete(typeof(ExpertStore), "AllKeys")] string expertRef) {
+        Model.PlayerExpert playerExpert = PlayerExpertStore.Get(expertRef);
+        if (playerExpert == null) {
+            return;
+        }
+        base.ShowExpertUnlockView(new ExpertUpgradeView.UnlockAnimationData(playerExpert, null));
+    }
+}

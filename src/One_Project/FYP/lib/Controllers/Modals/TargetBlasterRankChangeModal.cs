@@ -1,0 +1,53 @@
+using Model;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using View;
+
+public class TargetBlasterRankChangeModal : GenericModal
+{
+    [SerializeField] private TargetBlasterTierList tierList;
+    [SerializeField] private SimpleClock timeRemaining;
+    [SerializeField] private Text titleText;
+    private Data data;
+
+    public new struct Data
+    {
+        public readonly FlashEvent TargetBlasterEvent;
+        public readonly TargetBlasterHelper.ResultsData TargetBlasterResults;
+        public readonly UnityEngine.Events.UnityAction OnClose;
+
+        public Data(FlashEvent targetBlasterEvent, TargetBlasterHelper.ResultsData targetBlasterResults, UnityEngine.Events.UnityAction onClose)
+        {
+            TargetBlasterEvent = targetBlasterEvent;
+            TargetBlasterResults = targetBlasterResults;
+            OnClose = onClose;
+        }
+    }
+
+    protected override void OnShowComplete()
+    {
+        this.timeRemaining.StartTicking();
+        AnimateTierList();
+    }
+
+    private void AnimateTierList()
+    {
+        if (this.data.TargetBlasterResults.TierSaved)
+        {
+          this.tierList.PlaySaveTierAnimation(OnAnimationFinished);
+        }
+        else
+        {
+          this.tierList.PlayResultsAnimation(OnAnimationFinished);
+        }
+    }
+
+    private void OnAnimationFinished()
+    {
+        this.Schedule(2.5f, () =>
+        {
+            this.Dismiss(this.data.OnClose);
+        });
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class ExpertInfoModal : GenericModal
+{
+	public void Initialize(UnityAction closeAction)
+	{
+		SetCloseAndBackButtonAction(()=>Dismiss(closeAction));
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+[RequireComponent(typeof(JButton))]
+public class HelpButton : MonoBehaviour {
+  [SerializeField] private string modalTitle;
+  [SerializeField] private string modalDescription;
+
+  private void Start() {
+    var button = GetComponent<JButton>();
+    var confModData = new ConfirmationModal.Data((string)TranslationStore.Get(modalTitle), (string)TranslationStore.Get(modalDescription));
+    button.SetAction(EventManager.Action(EventKeys.ShowConfirmationModal, confModData));
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AdTheatreInfoModal : GenericModal
+{
+    public void Initialize()
+    {
+        SetCloseAndBackButtonAction(Dismiss);
+    }
+}
