@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Ninja.Data;
 using Model;
-using Model.Utils;
+using Model;
 
 public static class PlayerGoalStore
 {

@@ -161,7 +161,7 @@ public static class QuestionStore
         return result;
     }
     
-    public static List<Question> PickFromPack(int difficulty, string pack, int amount, bool doFallback)
+    public static List<Question> PickFromPack(int difficulty, string pack, int amount, bool doFallback = true)
     {
         string query = @"SELECT * FROM questions
         WHERE

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Model;
-using Model.Question;
-using Model.Stage;
+using static Model.Question;
+using static Model.Stage;
 
 public static class FriendExpertManager
 {

@@ -121,7 +121,7 @@ public class GameController : BaseController
 	{
 		if (this.miniStoreController.Showing)
 		{
-			EventManager.Trigger<bool>(EventKeys.LeaveMiniStore, true);
+			EventManager.Trigger(EventKeys.LeaveMiniStore, true);
 			return true;
 		}
 		return base.HandleBackButtonPressed();
@@ -419,7 +419,7 @@ public class GameController : BaseController
 	private void ShowMiniStore(MiniStoreData data)
 	{
 		IMode mode = Millionaire.Instance.GameParameters.Mode;
-		int matchId = VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.MatchId;
+		string matchId = VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.MatchId;
 		data.SetLoggingLocationShown(this.activeSubViewController.GetLoggingName(), mode.Stage.Reference, matchId, mode.LoggingRoundReference());
 		this.ShowSubView(this.miniStoreController, data);
 		this.queuedMiniStoreData = null;
@@ -532,7 +532,7 @@ public class GameController : BaseController
 		bool flag = question == null;
 		if (!flag)
 		{
-			bool flag2 = this.logic.ActiveQuestion.Result == ActiveQuestion.ResultType.Unanswered;
+			bool flag2 = this.logic.ActiveQuestion.Result == QuestionResult.None;
 			if (flag2)
 			{
 				this.logic.ActiveQuestion.SetQuestion(question);

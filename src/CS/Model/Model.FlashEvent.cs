@@ -134,6 +134,7 @@ namespace Model {
         // IEvent
 
         [JsonIgnore] public PlayerEventProgress Progress { get { return this.GetProgress(); } }
+        [JsonIgnore] Enum IEvent.Type { get { return Type; } }
         [JsonIgnore] public Sprite Icon { get { return this.GetAsset<Sprite>("Icon"); } }
         [JsonIgnore] public ColorDictionary AccentColors { get { return this.GetAsset<ColorDictionary>("AccentColors"); } }
 

@@ -220,7 +220,7 @@ public class LobbyController : BaseController {
             resultsFlow.Enqueue((UnityEngine.Events.UnityAction)delegate {
                 LeagueKioskModal.Data.RevealInfo value0 = new LeagueKioskModal.Data.RevealInfo(false);
                 GrantedRewards grantedRewards = LeaguesHelper.GrantRewards(rolloverData);
-                if (grantedRewards != null && !grantedRewards.Empty) {
+                if (grantedRewards != null && !grantedRewards.IsEmpty) {
                     value0.GrantRewardsAction = delegate(UnityEngine.Events.UnityAction onClose) {
                         ShowBoxOpenView(new BoxOpenView.Data(grantedRewards, PlacementActions.GetConfigForBoxOpenViewPlacement("leagues_result"), () => {
                             value0.AllowBoxOpenViewRevealImmediately = true;

@@ -321,7 +321,7 @@ public static class EventHelper
     private static void CallRivalsEventUpdateLogic(FlashEvent rivalsEvent)
     {
         var rivalEventHelper = RivalEventHelper.GetInstance(rivalsEvent);
-        if (!rivalsEvent.IsExpired() && rivalEventHelper.GetState() == RivalEventHelper.State.Pending && SystemTime.HasServerTime && SystemTime.Now > rivalsEvent.RivalEventData.MatchmakingEndTime)
+        if (!rivalsEvent.IsExpired() && rivalEventHelper.GetState() == RivalEventHelper.State.BountySelect && SystemTime.HasServerTime && SystemTime.Now > rivalsEvent.RivalEventData.MatchmakingEndTime)
         {
             rivalEventHelper.EndEvent();
         }

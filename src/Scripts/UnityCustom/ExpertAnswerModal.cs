@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;
-using Game.PowerUps;
+using static Game.PowerUps;
 
 public class ExpertAnswerModal : GenericModal
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Talrerix;
+using static Gilbert;
 using Model;
 using UnityEngine;
 using UnityEngine.UI;

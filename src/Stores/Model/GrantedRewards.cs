@@ -40,8 +40,8 @@ public class GrantedRewards
         GrantedItems = new Model.GrantedItems();
     }
     public GrantedRewards(Model.ItemAmounts allRewards,
-                          GiftBoxRewards randomCardRewards,
-                          GiftBoxRewards giftBoxRewards)
+                          GiftBoxRewards randomCardRewards = null,
+                          GiftBoxRewards giftBoxRewards = null)
     {
         GrantedItems = new Model.GrantedItems(allRewards);
         RandomCardRewards = randomCardRewards;

@@ -8,7 +8,7 @@ using System;
 public class CollectionEventPanel : EventListeningBehaviour, IEventPanel
 {
     // Serialized Fields
-    [SerializeField] private SplinePointGrid[] grids;
+    [SerializeField] private Utilities.SplinePointGrid[] grids;
     [SerializeField] private GenericCarousel carousel;
     [SerializeField] private TweenAnimator tweenAnimator;
     [SerializeField] private Utilities.MultiPrefabInstantiator iconInstantiator;
@@ -101,7 +101,7 @@ public class CollectionEventPanel : EventListeningBehaviour, IEventPanel
             {
                 infoAutoShowing = false;
                 UpdateWallet();
-            }), propagate: true);
+            }), toQueue: true);
         }
     }
 
@@ -136,7 +136,7 @@ public class CollectionEventPanel : EventListeningBehaviour, IEventPanel
         {
             walletPointText.text = TextFormatter.Commas(initialUnappliedProgress);
 
-            tweenAnimator.PlayAnimationByName("show_wallet", onEnd: () =>
+            tweenAnimator.PlayAnimationByName("show_wallet", onComplete: () =>
             {
                 AnimateWallet(thisApplyPointsResultData);
             });
@@ -164,7 +164,7 @@ public class CollectionEventPanel : EventListeningBehaviour, IEventPanel
             obj.PlayEffectOnTarget(progressIndicator.gameObject);
         }
 
-        tweenAnimator.PlayAnimationByName("add_points", onEnd: () =>
+        tweenAnimator.PlayAnimationByName("add_points", onComplete: () =>
         {
             PostAddPoints(resultData);
         });
@@ -177,7 +177,7 @@ public class CollectionEventPanel : EventListeningBehaviour, IEventPanel
     {
         iconInstantiator.DestroyAllObjects();
 
-        tweenAnimator.PlayAnimationByName("hide_wallet", onEnd: () =>
+        tweenAnimator.PlayAnimationByName("hide_wallet", onComplete: () =>
         {
             wallet.SetActive(false);
         });
@@ -200,7 +200,7 @@ public class CollectionEventPanel : EventListeningBehaviour, IEventPanel
                 EventManager.Trigger(EventKeys.ShowBoxOpenView, new BoxOpenView.Data(rewards, null, () =>
                 {
                     PostRewardFlow(curCycle, resultData);
-                }), propagate: true);
+                }), toQueue: true);
             }
             // General flow through the reward tiers->achievements->chips
             else
@@ -245,7 +245,7 @@ public class CollectionEventPanel : EventListeningBehaviour, IEventPanel
             EventManager.Trigger(EventKeys.ShowCollectionEventCompletedModal, new CollectionEventCompletedModal.Data(evnt, curCycle, () =>
             {
                 if (cycled) { UpdateForNewCycleAndContinueAnimations(curCycle + 1); } else { AnimationsComplete(); }
-            }), propagate: true);
+            }), toQueue: true);
         }
         else if (stillVisible && evnt.Progress.UnAppliedProgress > 0)
         {

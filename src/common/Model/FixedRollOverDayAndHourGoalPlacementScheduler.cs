@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Model.Utilities;
+using Utilities;
 
 namespace Model
 {

@@ -232,14 +232,14 @@ namespace Model
         StartCooldown();
       }
 
-      GiftBoxReward rewards = GiftBoxStore.Get("grind").GetRewardsAndRecordBoxOpened(StageStore.GetIndex(rewardGiftBoxStageRef));
+      GiftBox.GetRewardsResult rewards = GiftBoxStore.Get("grind").GetRewardsAndRecordBoxOpened(StageStore.GetIndex(rewardGiftBoxStageRef));
       ItemsToGrant itemsToGrant = rewards.ItemsToGrant;
 
       TransactionData grantTransactionData = new TransactionData("gift_box_reward_receive", rewardGiftBoxStageRef, null);
       grantTransactionData.Data.SetGiftbox("grind").SetLocation("lobby");
       LoggingDataHelper.RecordGiftboxTransaction(grantTransactionData, null);
       GrantedRewards grantedRewards = u.Grant(itemsToGrant, grantTransactionData);
-      GrantedRewards uiRewards = new GrantedRewards(grantedTotals: new ItemAmounts(), QLFRewards: null, grindRewards: new GiftBoxRewards());
+      GrantedRewards uiRewards = new GrantedRewards(new ItemAmounts(), null, new GiftBoxRewards());
       uiRewards.GiftBoxRewards.AddRewards("grind", grantedRewards.GrantedItems);
 
       EventManager.Trigger(EventKeys.GiftBoxCollectRewards, uiRewards);

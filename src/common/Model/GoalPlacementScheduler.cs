@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using Model.Meta;
-using Model.Utilities;
+using Model;
+using Utilities;
 
 namespace Model
 {

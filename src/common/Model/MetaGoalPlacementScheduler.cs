@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using Model.Meta;
-using Model.Utilities;
+using Model;
+using Utilities;
 
 namespace Model
 {
@@ -85,7 +85,7 @@ namespace Model
     {
       if (FeatureUnavailable)
       {
-        PlayerMetaGoalHelper.ResetAllGoalsInPool(forceClaimableRewards: true);
+        PlayerMetaGoalHelper.ResetAllGoalsInPool(true, true);
         return;
       }
 
@@ -99,7 +99,7 @@ namespace Model
         return;
       }
 
-      PlayerMetaGoalHelper.ResetAllGoalsInPool(forceClaimableRewards: true);
+      PlayerMetaGoalHelper.ResetAllGoalsInPool(true, true);
       PlayerMetaGoalHelper.StartNewMetaGoal();
     }
 

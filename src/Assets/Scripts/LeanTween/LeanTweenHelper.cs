@@ -243,7 +243,7 @@ public static class LeanTweenHelper
     return retval;
   }
 
-  public static TweenCollection PopIn(GameObject obj, float maxScale, float animationTime)
+  public static TweenCollection PopIn(GameObject obj, float maxScale = 1.15f, float animationTime = 0.24f)
   {
     TweenCollection retval = new TweenCollection();
     float unitTime = animationTime / 3;
@@ -260,7 +260,7 @@ public static class LeanTweenHelper
     return retval;
   }
 
-  public static TweenCollection PopForAttention(GameObject obj, float maxScale, float animationTime)
+  public static TweenCollection PopForAttention(GameObject obj, float maxScale = 1.15f, float animationTime = 0.24f)
   {
     TweenCollection retval = new TweenCollection();
     float unitTime = animationTime * 0.5f;
@@ -276,7 +276,7 @@ public static class LeanTweenHelper
     return retval;
   }
 
-  public static TweenCollection PopOut(GameObject obj, float maxScale, float animationTime)
+  public static TweenCollection PopOut(GameObject obj, float maxScale = 1.15f, float animationTime = 0.24f)
   {
     TweenCollection retval = new TweenCollection();
     float unitTime = animationTime / 3;

@@ -63,7 +63,7 @@ public class EventEndingSoonModal : GenericModal {
     }
 
     private void OnActionButtonClicked() {
-        EventManager.Trigger(EventKeys.ShowEventView, new EventView.Data(this.data.Evnt, tag: "ending_modal"));
+        EventManager.Trigger(EventKeys.ShowEventView, new EventView.Data(this.data.Evnt, locationOpenedFrom: "ending_modal"));
         Dismiss();
     }
 

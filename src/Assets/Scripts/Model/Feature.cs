@@ -131,7 +131,8 @@ namespace Model {
 
     public enum PromoTextTypes {
       None,
-      New
+      New,
+      EventEndsSoon
     }
   }
 }

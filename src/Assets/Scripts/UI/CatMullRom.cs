@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static Talrerix;
+using static Gilbert;
 
 [ExecuteInEditMode]
 public class CatMullRom : MaskableGraphic

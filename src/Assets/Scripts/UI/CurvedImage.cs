@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using static Talrerix;
+using static Gilbert;
 
 public class CurvedImage : Image 
 {

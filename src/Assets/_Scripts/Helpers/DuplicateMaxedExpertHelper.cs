@@ -14,7 +14,7 @@ public static class DuplicateMaxedExpertHelper
             weight: maxedExpertGiftBoxItem.Weight, 
             minLevel: maxedExpertGiftBoxItem.MinLevel, 
             reward: powerupItemAmount.ItemReference, 
-            image: null, 
+            alternateRewardReference: null, 
             id: maxedExpertGiftBoxItem.Id, 
             featureInFinigachaMachine: maxedExpertGiftBoxItem.FeatureInFinigachaMachine
         );

@@ -98,7 +98,7 @@ namespace Game
 			return "target_blaster";
 		}
 
-		public void UpdateResultsPlayAgainButton(bool enabled, string label)
+		public void UpdateResultsPlayAgainButton(bool enabled, string label = null)
 		{
 			eligibleToPlayAgain = enabled;
 			playAgainButtonLabel = label;

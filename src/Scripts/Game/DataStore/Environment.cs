@@ -1,5 +1,5 @@
 using System;
-using Sony.DataCollection;
+using static Sony.DataCollection;
 using com.adjust.sdk;
 
 namespace Model {

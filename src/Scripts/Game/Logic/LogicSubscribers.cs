@@ -1,8 +1,8 @@
 using System;
-using Millionaire;
+using static Millionaire;
 using Model;
 using Opencoding.CommandHandlerSystem;
-using PowerUps;
+using static Game.PowerUps;
 using UnityEngine;
 
 namespace Game

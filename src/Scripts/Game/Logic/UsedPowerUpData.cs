@@ -1,5 +1,5 @@
 using Model;
-using PowerUps;
+using static Game.PowerUps;
 using UnityEngine;
 
 namespace Game

@@ -89,7 +89,7 @@ public static class StandAloneAuthHelper
         {
             EventManager.Trigger(EventKeys.ShowConfirmationModal, new ConfirmationModal.Data(
                                      title: TranslationStore.Get("auth.sign_out_error_title"),
-                                     content: TranslationStore.Get("auth.sign_out_error_one_account")), true);
+                                     description: TranslationStore.Get("auth.sign_out_error_one_account")), true);
         }
         else
         {
@@ -100,13 +100,13 @@ public static class StandAloneAuthHelper
                 {
                     ShowResult(new ConfirmationModal.Data(
                                                     title: TranslationStore.Get("success"),
-                                                    content: TranslationStore.Get("auth.sign_out_success")));
+                                                    description: TranslationStore.Get("auth.sign_out_success")));
                 }
                 else
                 {
                     ShowResult(new ConfirmationModal.Data(
                                                     title: TranslationStore.Get("auth.sign_out_error_title"),
-                                                    content: TranslationStore.Get("generic_error")));
+                                                    description: TranslationStore.Get("generic_error")));
                 }
             });
         }
@@ -119,19 +119,19 @@ public static class StandAloneAuthHelper
             case LinkStatus.Linked:
                 return new ConfirmationModal.Data(
                                                     title: TranslationStore.Get("success"),
-                                                    content: TranslationStore.Get("auth.sign_in_success"));
+                                                    description: TranslationStore.Get("auth.sign_in_success"));
             case LinkStatus.NotLinked_AccountAlreadyLinked:
                 return new ConfirmationModal.Data(
                                                     title: TranslationStore.Get("auth.sign_in_error_title"),
-                                                    content: TranslationStore.Get("auth.conflict"));
+                                                    description: TranslationStore.Get("auth.conflict"));
             case LinkStatus.NotLinked_DoesntMatchLinkedAccount:
                 return new ConfirmationModal.Data(
                                                     title: TranslationStore.Get("auth.sign_in_error_title"),
-                                                    content: TranslationStore.Get("auth.sign_in_success"));
+                                                    description: TranslationStore.Get("auth.sign_in_success"));
             default:
                 return new ConfirmationModal.Data(
                                                     title: TranslationStore.Get("auth.sign_in_error_title"),
-                                                    content: TranslationStore.Get("generic_error"));
+                                                    description: TranslationStore.Get("generic_error"));
         }
     }
 

@@ -28,7 +28,7 @@ public class ItemIconHelper : MonoBehaviour {
     public readonly string IconType;
     public readonly IEvent EventInterface;
 
-    public IconDescriptor(Model.ItemAmountWithData data, bool replaceByAlt, string iconType = null) {
+    public IconDescriptor(Model.ItemAmountWithData data, bool replaceByAlt = true, string iconType = null) {
       if (replaceByAlt) {
         data = data.ReplacedByAltIfNeeded();
       }

@@ -99,7 +99,7 @@ public class LobbyEventView : LobbyNavigationPanel
         foreach (IEvent ev in activeEvents)
         {
             EventBanner banner = scrollList.AddItem<EventBanner>(null, "default");
-            banner.Initialize(new EventBannerDataFactory(ev).GetForActiveEventBanner("event_tab", true));
+            banner.Initialize(new EventBannerDataFactory(ev).GetForMainCurrentEventBanner("event_tab"));
         }
 
         foreach (IEvent ev in upcomingEvents)

@@ -76,7 +76,7 @@ public class MetaGoalView : MonoBehaviour
                 var remainingTime = pool.TimeRemaining;
                 if (remainingTime <= TimeSpan.Zero)
                 {
-                    PlayerMetaGoalHelper.ResetAllGoalsInPool();
+                    PlayerMetaGoalHelper.ResetAllGoalsInPool(true, true);
                     progressBar.SetProgress(0);
                     EventManager.Trigger(EventKeys.GoalUpdate, true);
                 }

@@ -19,9 +19,9 @@ public class PvPOpponentDataFactory : OpponentDataFactory
 	public Game.GameOpponentData Get()
 	{
 		int fakeLevel = GenerateFakeLevel(stage, userLevel);
-		Cosmetic hat = GenerateFakeCosmeticItem(EquippableItem.Slots.Hat, fakeLevel);
-		Cosmetic frame = GenerateFakeCosmeticItem(EquippableItem.Slots.Frame, fakeLevel);
-		Cosmetic stamp = GenerateFakeCosmeticItem(EquippableItem.Slots.Stamp, fakeLevel);
+		string hat = GenerateFakeCosmeticItem(EquippableItem.Slots.Hat, fakeLevel);
+		string frame = GenerateFakeCosmeticItem(EquippableItem.Slots.Frame, fakeLevel);
+		string stamp = GenerateFakeCosmeticItem(EquippableItem.Slots.Stamp, fakeLevel);
 		return new Game.GameOpponentData(fakeLevel, GenerateFakeLeagueTier(fakeLevel, userLeagueTierIndex), hat, frame, stamp);
 	}
 

@@ -200,7 +200,7 @@ public class QuestionController : EventListeningBehaviour, ISubViewController {
             PowerUp powerup = PowerUpStore.Get("powerup_extra_life");
 
             view.PauseTimer();
-            var data = new ExtraLifeLifelineModal.Data(powerup, this.powerUpTracker, extraLifeCount, this.InSafeZone, timeout: timeout ? ExtraLifeLifelineModal.Data.TriggerTypes.Timeout : ExtraLifeLifelineModal.Data.TriggerTypes.WrongAnswer, onClose: ShowQuestionResult, onCloseModal: OnCloseExtraLifeModal);
+            var data = new ExtraLifeLifelineModal.Data(powerup, this.powerUpTracker, extraLifeCount, this.InSafeZone, timeout ? ExtraLifeLifelineModal.Data.TriggerTypes.Timeout : ExtraLifeLifelineModal.Data.TriggerTypes.Incorrect, cancelCallback: ShowQuestionResult, onClose: OnCloseExtraLifeModal);
             this.gameModals.ShowExtraLifeLifeline(data);
 
             if (this.InSafeZone) {
@@ -327,7 +327,7 @@ public class QuestionController : EventListeningBehaviour, ISubViewController {
     }
 
     void UseExtraLifeLifeline(ExtraLifeLifelineModal.Data lifelineData) {
-        if (lifelineData.UseStatus == ExtraLifeLifelineModal.Data.UseStatusType.Used) {
+        if (lifelineData.UseStatus == ExtraLifeLifelineModal.Data.UseStatuses.Success) {
             extraLifeUsesThisQuestion++;
             extraLifeUsesThisMatch++;
 

@@ -17,6 +17,18 @@ public class EventViewInfoSection : EventListeningBehaviour
 
     protected Model.IEvent Event { get; private set; }
 
+    public virtual void Initialize(Model.IEvent evnt)
+    {
+        Event = evnt;
+        descriptionText.text = evnt.Description;
+        eventIcon.sprite = evnt.Icon;
+        timer.Initialize(evnt.UserFacingTimeRemaining);
+        timer.StartTicking();
+        SetUpActionButton();
+
+        Ignore(EventKeys.EventViewInfoSectionUpdateActionButton);
+        Listen(EventKeys.EventViewInfoSectionUpdateActionButton, SetUpActionButton);
+    }
     
     public void ToggleInput(bool toggle)
     {

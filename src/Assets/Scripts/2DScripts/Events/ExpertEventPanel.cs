@@ -270,7 +270,7 @@ public class ExpertEventPanel : EventListeningBehaviour, IEventPanel
         this.Schedule(0.25f, () =>
         {
             EventManager.Trigger(EventKeys.ShowExpertUnlockAnimation,
-                                 new View.ExpertUpgradeView.UnlockAnimationData(PlayerExpert, onComplete));
+                                 new ExpertUpgradeView.UnlockAnimationData(PlayerExpert, onComplete));
         });
     }
 }

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
+using Game;
+using Model;
 
-
-
-using Millionaire;
-using Model.FTUE;
+using static Millionaire;
+using static Model.FTUE;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -110,7 +110,7 @@ public class PvPProgressController : ProgressController
 
     public override void HandlePowerupUsageRequest(Model.PowerUp powerup, Logic logic)
     {
-        Model.User user = Millionaire.Millionaire.Instance.User;
+        Model.User user = Millionaire.Instance.User;
         int powerupCost = powerUpTracker.CalcInGameCostForPowerup(powerup);
 
         if (Game.PowerUps.CanConsumePowerupItem(powerup, user, powerupCost))

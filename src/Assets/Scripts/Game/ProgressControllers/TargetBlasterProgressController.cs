@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Game;
+using Model;
 
-
-
-using Millionaire;
+using static Millionaire;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -34,8 +34,8 @@ namespace Model
         public GiftBoxItem() { }
 
         public GiftBoxItem(string reference, int min, int max, float weight, int minLevel, string reward,
-            string alternateRewardReference, string id,
-            bool featureInFinigachaMachine)
+            string alternateRewardReference = null, string id = null,
+            bool featureInFinigachaMachine = false)
         {
             Reference = reference;
             Min = min;

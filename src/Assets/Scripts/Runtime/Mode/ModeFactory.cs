@@ -1,4 +1,4 @@
-using Millionaire;
+using static Millionaire;
 
 namespace Game {
     public class ModeFactory {

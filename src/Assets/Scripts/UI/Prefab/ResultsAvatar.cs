@@ -1,6 +1,6 @@
 using Game;
 using Utilities;
-using Utilities.Extensions;
+//using Utilities.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using View;

@@ -1,6 +1,6 @@
 using Model;
 using Utilities;
-using Utilities.Extensions;
+//using Utilities.Extensions;
 
 using System;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using Utilities;
-using Utilities.Extensions;
+//using Utilities.Extensions;
 
 public class SizeFitter : MonoBehaviour
 {

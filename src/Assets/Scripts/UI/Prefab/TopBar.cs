@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Model;
 using Utilities;
-using Utilities.Extensions;
+//using Utilities.Extensions;
 
 using UnityEngine;
 using UnityEngine.Events;

@@ -4,6 +4,8 @@ public struct GoToStoreData
   public readonly LobbyStoreData? LobbyStoreData;
   public bool PreferMiniStore;
 
+  public GoToStoreData(MiniStoreData miniStoreData, LobbyStoreData? lobbyStoreData = null) : this(miniStoreData, lobbyStoreData, !lobbyStoreData.HasValue) { }
+
   public GoToStoreData(MiniStoreData miniStoreData, LobbyStoreData? lobbyStoreData, bool preferMiniStore)
   {
     MiniStoreData = miniStoreData;

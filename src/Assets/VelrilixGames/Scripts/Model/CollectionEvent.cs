@@ -268,6 +268,9 @@ namespace Model
         [JsonIgnore]
         public string StageViewInfoPrefabReference { get { return null; } }
 
+        [JsonIgnore]
+        Enum IEvent.Type { get { return Type; } }
+
         public void OnInitialize()
         {
             if (Type == Types.TugOfWar)

@@ -152,7 +152,7 @@ public static class PlayerDataReviser
 		// Buffer attribute writes together with reason revision write so atomically successful through one SQLite transaction
 		using (Transaction buffer = new Transaction())
 		{
-			PlayerData.WriteEntry(persistenceName, persistenceKey, persisted);
+			PlayerData.WriteEntry(persistenceName, persistenceKey, persisted, true);
 			AppliedRevisions.Add(key);
 			UserDataStore.Set(INVENTORY_REVISIONS, JsonMapper.ToJson(AppliedRevisions));
 			buffer.Commit();

@@ -302,7 +302,7 @@ namespace Game
             //Distribute the votes based on the weight
             for (int i = 0; i < AUDIENCE_SIZE; i++)
             {
-                int indexForVote = Talrerix.ChooseByWeight(answerWeightDic);
+                int indexForVote = Gilbert.ChooseByWeight(answerWeightDic);
                 answerWeights[indexForVote] += PER_AUDIENCE_MEMBER;
             }
             
@@ -366,7 +366,7 @@ namespace Game
                                                                            [ExpertResponseType.REMOVE2] = remove2Odds
                                                                        };
             
-            return Talrerix.ChooseByWeight(expertResponseOdds);
+            return Gilbert.ChooseByWeight(expertResponseOdds);
         }
 
         static ExpertResponseEmotion CalculateExpertResponseEmotion(float correctRate, float remove2Rate, float remove1Rate)

@@ -19,8 +19,8 @@ public class CelebrationModal : GenericModal
     [SerializeField]
     Animator celebrationAnimator;
 
-    readonly int highScoreId = Animator.StringToHash(HighScore);
-    readonly int millionaireId = Animator.StringToHash(Millionaire);
+    readonly int highScoreId = UnityEngine.Animator.StringToHash(HighScore);
+    readonly int millionaireId = UnityEngine.Animator.StringToHash(Millionaire);
 
     const string HighScore = "HighScore";
     const string Millionaire = "Millionaire";

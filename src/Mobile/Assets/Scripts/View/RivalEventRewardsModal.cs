@@ -107,7 +107,7 @@ public class RivalEventRewardsModal : GenericModal
 
         if (!isLoss)
         {
-            rewardDisplay.Initialize(itemAmountWithData, inlineMultipliers: true);
+            rewardDisplay.Initialize(itemAmountWithData);
             rewardTitle.text = resultOutcome == ActiveRivalry.Outcome.Tie
                 ? (string)TranslationStore.Get("rivals_event.rewards_modal.reward_title.tie")
                 : (string)TranslationStore.Get("rivals_event.rewards_modal.reward_title.win");
@@ -137,9 +137,8 @@ public class RivalEventRewardsModal : GenericModal
         EventManager.Trigger(
             EventKeys.ShowObtainRewardsView, new View.ObtainRewardsView.Data(
                 grantRewards.Invoke(),
-                action: AfterAnimateClaim,
-                currencyRt: rewardDisplay.ItemRectTransform,
-                showParticles: false));
+                onClose: AfterAnimateClaim,
+                currencyRectTransform: rewardDisplay.ItemRectTransform));
     }
 
     void AfterAnimateClaim()

@@ -75,9 +75,9 @@ public class SettingsModal : GenericModal
         supportFAQsButton.SetAction(EventManager.Action(EventKeys.ShowSupportFAQ));
 
         contactUsButton.SetAction(EventManager.Action<SupportModal.Data>(EventKeys.ContactSupport, new SupportModal.Data(
-            forSignIn: true,
-            onSent: null,
-            helpCategory: null)));
+            openContactUsSection: true,
+            onClose: null,
+            defaultCategory: null)));
 
         forgetMeButton.SetAction(PIIScrubHelper.ScrubPII);
 
@@ -182,10 +182,10 @@ public class SettingsModal : GenericModal
 
         var confirmationData = new ConfirmationModal.Data(
             title: (string) TranslationStore.Get("settings_modal.language"),
-            body: TranslationStore.Format("settings_modal.language_confirmation_body", langKey),
+            description: TranslationStore.Format("settings_modal.language_confirmation_body", langKey),
             onCancel: OnlanguageChangeCancelled,
-            onConfirm: () => this.OnLanguageChangeConfirmed(langKeyIndex),
-            confirmTextKey: (string)TranslationStore.Get("confirm"));
+            onOk: () => this.OnLanguageChangeConfirmed(langKeyIndex),
+            okButtonText: (string)TranslationStore.Get("confirm"));
         EventManager.Trigger(EventKeys.ShowConfirmationModal, confirmationData);
     }
 

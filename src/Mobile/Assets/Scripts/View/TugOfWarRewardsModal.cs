@@ -91,8 +91,8 @@ public class TugOfWarRewardsModal : GenericModal
                         ? (string)TranslationStore.Get("tug_of_war_rewards.team_won")
                         : (string)TranslationStore.Get("tug_of_war_rewards.team_lost");
         this.userRankText.text = TranslationStore.Format("tug_of_war_rewards.user_rank", data.mailboxMessage.Rank);
-        this.userReward.Initialize(this.data.UserReward, inlineMultipliers: true);
-        this.teamReward.Initialize(this.data.TeamReward, inlineMultipliers: true);
+        this.userReward.Initialize(this.data.UserReward);
+        this.teamReward.Initialize(this.data.TeamReward);
 
         VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.EventRewardsModal(
             this.data.TeamIndex,
@@ -137,10 +137,8 @@ public class TugOfWarRewardsModal : GenericModal
             EventKeys.ShowObtainRewardsView,
             new View.ObtainRewardsView.Data(
                 grantedRewards: new GrantedRewards(new ItemAmounts(itemAmount), null, null),
-                action: onComplete,
-                itemAmountDisplay: null,
-                currencyRt: currencyRt,
-                showParticles: false));
+                onClose: onComplete,
+                currencyRectTransform: currencyRt));
     }
 
     void AnimateRemainingRewardClaims(GrantedRewards grantedRewards, UnityEngine.Events.UnityAction onComplete)

@@ -1,6 +1,6 @@
 using System;
 using Model;
-using PowerUps;
+using static Game.PowerUps;
 
 namespace Game
 {

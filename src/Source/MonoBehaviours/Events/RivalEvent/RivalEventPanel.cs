@@ -92,7 +92,7 @@ public class RivalEventPanel : EventListeningBehaviour, IEventPanel
 
         var data = new RivalEventRewardsModal.Data(
             rivalEventHelper.GetActiveRivalry(),
-            getInitialGrantedRewards:() => rivalEventHelper.GrantRewardIfApplicableAndResetStateToBountySelection(Millionaire.Instance.User),
+            grantRewardIfApplicableAndUpdateEventState:() => rivalEventHelper.GrantRewardIfApplicableAndResetStateToBountySelection(Millionaire.Instance.User),
             onClose:InitializeForBountySelect
         );
         

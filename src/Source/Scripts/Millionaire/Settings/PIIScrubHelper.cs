@@ -79,7 +79,7 @@ public static class PIIScrubHelper
         //Log out as anything else and log in as a guest
         GuestAuth.AuthProvider.LinkAccount((linkStatus) =>
         {
-            if (linkStatus == LinkStatus.Success)
+            if (linkStatus == LinkStatus.Linked)
             {
                 UnlinkFromSocialPlatform(FacebookManager.AuthProvider);
                 UnlinkFromSocialPlatform(NativeGamesPlatform.AuthProvider);

@@ -34,7 +34,7 @@ public class TweenCollection : List<RunningTween>
         return this;
     }
 
-    public void Cancel(bool callOnComplete)
+    public void Cancel(bool callOnComplete = false)
     {
         foreach (RunningTween tween in this)
         {

@@ -6,6 +6,7 @@ using Facebook.Unity;
 using Model;
 using Velrilix.Core;
 using Velrilix.Iap;
+using Velrilix.Library.Web;
 using VelrilixServices.LitJson;
 using VelrilixServices;
 using UnityEngine;

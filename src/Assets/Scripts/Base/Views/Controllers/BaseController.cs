@@ -4,6 +4,7 @@ using UnityEngine;
 using Utilities;
 using View;
 using UnityEngine.SceneManagement;
+using GiftBoxCell = Model.GiftBoxCell;
 
 public abstract class BaseController : EventListeningBehaviour
 {

@@ -119,7 +119,7 @@ namespace Game {
                 rewards.GiftBoxReference, stage);
             resultsData.GiftboxGrindProgressMade = 
                 Model.GiftBoxGrind.AddNewProgressIfPossible(Millionaire.Instance.User.Level, stage, 
-                    giftboxProgressEarned, finalTierIndex, addProgressToPlayerProgress: true);
+                    giftboxProgressEarned, finalTierIndex, true);
         }
     }
 }

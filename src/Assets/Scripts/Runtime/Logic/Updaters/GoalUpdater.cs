@@ -1,5 +1,5 @@
 using System.Linq;
-using Millionaire;
+using static Millionaire;
 using Model;
 using UnityEngine.Events;
 using Utilities;

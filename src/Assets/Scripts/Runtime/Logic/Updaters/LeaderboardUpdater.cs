@@ -1,5 +1,5 @@
 using Leagues;
-using Millionaire;
+using static Millionaire;
 using Model;
 
 namespace Game {

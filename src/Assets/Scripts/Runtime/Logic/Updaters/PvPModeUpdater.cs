@@ -1,5 +1,5 @@
 using System;
-using Millionaire;
+using static Millionaire;
 using Model;
 
 namespace Game {

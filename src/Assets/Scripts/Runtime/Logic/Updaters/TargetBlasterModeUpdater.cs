@@ -1,4 +1,4 @@
-using Millionaire;
+using static Millionaire;
 using Model;
 using UnityEngine;
 

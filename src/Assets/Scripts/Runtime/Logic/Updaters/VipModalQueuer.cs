@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Millionaire;
+using static Millionaire;
 using Model;
 using UnityEngine;
 

@@ -80,7 +80,7 @@ public partial class ThemedEventPanel : EventListeningBehaviour, IEventPanel
 		if (openedForFirstTime && SettingsStore.GetBool("trigger_collection_event_info_on_first_enter"))
 		{
 			infoAutoShowing = true;
-			EventManager.Trigger(EventKeys.ShowThemedEventInfoModal, new CollectionEventInfoModal.Data(evnt, onClosed: () =>
+			EventManager.Trigger(EventKeys.ShowThemedEventInfoModal, new CollectionEventInfoModal.Data(evnt, onClose: () =>
 			{
 				infoAutoShowing = false;
 				OpenWallet();
@@ -187,7 +187,7 @@ public partial class ThemedEventPanel : EventListeningBehaviour, IEventPanel
 		GrantedRewards allGrantedRewards = resultData.GrantedRewards;
 		if (allGrantedRewards.GiftBoxRewards != null && allGrantedRewards.GiftBoxRewards.Count > 0)
 		{
-			EventManager.Trigger(EventKeys.ShowBoxOpenView, new BoxOpenView.Data(allGrantedRewards, onShown: null, onConfirmed: () =>
+			EventManager.Trigger(EventKeys.ShowBoxOpenView, new BoxOpenView.Data(allGrantedRewards, onClose: () =>
 			{
 				PostRewardFlow(lastCompletedTier, resultData);
 			}));
@@ -210,7 +210,7 @@ public partial class ThemedEventPanel : EventListeningBehaviour, IEventPanel
 		{
 			int cycle = lastCompletedTier.Cycle;
 			bool cycled = cycle < evnt.Progress.CurrentTierLoop;
-			EventManager.Trigger(EventKeys.ShowCollectionEventCompletedModal, new CollectionEventCompletedModal.Data(evnt, cycle, onClosed: () =>
+			EventManager.Trigger(EventKeys.ShowCollectionEventCompletedModal, new CollectionEventCompletedModal.Data(evnt, cycle, onClose: () =>
 			{
 				if (cycled)
 				{
@@ -282,7 +282,7 @@ public partial class ThemedEventPanel : EventListeningBehaviour, IEventPanel
 			sparkles.EnableEmission();
 		};
 
-		RewardAnimationSequenceHelper.AnimateReward(tier.Reward.ItemAmount, allGrantedRewards, tier.RewardTransform, onComplete, onBoxesShown: () =>
+		RewardAnimationSequenceHelper.AnimateReward(tier.Reward.ItemAmount, allGrantedRewards, tier.RewardTransform, onComplete, giftBoxAnim: () =>
 		{
 			this.Schedule(0.5f, onComplete);
 		});
@@ -323,6 +323,6 @@ public partial class ThemedEventPanel : EventListeningBehaviour, IEventPanel
 			.SetTier(applyPointsResultData.Bucket)
 			.SetRewardTier(applyPointsResultData.RewardTier)
 			.SetTime(applyPointsResultData.FinalCycle + 1);
-		MillionaireLogger.Instance.Transaction(evnt.CollectionPointReference, -applyPointsResultData.PtsAdded, applyPointsResultData.PtsAdded, transactionData: adLogTransaction);
+		MillionaireLogger.Instance.Transaction(evnt.CollectionPointReference, -applyPointsResultData.PtsAdded, applyPointsResultData.PtsAdded, data: adLogTransaction);
 	}
 }

@@ -39,7 +39,7 @@ public class ThemedEventTier : TieredSliderTier
 	{
 		this.reward = reward;
 		this.ProgressValue = progress;
-		rewardDisplay.Initialize(reward, specificStageReference: stageReference);
+		rewardDisplay.Initialize(reward, stageReference: stageReference);
 		checkMark.gameObject.SetActive(false);
 		pointIcon.transform.localScale = Vector3.one;
 		pointIcon.gameObject.SetActive(true);

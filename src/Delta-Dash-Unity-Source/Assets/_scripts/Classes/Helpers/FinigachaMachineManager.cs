@@ -270,7 +270,7 @@ public class FinigachaMachineManager
             machineCompleteRewardViewData = GetMachineCompleteReward();
         }
         if (machineCompleteRewardViewData == null) return null;
-        return new FinigachaCapsuleViewData(null, machineCompleteRewardViewData, machineCompleteRewardClaimed, highlightAsEpic: false); // NOTE, if the layout/presence of the explicit MC reward changes at all, this will need to change.
+        return new FinigachaCapsuleViewData(null, machineCompleteRewardViewData, machineCompleteRewardClaimed, highlighted: false); // NOTE, if the layout/presence of the explicit MC reward changes at all, this will need to change.
     }
 
     private List<FinigachaSeeAllViewSectionData> GetSeeAllViewData()

@@ -29,7 +29,7 @@ namespace Game
         {
             FlashEvent eventToGiveBonus = stage.GetAffectingFlashEventOfType(FlashEvent.Types.BonusXP);
             if (eventToGiveBonus == null) return null;
-            FlashEvent.Data_BonusXP bonusData = eventToGiveBonus.FlashEventDataBonusXP;
+            FlashEventDataBonusXP bonusData = eventToGiveBonus.FlashEventDataBonusXP;
             float fraction = bonusData.BonusFraction;
             if (fraction == 0) return null;
             return new BonusItemAmount("xp", (int)Math.Max(1, Math.Floor(baseXp * fraction)), BonusItemReason.FlashEventBonusXp, eventToGiveBonus.GetLoggingReference());
@@ -39,7 +39,7 @@ namespace Game
         {
             FlashEvent eventToGiveBonus = stage.GetAffectingFlashEventOfType(FlashEvent.Types.BonusSoftCurrency);
             if (eventToGiveBonus == null) return null;
-            FlashEvent.Data_BonusSoftCurrency bonusData = eventToGiveBonus.FlashEventDataBonusSoftCurrency;
+            FlashEventDataBonusSoftCurrency bonusData = eventToGiveBonus.FlashEventDataBonusSoftCurrency;
             float fraction = bonusData.BonusFraction;
             if (fraction == 0) return null;
             return new BonusItemAmount("soft_currency", (int)Math.Max(0, Math.Floor(baseSoftCur * fraction)), BonusItemReason.FlashEventBonusSoftCurrency, eventToGiveBonus.GetLoggingReference());

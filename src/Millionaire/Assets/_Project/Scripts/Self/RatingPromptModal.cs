@@ -2,7 +2,7 @@ using Cloud;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;
-using Utilities.RatingPrompt;
+using static Utilities.RatingPrompt;
 
 /// <summary>
 /// This prompt displays in one of two flows:
@@ -95,8 +95,8 @@ public class RatingPromptModal : GenericModal
 
     #region Private Fields
 
-    private static readonly int ExitAnimatorId = Animator.StringToHash("Exit");
-    private static readonly int RateUsAnimatorId = Animator.StringToHash("RateUs");
+    private static readonly int ExitAnimatorId = UnityEngine.Animator.StringToHash("Exit");
+    private static readonly int RateUsAnimatorId = UnityEngine.Animator.StringToHash("RateUs");
 
     private RatingPromptTrigger trigger;
     private CloseReason closeReason;

@@ -246,7 +246,7 @@ public class SupportModal : GenericModal
         var successDialogData = new ConfirmationModal.Data(
            title: TranslationStore.Get("support.confirmation.title"),
            description: TranslationStore.Get("support.confirmation.description"),
-           onConfirm: onClose,
+           onOk: onClose,
            onCancel: onClose,
            okButtonText: TranslationStore.Get("support.confirmation.button")
         );

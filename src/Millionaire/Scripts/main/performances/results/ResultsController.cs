@@ -38,12 +38,12 @@ public class ResultsController : BaseController
         ObtainRewardsView = obtainRewardsView;
         RegisterIAPCallbacks("results");
         TopBar.Initialize();
-        miniStoreController.Initialize(showGoToStoreButton:true, showBuySpecialButton:true, hideAction:() =>
+        miniStoreController.Initialize(showCoins:true, showGems:true, onShow:() =>
         {
             resultsModals.HideTargetBlasterStreakSaverModal();
             resultsModals.HideGiftboxUpgradeModal();
             this.view.Hide();
-        }, unhideAction:() =>
+        }, onHide:() =>
         {
             this.view.Show();
             resultsModals.UnhideTargetBlasterStreakSaverModal();
@@ -277,7 +277,7 @@ public class ResultsController : BaseController
         int bonusGained = 0;
         ResultsData resultsData = Millionaire.Instance.ResultsData;
         User user = Millionaire.Instance.User;
-        TransactionData rewardedAdData = new TransactionData (transaction:"match_end_reward_bonus", type:"rewarded_ads");
+        TransactionData rewardedAdData = new TransactionData (eventName:"match_end_reward_bonus", source:"rewarded_ads");
         rewardedAdData.Data.SetMatchId(null).SetStage(resultsData.Stage.Reference).SetRoundReference(Millionaire.Instance.GameParameters.Mode.LoggingRoundReference());
         if (resultsData.ActiveCollectionEvent != null)
         {

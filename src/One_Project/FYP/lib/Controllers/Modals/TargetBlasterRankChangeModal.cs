@@ -25,6 +25,15 @@ public class TargetBlasterRankChangeModal : GenericModal
         }
     }
 
+    public void Initialize(Data data)
+    {
+        this.data = data;
+        this.SetCloseAndBackButtonAction(() => this.Dismiss(this.data.OnClose));
+        this.titleText.text = data.TargetBlasterEvent.Name.ToString();
+        this.timeRemaining.Initialize(data.TargetBlasterEvent.UserFacingTimeRemaining);
+        this.tierList.Initialize(data.TargetBlasterEvent, data.TargetBlasterResults);
+    }
+
     protected override void OnShowComplete()
     {
         this.timeRemaining.StartTicking();

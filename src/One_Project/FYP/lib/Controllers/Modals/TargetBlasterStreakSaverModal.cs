@@ -1,5 +1,5 @@
 using Model;
-using Millionaire.Models.Ab;
+using static Millionaire;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -54,7 +54,7 @@ public class TargetBlasterStreakSaverModal : GenericModal
         );
 
         ItemIconHelper.Instance.SetIcon(
-            descriptor: new ItemIconHelper.ContainerDescriptor(this.saveCostIconInstantiator),
+            containerDescriptor: new ItemIconHelper.ContainerDescriptor(this.saveCostIconInstantiator),
             iconDescriptor: new ItemIconHelper.IconDescriptor("hard_currency")
         );
         this.saveCostText.text = TextFormatter.Commas(TargetBlasterHelper.GetSaveCost(data.TargetBlasterEvent, this.data.TargetBlasterResults.OldTierIndex));
@@ -64,7 +64,7 @@ public class TargetBlasterStreakSaverModal : GenericModal
         bool maintainSaveButtonActive = !UserCanAffordToSave && !ABTests.IsActive("mini_store");
         this.saveStreakButton.Interactable = !maintainSaveButtonActive;
 
-        this.tierList.Initialize(data.TargetBlasterEvent, data.TargetBlasterResults, tierMoveUpAmount: 1, tierMoveDownAmount: 1);
+        this.tierList.Initialize(data.TargetBlasterEvent, data.TargetBlasterResults, maxNumTiersBelow: 1, maxNumTiersAbove: 1);
     }
 
     protected override void OnShowComplete() {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Game;
-using Game.PowerUps;
+using static Game.PowerUps;
 using UnityEngine;
 using UnityEngine.Events;
-using Millionaire.Models.Ab;
+using static Millionaire;
 using Model;
 using System.Linq;
 using View;

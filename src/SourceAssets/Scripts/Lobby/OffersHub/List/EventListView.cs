@@ -40,7 +40,7 @@ public class EventListView : HomeSubView
         foreach (var evnt in activeEvents)
         {
             var listItem = scrollList.AddItem<EventBanner>(null, EventBanner.DEFAULT_PREFAB_REF);
-            listItem.Initialize(new EventBannerDataFactory(evnt).GetForActiveEventBanner("event_carousel", true));
+            listItem.Initialize(new EventBannerDataFactory(evnt).GetForMainCurrentEventBanner("event_carousel"));
         }
 
         foreach (var evnt in upcomingEvents)

@@ -88,7 +88,7 @@ public class TargetBlasterTierListEntry : MonoBehaviour
 			onComplete.Invoke();
 			return;
 		}
-		EventManager.Trigger(EventKeys.ShowObtainRewardsView, new ObtainRewardsView.Data(grantedRewards, onComplete, rectTransform: rewardDisplay.ItemRectTransform), true);
+		EventManager.Trigger(EventKeys.ShowObtainRewardsView, new ObtainRewardsView.Data(grantedRewards, onComplete, currencyRectTransform: rewardDisplay.ItemRectTransform), true);
 		checkMark.gameObject.SetActive(true);
 		tweenAnimator.PlayAnimationByName("ShowRewardCheckmark");
 	}

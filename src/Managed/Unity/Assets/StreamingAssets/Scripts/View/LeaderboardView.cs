@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using View;
 
 namespace View {
-    public class LeaderboardView : View.HomeSubView {
+    public class LeaderboardView : HomeSubView {
         public enum LeaderboardType {
             Default,
             ReplacedByLeague,
@@ -297,7 +297,7 @@ namespace View {
         private void PopulateForRegularLeaderboard() {
             LeaderboardManager.LeaderboardScores scores = LeaderboardHelper.LeaderboardScores[this.CurrentLeaderboard.Reference];
             List<LeaderboardManager.Entity> currentEntityList = this.GetCurrentEntityList(scores);
-            this.currentExpiration = Talrerix.Epoch.AddSeconds(scores.Leaderboard.EndTime);
+            this.currentExpiration = Gilbert.Epoch.AddSeconds(scores.Leaderboard.EndTime);
             if (this.CurrentLeaderboard.FriendsLeaderboard) {
                 scores.RankEntities();
             }

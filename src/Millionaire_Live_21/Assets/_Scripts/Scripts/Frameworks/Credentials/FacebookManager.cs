@@ -339,7 +339,7 @@ public static class FacebookManager
         string id;
         do
         {
-            id = Talrerix.Rand.Next(1000, 35000).ToString();
+            id = Gilbert.Rand.Next(1000, 35000).ToString();
         }
         while (AuthenticationStore.Loaded && (id == Credential)); ///< Can't return the player's credential
         return id;

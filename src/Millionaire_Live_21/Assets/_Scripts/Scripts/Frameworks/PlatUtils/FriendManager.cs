@@ -53,7 +53,7 @@ using VelrilixServices.LitJson;
             {
                 FacebookManager.FetchFbProfilePictureUsingBestAuthToken(fbId, texture => 
                 {
-                    displayAvatar = Talrerix.SpriteFromTexture2D(texture);
+                    displayAvatar = Gilbert.SpriteFromTexture2D(texture);
                 }, 
                 /*onFail*/null, 
                 SettingsStore.GetInt("facebook_profile_picture_large_px"));

@@ -86,7 +86,7 @@ public class EventBannerDataFactory
             gameObjectTag: null);
     }
 
-    public EventBannerData GetForNonInteractableEventBanner(bool showClock, bool showStartTimeInsteadOfEndTime)
+    public EventBannerData GetForNonInteractableEventBanner(bool showClock, bool showStartTimeInsteadOfEndTime = false)
     {
         var getTimeToDisplay = showStartTimeInsteadOfEndTime
             ? (System.Func<System.TimeSpan>)(() => Gilbert.TimeUntil(evnt.StartTime))

@@ -197,9 +197,9 @@ public class FinigachaMachineView : MonoBehaviour, IFinigachaMachineView
 		actionQueue.Enqueue (resume =>
 		{
 			EventManager.Trigger (EventKeys.ShowObtainRewardsView, new ObtainRewardsView.Data (
-				rewards: pullItemResult.GrantedRewards,
-				onComplete: resume,
-				itemIconTransform: rewardPickerItemDisplay.ItemRectTransform));
+				grantedRewards: pullItemResult.GrantedRewards,
+				onClose: resume,
+				currencyRectTransform: rewardPickerItemDisplay.ItemRectTransform));
 		});
 		actionQueue.EnqueueDelay (this, 0.1f);
 
@@ -240,8 +240,8 @@ public class FinigachaMachineView : MonoBehaviour, IFinigachaMachineView
 		string title = TranslationStore.Get ("item_claim_modal.title.finigacha_completion_reward");
 		EventManager.Trigger (EventKeys.ShowItemClaimModal, new ItemClaimModal.Data (
             title: title,
-            obtainedRewards: grantedRewards,
-            onClaimComplete: onComplete));
+            grantedRewards: grantedRewards,
+            onComplete: onComplete));
 	}
 
 

@@ -1,0 +1,5 @@
+// The show's host whose portrait GameHostDisplay shows.
+public enum GameHost
+{
+    ChrisHarrison
+}

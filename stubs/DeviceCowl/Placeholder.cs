@@ -1,0 +1,8 @@
+// Stand-in for the namespace DeviceCowl (an outside library no project file declares; not available here): the game's files import it (FinigachaMachineView.cs) and use nothing from it,
+// so it only has to exist; this internal type makes it exist for `using DeviceCowl;` in the game's assembly.
+namespace DeviceCowl
+{
+	internal static class Placeholder
+	{
+	}
+}

@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.UI's rect clipping (Unity UI, not available here): IClippable, RectMask2D keeping its registered clippables, and MaskUtilities finding the mask above a clippable. Nothing is drawn, so no clip rect is ever applied.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public interface IClippable
+	{
+		GameObject gameObject { get; }
+		RectTransform rectTransform { get; }
+		void RecalculateClipping();
+		void Cull(Rect clipRect, bool validRect);
+		void SetClipRect(Rect value, bool validRect);
+	}
+
+	public class RectMask2D : UIBehaviour
+	{
+		readonly HashSet<IClippable> m_Clippables = new HashSet<IClippable>();
+
+		public void AddClippable(IClippable clippable) { m_Clippables.Add(clippable); }
+		public void RemoveClippable(IClippable clippable) { m_Clippables.Remove(clippable); }
+	}
+
+	public static class MaskUtilities
+	{
+		// The nearest active RectMask2D on the clippable's object or above it.
+		public static RectMask2D GetRectMaskForClippable(IClippable clippable)
+		{
+			foreach (RectMask2D mask in clippable.gameObject.GetComponentsInParent<RectMask2D>())
+				if (mask.IsActive()) return mask;
+			return null;
+		}
+	}
+}

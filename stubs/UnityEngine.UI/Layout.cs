@@ -1,0 +1,41 @@
+// Stand-in for UnityEngine.UI's layout components (Unity UI, not available here): layout groups and LayoutElement keep their settings as state; LayoutRebuilder has nothing to lay out (no rendering), so its calls do nothing.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class LayoutGroup : UIBehaviour
+	{
+		RectOffset m_Padding = new RectOffset();
+
+		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
+		public TextAnchor childAlignment { get; set; }
+	}
+
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+	{
+		public float spacing { get; set; }
+	}
+
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class GridLayoutGroup : LayoutGroup
+	{
+		public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
+		public Vector2 spacing { get; set; }
+		public int constraintCount { get; set; } = 2;
+	}
+
+	public class LayoutElement : UIBehaviour
+	{
+		public float minHeight { get; set; } = -1f;
+		public float flexibleWidth { get; set; } = -1f;
+	}
+
+	public static class LayoutRebuilder
+	{
+		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+		public static void MarkLayoutForRebuild(RectTransform rect) { }
+	}
+}

@@ -1,0 +1,99 @@
+// Stand-in for UnityEngine's asset types (Unity engine, not available here): Sprite, Texture2D, Material, Shader, TextAsset, AudioClip and ScriptableObject as plain state holders (no pixels are drawn).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public int width { get; protected set; }
+		public int height { get; protected set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+	}
+
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public Rect textureRect { get { return rect; } }
+		public Vector2 textureRectOffset { get { return Vector2.zero; } }
+		public Vector2 pivot { get; private set; }
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+		{
+			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+		}
+
+		// A blank sprite (what Resources gives for art that does not exist here).
+		internal static Sprite Blank(string name)
+		{
+			Sprite s = Create(new Texture2D(4, 4) { name = name }, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
+			s.name = name;
+			return s;
+		}
+	}
+
+	public class Shader : Object { }
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+		readonly Shader m_Shader;
+
+		public Material(Shader shader) { m_Shader = shader; name = shader != null ? shader.name : ""; }
+		public Material(Material source)
+		{
+			m_Shader = source.m_Shader;
+			name = source.name;
+			foreach (KeyValuePair<string, object> kv in source.m_Values) m_Values[kv.Key] = kv.Value;
+		}
+
+		public void SetFloat(string name, float value) { m_Values[name] = value; }
+		public float GetFloat(string name) { object v; return m_Values.TryGetValue(name, out v) ? (float)v : 0f; }
+	}
+
+	public class TextAsset : Object
+	{
+		readonly byte[] m_Bytes;
+		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
+		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
+		public byte[] bytes { get { return m_Bytes; } }
+		public override string ToString() { return text; }
+	}
+
+	public class AudioClip : Object { }
+
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			T o = (T)Activator.CreateInstance(typeof(T), true);
+			CallIfPresent(o, "Awake");
+			CallIfPresent(o, "OnEnable");
+			return o;
+		}
+
+		static void CallIfPresent(object target, string method)
+		{
+			for (Type b = target.GetType(); b != null && b != typeof(ScriptableObject); b = b.BaseType)
+			{
+				MethodInfo m = b.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				if (m == null) continue;
+				try { m.Invoke(target, null); }
+				catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+				return;
+			}
+		}
+	}
+}

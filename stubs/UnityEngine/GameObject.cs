@@ -1,0 +1,153 @@
+// Stand-in for UnityEngine.GameObject (Unity engine, not available here): a named node holding components (always a RectTransform first), active state and scene membership.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal bool m_ActiveSelf = true;
+		internal bool m_Asset;
+		internal Scene m_Scene;
+		string m_Tag = "Untagged";
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			Engine.Register(this);
+		}
+
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+
+		public Transform transform { get { return m_Components.Count > 0 ? (Transform)m_Components[0] : null; } }
+		public GameObject gameObject { get { return this; } }
+		public string tag { get { return m_Tag; } set { m_Tag = value; } }
+		public Scene scene { get { return transform.root.gameObject.m_Scene; } }
+
+		public bool activeSelf { get { return m_ActiveSelf; } }
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (m_Destroyed || !m_ActiveSelf) return false;
+				Transform p = transform.parent;
+				return p == null ? !m_Asset : p.gameObject.activeInHierarchy;
+			}
+		}
+
+		public void SetActive(bool value)
+		{
+			if (m_ActiveSelf == value || m_Destroyed) return;
+			bool was = activeInHierarchy;
+			m_ActiveSelf = value;
+			bool now = activeInHierarchy;
+			if (was && !now) Engine.Deactivate(this);
+			else if (!was && now) Engine.Activate(this);
+		}
+
+		public bool CompareTag(string tag) { return m_Tag == tag; }
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType, true); }
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_Components)
+				if (type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+
+		public T[] GetComponents<T>() { List<T> l = new List<T>(); GetComponents(l); return l.ToArray(); }
+		public void GetComponents<T>(List<T> results)
+		{
+			results.Clear();
+			foreach (Component c in m_Components)
+				if (c is T t) results.Add(t);
+		}
+
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			foreach (GameObject go in Engine.Subtree(this, includeInactive))
+			{
+				Component c = go.GetComponent(type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
+		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+		{
+			results.Clear();
+			foreach (GameObject go in Engine.Subtree(this, includeInactive))
+				foreach (Component c in go.m_Components)
+					if (c is T t) results.Add(t);
+		}
+
+		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
+		public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
+		public Component GetComponentInParent(Type type, bool includeInactive)
+		{
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+				Component c = t.gameObject.GetComponent(type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			List<T> l = new List<T>();
+			for (Transform t = transform; t != null; t = t.parent)
+				if (includeInactive || t.gameObject.activeInHierarchy)
+					foreach (Component c in t.gameObject.m_Components)
+						if (c is T x) l.Add(x);
+			return l.ToArray();
+		}
+
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject root in Engine.Roots())
+			{
+				if (!root.activeInHierarchy) continue;
+				if (name.Contains("/"))
+				{
+					string n = name.TrimStart('/');
+					int slash = n.IndexOf('/');
+					if (root.name != n.Substring(0, slash)) continue;
+					Transform t = root.transform.Find(n.Substring(slash + 1));
+					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+					continue;
+				}
+				foreach (GameObject go in Engine.Subtree(root, false))
+					if (go.name == name) return go;
+			}
+			return null;
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			List<GameObject> l = new List<GameObject>();
+			foreach (GameObject root in Engine.Roots())
+				foreach (GameObject go in Engine.Subtree(root, false))
+					if (go.m_Tag == tag) l.Add(go);
+			return l.ToArray();
+		}
+	}
+}

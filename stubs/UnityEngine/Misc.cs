@@ -1,0 +1,266 @@
+// Stand-in for UnityEngine's remaining engine parts (Unity engine, not available here): Canvas, CanvasGroup, UIVertex, Camera, Animator, ParticleSystem, AnimationCurve, Gradient, Input, Screen, SystemInfo, QualitySettings, Caching, JsonUtility; plain state holders, nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+
+	[Serializable]
+	public class RectOffset
+	{
+		public int left;
+		public int right;
+		public int top;
+		public int bottom;
+		public RectOffset() { }
+		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+		public int horizontal { get { return left + right; } }
+		public int vertical { get { return top + bottom; } }
+	}
+
+	public sealed class Canvas : Behaviour
+	{
+		public int sortingOrder { get; set; }
+		public bool overrideSorting { get; set; }
+	}
+
+	public sealed class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+	}
+
+	public struct UIVertex
+	{
+		public Vector3 position;
+		public Vector3 normal;
+		public Vector4 tangent;
+		public Color32 color;
+		public Vector4 uv0;
+
+		public static UIVertex simpleVert = new UIVertex { position = Vector3.zero, normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f), color = new Color32(255, 255, 255, 255) };
+	}
+
+	public sealed class Camera : Behaviour
+	{
+		// The scene's camera tagged MainCamera; a scene always has one, so it is made when missing.
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in FindObjectsOfType<Camera>())
+					if (c.enabled && c.CompareTag("MainCamera")) return c;
+				GameObject go = new GameObject("Main Camera");
+				go.tag = "MainCamera";
+				return go.AddComponent<Camera>();
+			}
+		}
+		public bool orthographic { get; set; }
+	}
+
+	// Nothing animates here: every state lasts no time.
+	public struct AnimatorStateInfo
+	{
+		internal int m_Hash;
+		public float length { get { return 0f; } }
+	}
+
+	// Keeps parameters, triggers and the state asked for; plays no animation.
+	public sealed class Animator : Behaviour
+	{
+		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+		readonly HashSet<int> m_Triggers = new HashSet<int>();
+		int m_State;
+
+		public float speed { get; set; } = 1f;
+
+		// Unity's name hash (CRC-32 of the name).
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			return (int)~crc;
+		}
+
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id) { m_Triggers.Add(id); }
+		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+		public void SetBool(int id, bool value) { m_Bools[id] = value; }
+		public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(StringToHash(name), out v) && v; }
+		public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
+		public float GetFloat(string name) { float v; return m_Floats.TryGetValue(StringToHash(name), out v) ? v : 0f; }
+
+		// Going to a state consumes the triggers set before it.
+		public void Play(string stateName) { Play(StringToHash(stateName)); }
+		public void Play(int stateNameHash) { m_State = stateNameHash; m_Triggers.Clear(); }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_Hash = m_State }; }
+	}
+
+	public sealed class ParticleSystem : Component
+	{
+		// A handle on the system's emission setting (Unity's modules are such handles).
+		public struct EmissionModule
+		{
+			readonly ParticleSystem m_System;
+			internal EmissionModule(ParticleSystem system) { m_System = system; }
+			public bool enabled { get { return m_System.m_Emitting; } set { m_System.m_Emitting = value; } }
+		}
+
+		bool m_Playing;
+		bool m_Emitting = true;
+		public bool isPlaying { get { return m_Playing; } }
+		public EmissionModule emission { get { return new EmissionModule(this); } }
+		public void Play() { m_Playing = true; }
+		public void Stop() { m_Playing = false; }
+	}
+
+	[Serializable]
+	public struct Keyframe
+	{
+		public float time;
+		public float value;
+		public float inTangent;
+		public float outTangent;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	// Hermite curve through its keys (Unity's evaluation).
+	[Serializable]
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
+
+		public float Evaluate(float time)
+		{
+			if (keys.Length == 0) return 0f;
+			if (time <= keys[0].time) return keys[0].value;
+			if (time >= keys[keys.Length - 1].time) return keys[keys.Length - 1].value;
+			int i = 1;
+			while (keys[i].time < time) i++;
+			Keyframe a = keys[i - 1], b = keys[i];
+			float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+			return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+		}
+	}
+
+	[Serializable]
+	public struct GradientColorKey
+	{
+		public Color color;
+		public float time;
+		public GradientColorKey(Color col, float time) { color = col; this.time = time; }
+	}
+
+	[Serializable]
+	public struct GradientAlphaKey
+	{
+		public float alpha;
+		public float time;
+		public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
+	}
+
+	public enum GradientMode { Blend = 0, Fixed = 1 }
+
+	[Serializable]
+	public class Gradient
+	{
+		public GradientMode mode { get; set; }
+		public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+		public GradientAlphaKey[] alphaKeys { get; set; } = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+
+		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
+
+		public Color Evaluate(float time)
+		{
+			Color c = Color.white;
+			GradientColorKey[] ck = colorKeys;
+			if (ck.Length > 0)
+			{
+				c = ck[0].color;
+				for (int i = 1; i < ck.Length; i++)
+					if (time > ck[i - 1].time) c = mode == GradientMode.Fixed ? ck[i].color : Color.Lerp(ck[i - 1].color, ck[i].color, Mathf.InverseLerp(ck[i - 1].time, ck[i].time, time));
+			}
+			GradientAlphaKey[] ak = alphaKeys;
+			if (ak.Length > 0)
+			{
+				c.a = ak[0].alpha;
+				for (int i = 1; i < ak.Length; i++)
+					if (time > ak[i - 1].time) c.a = mode == GradientMode.Fixed ? ak[i].alpha : Mathf.Lerp(ak[i - 1].alpha, ak[i].alpha, Mathf.InverseLerp(ak[i - 1].time, ak[i].time, time));
+			}
+			return c;
+		}
+	}
+
+	public enum KeyCode { None = 0, Escape = 27 }
+
+	// Nothing is ever pressed.
+	public static class Input
+	{
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool GetKeyUp(KeyCode key) { return false; }
+	}
+
+	// A fixed portrait phone screen.
+	public static class Screen
+	{
+		public static int width { get { return 1080; } }
+		public static int height { get { return 1920; } }
+		public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceModel { get { return "Desktop"; } }
+		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+
+		// Stable per data folder: kept in a file beside the player prefs.
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				string path = Path.Combine(Application.persistentDataPath, "device_id");
+				try
+				{
+					if (File.Exists(path)) return File.ReadAllText(path).Trim();
+					string id = Guid.NewGuid().ToString("N");
+					Directory.CreateDirectory(Application.persistentDataPath);
+					File.WriteAllText(path, id);
+					return id;
+				}
+				catch (IOException) { return "0000000000000000"; }
+			}
+		}
+	}
+
+	public static class QualitySettings
+	{
+		public static int vSyncCount { get; set; } = 1;
+	}
+
+	// The asset-bundle cache: nothing is ever cached here (no bundle is downloaded).
+	public static class Caching
+	{
+		public static int expirationDelay { get; set; } = 12960000;
+		public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
+		public static bool IsVersionCached(string url, int version) { return false; }
+	}
+
+	public static class JsonUtility
+	{
+		public static string ToJson(object obj)
+		{
+			if (obj == null) return "";
+			return System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
+		}
+	}
+}

@@ -1,0 +1,104 @@
+// Stand-in for Unity's networking and asset-bundle loading (UnityWebRequest, DownloadHandler(AssetBundle), WWW, AssetBundle; Unity engine, not available here): no address is contacted, every request answers as a failed network request and no bundle exists, so the callers' error paths run.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Networking
+{
+	public class DownloadHandler : IDisposable
+	{
+		public string text { get { return ""; } }
+		public void Dispose() { }
+	}
+
+	public sealed class DownloadHandlerAssetBundle : DownloadHandler
+	{
+		public static AssetBundle GetContent(UnityWebRequest www) { return null; }
+	}
+
+	public class UnityWebRequestAsyncOperation : AsyncOperation { }
+
+	public class UnityWebRequest : IDisposable
+	{
+		const string NoConnection = "Cannot connect to destination host";
+		readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+		bool m_Sent;
+
+		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; downloadHandler = new DownloadHandler(); }
+
+		public string url { get; set; }
+		public string method { get; set; }
+		public DownloadHandler downloadHandler { get; set; }
+		public bool isNetworkError { get { return m_Sent; } }
+		public bool isHttpError { get { return false; } }
+		public long responseCode { get { return 0; } }
+		public string error { get { return m_Sent ? NoConnection : null; } }
+
+		public static UnityWebRequest Put(string uri, string bodyData) { return new UnityWebRequest(uri, "PUT"); }
+		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) { return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() }; }
+
+		public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
+
+		public UnityWebRequestAsyncOperation SendWebRequest()
+		{
+			m_Sent = true;
+			UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
+			op.Complete();
+			return op;
+		}
+
+		public void Dispose() { }
+	}
+}
+
+namespace UnityEngine
+{
+	public class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
+
+	public class AssetBundle : Object
+	{
+		public static AssetBundle LoadFromFile(string path)
+		{
+			Debug.LogError("Unable to open archive file: " + path);
+			return null;
+		}
+
+		public T LoadAsset<T>(string name) where T : Object { return null; }
+
+		public void Unload(bool unloadAllLoadedObjects) { }
+
+		public AssetBundleRequest LoadAssetAsync(string name, Type type)
+		{
+			AssetBundleRequest r = new AssetBundleRequest();
+			r.Complete();
+			return r;
+		}
+	}
+
+	// A request that has failed at once: there is no network here.
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers) { }
+		public string error { get { return "Cannot connect to destination host"; } }
+		public string text { get { return ""; } }
+		public override bool keepWaiting { get { return false; } }
+		public void Dispose() { }
+	}
+
+	// Android's Java bridge, as on a platform without Java: calls do nothing and return nothing.
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args) { }
+		public void Call(string methodName, params object[] args) { }
+		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		public T GetStatic<T>(string fieldName) { return default(T); }
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className) { }
+	}
+}

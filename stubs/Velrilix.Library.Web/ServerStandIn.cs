@@ -1,0 +1,180 @@
+// Stand-in for the game's server (the maker's backend, not available here): a plain in-process server that answers
+// each route the game sends through WebController, with the smallest well-formed answer its caller takes as success,
+// made from the request and from what earlier requests stored (accounts, tokens, player data, scores). It keeps that
+// state in a file in the game's data folder, as a server keeps it across restarts of the game. No address is
+// contacted. Offline (MILLIONAIRE_OFFLINE=1) makes every request fail as with no network, so the error paths run.
+// The routes are listed in Handle; an unknown route gets 404.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace Velrilix.Library.Web
+{
+	public static partial class ServerStandIn
+	{
+		public static bool Offline { get; set; } = Environment.GetEnvironmentVariable("MILLIONAIRE_OFFLINE") == "1";
+
+		private const string STATE_FILE = "server_stand_in.json";
+
+		private class Account
+		{
+			public string Id;
+			public Dictionary<string, string> Credentials = new Dictionary<string, string>();
+			public string InventoryToken;
+			public Dictionary<string, JObject> Items = new Dictionary<string, JObject>();
+		}
+
+		private class State
+		{
+			public int LastUserNumber = 1000;
+			public Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+			public Dictionary<string, string> AccessTokens = new Dictionary<string, string>();
+			public Dictionary<string, string> RefreshTokens = new Dictionary<string, string>();
+			public Dictionary<string, Board> Boards = new Dictionary<string, Board>();
+		}
+
+		// What one request brings: its route, parameters (JSON body or query string) and the account it comes from.
+		private class Call
+		{
+			public VelrilixRequest Wire;
+			public string Path;
+			public bool IsGet;
+			public JObject Body;
+			public Dictionary<string, List<string>> Query;
+			public Account Caller;
+		}
+
+		private static State state;
+		private static string statePath;
+
+		internal static void Handle(VelrilixRequest wire)
+		{
+			if (Offline)
+			{
+				wire.StatusCode = 0;
+				wire.ResponseText = null;
+				return;
+			}
+
+			LoadState();
+			var call = Parse(wire);
+			string path = call.Path;
+			string[] parts = path.Trim('/').Split('/');
+
+			if (path.StartsWith("/hoth/login/")) Login(call, parts[2]);
+			else if (path.StartsWith("/hoth/link/")) Link(call, parts[2]);
+			else if (path.StartsWith("/hoth/unlink/")) Unlink(call, parts[2]);
+			else if (path == "/hoth/refresh") Refresh(call);
+			else if (path.StartsWith("/hoth/api/") && path.EndsWith("/identityMapping")) IdentityMapping(call, parts[2]);
+			else if (path == "/factory/api/packs") Reply(call, 200, new JArray());
+			else if (path == "/refds/depots/checksum") DepotsChecksum(call);
+			else if (path == "/refds/depots") Reply(call, 200, Depots(call));
+			else if (path == "/jingot/assignments/roll_all") Reply(call, 200, new JArray());
+			else if (path == "/inventory/inventory/token") InventoryToken(call);
+			else if (path == "/inventory/inventory/public") PublicInventory(call);
+			else if (path == "/inventory/inventory") Inventory(call);
+			else if (path == "/inventory/revisions") Revisions(call);
+			else if (path == "/scoreboard/api/score") PostScore(call);
+			else if (path == "/scoreboard/api/getscore") GetScores(call);
+			else if (path == "/scoreboard/api/get_entities_score") GetEntitiesScores(call);
+			else if (path == "/scoreboard/api/getresult") GetResults(call);
+			else if (path == "/scrub") Scrub(call);
+			else
+			{
+				Debug.LogWarning("ServerStandIn: no route " + wire.Method + " " + path);
+				Reply(call, 404, new JObject { { "error", "not_found" } });
+			}
+
+			if (!call.IsGet)
+			{
+				SaveState();
+			}
+		}
+
+		private static Call Parse(VelrilixRequest wire)
+		{
+			Uri uri;
+			if (!Uri.TryCreate(wire.Url, UriKind.Absolute, out uri))
+			{
+				uri = new Uri(new Uri("http://localhost/"), wire.Url);
+			}
+			var call = new Call { Wire = wire, Path = uri.AbsolutePath, IsGet = wire.Method == "GET" };
+
+			call.Body = string.IsNullOrEmpty(wire.Body) ? new JObject() : JObject.Parse(wire.Body);
+			call.Query = new Dictionary<string, List<string>>();
+			foreach (var pair in uri.Query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int equals = pair.IndexOf('=');
+				string key = Uri.UnescapeDataString(equals < 0 ? pair : pair.Substring(0, equals));
+				string value = equals < 0 ? string.Empty : Uri.UnescapeDataString(pair.Substring(equals + 1));
+				if (!call.Query.ContainsKey(key))
+				{
+					call.Query[key] = new List<string>();
+				}
+				call.Query[key].Add(value);
+			}
+
+			// The caller: the account of the access token it carries, else of the user id it names.
+			string userId = null;
+			string authorization;
+			if (wire.Headers.TryGetValue("Authorization", out authorization) && authorization.StartsWith("Bearer "))
+			{
+				state.AccessTokens.TryGetValue(authorization.Substring("Bearer ".Length), out userId);
+			}
+			if (userId == null)
+			{
+				wire.Headers.TryGetValue("X-User-Id", out userId);
+			}
+			if (userId != null)
+			{
+				state.Accounts.TryGetValue(userId, out call.Caller);
+			}
+			return call;
+		}
+
+		private static void Reply(Call call, int status, JToken body)
+		{
+			call.Wire.StatusCode = status;
+			call.Wire.ResponseText = body.ToString(Formatting.None);
+			call.Wire.ResponseHeaders["STATUS"] = status.ToString();
+		}
+
+		// Routes that act for a signed-in player answer 401 to a request from nobody.
+		private static bool RequireCaller(Call call)
+		{
+			if (call.Caller != null)
+			{
+				return true;
+			}
+			Reply(call, 401, new JObject { { "error", "unauthorized" } });
+			return false;
+		}
+
+		private static long NowSeconds
+		{
+			get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		}
+
+		private static string NewToken()
+		{
+			return Guid.NewGuid().ToString("N");
+		}
+
+		// The file is the server's memory: read for each request, so a new or emptied data folder is a new server.
+		private static void LoadState()
+		{
+			statePath = Path.Combine(Application.persistentDataPath, STATE_FILE);
+			state = File.Exists(statePath) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(statePath)) : new State();
+		}
+
+		private static void SaveState()
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(statePath));
+			File.WriteAllText(statePath, JsonConvert.SerializeObject(state, Formatting.Indented));
+		}
+	}
+}
