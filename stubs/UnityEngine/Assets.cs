@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's asset types (Unity engine, not available here): Sprite, Texture2D, Material, Shader, TextAsset, AudioClip and ScriptableObject as plain state holders (no pixels are drawn).
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
@@ -18,6 +19,29 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
+		}
+
+		static readonly byte[] PngSignature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+
+		// No pixels are kept: the PNG signature and the head of its IHDR chunk (the size) stand for the image.
+		public byte[] EncodeToPNG()
+		{
+			byte[] png = new byte[24];
+			PngSignature.CopyTo(png, 0);
+			png[11] = 13;
+			Encoding.ASCII.GetBytes("IHDR").CopyTo(png, 12);
+			BinaryPrimitives.WriteInt32BigEndian(png.AsSpan(16), width);
+			BinaryPrimitives.WriteInt32BigEndian(png.AsSpan(20), height);
+			return png;
+		}
+
+		// Takes the size from PNG data (its IHDR chunk); false when the data is no PNG.
+		public bool LoadImage(byte[] data)
+		{
+			if (data == null || data.Length < 24 || !data.AsSpan(0, 8).SequenceEqual(PngSignature) || Encoding.ASCII.GetString(data, 12, 4) != "IHDR") return false;
+			width = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(16));
+			height = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(20));
+			return true;
 		}
 	}
 

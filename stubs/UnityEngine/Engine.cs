@@ -78,6 +78,7 @@ namespace UnityEngine
 			foreach (Action a in s_Resetters.ToArray()) Guard(a);
 			SceneManager.Clear();
 			Resources.Clear();
+			Social.Reset();
 			PlayerPrefs.Unload();
 			Application.QuitRequested = false;
 			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0f;

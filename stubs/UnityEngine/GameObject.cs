@@ -66,6 +66,12 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(c)) return c;
 			return null;
 		}
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components)
+				if (c.GetType().Name == type || c.GetType().FullName == type) return c;
+			return null;
+		}
 
 		public T[] GetComponents<T>() { List<T> l = new List<T>(); GetComponents(l); return l.ToArray(); }
 		public void GetComponents<T>(List<T> results)

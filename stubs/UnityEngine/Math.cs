@@ -308,6 +308,9 @@ namespace UnityEngine
 		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
 		public bool Contains(Vector3 point) { return Contains((Vector2)point); }
 		public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
+		// allowInverse: rects with a negative width or height are taken as their normalised (positive) form.
+		public bool Overlaps(Rect other, bool allowInverse) { return allowInverse ? Normalised(this).Overlaps(Normalised(other)) : Overlaps(other); }
+		static Rect Normalised(Rect r) { return new Rect(Math.Min(r.xMin, r.xMax), Math.Min(r.yMin, r.yMax), Math.Abs(r.width), Math.Abs(r.height)); }
 
 		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
 		public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }

@@ -35,6 +35,7 @@ namespace Velrilix.Library.Web
 			public Dictionary<string, string> AccessTokens = new Dictionary<string, string>();
 			public Dictionary<string, string> RefreshTokens = new Dictionary<string, string>();
 			public Dictionary<string, Board> Boards = new Dictionary<string, Board>();
+			public Dictionary<string, Season> Seasons = new Dictionary<string, Season>();
 		}
 
 		// What one request brings: its route, parameters (JSON body or query string) and the account it comes from.
@@ -64,12 +65,13 @@ namespace Velrilix.Library.Web
 			var call = Parse(wire);
 			string path = call.Path;
 			string[] parts = path.Trim('/').Split('/');
+			string segment = parts.Length > 2 ? parts[2] : string.Empty;
 
-			if (path.StartsWith("/hoth/login/")) Login(call, parts[2]);
-			else if (path.StartsWith("/hoth/link/")) Link(call, parts[2]);
-			else if (path.StartsWith("/hoth/unlink/")) Unlink(call, parts[2]);
+			if (path.StartsWith("/hoth/login/")) Login(call, segment);
+			else if (path.StartsWith("/hoth/link/")) Link(call, segment);
+			else if (path.StartsWith("/hoth/unlink/")) Unlink(call, segment);
 			else if (path == "/hoth/refresh") Refresh(call);
-			else if (path.StartsWith("/hoth/api/") && path.EndsWith("/identityMapping")) IdentityMapping(call, parts[2]);
+			else if (path.StartsWith("/hoth/api/") && path.EndsWith("/identityMapping")) IdentityMapping(call, segment);
 			else if (path == "/factory/api/packs") Reply(call, 200, new JArray());
 			else if (path == "/refds/depots/checksum") DepotsChecksum(call);
 			else if (path == "/refds/depots") Reply(call, 200, Depots(call));
@@ -82,6 +84,9 @@ namespace Velrilix.Library.Web
 			else if (path == "/scoreboard/api/getscore") GetScores(call);
 			else if (path == "/scoreboard/api/get_entities_score") GetEntitiesScores(call);
 			else if (path == "/scoreboard/api/getresult") GetResults(call);
+			else if (path == "/leagues/api/entity") SendLeagueEntity(call);
+			else if (path == "/leagues/api/league") GetLeague(call);
+			else if (path == "/leagues/api/entities") GetLeagueEntities(call);
 			else if (path == "/scrub") Scrub(call);
 			else
 			{

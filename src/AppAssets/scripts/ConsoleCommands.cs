@@ -1630,7 +1630,7 @@ public static class ConsoleCommands
        "New Mailbox Message")]
     public static void MailboxCreate([Autocomplete(typeof(ItemStore), "AllKeys")] string item, int quantity)
     {
-        MailboxMessage newMsg = MailboxMessage.NewAdminGrantItem(item, quantity);
+        Model.MailboxMessage newMsg = Model.MailboxMessage.NewAdminGrantItem(item, quantity);
         MailboxMessageStore.AddNewMessage(newMsg);
     }
 
@@ -1896,7 +1896,7 @@ public static class ConsoleCommands
 		var question = QuestionStore.GetQuestion(questionReference);
         if (question == null) { return; }
         question.Text = "Bad Question Text";
-        var wrongEntry = new Answer("bad answer text", !question.Answers[0].Correct);
+        var wrongEntry = new Model.Answer("bad answer text", !question.Answers[0].Correct);
         question.Answers = new[] { wrongEntry, question.Answers[1], question.Answers[2], question.Answers[3] };
         Database.Save(question, "reference", new HashSet<string>
         {

@@ -138,7 +138,7 @@ public class GameController : BaseController
 		CommandHandlers.RegisterCommandHandlers(this);
 		base.ObtainRewardsView = this.obtainRewardsView;
 		IAPManager.Instance.Load();
-		this.TopBar.Initialize();
+		TopBar.Initialize();
 		this.InitializeLogic();
 		this.InitializeMiniStoreController();
 		this.obtainRewardsView.Initialize();

@@ -137,6 +137,7 @@ public class LobbyController : BaseController {
         this.Listen<EventView.Data>(EventKeys.ShowEventView, new UnityEngine.Events.UnityAction<EventView.Data>(ShowEventView));
         this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowLeaderboards, new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(ShowLeaderboardsView));
         this.Listen<LeaguesHelper.LeagueSeasonRolloverData>(EventKeys.LeagueSeasonRollover, new UnityEngine.Events.UnityAction<LeaguesHelper.LeagueSeasonRolloverData>(OnLeagueSeasonRollover));
+        this.Listen<LeagueKioskModal.Data>(EventKeys.ShowLeagueKioskModal, new UnityEngine.Events.UnityAction<LeagueKioskModal.Data>(lobbyModals.ShowLeagueKioskModal));
         this.Listen(EventKeys.LeaguesUpdated, new UnityEngine.Events.UnityAction(OnLeaguesUpdated));
         this.Listen(EventKeys.OnReAuth, (UnityEngine.Events.UnityAction)delegate {
             TransitionToScene("Lobby", LevelManager.TransitionScene.Loader);
@@ -222,7 +223,7 @@ public class LobbyController : BaseController {
                 GrantedRewards grantedRewards = LeaguesHelper.GrantRewards(rolloverData);
                 if (grantedRewards != null && !grantedRewards.IsEmpty) {
                     value0.GrantRewardsAction = delegate(UnityEngine.Events.UnityAction onClose) {
-                        ShowBoxOpenView(new BoxOpenView.Data(grantedRewards, PlacementActions.GetConfigForBoxOpenViewPlacement("leagues_result"), () => {
+                        ShowBoxOpenView(new BoxOpenView.Data(grantedRewards, onClose: () => {
                             value0.AllowBoxOpenViewRevealImmediately = true;
                             onClose();
                         }));
@@ -232,12 +233,12 @@ public class LobbyController : BaseController {
                         PlacementActions.TriggerPlacementAction("leagues_result");
                     };
                 }
-                EventManager.Trigger(EventKeys.ShowLeagueKioskModal, new LeagueKioskModal.Data(rolloverData.PrevLeagueDisplayData, rolloverData, null, null, value0), true);
+                EventManager.Trigger(EventKeys.ShowLeagueKioskModal, new LeagueKioskModal.Data(rolloverData.PrevLeagueDisplayData, rolloverData, null, resultsFlow.Consume, value0), true);
             });
         }
         resultsFlow.Enqueue(() => {
-            LeaguesHelper.LeagueDisplayData nextLeague = LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.NextRank);
-            LeagueKioskModal.Data value = new LeagueKioskModal.Data(nextLeague, null, rolloverData.DidNotParticipate ? new LeagueKioskModal.Data.NewInfo(null, rolloverData.PlayerSummary.PlayerPoints.PointsValue) : new LeagueKioskModal.Data.NewInfo(rolloverData.RankChange, rolloverData.PlayerSummary.PlayerPoints.PointsValue), null, rolloverData.WouldHaveAdvancedRank > rolloverData.PrevLeagueDisplayData.Tier.Rank ? new LeagueKioskModal.Data.HypotheticalInfo(LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.WouldHaveAdvancedRank)) : null);
+            LeaguesHelper.LeagueDisplayData nextLeague = LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.NewTier.Index);
+            LeagueKioskModal.Data value = new LeagueKioskModal.Data(nextLeague, null, rolloverData.DidNotParticipate ? new LeagueKioskModal.Data.NewInfo(null, rolloverData.PrevEndingScore) : new LeagueKioskModal.Data.NewInfo(rolloverData.TierIndexDelta, rolloverData.PrevEndingScore), resultsFlow.Consume, rolloverData.WouldHaveAdvancedRank > rolloverData.PrevTier.Index ? new LeagueKioskModal.Data.HypotheticalInfo(LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.WouldHaveAdvancedRank)) : null);
             EventManager.Trigger(EventKeys.ShowLeagueKioskModal, value, true);
         });
         if (rolloverData.IsValid) {

@@ -7,7 +7,7 @@ using Model;
 using TMPro;
 using Game;
 using View;
-using Model.FTUE;
+using static Model.FTUE;
 using Opencoding.CommandHandlerSystem;
 
 public class StageView : HomeSubView {
@@ -250,7 +250,7 @@ public class StageView : HomeSubView {
             var itemAmount = stage.UnlockReward;
             lockedSectionStageRewardDisplay.Initialize(itemAmount,
                 StageUnlockHelper.FormatStageUnlockRewardAmountText(itemAmount.ItemAmount),
-                reference: stage.Reference);
+                stageReference: stage.Reference);
         }
 
         return true;
@@ -337,7 +337,7 @@ public class StageView : HomeSubView {
         }
 
         ExpertMenuItem expertMenuItem = legendaryExpertInstantiator.Instantiate<ExpertMenuItem>();
-        expertMenuItem.Initialize(0, legendaryExpert, 0, (expert) => { ToggleExpertInfoPanel(); });
+        expertMenuItem.Initialize(0, legendaryExpert, 0, (expert) => { ToggleExpertInfoPanel(); }, new ExpertMenuItem.ExpertOptionsData(false, false, false));
 
         collectExpertsView.SetExpertList(stageModel);
 
@@ -441,14 +441,14 @@ public class StageView : HomeSubView {
             stageCarousel.ToggleAllInput(false);
         });
         q.Enqueue((UnityAction resume) => {
-            stageCarousel.SelectCarouselItem(srcStageIdx, snap: false, onCompleted: resume);
+            stageCarousel.SelectCarouselItem(srcStageIdx, true, onComplete: resume);
         });
         q.Enqueue((UnityAction resume) => {
             animator.PlayEnterAnimation(resume);
         });
         q.EnqueueDelay(this, 0.4f);
         q.Enqueue((UnityAction resume) => {
-            stageCarousel.SelectCarouselItem(targetStageIdx, snap: true, onCompleted: resume);
+            stageCarousel.SelectCarouselItem(targetStageIdx, true, onComplete: resume);
         });
         q.EnqueueDelay(this, 0.7f);
         q.Enqueue((UnityAction resume) => {
@@ -476,7 +476,7 @@ public class StageView : HomeSubView {
                 });
             } else {
                 q.Enqueue((UnityAction resume) => {
-                    stageCarousel.SelectCarouselItem(finalDestIdx, snap: true, onCompleted: resume);
+                    stageCarousel.SelectCarouselItem(finalDestIdx, true, onComplete: resume);
                 });
             }
         }

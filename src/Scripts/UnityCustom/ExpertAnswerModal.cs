@@ -53,7 +53,7 @@ public class ExpertAnswerModal : GenericModal
         {
             expertNameText.text = (string)data.Expert.Expert.Name;
             var item = expertInstantiator.Instantiate<ExpertMenuItem>();
-            item.Initialize(0, data.Expert.Expert, 0, null, new ExpertMenuItem.ExpertOptionsData(isSourceItem: false, showName: false, showPrice: false, showDescription: true, isPowerUp: false, drawSelectedFrame: true));
+            item.Initialize(0, data.Expert.Expert, 0, null, new ExpertMenuItem.ExpertOptionsData(false, false, false));
         }
         else if (data.FriendExpert != null)
         {

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 // Small helpers on engine objects: layout, scale, colours, particles and meshes.
@@ -127,5 +128,11 @@ public static class UnityExtensions
 	public static LTDescr TweenCount(this Text text, long prevRank, long newRank, float duration, Func<long, string> textTransform)
 	{
 		return LeanTweenHelper.TweenCount(text, prevRank, newRank, duration, textTransform);
+	}
+
+	// The tween's onComplete as a UnityAction (nothing is called at the end when it is null).
+	public static LTDescr SetOnComplete(this LTDescr tween, UnityAction onComplete)
+	{
+		return tween.setOnComplete(() => onComplete.SafeInvoke());
 	}
 }

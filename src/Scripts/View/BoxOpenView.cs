@@ -262,7 +262,7 @@ public class BoxOpenView : MonoBehaviour {
 											 eligibleForSpendingCard,
 											 onAttemptFinished => GiftboxExtraAdCardHelper.AttemptToPurchaseBonusCardWithHardCurrency(adCost, onAttemptFinished),
 											 hardCurrencyCost: adCost,
-											 obtainBonusCard: () => GrantBonusCards(adCardRewards),
+											 grantBonusCard: () => GrantBonusCards(adCardRewards),
 											 revealBonusCard: RevealBonusCard,
 											 onComplete: onComplete);
 

@@ -11,13 +11,16 @@ namespace Sony {
             callback(NO_ADVERTISING_ID);
         }
 
+        // Empty when the device's locale names no country.
         public static void GetLocaleCountry(Action<string> callback) {
-            string country;
-            try {
-                country = RegionInfo.CurrentRegion.TwoLetterISORegionName;
-            }
-            catch (ArgumentException) {
-                country = string.Empty;
+            string locale = CultureInfo.CurrentCulture.Name;
+            string country = string.Empty;
+            if (locale.Contains("-")) {
+                try {
+                    country = new RegionInfo(locale).TwoLetterISORegionName;
+                }
+                catch (ArgumentException) {
+                }
             }
             callback(country);
         }

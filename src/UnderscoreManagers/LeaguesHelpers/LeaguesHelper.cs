@@ -261,7 +261,7 @@ public static class LeaguesHelper {
 
       using (var transaction = new Transaction()) {
         CurSeasonEndTime = curSeasonResponse.League.CurEndTime;
-        rolloverData.Write(replace: true);
+        rolloverData.Write();
         transaction.Commit();
       }
 
@@ -303,7 +303,10 @@ public static class LeaguesHelper {
     fetchQueue.Consume();
   }
 
-  public static void GrantRewards(LeagueSeasonRolloverData rolloverData) {
+  public static GrantedRewards GrantRewards(LeagueSeasonRolloverData rolloverData) {
+    // Already granted for this rollover (the season results flow reaches here twice)
+    if (rolloverData.GrantedRewards != null) return rolloverData.GrantedRewards;
+
     // Store this in-case the player reopens the game before viewing the season rollover modal
     rolloverData.GrantedRewards = new GrantedRewards();
 
@@ -322,6 +325,14 @@ public static class LeaguesHelper {
       new LeagueSeasonRolloverData().Write(true);
       transaction.Commit();
     }
+    return rolloverData.GrantedRewards;
+  }
+
+  // The active league's tier at the given index, as display data with no entries (its board is not fetched).
+  public static LeagueDisplayData GetLeagueDisplayDataForRank(int tierIndex) {
+    var league = GetActiveLeague();
+    return new LeagueDisplayData(new List<LeagueDisplayDataEntry>(), league, league.GetTierByIndex(tierIndex), league.GetTierByIndex(tierIndex + 1), league.GetTierByIndex(tierIndex - 1),
+      default(RankChangeData), Gilbert.DateTimeUtcFromSecondsSinceEpoch(CurSeasonEndTime), 0f, 0f);
   }
 
   public static Dictionary<int, List<LeaderboardEntry.Data>> GetLeagueDividersByInsertionIndex(LeagueDisplayData leagueData) {
@@ -340,10 +351,10 @@ public static class LeaguesHelper {
       var boundaryIdx = entries[0].Score > 0 ? 1 : 0;
       if (boundaryIdx > 0) {
         var divider = LeaderboardEntry.Data.FromDividerParams(
-          numPromotions: leagueData.NumPromote > 0 ? (int?)leagueData.NumPromote : null,
-          numDemotions: null,
-          nextTier: leagueData.NextTier,
-          prevTier: leagueData.PrevTier,
+          numPromote: leagueData.NumPromote > 0 ? (int?)leagueData.NumPromote : null,
+          numDemote: null,
+          promoteToTier: leagueData.NextTier,
+          demoteToTier: leagueData.PrevTier,
           reward: entries[0].PossibleRewards.Find(item => item.ItemReference == itemTypeToShowOnDivider));
 
         dividersByInsertionIdx.CreateOrAddToList(boundaryIdx, divider);
@@ -379,10 +390,10 @@ public static class LeaguesHelper {
         var boundaryIndex = usePrevReward ? entryIdx + 1 : entryIdx;
 
         var divider = LeaderboardEntry.Data.FromDividerParams(
-          numPromotions: isPromotion ? (int?)leagueData.NumPromote : null,
-          numDemotions: null,
-          nextTier: leagueData.NextTier,
-          prevTier: leagueData.PrevTier,
+          numPromote: isPromotion ? (int?)leagueData.NumPromote : null,
+          numDemote: null,
+          promoteToTier: leagueData.NextTier,
+          demoteToTier: leagueData.PrevTier,
           reward: rewardAfterBoundary
         );
 
@@ -682,6 +693,12 @@ public static class LeaguesHelper {
 
     [JsonIgnore]
     public bool DidNotParticipate { get { return PrevEndingRank <= 0 || PrevEndingScore == 0; } }
+
+    // The tier a player who was not promoted could have advanced to (one up, if there is one); else the season's tier.
+    [JsonIgnore]
+    public int WouldHaveAdvancedRank {
+      get { return TierIndexDelta <= 0 && LeaguesHelper.GetActiveLeague().GetTierByIndex(PrevTier.Index + 1) != null ? PrevTier.Index + 1 : PrevTier.Index; }
+    }
 
     [JsonIgnore]
     public GrantedRewards GrantedRewards { get; set; }

@@ -82,7 +82,7 @@ namespace Model
 		public static void UnEquipSlot(EquippableItem.Slots slot)
 		{
 			EquipItem(slot, string.Empty);
-			EventManager.Trigger<EquippableItem>(EventKeys.ItemEquipped, new EquippableItem(string.Empty, slot, 0, 0, 0.0f, 0, null, default(DateTime)), unequip: true);
+			EventManager.Trigger<EquippableItem>(EventKeys.ItemEquipped, new EquippableItem(string.Empty, slot, 0, 0, 0.0f, 0, null, default(DateTime)));
 		}
 
 		public static string GetEquippedItemRef(EquippableItem.Slots slot)

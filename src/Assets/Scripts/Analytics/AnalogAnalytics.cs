@@ -6,14 +6,12 @@ using Velrilix.Library.Analog.Events.Base;
  * currencies, sign-in and so on) to the environment's Analog endpoint. No address is contacted here: the events
  * wait in the queue, the oldest dropped beyond its size, as they would with no network.
  */
-public class AnalogAnalytics
-{
+public class AnalogAnalytics {
 	private const int MAX_QUEUED_EVENTS = 1000;
 
 	private static AnalogAnalytics instance;
 
-	public static AnalogAnalytics Instance
-	{
+	public static AnalogAnalytics Instance {
 		get { return instance ?? (instance = new AnalogAnalytics()); }
 	}
 
@@ -22,33 +20,26 @@ public class AnalogAnalytics
 	private Dictionary<string, object> context = new Dictionary<string, object>();
 	private readonly Queue<BaseEvent> queue = new Queue<BaseEvent>();
 
-	public void Init(Model.Environment environment)
-	{
+	public void Init(Model.Environment environment) {
 		apiKey = environment.AnalogApiKey;
 		endpoint = environment.AnalogEndpoint;
 	}
 
-	public void UpdateEventContext(Dictionary<string, object> eventContext)
-	{
+	public void UpdateEventContext(Dictionary<string, object> eventContext) {
 		context = new Dictionary<string, object>(eventContext);
 	}
 
-	public void Send(BaseEvent analogEvent)
-	{
-		if (endpoint == null || apiKey == null)
-		{
+	public void Send(BaseEvent analogEvent) {
+		if (endpoint == null || apiKey == null) {
 			return;
 		}
-		foreach (KeyValuePair<string, object> entry in context)
-		{
-			if (!analogEvent.Data.ContainsKey(entry.Key))
-			{
+		foreach (KeyValuePair<string, object> entry in context) {
+			if (!analogEvent.Data.ContainsKey(entry.Key)) {
 				analogEvent.AddEventData(entry.Key, entry.Value);
 			}
 		}
 		queue.Enqueue(analogEvent);
-		if (queue.Count > MAX_QUEUED_EVENTS)
-		{
+		if (queue.Count > MAX_QUEUED_EVENTS) {
 			queue.Dequeue();
 		}
 	}

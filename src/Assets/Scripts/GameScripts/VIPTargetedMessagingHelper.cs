@@ -226,7 +226,7 @@ public static class VIPTargetedMessagingHelper
         }
         else
         {
-            var data = new View.ObtainRewardsView.Data(grantedRewards, onComplete: () => onComplete.SafeInvoke());
+            var data = new View.ObtainRewardsView.Data(grantedRewards, onClose: () => onComplete.SafeInvoke());
             EventManager.Trigger(EventKeys.ShowObtainRewardsView, data, true);
         }
     }

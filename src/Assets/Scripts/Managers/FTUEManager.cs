@@ -22,6 +22,9 @@ public static class FTUEManager
 
     public static int Version { get { return SettingsStore.GetInt("tutorial_version"); } }
 
+    // Values of the "tutorial_version" setting (each FTUE step lists the versions it belongs to).
+    public static class Versions { public const int VideoFTUE = 2; }
+
     /// <summary> Call before any triggers start or we'll break. </summary>
     public static void Initialize()
     {

@@ -52,7 +52,7 @@ public class LTOModal: GenericModal {
     }
 
     panelCarousel.Initialize(panelList.Map(s => s.gameObject));
-    panelCarousel.SelectCarouselItem(focusIdx);
+    panelCarousel.SelectCarouselItem(focusIdx, false);
   }
 
   private int GetIdxOfOfferToFocus() {

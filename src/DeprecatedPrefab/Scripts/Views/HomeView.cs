@@ -127,7 +127,7 @@ public class HomeView : LobbyNavigationPanel
 
         if (ABTests.IsActive("giftbox_grind"))
         {
-            giftboxGrindBannerInstantiator.Instantiate<GiftBoxGrindBanner>().Initialize(interactable: true, animated: true);
+            giftboxGrindBannerInstantiator.Instantiate<GiftBoxGrindBanner>().Initialize(true, true);
         }
 
         InitializeAdButtons();
@@ -170,7 +170,7 @@ public class HomeView : LobbyNavigationPanel
         bool newlyObserved = !data.Evnt.Progress.Introduced;
         data.Evnt.Progress.SetIntroduced();
         data.Evnt.Progress.SetEventPageLastViewedTime(SystemTime.Now);
-        eventView.Initialize(data: data, animatePuzzles: newlyObserved, onBackAction: OnEventViewClose);
+        eventView.Initialize(data: data, openedForFirstTime: newlyObserved, closeAction: OnEventViewClose);
         ShowSubView(eventView);
     }
 
@@ -344,7 +344,7 @@ public class HomeView : LobbyNavigationPanel
             PrefabInstantiator instantiator = ABTests.IsActive("giftbox_grind") ? smallRewardedAdButtonInstantiator : rewardedAdButtonInstantiator;
             instantiator.gameObject.SetActive(true);
             var button = instantiator.Instantiate<RewardedAdButton>();
-            button.Initialize(adPlacement: "lobby", adConfigId: "lobby", onCompleteAction: () =>
+            button.Initialize(placementReference: "lobby", location: "lobby", onAdViewed: () =>
             {
                 MillionaireLogger.Instance.BankRewardedAdButton(++rewardedAdViews);
                 var itemClaimModalData = new ItemClaimModal.Data((string)TranslationStore.Get("item_claim_modal.title.rewarded_ad"), Ads.GrantRewardedAdSoftCurrency("lobby"));
@@ -357,9 +357,9 @@ public class HomeView : LobbyNavigationPanel
     {  
         if (SystemTime.HasServerTime)
         {
-            adTheatreViewController.InitializeView(onClose: () => CloseSubView(),
-            onInfoIconPress: () => EventManager.Trigger(EventKeys.ShowAdTheatreInfoModal),
-            onSCIconPress: GoToStoreForSoftCurrency);
+            adTheatreViewController.InitializeView(closeAction: () => CloseSubView(),
+            infoAction: () => EventManager.Trigger(EventKeys.ShowAdTheatreInfoModal),
+            shopAction: GoToStoreForSoftCurrency);
             ShowSubView(adTheatreView);
         }
         else
@@ -439,16 +439,14 @@ public class HomeView : LobbyNavigationPanel
     {
         var data = new PlayerProfileView.Data(
             userName: AuthenticationStore.UserName,
-            xpAmount: Millionaire.Instance.User.ItemCount("xp"),
-            userStats: PlayerStats.GetUserInstance(),
-            lastMostRecentLeaguesTierCompleted: LeaguesHelper.MostRecentTier,
-            hatRef: EquippedItems.GetEquippedItemRef(EquippableItem.Slots.Hat),
-            frameRef: EquippedItems.GetEquippedItemRef(EquippableItem.Slots.Frame),
-            stampRef: EquippedItems.GetEquippedItemRef(EquippableItem.Slots.Stamp),
-            componentName: "lobby",
-            closeOnSelectPlayer: true,
-            entryDollarAmount: "-1",
-            entryBoardPosition: "-1"
+            xp: Millionaire.Instance.User.ItemCount("xp"),
+            playerStats: PlayerStats.GetUserInstance(),
+            leagueTier: LeaguesHelper.MostRecentTier,
+            hat: EquippedItems.GetEquippedItemRef(EquippableItem.Slots.Hat),
+            frame: EquippedItems.GetEquippedItemRef(EquippableItem.Slots.Frame),
+            stamp: EquippedItems.GetEquippedItemRef(EquippableItem.Slots.Stamp),
+            location: "lobby",
+            isSelf: true
             );
         
         EventManager.Trigger(EventKeys.ShowPlayerProfileView, data);

@@ -126,6 +126,7 @@ public static class EventKeys
     public static readonly EventKey<CollectionEventInfoModal.Data> ShowCollectionEventInfoModal = new EventKey<CollectionEventInfoModal.Data>("ShowCollectionEventInfoModal");
     public static readonly EventKey<CollectionEventInfoModal.Data> ShowThemedEventInfoModal = new EventKey<CollectionEventInfoModal.Data>("ShowThemedEventInfoModal");
     public static readonly EventKey<LeaguesAllTiersModal.Data> ShowLeaguesAllTiersModal = new EventKey<LeaguesAllTiersModal.Data>("ShowLeaguesAllTiersModal");
+    public static readonly EventKey<LeagueKioskModal.Data> ShowLeagueKioskModal = new EventKey<LeagueKioskModal.Data>("ShowLeagueKioskModal");
 
     public static readonly EventKey<UnityEngine.Events.UnityAction> ShowLeaderboards = new EventKey<UnityEngine.Events.UnityAction>("ShowLeaderboards");
     public static readonly EventKey PvPPhaseChange = new EventKey("PvPPhaseChange");

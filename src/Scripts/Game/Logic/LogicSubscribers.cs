@@ -18,7 +18,7 @@ namespace Game
                 int highestReachedQuestionIndex = PlayerAchievementStore.GetProgress(AchievementStore.GetByActionType(Achievement.Action.ReachQuestionTier).Reference);
                 if (logic.ActiveQuestion.Index + 1 > highestReachedQuestionIndex)
                 {
-                    PlayerAchievementStore.RecordAction(Achievement.Action.ReachQuestionTier, value: logic.ActiveQuestion.Index + 1);
+                    PlayerAchievementStore.RecordAction(Achievement.Action.ReachQuestionTier, amount: logic.ActiveQuestion.Index + 1);
                 }
             }
         }
@@ -39,7 +39,7 @@ namespace Game
         public override void GameEnd(Logic logic, ResultsData resultsData)
         {
             PlayerAchievementStore.RecordAction(Achievement.Action.FinishGame);
-            PlayerAchievementStore.RecordAction(Achievement.Action.WinCoins, value: resultsData.PlayerRewards.Amounts.Total.Amount("soft_currency"));
+            PlayerAchievementStore.RecordAction(Achievement.Action.WinCoins, amount: resultsData.PlayerRewards.Amounts.Total.Amount("soft_currency"));
         }
     }
 

@@ -67,7 +67,7 @@ namespace Game
 
         private void SetupAvatarDisplayForFbPlayer(UserAvatarDisplay avatarDisplay, bool showLevel, bool showName, bool showLeagueTier)
         {
-            avatarDisplay.InitializeForStranger(facebookId, hat, frame, applyMask: false);
+            avatarDisplay.InitializeForStranger(facebookId, hat, frame);
             avatarDisplay.ToggleLeagueTier(showLeagueTier);
             avatarDisplay.ToggleUserLevel(showLevel);
             avatarDisplay.ToggleUsername(showName);

@@ -32,7 +32,7 @@ public class CosmeticItemsPanel : NavigationPanel
         string equippedItemRef = EquippedItems.GetEquippedItemRef(this.itemType);
 
         // use a fake item for the default NONE option
-        EquippableItem emptyItem = new EquippableItem(string.Empty, this.itemType);
+        EquippableItem emptyItem = new EquippableItem(string.Empty, this.itemType, 0, 0, 0.0f, 0, null, default(System.DateTime));
         CosmeticMenuItem newItem = menuItemInstantiator.InstantiateOneOfMany<CosmeticMenuItem>();
         newItem.Initialize(emptyItem, equippedItemRef);
         menuItemlist.Add(newItem);

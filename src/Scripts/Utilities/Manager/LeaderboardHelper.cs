@@ -116,7 +116,7 @@ public static class LeaderboardHelper {
       ids.AddRange(friendIds);
     }
 
-    LeaderboardManager.GetLeaderboardEntityScores(OnUpdateLeaderboardResponse, leaderboards, MaxEntries, ids, selfId: true);
+    LeaderboardManager.GetLeaderboardEntityScores(OnUpdateLeaderboardResponse, leaderboards, MaxEntries, ids);
   }
 
   public static void UpdateMillionDollarWinners() {
@@ -127,7 +127,7 @@ public static class LeaderboardHelper {
     }
 
     var ids = new List<string> { AuthenticationStore.UserId };
-    LeaderboardManager.GetLeaderboardEntityScores(OnUpdateMillionDollarWinnersResponse, leaderboards, SettingsStore.GetInt("million_dollar_winners_loaded"), ids, selfId: true);
+    LeaderboardManager.GetLeaderboardEntityScores(OnUpdateMillionDollarWinnersResponse, leaderboards, SettingsStore.GetInt("million_dollar_winners_loaded"), ids);
   }
 
   public static void CheckForRewards() {

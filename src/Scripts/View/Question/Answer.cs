@@ -91,7 +91,7 @@ namespace View {
         public void ShowExpert(Expert expert) {
             expertInstantiator.DestroyObject();
 			var expertMenuItem = expertInstantiator.Instantiate<ExpertMenuItem>();
-			var expertOptionsData = new ExpertMenuItem.ExpertOptionsData(isDisabled:false, showUses:false, hasBeenPressed:false, showOnlyOneBubble:false, usable:false, positionDeeper:false, showItemBubbleRedirect:true);
+			var expertOptionsData = new ExpertMenuItem.ExpertOptionsData(false, false, false);
 			expertMenuItem.Initialize(0, expert, 0, null, expertOptionsData);
 		}
 

@@ -135,7 +135,7 @@ public class LTOBanner : MonoBehaviour
     {
         User user = Millionaire.Instance.User;
         Purchase purchase = PurchaseStore.Get(purchaseReference);
-        List<ItemAmountWithData> output = purchase.GetOutputWithBonuses(user);
+        List<ItemAmountWithData> output = purchase.GetOutputWithBonuses(user).AsList();
 
         foreach (ItemAmountWithData item in output)
         {
@@ -172,7 +172,7 @@ public class LTOBanner : MonoBehaviour
         if(playerOffer.Active)
         {
             LTOModal.Data data = new LTOModal.Data(OfferManager.CurrentlyActiveOffers, "storeBanner", playerOffer);
-            EventManager.Trigger(EventKeys.ShowLTOModal, data, stackingEvent: true);
+            EventManager.Trigger(EventKeys.ShowLTOModal, data, toQueue: true);
         }
     }
 

@@ -88,7 +88,7 @@ public class LTOPanel : EventListeningBehaviour
     {
         User user = Millionaire.Instance.User;
         Purchase purchase = PurchaseStore.Get(purchaseReference);
-        List<ItemAmountWithData> output = purchase.GetOutputWithBonuses(user);
+        List<ItemAmountWithData> output = purchase.GetOutputWithBonuses(user).AsList();
         List<LTOItem> ltoItems = new List<LTOItem>();
         foreach (ItemAmountWithData item in output)
         {
@@ -212,7 +212,7 @@ public class LTOPanel : EventListeningBehaviour
         MillionaireLogger.Instance.LTOModalClick(playerOffer.OfferReference, purchaseReference, activationSource, playerOffer.Trigger);
 
         selectedPurchaseReference = purchaseReference;
-        EventManager.Trigger(EventKeys.StorePurchase, new StorePurchaseData(PurchaseStore.Get(purchaseReference), "lto"), stackingEvent: true);
+        EventManager.Trigger(EventKeys.StorePurchase, new StorePurchaseData(PurchaseStore.Get(purchaseReference), "lto"), toQueue: true);
     }
 
     private void OnStorePurchaseSuccess(GrantedRewards grantedRewards)
@@ -237,7 +237,7 @@ public class LTOPanel : EventListeningBehaviour
 
         if (grantedRewards.GiftBoxRewards != null && grantedRewards.GiftBoxRewards.Count > 0)
         {
-            queue.Enqueue(resume => EventManager.Trigger(EventKeys.ShowBoxOpenView, new BoxOpenView.Data(grantedRewards, onCloseAction: resume), stackingEvent: true));
+            queue.Enqueue(resume => EventManager.Trigger(EventKeys.ShowBoxOpenView, new BoxOpenView.Data(grantedRewards, onClose: resume), toQueue: true));
         }
         else
         {

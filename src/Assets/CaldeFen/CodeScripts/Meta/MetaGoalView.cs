@@ -145,12 +145,12 @@ public class MetaGoalView : MonoBehaviour
             PlayerMetaGoalHelper.MarkClaimed(activeMetaGoal.Reference);
             PlayerMetaGoalHelper.StartNewMetaGoal();
             EventManager.Trigger(EventKeys.ShowObtainRewardsView,
-                new ObtainRewardsView.Data(allRewards, onHidden: () =>
+                new ObtainRewardsView.Data(allRewards, onClose: () =>
                 {
                     progressBar.SetProgress(0);
                     EventManager.Trigger(EventKeys.GoalUpdate, true);
                 },
-                allRewardsRectTransformLocationAndScale: rewardDisplay.ItemRectTransform),
+                currencyRectTransform: rewardDisplay.ItemRectTransform),
                 true);
         }
     }

@@ -67,12 +67,12 @@ namespace View
 
                 ItemClaimModal.Data itemClaimData = new ItemClaimModal.Data
                 (
-                    modalTitle: TranslationStore.Format("stage_unlock_reward_modal.title", stageName),
-                    rewardItem: rewardItem,
-                    rewardDescription: TranslationStore.Format("stage_unlock_reward_modal.description", stageName),
-                    buttonText: TranslationStore.Get("stage_unlock_reward_modal.button"),
-                    rewardText: StageUnlockHelper.FormatStageUnlockRewardAmountText(rewardItemData.ItemAmount),
-                    onClose: onClose
+                    title: TranslationStore.Format("stage_unlock_reward_modal.title", stageName),
+                    grantedRewards: rewardItem,
+                    description: TranslationStore.Format("stage_unlock_reward_modal.description", stageName),
+                    buttonLabel: TranslationStore.Get("stage_unlock_reward_modal.button"),
+                    textFormatter: StageUnlockHelper.FormatStageUnlockRewardAmountText(rewardItemData.ItemAmount),
+                    onComplete: onClose
                 );
 
                 onTap = () => EventManager.Trigger(EventKeys.ShowItemClaimModal, itemClaimData, true);
@@ -87,16 +87,7 @@ namespace View
 
             expertInstantiator.DestroyAllObjects();
 
-            var options = new ExpertOptionsData(
-                displayLevelFrame: false,
-                displayNameButton: false,
-                displayLockCounter: false,
-                displayUnlockByOwning: false,
-                displayLevelText: false,
-                displayScale: true,
-                displayAbilityDetails: true,
-                isLockPrice: false
-            );
+            var options = new ExpertOptionsData(false, false, false);
             List<Expert> experts = PlayerExpertStore.GetExpertsForStage(this.data.Stage.Reference, false);
 
             var smallExperts = experts.Filter(expert => !expert.Legendary);

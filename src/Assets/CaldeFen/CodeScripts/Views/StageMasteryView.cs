@@ -29,7 +29,7 @@ namespace View
 
             this.updatePopupOverlay = updatePopupOverlay;
             popupButton.SetAction(ToggleStageMasteryPopup);
-            progressBar.Initialize(startingMaxProgress: 0);
+            progressBar.Initialize(maxProgress: 0);
         }
 
         public void UpdateStageMasteryStars(bool unlocked, Stage stageModel)

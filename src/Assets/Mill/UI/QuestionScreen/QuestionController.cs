@@ -353,7 +353,7 @@ public class QuestionController : EventListeningBehaviour, ISubViewController {
 
     void OnQuestionPowerupUsed(UsedPowerUpData data) {
         this.view.OnUsePowerup(data.PowerUp);
-        EventManager.Trigger(EventKeys.PowerupUsed, data, triggerPermanentInstantly: true);
+        EventManager.Trigger(EventKeys.PowerupUsed, data);
     }
 
     void OnGUI() {}

@@ -53,7 +53,7 @@ public static class GiftboxExtraAdCardHelper
         var miniStoreData = new MiniStoreData("hard_currency", 
                                               "extra_card", 
                                               TranslationStore.Get("giftbox_reveal.ad_card.mini_store.header_text"));
-        miniStoreData.SetLoggingLocationShown("mystery_box");
+        miniStoreData.SetLoggingLocationShown("mystery_box", null, null, null);
         miniStoreData.SetOnComplete(() => { onComplete.Invoke(false); });
         var eventData = new GoToStoreData(miniStoreData);
         

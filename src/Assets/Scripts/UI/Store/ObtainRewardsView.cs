@@ -96,7 +96,7 @@ namespace View
                                                                                                             itemAmount.Value);
                                                                     resume();
                                                                   }),
-                                                                 queue: true));
+                                                                 toQueue: true));
             }
 
             break;

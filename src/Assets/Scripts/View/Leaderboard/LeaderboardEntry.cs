@@ -337,9 +337,9 @@ public class LeaderboardEntry : MonoBehaviour
 	private void InitializeAvatar (LeaderboardEntry.Data.EntryData data)
 	{
 		if (data.IsSelf) {
-			avatar.InitializeForLocalUser(showUsername: true);
+			avatar.InitializeForLocalUser();
 		} else {
-			avatar.InitializeForStranger(data.FbId, data.Hat, data.Frame, showUsername: true);
+			avatar.InitializeForStranger(data.FbId, data.Hat, data.Frame);
 			avatar.SetLeagueTier(data.LeagueTier);
 		}
 		avatar.ToggleLeagueTier (true);

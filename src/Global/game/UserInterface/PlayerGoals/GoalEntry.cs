@@ -69,9 +69,7 @@ public class GoalEntry : GoalEntryBase
       reward,
       PlayerGoalData.Progress,
       PlayerGoalData.ProgressRequirement,
-      PlayerGoalData.ProgressLastSeen,
-      animateProgress: true,
-      shouldAddToRewardCache: true));
+      PlayerGoalData.ProgressLastSeen));
     if (goal.GoalModel.Type == Goal.FulfillmentType.WatchRewardedAd)
     {
       rewardedAdButton.Initialize("daily_goal", "goal_panel", EventManager.Action(EventKeys.GoalUpdate, false));

@@ -33,7 +33,7 @@ public class DailyCalendarItem : MonoBehaviour
 		}
 		else
 		{
-			rewardDisplay.Initialize(reward, customText, showSource: true);
+			rewardDisplay.Initialize(reward, customText);
 		}
 		
 		if (reward.Item.Type == Item.Types.Cosmetic)

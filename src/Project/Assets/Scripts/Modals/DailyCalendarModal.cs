@@ -97,7 +97,7 @@ public class DailyCalendarModal : GenericModal
 		var shouldClaimToday = DailyCalendarHelper.EligibleToClaimToday();
 		var rewardToDisplay = shouldClaimToday ? calendarData.TodaysReward : calendarData.TomorrowsReward;
 		
-		rewardDisplay.Initialize(rewardToDisplay, null, showSource: true);
+		rewardDisplay.Initialize(rewardToDisplay, null);
 		rewardTitleText.text = shouldClaimToday
 			? (string) TranslationStore.Get("daily_calendar.todays_reward")
 			: (string) TranslationStore.Get("daily_calendar.tomorrows_reward");

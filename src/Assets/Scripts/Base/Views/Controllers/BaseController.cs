@@ -249,6 +249,7 @@ public abstract class BaseController : EventListeningBehaviour
         IAPManager.Instance.UnregisterCallback(IAPCallbackType.OnPurchaseDeferred, identifier);
         IAPManager.Instance.UnregisterCallback(IAPCallbackType.OnPurchaseSuccess, identifier);
         IAPManager.Instance.UnregisterCallback(IAPCallbackType.OnPurchaseValidationFailure, identifier);
+        IAPManager.Instance.UnregisterCallback(IAPCallbackType.OnPurchaseStartFailure, identifier);
     }
 
     protected void OnGiftBoxCellPreview(GiftBoxCell giftBoxCell)
@@ -601,7 +602,7 @@ public abstract class BaseController : EventListeningBehaviour
             ShowOutOfCurrencyModal(OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost("hard_currency",
                 OutOfCurrencyModal.Context.CurrencyPurchase,
                 purchase.Reference,
-                optionalMessageKey: purchaseData.OutOfCurrencyMiniStoreOptionalMessage));
+                miniStoreOptionalMessage: purchaseData.OutOfCurrencyMiniStoreOptionalMessage));
         }
     }
 

@@ -35,8 +35,7 @@ public class CollectExpertsView : MonoBehaviour
         Expert legendaryExpert = experts.Find(expert => expert.Legendary);
         experts.Remove(legendaryExpert);
         int expertCount = UnityEngine.Mathf.Min(experts.Count, MaxExpertCount);
-        var regularOption = new ExpertMenuItem.ExpertOptionsData(useProceduralImage: false, showNewBanner: false,
-            highlightEarnedText: false, showTag: true, showPrice: false, shouldZoom: false, useSmallText: true, showLockedTeaser: false);
+        var regularOption = new ExpertMenuItem.ExpertOptionsData(false, false, false);
         for (int i = 0; i < expertCount; i++)
         {
             Expert curExpert = experts[i];
@@ -48,8 +47,7 @@ public class CollectExpertsView : MonoBehaviour
 
         legendaryExpertInstantiator.DestroyObject();
         ExpertMenuItem legendaryExpertMenuItem = legendaryExpertInstantiator.Instantiate<ExpertMenuItem>();
-        var legendaryOption = new ExpertMenuItem.ExpertOptionsData(useProceduralImage: false, showNewBanner: false,
-            highlightEarnedText: false, showTag: false, showPrice: false, shouldZoom: false, useSmallText: true, showLockedTeaser: false);
+        var legendaryOption = new ExpertMenuItem.ExpertOptionsData(false, false, false);
         legendaryExpertMenuItem.Initialize(expertCount + 1, legendaryExpert,
             (int) Millionaire.Instance.User.ItemCount(legendaryExpert.Reference), null, legendaryOption);
 

@@ -16,7 +16,11 @@ public class VipUpsellModal : VipPurchaseModal<VipUpsellModalData>
   public enum Type
   {
     Default,
-    Renew
+    Renew,
+    // Other names the callers use for the same two modals.
+    Upsell = Default,
+    UpsellInitialPurchase = Default,
+    UpsellRenewal = Renew
   }
 
   public enum ShowReason
@@ -24,7 +28,12 @@ public class VipUpsellModal : VipPurchaseModal<VipUpsellModalData>
     UpsellPrompt,
     ShopBannerTapped,
     ShopNoAdsBannerTapped,
-    RenewPrompt
+    RenewPrompt,
+    // Other names the callers use for the two prompts (after a game or in the lobby).
+    Upsell = UpsellPrompt,
+    AfterGame = UpsellPrompt,
+    Renew = RenewPrompt,
+    Renewal = RenewPrompt
   }
 
   [SerializeField] private JButton buyButton = null;

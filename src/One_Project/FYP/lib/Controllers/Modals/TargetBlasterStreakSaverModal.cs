@@ -3,7 +3,6 @@ using static Millionaire;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using HighlightTag = Backend.TranslationStore.HighlightTag;
 using View;
 using Utilities;
 

@@ -62,8 +62,7 @@ namespace View {
     private void InstantiateExpertIcon(Expert expert) {
       expertInstantiator.DestroyObject();
       ExpertMenuItem expertMenuItem = expertInstantiator.Instantiate<ExpertMenuItem>();
-      expertMenuItem.Initialize(0, expert, 1, null, new ExpertMenuItem.ExpertOptionsData(setOwnedCount: false, setPowerUps: true, setStageBonus: false,
-          setStats: false, setLevelInfo: false, showOwnedStars: true, showMasteryStars: true, setUnlockToolTip:false));
+      expertMenuItem.Initialize(0, expert, 1, null, new ExpertMenuItem.ExpertOptionsData(false, false, false));
     }
   }
 }

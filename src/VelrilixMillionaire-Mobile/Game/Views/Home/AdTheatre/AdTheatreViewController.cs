@@ -68,7 +68,7 @@ namespace View {
       VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.UIEvent("ad_theatre_bonus_claim_button_click", extraParameters);
       var grantedRewards = ClaimRewardAndLog(metaGoal);
       EventManager.Trigger(EventKeys.ShowObtainRewardsView,
-        new ObtainRewardsView.Data(grantedRewards, () => { RenderAndAnimateMetaGoal(metaGoal); }, rewardRectTransform: viewInstance.MetaGoalRewardRectTransform));
+        new ObtainRewardsView.Data(grantedRewards, () => { RenderAndAnimateMetaGoal(metaGoal); }, currencyRectTransform: viewInstance.MetaGoalRewardRectTransform));
     }
 
     private void AnimateMetaGoalIfNecessary(PlayerGoal metaGoal) {
@@ -77,7 +77,7 @@ namespace View {
       }
       var actionMarkSeen = new UnityAction(metaGoal.RecordProgressSeenByUser);
       actionMarkSeen += () => { RenderAndAnimateMetaGoal(metaGoal); };
-      viewInstance.MetaGoalProgressBarComponent.AnimateProgress(progress: metaGoal.Progress, duration: 0.5f, onAnimComplete: actionMarkSeen);
+      viewInstance.MetaGoalProgressBarComponent.AnimateProgress(end: metaGoal.Progress, duration: 0.5f, onComplete: actionMarkSeen);
     }
 
     private void DisplayTimer() {
@@ -159,7 +159,7 @@ namespace View {
         entry.HideAllButtons();
         actionMarkSeen += entry.DisplayClaimable;
       }
-      entry.ProgressBarComponent.AnimateProgress(progress: pg.Progress, duration: 0.5f, onAnimComplete: actionMarkSeen);
+      entry.ProgressBarComponent.AnimateProgress(end: pg.Progress, duration: 0.5f, onComplete: actionMarkSeen);
     }
 
     private void ClaimGoalAndLog(PlayerGoal pg, AdTheatreGoalEntry entry) {
@@ -169,7 +169,7 @@ namespace View {
       VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.UIEvent("ad_theatre_claim_button_click", extraParameters);
       var grantedRewards = ClaimRewardAndLog(pg);
       EventManager.Trigger(EventKeys.ShowObtainRewardsView,
-        new ObtainRewardsView.Data(grantedRewards, UpdateAndDisplay, rewardRectTransform: entry.RewardRectTransform));
+        new ObtainRewardsView.Data(grantedRewards, UpdateAndDisplay, currencyRectTransform: entry.RewardRectTransform));
     }
 
     private GrantedRewards ClaimRewardAndLog(PlayerGoal goal) {

@@ -33,7 +33,7 @@ public class BonusCardSection : MonoBehaviour {
     }
 
     adButton.gameObject.SetActive(true);
-    adButton.Initialize(premiumBonusCard: "extra_card", boxStyle: "box_bonus_card", successAction: GrantBonusCardAndBeginRevealFlow);
+    adButton.Initialize(placementReference: "extra_card", location: "box_bonus_card", onAdViewed: GrantBonusCardAndBeginRevealFlow);
   }
 
   private void InitializeHardCurrencyPurchaseButton() {

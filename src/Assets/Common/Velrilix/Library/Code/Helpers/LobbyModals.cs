@@ -11,6 +11,7 @@ public class LobbyModals : BaseModals
 	LeaguesInfoModal leaguesInfoModel;
 	LeagueSeasonResultsModal leaguesSeasonResultsModal;
 	LeagueRankChangeModal leagueRankChangeModal;
+	LeagueKioskModal leagueKioskModal;
 	ConnectModal connectModal;
 	TugOfWarRewardsModal tugOfWarRewardsModal;
 	TugOfWarResultDetailsModal tugOfWarResultDetailsModal;
@@ -41,6 +42,7 @@ public class LobbyModals : BaseModals
 		leaguesInfoModel = InstantiateModal<LeaguesInfoModal>();
 		leaguesSeasonResultsModal = InstantiateModal<LeagueSeasonResultsModal>();
 		leagueRankChangeModal = InstantiateModal<LeagueRankChangeModal>();
+		leagueKioskModal = InstantiateModal<LeagueKioskModal>();
 		connectModal = InstantiateModal<ConnectModal>();
 		tugOfWarRewardsModal = InstantiateModal<TugOfWarRewardsModal>();
 		tugOfWarResultDetailsModal = InstantiateModal<TugOfWarResultDetailsModal>();
@@ -102,6 +104,12 @@ public class LobbyModals : BaseModals
 		leagueRankChangeModal.Initialize(data, true, onClose);
 		Open(leagueRankChangeModal);
 		leagueRankChangeModal.ScrollToPlayer();
+	}
+
+	public void ShowLeagueKioskModal(LeagueKioskModal.Data data)
+	{
+		leagueKioskModal.Initialize(data);
+		Open(leagueKioskModal);
 	}
 
 	public void ShowConnectModal(ConnectModal.Data data, UnityAction onClose = null)
