@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Facebook.MiniJSON;
 using UnityEngine;
+using Velrilix.Core;
 
 namespace Facebook.Unity
 {
@@ -36,9 +37,13 @@ namespace Facebook.Unity
 
 		public static void Init(InitDelegate onInitComplete = null)
 		{
-			IsInitialized = true;
-			if (onInitComplete != null)
-				onInitComplete();
+			// the SDK finishes starting on a later frame, as its native part answers
+			LaterFrame.Run(() =>
+			{
+				IsInitialized = true;
+				if (onInitComplete != null)
+					onInitComplete();
+			});
 		}
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)

@@ -41,19 +41,19 @@ public static class StandAloneAuthHelper
 
     public static bool HasSeenFBIncentiveModal
     {
-        get { return UserDataStore.GetBool("seen_facebook_incentive_popup"); }
+        get { return UserDataStore.GetBool("seen_facebook_incentive_popup", false); }
         set { UserDataStore.Set("seen_facebook_incentive_popup", value); }
     }
 
     public static bool HasSignedIntoFacebook
     {
-        get { return UserDataStore.GetBool("signed_into_facebook"); }
+        get { return UserDataStore.GetBool("signed_into_facebook", false); }
         set { UserDataStore.Set("signed_into_facebook", value); }
     }
 
     public static bool HasSignedIntoNative
     {
-        get { return UserDataStore.GetBool("signed_into_native"); }
+        get { return UserDataStore.GetBool("signed_into_native", false); }
         set { UserDataStore.Set("signed_into_native", value); }
     }
 
