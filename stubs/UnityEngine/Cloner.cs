@@ -63,6 +63,7 @@ namespace UnityEngine
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject root = CopyObjects(srcGo, null, map);
 			root.name = srcGo.name + "(Clone)";
+			root.m_InstanceRoot = true;
 			foreach (KeyValuePair<Object, Object> kv in new List<KeyValuePair<Object, Object>>(map))
 				if (kv.Key is Component c) CopyFields(c, (Component)kv.Value, map);
 
@@ -179,7 +180,8 @@ namespace UnityEngine
 	}
 
 	// No scene or prefab data exists, so a new component gets what Unity's loading of empty data gives: serialized strings, lists,
-	// arrays and [Serializable] objects are empty rather than null, and a null field of a GameObject/Component type gets a child object holding it.
+	// arrays and [Serializable] objects are empty rather than null, and a null field of a GameObject/Component type gets a child object holding it
+	// (not one of a type already on the path to the root, or to the root of the prefab instance it is in, so no cycles).
 	internal static class AutoFill
 	{
 		internal static void Fill(Component c)
@@ -225,11 +227,15 @@ namespace UnityEngine
 			return o;
 		}
 
+		// A prefab's data refers only within the prefab: the path ends at the root of the prefab instance.
 		static bool OnPathToRoot(GameObject go, Type type)
 		{
 			for (Transform t = go.transform; t != null; t = t.parent)
+			{
 				foreach (Component c in t.gameObject.m_Components)
 					if (c.GetType() == type) return true;
+				if (t.gameObject.m_InstanceRoot) break;
+			}
 			return false;
 		}
 	}

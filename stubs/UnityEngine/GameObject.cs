@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal bool m_ActiveSelf = true;
 		internal bool m_Asset;
+		internal bool m_InstanceRoot;	// the root of a copy made by Instantiate (a prefab instance)
 		internal Scene m_Scene;
 		string m_Tag = "Untagged";
 

@@ -118,7 +118,7 @@ public static class ListExtensions
 
 	public static T First<T>(this IList<T> list)
 	{
-		return list[0];
+		return list.Count > 0 ? list[0] : default(T);
 	}
 
 	public static T Last<T>(this IList<T> list)

@@ -33,7 +33,7 @@ public static class LeaguesHelper {
 
   public static LeagueTier MostRecentTier {
     get {
-      var mostRecentTierRef = UserDataStore.GetString(MOST_RECENT_TIER_REF);
+      var mostRecentTierRef = UserDataStore.GetString(MOST_RECENT_TIER_REF, string.Empty);
       return GetActiveLeague().GetTierByReference(mostRecentTierRef) ?? GetActiveLeague().GetTierByIndex(DEFAULT_LEAGUE_TIER_IDX);
     }
     set {

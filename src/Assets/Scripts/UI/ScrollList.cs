@@ -45,7 +45,6 @@ public class ScrollList : PrefabInstantiatorBase
 		{
 			added.Add(AddItem<T>());
 		}
-		ForceVisibilityUpdate();
 		return added;
 	}
 

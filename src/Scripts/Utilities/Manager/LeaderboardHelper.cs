@@ -137,7 +137,7 @@ public static class LeaderboardHelper {
 
     lastUpdateRequestTime = SystemTime.Now.SecondsSinceEpoch();
 
-    LeaderboardManager.GetLeaderboardResults(ProcessLeaderboardResults, UserDataStore.GetLong(LAST_RESULTS_CHECK), new List<string> { "team_a", "team_b" });
+    LeaderboardManager.GetLeaderboardResults(ProcessLeaderboardResults, UserDataStore.GetLong(LAST_RESULTS_CHECK, 0), new List<string> { "team_a", "team_b" });
   }
 
   private static List<LeaderboardManager.Leaderboard> GetLeaderboardsForObjective(string objective, bool self) {
