@@ -13,6 +13,10 @@ public static class Scenes
 	static Action<string> s_Loaded;
 	static readonly List<GameObject> s_Roots = new List<GameObject>();
 	static readonly List<GameObject> s_Modals = new List<GameObject>();
+	static GameObject s_Box;
+	static GameObject s_RewardCard;
+	static GameObject s_CardInfo;
+	static GameObject s_ExpertMenuItem;
 
 	// Registers the prefab, the assets and every scene; loaded (if given) hears each scene's name as it loads.
 	public static void Register(Action<string> loaded = null)
@@ -21,6 +25,8 @@ public static class Scenes
 		GameObject millionaire = new GameObject("Millionaire");
 		millionaire.SetActive(false);
 		millionaire.AddComponent<Millionaire>();
+		// the icons of items, kept with the game across scenes
+		millionaire.AddComponent<ItemIconHelper>();
 		Resources.RegisterPrefab("Prefabs/Millionaire", millionaire);
 		Resources.RegisterPrefab("BuildSettings", BuildSettingsAsset());
 
@@ -29,6 +35,17 @@ public static class Scenes
 		Link(expertItem, "images", new List<Image> { Child<Image>(expertItem.transform, "ImgPortrait") });
 		GameObject expertMenuItem = Prefab<ExpertMenuItem>("ExpertMenuItem");
 		Link(expertMenuItem, "expertInstantiator.prefab", expertItem);
+		s_ExpertMenuItem = expertMenuItem;
+		// a reward card (an expert's shows the expert), and a card drawn from a box: the card, and its animator beside the script that
+		// passes on its clips' events (intro ends: 0, reveal ends: 1)
+		s_RewardCard = Prefab<View.RewardCard>("RewardCard");
+		Link(s_RewardCard, "expertInstantiator.prefab", expertItem);
+		s_CardInfo = Prefab<RewardCardInfo>("RewardCardInfo");
+		Link(s_CardInfo, "rewardCard.expertInstantiator.prefab", expertItem);
+		AnimationEventCallBack cardEvents = (AnimationEventCallBack)Get(s_CardInfo.GetComponent<RewardCardInfo>(), "cardAnimatorCallBack");
+		Animator cardAnimator = cardEvents.gameObject.AddComponent<Animator>();
+		cardAnimator.runtimeAnimatorController = Clips(("CardIntro", 0.5f, "AnimationEvent", 0), ("CardReveal", 0.5f, "AnimationEvent", 1));
+		Set(s_CardInfo.GetComponent<RewardCardInfo>(), "cardAnimator", cardAnimator);
 		GameObject useExpertItem = Prefab<View.UseExpertModalItem>("UseExpertModalItem");
 		Link(useExpertItem, "expertInstantiator.prefab", expertMenuItem);
 
@@ -37,13 +54,46 @@ public static class Scenes
 			if (typeof(GenericModal).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters) s_Modals.Add(Modal(type));
 		Link(s_Modals.Find(m => m.GetComponent<UseExpertModal>()), "expertList.prefab", useExpertItem);
 		Link(s_Modals.Find(m => m.GetComponent<ExpertAnswerModal>()), "expertInstantiator.prefab", expertMenuItem);
+		Link(s_Modals.Find(m => m.GetComponent<ExpertModal>()), "expertFrameInstantiator.prefab", expertMenuItem);
+		// the daily calendar: a week of days
+		GameObject calendar = s_Modals.Find(m => m.GetComponent<DailyCalendarModal>());
+		List<DailyCalendarItem> days = new List<DailyCalendarItem>();
+		for (int day = 1; day <= 7; day++) days.Add(Child<DailyCalendarItem>(calendar.transform, "Day" + day));
+		Link(calendar, "calendarItems", days);
+		// the level up modal: its continue button and the gem that flies to the top bar
+		GameObject levelUp = s_Modals.Find(m => m.GetComponent<LevelUpModal>());
+		Link(levelUp, "continueButtons", new[] { Child<JButton>(levelUp.transform, "ContinueButton") });
+		Link(levelUp, "gemIcons", new[] { (RectTransform)Child<Image>(levelUp.transform, "GemIcon").transform });
+		// the audience's votes: a bar and a percentage per answer
+		GameObject audience = s_Modals.Find(m => m.GetComponent<AskAudienceModal>());
+		List<Slider> bars = new List<Slider>();
+		List<Image> barImages = new List<Image>();
+		List<Text> percentages = new List<Text>();
+		foreach (string answer in new[] { "A", "B", "C", "D" })
+		{
+			bars.Add(Child<Slider>(audience.transform, "Bar" + answer));
+			barImages.Add(Child<Image>(bars[bars.Count - 1], "Fill"));
+			percentages.Add(Child<Text>(audience.transform, "Percentage" + answer));
+		}
+		Link(audience, "barSliders", bars);
+		Link(audience, "barImages", barImages);
+		Link(audience, "percentageText", percentages);
 		GameObject loadingComponents = Prefab<LoadingComponents>("LoadingComponents");
 		GameObject navigationBarCell = Prefab<NavigationBarCell>("NavigationBarCell");
 		GameObject freeCoins = Prefab<View.FreeCoins>("FreeCoins");
-		Link(freeCoins, "boxInstantiator.prefab", Prefab("Box", typeof(Box), typeof(GiftBoxAnimator)));
+		// a gift box: its art, and its animator, whose drop and open clips end telling the box's script
+		s_Box = Prefab("Box", typeof(Box), typeof(GiftBoxAnimator), typeof(Animator));
+		s_Box.GetComponent<Animator>().runtimeAnimatorController = Clips(("DropTrigger", 0.5f, "AnimationFinished", 0), ("OpenTrigger", 0.5f, "AnimationFinished", 0));
+		Set(s_Box.GetComponent<GiftBoxAnimator>(), "boxAnimator", s_Box.GetComponent<Animator>());
+		Link(freeCoins, "boxInstantiator.prefab", s_Box);
+		Link(s_Modals.Find(m => m.GetComponent<OutOfCurrencyModal>()), "freeGiftBoxPanelInstantiator.prefab", freeCoins);
+		// the icons of gift boxes and experts are a box and an expert's card (other items' art is absent)
+		PrefabDictionary icons = (PrefabDictionary)Get(millionaire.GetComponent<ItemIconHelper>(), "itemIconsDictionary");
+		Entry(icons, "box", s_Box);
+		Entry(icons, "expert", expertMenuItem);
 		GameObject home = Panel<HomeView>("Home", "lobby.tab.home", "home_tab");
 		Link(home, "freeGiftBoxPanelInstantiator.prefab", freeCoins);
-		Fill((PrefabDictionary)Get(Get(home.GetComponent<HomeView>(), "subViewInstantiator"), "prefabDictionary"), LeaderboardView());
+		Fill((PrefabDictionary)Get(Get(home.GetComponent<HomeView>(), "subViewInstantiator"), "prefabDictionary"), LeaderboardView(), StageView(expertMenuItem), EventView(), MailboxView());
 		GameObject customization = Panel<CustomizationView>("Customization", "lobby.tab.customization", "customization_tab");
 		Tabs(Get(customization.GetComponent<CustomizationView>(), "cosmeticItemPanels"), 0, navigationBarCell,
 			Panel<CosmeticItemsPanel>("Accessory", "customizationpanel.accessory", "customize_accessory_tab"),
@@ -54,7 +104,7 @@ public static class Scenes
 		Link(experts, "expertSectionPrefab.legendaryExpertInstantiator.prefab", expertMenuItem);
 		GameObject[] lobbyPanels =
 		{
-			Panel<StoreView>("Store", "lobby.tab.store", "store_tab"),
+			StorePanel(),
 			experts,
 			home,
 			Panel<GachaView>("Gacha", "lobby.tab.gacha", "gacha_tab"),
@@ -176,21 +226,118 @@ public static class Scenes
 		return prefab;
 	}
 
-	// The home screen's leaderboards: one tab, the weekly coins leaderboard.
+	// The home screen's leaderboards: two tabs, the weekly coins leaderboard and the player's league.
 	static GameObject LeaderboardView()
 	{
 		GameObject prefab = Prefab<View.LeaderboardView>("LeaderboardView");
-		GameObject tab = new GameObject("WeeklyTab");
-		tab.transform.SetParent(prefab.transform, false);
 		Type dataType = typeof(View.LeaderboardView).GetNestedType("LeaderboardData", BindingFlags.NonPublic);
-		object data = Activator.CreateInstance(dataType);
-		Set(data, "Reference", "weekly_coins");
-		Set(data, "Type", View.LeaderboardView.LeaderboardType.Default);
-		Set(data, "Button", tab.AddComponent<View.TabButton>());
-		Array leaderboards = Array.CreateInstance(dataType, 1);
-		leaderboards.SetValue(data, 0);
+		Array leaderboards = Array.CreateInstance(dataType, 2);
+		string[] references = { "weekly_coins", "league_weekly" };
+		View.LeaderboardView.LeaderboardType[] types = { View.LeaderboardView.LeaderboardType.Default, View.LeaderboardView.LeaderboardType.League };
+		for (int i = 0; i < references.Length; i++)
+		{
+			object data = Activator.CreateInstance(dataType);
+			Set(data, "Reference", references[i]);
+			Set(data, "Type", types[i]);
+			Set(data, "Button", Child<View.TabButton>(prefab.transform, types[i] + "Tab"));
+			leaderboards.SetValue(data, i);
+		}
 		Link(prefab, "leaderboards", leaderboards);
 		return prefab;
+	}
+
+	// The home screen's stage carousel: its items laid out in a row; the stage's experts as expert cards.
+	static GameObject StageView(GameObject expertMenuItem)
+	{
+		GameObject prefab = Prefab<StageView>("StageView");
+		foreach (string instantiator in new[] { "legendaryExpertInstantiator", "collectExpertsView.expertMenuItemInstantiator", "collectExpertsView.legendaryExpertInstantiator" })
+			Link(prefab, instantiator + ".prefab", expertMenuItem);
+		object carousel = Get(prefab.GetComponent<StageView>(), "stageCarousel");
+		Set(carousel, "carouselLayoutGroup", ((Transform)Get(carousel, "carouselTransform")).gameObject.AddComponent<HorizontalLayoutGroup>());
+		return prefab;
+	}
+
+	// The lobby's store: the offers section shows the offers' banners, the currency sections the purchases of their currency.
+	static GameObject StorePanel()
+	{
+		GameObject prefab = Panel<StoreView>("Store", "lobby.tab.store", "store_tab");
+		StoreView store = prefab.GetComponent<StoreView>();
+		Set(Get(store, "offerSection"), "storeSectionContent", Child<StoreSectionContentOffer>((Component)Get(store, "offerSection"), "Offers"));
+		foreach (string section in new[] { "hardCurrencySection", "softCurrencySection" })
+			Set(Get(store, section), "storeSectionContent", Child<StoreSectionContentCurrency>((Component)Get(store, section), "Purchases"));
+		return prefab;
+	}
+
+	// The home screen's event page, with the panels of the event kinds under the names the events' data give them.
+	static GameObject EventView()
+	{
+		GameObject prefab = Prefab<EventView>("EventView");
+		// a collection event's path: one page of the carousel per bucket of reward tiers (one here)
+		GameObject collection = Prefab<CollectionEventPanel>("CollectionEventPanel");
+		object carousel = Get(collection.GetComponent<CollectionEventPanel>(), "carousel");
+		Transform pages = (Transform)Get(carousel, "carouselTransform");
+		Utilities.SplinePointGrid path = Child<Utilities.SplinePointGrid>(pages, "Path");
+		Set(carousel, "carouselLayoutGroup", pages.gameObject.AddComponent<HorizontalLayoutGroup>());
+		Set(carousel, "carouselItems", new List<GameObject> { path.gameObject });
+		Link(collection, "grids", new[] { path });
+		// a tug of war: the team's players and the rewards by rank
+		GameObject tugOfWar = Prefab<TugOfWarEventPanel>("TugOfWarEventPanel");
+		Link(tugOfWar, "userSection.prefab", Prefab<TugOfWarUserList>("TugOfWarUserList"));
+		Fill((PrefabDictionary)Get(prefab.GetComponent<EventView>(), "eventSpecificPrefabs"), collection, Prefab<CollectionPathNode>("collection_path_node"), Prefab<BasicEventPanel>("BasicEventPanel"), tugOfWar);
+		return prefab;
+	}
+
+	// An animator controller: the events that the clips the triggers start send, at their times into the clips.
+	static RuntimeAnimatorController Clips(params (string trigger, float time, string function, int parameter)[] events)
+	{
+		RuntimeAnimatorController controller = new RuntimeAnimatorController();
+		foreach (var e in events) controller.AddEvent(e.trigger, e.time, e.function, e.parameter);
+		return controller;
+	}
+
+	// The view that opens gift boxes: the box, the card drawn, the summary's cards, and the note on the way to a stage's legendary
+	// expert (its animator, on it, counts the stage's experts up mid-clip and ends telling it).
+	static void BoxOpenView(object view)
+	{
+		Set(Get(view, "boxContainer"), "prefab", s_Box);
+		Set(Get(view, "rewardCardInfoInstantiator"), "prefab", s_CardInfo);
+		Set(Get(view, "summaryRewardCardInstantiator"), "prefab", s_RewardCard);
+		Component legendary = (Component)Get(view, "legendaryExpertNotification");
+		Set(Get(legendary, "expertInstantiator"), "prefab", s_ExpertMenuItem);
+		Animator animator = legendary.gameObject.AddComponent<Animator>();
+		animator.runtimeAnimatorController = Clips(("NotificationPopupTrigger", 0.5f, "TweenOwnedStageExperts", 0), ("NotificationPopupTrigger", 1.5f, "AnimationComplete", 0));
+		Set(legendary, "animator", animator);
+	}
+
+	// The view that shows an expert unlocked or upgraded: the expert's card, and its animator, on it, whose entering clips end telling it.
+	static void ExpertUpgradeView(Component view)
+	{
+		Set(Get(view, "expertMenuItemInstantiator"), "prefab", s_ExpertMenuItem);
+		Animator animator = view.gameObject.AddComponent<Animator>();
+		animator.runtimeAnimatorController = Clips(("EnterTrigger", 1f, "OnDoneAnimationEnter", 0), ("UnlockTrigger", 1f, "OnDoneAnimationEnter", 0),
+			("LegendaryEnterTrigger", 1f, "OnDoneAnimationEnter", 0));
+		Set(view, "animator", animator);
+	}
+
+	// The home screen's mailbox: the prefab of each kind of message.
+	static GameObject MailboxView()
+	{
+		GameObject prefab = Prefab<MailboxView>("MailboxView");
+		PrefabDictionary messages = (PrefabDictionary)Get(Get(prefab.GetComponent<MailboxView>(), "scrollList"), "prefabDictionary");
+		Entry(messages, "AdminGrantItemMessage", Prefab<View.ItemGrantMailboxMessage>("AdminGrantItemMessage"));
+		Entry(messages, "LeaderboardRewardMessage", Prefab<View.LeaderboardMailboxMessage>("LeaderboardRewardMessage"));
+		Entry(messages, "FacebookMessage", Prefab<View.FacebookMailboxMessage>("FacebookMessage"));
+		Entry(messages, "TugOfWarResultMessage", Prefab<View.TugOfWarMailboxMessage>("TugOfWarResultMessage"));
+		return prefab;
+	}
+
+	// A PrefabDictionary's entry under a key of its own.
+	static void Entry(PrefabDictionary dictionary, string key, GameObject prefab)
+	{
+		object entry = Activator.CreateInstance(typeof(PrefabDictionary).GetNestedType("Entry", BindingFlags.NonPublic), true);
+		Set(entry, "Key", key);
+		Set(entry, "Prefab", prefab);
+		((IList)Get(dictionary, "entries")).Add(entry);
 	}
 
 	// A PrefabDictionary's entries, keyed by the prefabs' names.
@@ -219,6 +366,7 @@ public static class Scenes
 			AdjustEnvironment = com.adjust.sdk.AdjustEnvironment.Sandbox,
 			SonyEnvironment = Sony.DataCollection.STAGE.DEV,
 			AnalogEndpoint = "http://localhost/analog",
+			ScrubUrl = "http://localhost/scrub",
 		};
 		BuildSettings asset = ScriptableObject.CreateInstance<BuildSettings>();
 		asset.name = "BuildSettings";
@@ -304,6 +452,8 @@ public static class Scenes
 		{
 			// overlays and views the controller shows when needed start hidden
 			Hide(controller, "fullScreenOverlay", "quitOverlay", "boxOpenView", "expertUpgradeView");
+			BoxOpenView(Get(controller, "boxOpenView"));
+			ExpertUpgradeView((Component)Get(controller, "expertUpgradeView"));
 			object modals = controller.GetType().GetProperty("BaseModalsHandler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
 			Fill((PrefabDictionary)Get(Get(modals, "modalInstantiator"), "prefabDictionary"), s_Modals.ToArray());
 		}

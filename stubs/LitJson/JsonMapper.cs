@@ -4,8 +4,8 @@
 // read, set when they have a setter of any access), and non-public ones that carry JsonInclude or JsonAlias;
 // JsonIgnore leaves a member out, JsonAlias names its key. Unknown keys are skipped, missing keys keep the
 // member's default, numbers convert between the numeric types, enums are written as their number. A value of
-// declared type object reads as LitJson reads it: Dictionary<string, object>, List<object>, int (long when it
-// does not fit), double, string, bool or null.
+// declared type object reads as this fork reads it: Dictionary<string, object>, List<object>, long for any integer
+// (its callers unbox such values as long, e.g. an inventory revision's amount), double, string, bool or null.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -131,13 +131,6 @@ namespace VelrilixServices.LitJson
 						list.Add(Plain(item));
 					}
 					return list;
-				case JTokenType.Integer:
-					object number = ((JValue)token).Value;
-					if (number is long && (long)number >= int.MinValue && (long)number <= int.MaxValue)
-					{
-						return (int)(long)number;
-					}
-					return number;
 				default:
 					return ((JValue)token).Value;
 			}
@@ -323,7 +316,7 @@ namespace VelrilixServices.LitJson
 				object value = token is JValue ? Plain(token) : null;
 				if (value != null)
 				{
-					foreach (Type json in JsonTypes(value.GetType()))
+					foreach (Type json in JsonTypes(value))
 					{
 						Func<object, object> importer;
 						if (importers.TryGetValue(json, out importer))
@@ -336,17 +329,17 @@ namespace VelrilixServices.LitJson
 				return token.ToObject(objectType, baseSerializer);
 			}
 
-			static Type[] JsonTypes(Type type)
+			// an integer that fits an int is an int in the JSON, and also reaches long and double importers
+			static Type[] JsonTypes(object value)
 			{
-				if (type == typeof(int))
+				if (value is long)
 				{
-					return new[] { typeof(int), typeof(long), typeof(double) };
+					long number = (long)value;
+					return number >= int.MinValue && number <= int.MaxValue
+						? new[] { typeof(int), typeof(long), typeof(double) }
+						: new[] { typeof(long), typeof(double) };
 				}
-				if (type == typeof(long))
-				{
-					return new[] { typeof(long), typeof(double) };
-				}
-				return new[] { type };
+				return new[] { value.GetType() };
 			}
 		}
 

@@ -1,7 +1,7 @@
 // Stand-in for MoPub's SDK for Unity (MoPubBase, MoPubAndroid, MoPubManager's ad events; not available here): no real ad. A requested
 // ad loads at once (MoPubManager.OnRewardedVideoLoadedEvent / OnInterstitialLoadedEvent), or reports no fill when NoFill is set
 // (MILLIONAIRE_ADS_NOFILL=1); a shown rewarded ad reports shown, rewarded and closed, so the reward path runs; a shown interstitial
-// reports shown and dismissed. GDPR: consent stays unknown; ForceGdprApplicable marks GDPR as applying.
+// reports shown and dismissed; loaded ads go when the program ends (Engine.Reset). GDPR: consent stays unknown; ForceGdprApplicable marks GDPR as applying.
 using System;
 using System.Collections.Generic;
 
@@ -49,6 +49,9 @@ public class MoPubBase
 
 	static readonly HashSet<string> s_LoadedRewarded = new HashSet<string>();
 	static readonly HashSet<string> s_LoadedInterstitials = new HashSet<string>();
+
+	// The ads loaded go with the program that loaded them (Engine.Reset ends it).
+	static MoPubBase() { UnityEngine.Engine.AddUpdater(() => { }, () => { s_LoadedRewarded.Clear(); s_LoadedInterstitials.Clear(); }); }
 
 	public static Consent.Status CurrentConsentStatus { get; private set; }
 	public static bool? IsGdprApplicable { get; private set; }

@@ -294,6 +294,24 @@ namespace UnityEngine
 				if (!mb.m_Destroyed && mb.m_Awoken) Call(mb, mb.m_Script.OnApplicationQuit);
 		}
 
+		// The player sends the app to the background (paused) or brings it back: OnApplicationPause(bool) runs on each
+		// live script, as Unity calls it.
+		public static void ApplicationPause(bool paused)
+		{
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+			{
+				if (mb.m_Destroyed || !mb.m_Awoken) continue;
+				for (Type b = mb.GetType(); b != null && b != typeof(MonoBehaviour); b = b.BaseType)
+				{
+					MethodInfo m = b.GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(bool) }, null);
+					if (m == null) continue;
+					try { m.Invoke(mb, new object[] { paused }); }
+					catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+					break;
+				}
+			}
+		}
+
 		// ---- destroy ----
 
 		internal static void Destroy(Object obj, float t)

@@ -68,7 +68,23 @@ namespace UnityEngine
 		public float length { get { return 0f; } }
 	}
 
-	// Keeps parameters, triggers and the state asked for; plays no animation.
+	// Stand-in for an animator controller asset: no clips here, only what scripts hear from them. For a trigger, the animation
+	// events that the clip it starts sends (Unity calls the named function, with its int parameter if it takes one, on the scripts of
+	// the Animator's object), at their times into the clip. The host gives these to the prefabs whose scripts wait on such events.
+	public class RuntimeAnimatorController : Object
+	{
+		internal readonly Dictionary<int, List<KeyValuePair<float, KeyValuePair<string, int>>>> m_Events = new Dictionary<int, List<KeyValuePair<float, KeyValuePair<string, int>>>>();
+
+		public void AddEvent(string trigger, float time, string functionName, int intParameter = 0)
+		{
+			int id = Animator.StringToHash(trigger);
+			if (!m_Events.ContainsKey(id)) m_Events[id] = new List<KeyValuePair<float, KeyValuePair<string, int>>>();
+			m_Events[id].Add(new KeyValuePair<float, KeyValuePair<string, int>>(time, new KeyValuePair<string, int>(functionName, intParameter)));
+		}
+	}
+
+	// Keeps parameters, triggers and the state asked for; plays no animation, but a trigger that its controller knows consumes it and
+	// sends that clip's events on time, while the Animator stays active and enabled (disabling it drops them, as Unity resets it).
 	public sealed class Animator : Behaviour
 	{
 		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
@@ -76,7 +92,31 @@ namespace UnityEngine
 		readonly HashSet<int> m_Triggers = new HashSet<int>();
 		int m_State;
 
+		static readonly List<KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>> s_Pending = new List<KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>>();
+
+		static Animator() { Engine.AddUpdater(SendDueEvents, s_Pending.Clear); }
+
 		public float speed { get; set; } = 1f;
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+		static void SendDueEvents()
+		{
+			foreach (var pending in s_Pending.ToArray())
+			{
+				Animator animator = pending.Key;
+				if (!animator.isActiveAndEnabled) { s_Pending.Remove(pending); continue; }
+				if (Time.time < pending.Value.Key) continue;
+				s_Pending.Remove(pending);
+				KeyValuePair<string, int> call = pending.Value.Value;
+				foreach (MonoBehaviour script in animator.gameObject.GetComponents<MonoBehaviour>())
+				{
+					System.Reflection.MethodInfo withInt = Coroutines.FindMethod(script.GetType(), call.Key, 1);
+					System.Reflection.MethodInfo plain = withInt == null ? Coroutines.FindMethod(script.GetType(), call.Key, 0) : null;
+					if (withInt != null) Engine.Guard(() => withInt.Invoke(script, new object[] { call.Value }));
+					else if (plain != null) Engine.Call(script, plain);
+				}
+			}
+		}
 
 		// Unity's name hash (CRC-32 of the name).
 		public static int StringToHash(string name)
@@ -91,7 +131,16 @@ namespace UnityEngine
 		}
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { m_Triggers.Add(id); }
+		public void SetTrigger(int id)
+		{
+			m_Triggers.Add(id);
+			List<KeyValuePair<float, KeyValuePair<string, int>>> events;
+			if (runtimeAnimatorController == null || !runtimeAnimatorController.m_Events.TryGetValue(id, out events) || !isActiveAndEnabled) return;
+			m_Triggers.Remove(id);
+			s_Pending.RemoveAll(pending => pending.Key == this);
+			foreach (var e in events)
+				s_Pending.Add(new KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>(this, new KeyValuePair<float, KeyValuePair<string, int>>(Time.time + e.Key / speed, e.Value)));
+		}
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { m_Bools[id] = value; }
 		public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(StringToHash(name), out v) && v; }

@@ -127,7 +127,7 @@ namespace Velrilix.Library.Web
 				{ "issued_at", now },
 				{ "expires_at", now + ACCESS_TOKEN_SECONDS },
 				{ "refresh_expires_at", now + REFRESH_TOKEN_SECONDS },
-				{ "server_time", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
+				{ "server_time", Now.ToUnixTimeMilliseconds() },
 				{ "credentials", JObject.FromObject(account.Credentials) }
 			};
 		}

@@ -1,7 +1,10 @@
 // Stand-in for the game's server, data part: reference data, A/B tests, question packs and the player's data.
 //
-//   GET  /factory/api/packs -> 200 []: the server holds no question packs beyond those the game ships.
-//   POST /refds/depots {depots, alt_value_criteria} -> 200 {}: no reference data beyond what the game ships.
+//   GET  /factory/api/packs -> 200 [{reference, url, locale, id, active_version, global}]: the packs the server holds
+//        (none at first: only those the game ships exist), each downloadable at its url:
+//   GET  /factory/api/packs/<reference> -> 200 {reference, locale, id, active_version, global, categories}; 404 unknown.
+//   POST /refds/depots {depots, alt_value_criteria} -> 200 {depot: {entities}}: those of the asked depots that the
+//        server holds; {} (no update) while it holds none beyond what the game ships.
 //   POST /refds/depots/checksum {depots, alt_value_criteria} -> 200 {"checksum"}: the SHA-1 of what /refds/depots
 //        would answer, so the client fetches again only when that changes.
 //   POST /jingot/assignments/roll_all {filter_criteria} -> 200 []: no A/B tests run on the server.
@@ -11,7 +14,8 @@
 //   POST /inventory/inventory {updates, token, revision_ids} -> 200 {"token"}: each update replaces the entry of
 //        its key; 409 when the token is not the stored one (another device synced since).
 //   GET  /inventory/inventory/public {userId} -> 200 {"items"} of that player; 404 for an unknown player.
-//   GET  /inventory/revisions -> 200 {"token", "revisions": []}: nothing on this server grants revisions.
+//   GET  /inventory/revisions -> 200 {"token", "revisions"}: the revisions granted to the player and not yet consumed
+//        (none unless granted); an inventory update consumes those named in its "revision_ids".
 //   POST /scrub {game_id, user_id} -> 200 {}: forgets the player's social credentials (all but the guest one).
 using System;
 using System.Linq;
@@ -26,7 +30,40 @@ namespace Velrilix.Library.Web
 	{
 		private static JObject Depots(Call call)
 		{
-			return new JObject();
+			var depots = new JObject();
+			foreach (JToken name in call.Body["depots"] as JArray ?? new JArray())
+			{
+				JToken depot;
+				if (state.Depots.TryGetValue((string)name, out depot))
+				{
+					depots[(string)name] = depot.DeepClone();
+				}
+			}
+			return depots;
+		}
+
+		private static void PackList(Call call)
+		{
+			var list = new JArray();
+			foreach (JObject pack in state.Packs)
+			{
+				var description = (JObject)pack.DeepClone();
+				description.Remove("categories");
+				description["url"] = "/factory/api/packs/" + Uri.EscapeDataString((string)pack["reference"]);
+				list.Add(description);
+			}
+			Reply(call, 200, list);
+		}
+
+		private static void Pack(Call call, string reference)
+		{
+			var pack = state.Packs.FirstOrDefault(held => (string)held["reference"] == Uri.UnescapeDataString(reference));
+			if (pack == null)
+			{
+				Reply(call, 404, new JObject { { "error", "not_found" } });
+				return;
+			}
+			Reply(call, 200, pack);
 		}
 
 		private static void DepotsChecksum(Call call)
@@ -73,6 +110,11 @@ namespace Velrilix.Library.Web
 			{
 				account.Items[update.Name] = update.Value as JObject ?? new JObject();
 			}
+			var consumed = (call.Body["revision_ids"] as JArray ?? new JArray()).Select(id => (string)id).ToList();
+			foreach (var revision in account.Revisions.Where(revision => consumed.Contains((string)revision["id"])).ToList())
+			{
+				revision.Remove();
+			}
 			Reply(call, 200, new JObject { { "token", account.InventoryToken } });
 		}
 
@@ -94,7 +136,7 @@ namespace Velrilix.Library.Web
 			{
 				return;
 			}
-			Reply(call, 200, new JObject { { "token", call.Caller.InventoryToken }, { "revisions", new JArray() } });
+			Reply(call, 200, new JObject { { "token", call.Caller.InventoryToken }, { "revisions", call.Caller.Revisions } });
 		}
 
 		private static void Scrub(Call call)

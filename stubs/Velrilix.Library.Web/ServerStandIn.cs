@@ -3,6 +3,7 @@
 // made from the request and from what earlier requests stored (accounts, tokens, player data, scores). It keeps that
 // state in a file in the game's data folder, as a server keeps it across restarts of the game. No address is
 // contacted. Offline (MILLIONAIRE_OFFLINE=1) makes every request fail as with no network, so the error paths run.
+// ClockAhead (MILLIONAIRE_SERVER_HOURS_AHEAD) runs the server's clock ahead of the machine's (seasons, timed boards).
 // The routes are listed in Handle; an unknown route gets 404.
 using System;
 using System.Collections.Generic;
@@ -26,6 +27,8 @@ namespace Velrilix.Library.Web
 			public Dictionary<string, string> Credentials = new Dictionary<string, string>();
 			public string InventoryToken;
 			public Dictionary<string, JObject> Items = new Dictionary<string, JObject>();
+			// Revisions granted to the player (by an admin or an invite) that the client has not yet consumed.
+			public JArray Revisions = new JArray();
 		}
 
 		private class State
@@ -36,6 +39,10 @@ namespace Velrilix.Library.Web
 			public Dictionary<string, string> RefreshTokens = new Dictionary<string, string>();
 			public Dictionary<string, Board> Boards = new Dictionary<string, Board>();
 			public Dictionary<string, Season> Seasons = new Dictionary<string, Season>();
+			// Reference data depots (by depot reference) and question packs (with their questions) published on the
+			// server beyond what the game ships: none at first.
+			public JObject Depots = new JObject();
+			public JArray Packs = new JArray();
 		}
 
 		// What one request brings: its route, parameters (JSON body or query string) and the account it comes from.
@@ -72,7 +79,8 @@ namespace Velrilix.Library.Web
 			else if (path.StartsWith("/hoth/unlink/")) Unlink(call, segment);
 			else if (path == "/hoth/refresh") Refresh(call);
 			else if (path.StartsWith("/hoth/api/") && path.EndsWith("/identityMapping")) IdentityMapping(call, segment);
-			else if (path == "/factory/api/packs") Reply(call, 200, new JArray());
+			else if (path == "/factory/api/packs") PackList(call);
+			else if (path.StartsWith("/factory/api/packs/")) Pack(call, parts[3]);
 			else if (path == "/refds/depots/checksum") DepotsChecksum(call);
 			else if (path == "/refds/depots") Reply(call, 200, Depots(call));
 			else if (path == "/jingot/assignments/roll_all") Reply(call, 200, new JArray());
@@ -88,6 +96,7 @@ namespace Velrilix.Library.Web
 			else if (path == "/leagues/api/league") GetLeague(call);
 			else if (path == "/leagues/api/entities") GetLeagueEntities(call);
 			else if (path == "/scrub") Scrub(call);
+			else if (path == "/support/tickets") Reply(call, 200, new JObject { { "ticket", NewToken() } });
 			else
 			{
 				Debug.LogWarning("ServerStandIn: no route " + wire.Method + " " + path);
@@ -159,9 +168,17 @@ namespace Velrilix.Library.Web
 			return false;
 		}
 
+		// How far the server's clock runs ahead of this machine's (MILLIONAIRE_SERVER_HOURS_AHEAD), e.g. into the next league season.
+		public static TimeSpan ClockAhead { get; set; } = TimeSpan.FromHours(double.Parse(Environment.GetEnvironmentVariable("MILLIONAIRE_SERVER_HOURS_AHEAD") ?? "0", System.Globalization.CultureInfo.InvariantCulture));
+
+		private static DateTimeOffset Now
+		{
+			get { return DateTimeOffset.UtcNow + ClockAhead; }
+		}
+
 		private static long NowSeconds
 		{
-			get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+			get { return Now.ToUnixTimeSeconds(); }
 		}
 
 		private static string NewToken()

@@ -44,7 +44,7 @@ public static class Play
 		if (File.Exists(Database.DBPath))
 		{
 			List<string> tables = new List<string>();
-			using (var connection = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Database.DBPath + ";Mode=ReadOnly"))
+			using (var connection = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Database.DBPath + ";Pooling=False"))
 			{
 				connection.Open();
 				var command = connection.CreateCommand();
@@ -53,6 +53,8 @@ public static class Play
 			}
 			foreach (string table in tables)
 				if (!table.Contains("migration")) Database.NonQuery("DELETE FROM \"" + table + "\"");
+			// a new database holds the bundled question packs (a migration stores them)
+			QuestionStore.LoadInitialQuestions(false);
 			Drain();
 		}
 		Directory.CreateDirectory(DataPath);

@@ -102,10 +102,11 @@ public static class DictionaryExtensions
 		dictionary[key] = count + amount;
 	}
 
+	// The first key, or the default (null) when the dictionary is empty (its callers then find nothing under it).
 	public static TKey FirstKey<TKey, TValue>(this Dictionary<TKey, TValue> dictionary)
 	{
 		foreach (var key in dictionary.Keys) return key;
-		throw new InvalidOperationException("The dictionary is empty");
+		return default(TKey);
 	}
 }
 

@@ -61,6 +61,7 @@ public static class PlayerDataHelper
         PlayerExpertStore.Unload();
         MailboxMessageStore.Unload();
         PlayerGoalStore.Unload();
+        PlayerGoalPlacement.ClearCache();
         PlayerStats.Unload();
         FeatureManager.Unload();
         PlayerOfferStore.Unload();

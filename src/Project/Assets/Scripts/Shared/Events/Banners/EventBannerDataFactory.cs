@@ -11,7 +11,7 @@ public class EventBannerDataFactory
 
     public EventBannerData GetForMainCurrentEventBanner(string loggingLocation)
     {
-        var translatedCurrentEventName = TranslationStore.Get(evnt.Name);
+        var translatedCurrentEventName = evnt.Name;
 
         UnityAction buttonAction = () =>
         {

@@ -1,0 +1,251 @@
+using System;
+using System.Reflection;
+using Opencoding.CommandHandlerSystem;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Live events: the shipped Star Hunt collection event and the Double XP flash event (started from the debug console).
+public class EventTests : IDisposable
+{
+	// As a new process would, the next start reads the shipped reference data again (the console changes events in memory) on the real clock.
+	public void Dispose()
+	{
+		SystemTime.Return();
+		Velrilix.Library.Web.ServerStandIn.ClockAhead = TimeSpan.Zero;
+		ReferenceDataStore.Unload();
+	}
+
+	[Fact]
+	public void ShippedEventIsActiveAndAGameEarnsItsPointsKeptAcrossRestarts()
+	{
+		Play.ToLobby();
+		Assert.Contains(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "star_hunt");
+
+		ResultsData results = Player.PlayGame(6);
+
+		Assert.True(results.CollectionEventPoints > 0);
+		Assert.Equal(results.CollectionEventPoints, PlayerEventProgressStore.Get("star_hunt").Progress);
+		Play.Start(false);
+		Play.Until(() => Play.Scene == "Lobby", what: "the Lobby");
+		Assert.Equal(results.CollectionEventPoints, PlayerEventProgressStore.Get("star_hunt").Progress);
+	}
+
+	[Fact]
+	public void EventPageFromTheLobbyGrantsTheTiersReachedOnce()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EventAddProgress star_hunt 70");
+		long coins = Millionaire.Instance.User.ItemCount("soft_currency");
+		long gems = Millionaire.Instance.User.ItemCount("hard_currency");
+
+		OpenEventPage();
+
+		// tiers at 20 and 60 points: 200 coins and 5 gems; the one at 150 waits
+		Assert.Equal(coins + 200, Millionaire.Instance.User.ItemCount("soft_currency"));
+		Assert.Equal(gems + 5, Millionaire.Instance.User.ItemCount("hard_currency"));
+		Assert.Equal(70, PlayerEventProgressStore.Get("star_hunt").AppliedProgress);
+		Player.ToLobby();
+		OpenEventPage();
+		Assert.Equal(coins + 200, Millionaire.Instance.User.ItemCount("soft_currency"));
+	}
+
+	[Fact]
+	public void ConsoleStartsAFlashEventWhoseBonusXpTheGameGrants()
+	{
+		Play.ToLobby();
+		Assert.DoesNotContain(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "double_xp");
+		CommandHandlers.ExecuteCommand("EventStart double_xp");
+		Assert.Contains(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "double_xp");
+		long xp = Millionaire.Instance.User.ItemCount("xp");
+
+		Player.PlayGame(2);
+
+		// the first stage's XP, and as much again
+		Assert.Equal(xp + 2 * StageStore.Get("stage_01").XpReward, Millionaire.Instance.User.ItemCount("xp"));
+	}
+
+	[Fact]
+	public void ConsoleStopEndsAnEventAndTheLobbyDropsIt()
+	{
+		Play.ToLobby();
+		EventButton button = (EventButton)Player.Field(Object.FindObjectOfType<HomeView>(), "eventButton");
+		Assert.True(button.gameObject.activeSelf);
+
+		CommandHandlers.ExecuteCommand("EventStop star_hunt");
+		Play.Frames(90);
+
+		Assert.Empty(EventHelper.GetActiveEvents());
+		Assert.False(button.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void DisabledFeatureKeepsItsEventOff()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EnableFeature collection_events false");
+		Assert.DoesNotContain(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "star_hunt");
+	}
+
+	[Fact]
+	public void EventsTabListsTheCurrentAndTheEndedEvents()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("ABAssign event_tab");
+		CommandHandlers.ExecuteCommand("EventStop star_hunt 5");
+		CommandHandlers.ExecuteCommand("EventStart double_xp");
+		CommandHandlers.ExecuteCommand("ServerTimeAdjust 0 0 10");
+		Player.ToLobby();
+		Player.CloseModals();
+
+		Player.Click((JButton)Player.Field(Object.FindObjectOfType<HomeView>().GetComponentInChildren<EventButton>(), "button"));
+		Play.Frames(30);
+
+		ScrollList list = (ScrollList)Player.Field(Object.FindObjectOfType<LobbyEventView>(), "scrollList");
+		Assert.Equal(new[] { "Double XP: Now on", "Star Hunt: Ended" }, list.Items.ConvertAll(banner =>
+			((UnityEngine.UI.Text)Player.Field(banner, "titleText")).text + ": " + ((UnityEngine.UI.Text)Player.Field(banner, "optionalSubtitleText")).text));
+		Player.Click((JButton)Player.Field(list.Items[1], "button"));
+		Play.Frames(30);
+		Assert.NotNull(Array.Find(Object.FindObjectsOfType<InactiveEventModal>(), modal => modal.gameObject.activeInHierarchy));
+	}
+
+	[Fact]
+	public void EndingSoonModalShowsOnceOnEnteringTheLobby()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("ABAssign event_ending_modals");
+		CommandHandlers.ExecuteCommand("EventStop star_hunt 3600");
+
+		Player.ToLobby();
+		Assert.NotNull(Array.Find(Object.FindObjectsOfType<EventEndingSoonModal>(), modal => modal.gameObject.activeInHierarchy));
+		Player.CloseModals();
+		Player.ToLobby();
+		Assert.Null(Array.Find(Object.FindObjectsOfType<EventEndingSoonModal>(), modal => modal.gameObject.activeInHierarchy));
+	}
+
+	[Fact]
+	public void TugOfWarFromTheConsolePaysItsTeamAndRankRewardsThroughTheMailbox()
+	{
+		Play.ToLobby();
+		// a copy of the shipped Team Clash running for an hour, with three team mates scoring 0, 100 and 200
+		CommandHandlers.ExecuteCommand("TOWFake team_clash 60 3");
+		CommandHandlers.ExecuteCommand("TOWSelfProgress 250");
+		Play.Frames(10);
+
+		// two hours on, the boards have ended: the lobby fetches the results
+		Velrilix.Library.Web.ServerStandIn.ClockAhead = TimeSpan.FromHours(2);
+		CommandHandlers.ExecuteCommand("ServerTimeAdjust 2 0 0");
+		Player.ToLobby();
+		Player.CloseModals();
+		long coins = Millionaire.Instance.User.ItemCount("soft_currency");
+		long gems = Millionaire.Instance.User.ItemCount("hard_currency");
+		Player.Click(((NotificationBadgeButton)Player.Field(Object.FindObjectOfType<HomeView>(), "mailboxButton")).Button);
+		Play.Frames(30);
+		ScrollList mail = (ScrollList)Player.Field(Object.FindObjectOfType<MailboxView>(), "scrollList");
+		MonoBehaviour result = mail.Items.Find(item => ((View.MailboxMessage)item).MessageModel.ItemReference.StartsWith("team_clash"));
+		Player.Click((JButton)Player.Field(result, "openButton"));
+		Play.Frames(60);
+		Player.Click((JButton)Player.Field(Object.FindObjectOfType<TugOfWarRewardsModal>(), "claimButton"));
+		Play.Frames(300);
+		Player.CloseModals();
+
+		// first of the team: 10 gems, and the winning team's prize for first place: 500 coins
+		Assert.Equal(gems + 10, Millionaire.Instance.User.ItemCount("hard_currency"));
+		Assert.Equal(coins + 500, Millionaire.Instance.User.ItemCount("soft_currency"));
+	}
+
+	// The home screen's event button, the list of events, the event's banner; the info modal shown on a first visit is closed.
+	static void OpenEventPage()
+	{
+		HomeView home = Object.FindObjectOfType<HomeView>();
+		Player.Click((JButton)Player.Field(home.GetComponentInChildren<EventButton>(), "button"));
+		Play.Frames(30);
+		ScrollList list = (ScrollList)Player.Field(Object.FindObjectOfType<EventListView>(), "scrollList");
+		Player.Click((JButton)Player.Field(list.Items[0], "button"));
+		Play.Frames(60);
+		Player.CloseModals();
+		Play.Frames(300);
+	}
+}
+
+// The player's hands in the tests of events, leaderboards and leagues.
+static class Player
+{
+	public static object Field(object owner, string name)
+	{
+		for (Type type = owner.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (field != null) return field.GetValue(owner);
+		}
+		throw new MissingFieldException(owner.GetType().Name, name);
+	}
+
+	public static void Click(JButton button)
+	{
+		button.ButtonComponent.onClick.Invoke();
+	}
+
+	// Closes the modals shown, and those that follow them, until none is left.
+	public static void CloseModals()
+	{
+		for (int round = 0; round < 10; round++)
+		{
+			GenericModal modal = Array.Find(Object.FindObjectsOfType<GenericModal>(), m => m.gameObject.activeInHierarchy);
+			if (modal == null) return;
+			Click(((JButton[])Field(modal, "closeButtons"))[0]);
+			Play.Frames(120);
+		}
+	}
+
+	// Back to the Lobby the debug console's way.
+	public static void ToLobby()
+	{
+		CommandHandlers.ExecuteCommand("DebugLoadScene Lobby");
+		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, what: "the Lobby");
+		Play.Frames(60);
+	}
+
+	// From the Lobby, a game of the first stage: `correct` right answers, then a wrong one; back to the Lobby. Returns what the game ended with.
+	public static ResultsData PlayGame(int correct)
+	{
+		// the bundled questions a first start's database is made with (Play's fresh start empties the tables, keeping the migrations)
+		QuestionStore.LoadInitialQuestions(true);
+		ResultsData before = Millionaire.Instance.ResultsData;
+		Click((JButton)Field(Object.FindObjectOfType<HomeView>(), "campaignButton"));
+		Play.Frames(30);
+		Click((JButton)Field(Object.FindObjectOfType<StageView>(), "playButton"));
+		Play.Until(() => Play.Scene == "Game" && Object.FindObjectOfType<GameController>() != null, 30, "the game");
+		GameController game = Object.FindObjectOfType<GameController>();
+		Game.Logic logic = (Game.Logic)Field(game, "logic");
+		object question = Field(Field(game, "questionController"), "view");
+		Play.Until(() =>
+		{
+			object progress = Field(game, "progressController");
+			if (progress != null)
+			{
+				progress = Field(progress, "view");
+				if (((GameObject)Field(progress, "phaseResultPanel")).activeInHierarchy) Click((JButton)Field(progress, "phaseResultCloseButton"));
+				if (((JButton)Field(progress, "tapToContinueButton")).gameObject.activeInHierarchy) Click((JButton)Field(progress, "tapToContinueButton"));
+			}
+			foreach (GenericModal modal in Object.FindObjectsOfType<GenericModal>())
+				if (modal.gameObject.activeInHierarchy) Click(((JButton[])Field(modal, "closeButtons"))[0]);
+			if (((Component)question).gameObject.activeInHierarchy && logic.ActiveQuestion.Result == Game.QuestionResult.None)
+			{
+				foreach (string name in new[] { "answerA", "answerB", "answerC", "answerD" })
+				{
+					object answer = Field(question, name);
+					if (((Model.Answer)Field(answer, "answer")).Correct == logic.ActiveQuestion.Index < correct)
+					{
+						Click((JButton)Field(answer, "button"));
+						break;
+					}
+				}
+			}
+			return Millionaire.Instance.ResultsData != before;
+		}, 600, "the end of the game");
+		ResultsData results = Millionaire.Instance.ResultsData;
+		ToLobby();
+		return results;
+	}
+}

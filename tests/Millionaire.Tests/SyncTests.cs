@@ -1,0 +1,119 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// The player's data kept on the server: uploads, another device's data, revisions granted by the server.
+public class SyncTests
+{
+	static JObject ServerAccount()
+	{
+		return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(Play.DataPath, "server_stand_in.json")))["Accounts"][AuthenticationStore.UserId];
+	}
+
+	static void ToLobbyAgain()
+	{
+		Play.Start(false);
+		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, what: "the Lobby");
+		Play.Frames(30);
+	}
+
+	static void Background()
+	{
+		Engine.ApplicationPause(true);
+		Play.Frames(10);
+		Engine.ApplicationPause(false);
+		Play.Frames(10);
+	}
+
+	[Fact]
+	public void GoingToTheBackgroundUploadsThePlayersChanges()
+	{
+		Play.ToLobby();
+		Assert.True(PlayerData.GetDirtyCount() > 0);
+
+		Engine.ApplicationPause(true);
+		Play.Until(() => PlayerData.GetDirtyCount() == 0, 5, "the upload");
+
+		Assert.Equal(1000, (int)ServerAccount()["Items"]["player_item:soft_currency"]["quantity"]);
+	}
+
+	[Fact]
+	public void AtStartTheDataAnotherDeviceSyncedReplacesTheLocalData()
+	{
+		Play.ToLobby();
+		Background();
+		DataTests.OnServer(server =>
+		{
+			var account = server["Accounts"][AuthenticationStore.UserId];
+			account["Items"]["player_item:soft_currency"]["quantity"] = 4321;
+		});
+		ToLobbyAgain();
+		Assert.Equal(1000, Millionaire.Instance.User.ItemCount("soft_currency"));
+
+		DataTests.OnServer(server =>
+		{
+			var account = server["Accounts"][AuthenticationStore.UserId];
+			account["Items"]["player_item:soft_currency"]["quantity"] = 5000;
+			account["InventoryToken"] = "synced-on-another-device";
+		});
+		ToLobbyAgain();
+
+		Assert.Equal(5000, Millionaire.Instance.User.ItemCount("soft_currency"));
+	}
+
+	[Fact]
+	public void AnItemGrantFromTheServerArrivesInTheMailboxAndIsConsumed()
+	{
+		Play.ToLobby();
+		DataTests.OnServer(server => ((JArray)server["Accounts"][AuthenticationStore.UserId]["Revisions"]).Add(
+			new JObject { { "id", "grant-1" }, { "item_reference", "hard_currency" }, { "attribute", "quantity" }, { "value", 10 }, { "reason", 1 } }));
+
+		Background();
+		Play.Until(() => MailboxMessageStore.All().Any(m => m.MessageType == Model.MailboxMessage.ADMIN_GRANT), 5, "the mailbox message");
+		var message = MailboxMessageStore.All().Single(m => m.MessageType == Model.MailboxMessage.ADMIN_GRANT);
+		Assert.Equal("hard_currency", message.ItemReference);
+		Assert.Equal(10, message.Quantity);
+
+		Background();
+		Play.Until(() => !ServerAccount()["Revisions"].Any(), 5, "the revision consumed");
+		ToLobbyAgain();
+		Assert.Single(MailboxMessageStore.All(), m => m.MessageType == Model.MailboxMessage.ADMIN_GRANT);
+	}
+
+	[Fact]
+	public void AStoredDataChangeFromTheServerIsAppliedAtStart()
+	{
+		Play.ToLobby();
+		DataTests.OnServer(server => ((JArray)server["Accounts"][AuthenticationStore.UserId]["Revisions"]).Add(
+			new JObject { { "id", "mod-1" }, { "item_reference", "player_item:hard_currency" }, { "attribute", "quantity" }, { "value", 250 }, { "reason", 3 } }));
+
+		ToLobbyAgain();
+
+		Assert.Equal(250, Millionaire.Instance.User.ItemCount("hard_currency"));
+	}
+
+	[Fact]
+	public void ChangesMadeWhileOfflineGoUpWhenTheServerAnswersAgain()
+	{
+		Play.ToLobby();
+		Background();
+		Assert.Equal(25, (int)ServerAccount()["Items"]["player_item:hard_currency"]["quantity"]);
+
+		Velrilix.Library.Web.ServerStandIn.Offline = true;
+		try
+		{
+			Millionaire.Instance.User.UnsafeGrant("hard_currency", new TransactionData("test", "test"), 5);
+			Background();
+		}
+		finally
+		{
+			Velrilix.Library.Web.ServerStandIn.Offline = false;
+		}
+		Assert.Equal(25, (int)ServerAccount()["Items"]["player_item:hard_currency"]["quantity"]);
+
+		Engine.ApplicationPause(true);
+		Play.Until(() => (int)ServerAccount()["Items"]["player_item:hard_currency"]["quantity"] == 30, 5, "the upload");
+	}
+}
