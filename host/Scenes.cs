@@ -55,6 +55,12 @@ public static class Scenes
 		Link(s_Modals.Find(m => m.GetComponent<UseExpertModal>()), "expertList.prefab", useExpertItem);
 		Link(s_Modals.Find(m => m.GetComponent<ExpertAnswerModal>()), "expertInstantiator.prefab", expertMenuItem);
 		Link(s_Modals.Find(m => m.GetComponent<ExpertModal>()), "expertFrameInstantiator.prefab", expertMenuItem);
+		// the VIP offer: its perks in two rows
+		GameObject vipUpsell = s_Modals.Find(m => m.GetComponent<VipUpsellModal>());
+		Link(vipUpsell, "benefitsRows", new List<Utilities.MultiPrefabInstantiator> { Child<Utilities.MultiPrefabInstantiator>(vipUpsell.transform, "Row1"), Child<Utilities.MultiPrefabInstantiator>(vipUpsell.transform, "Row2") });
+		// the offers modal: its panels in a row
+		object offers = Get(s_Modals.Find(m => m.GetComponent<LTOModal>()).GetComponent<LTOModal>(), "panelCarousel");
+		Set(offers, "carouselLayoutGroup", ((Transform)Get(offers, "carouselTransform")).gameObject.AddComponent<HorizontalLayoutGroup>());
 		// the daily calendar: a week of days
 		GameObject calendar = s_Modals.Find(m => m.GetComponent<DailyCalendarModal>());
 		List<DailyCalendarItem> days = new List<DailyCalendarItem>();
@@ -91,9 +97,11 @@ public static class Scenes
 		PrefabDictionary icons = (PrefabDictionary)Get(millionaire.GetComponent<ItemIconHelper>(), "itemIconsDictionary");
 		Entry(icons, "box", s_Box);
 		Entry(icons, "expert", expertMenuItem);
+		// an event's points: the event's icon
+		Entry(icons, "eventicon", Prefab("EventIcon", typeof(Image)));
 		GameObject home = Panel<HomeView>("Home", "lobby.tab.home", "home_tab");
 		Link(home, "freeGiftBoxPanelInstantiator.prefab", freeCoins);
-		Fill((PrefabDictionary)Get(Get(home.GetComponent<HomeView>(), "subViewInstantiator"), "prefabDictionary"), LeaderboardView(), StageView(expertMenuItem), EventView(), MailboxView());
+		Fill((PrefabDictionary)Get(Get(home.GetComponent<HomeView>(), "subViewInstantiator"), "prefabDictionary"), LeaderboardView(), StageView(expertMenuItem), EventView(), MailboxView(), AdTheatreView());
 		GameObject customization = Panel<CustomizationView>("Customization", "lobby.tab.customization", "customization_tab");
 		Tabs(Get(customization.GetComponent<CustomizationView>(), "cosmeticItemPanels"), 0, navigationBarCell,
 			Panel<CosmeticItemsPanel>("Accessory", "customizationpanel.accessory", "customize_accessory_tab"),
@@ -283,7 +291,20 @@ public static class Scenes
 		// a tug of war: the team's players and the rewards by rank
 		GameObject tugOfWar = Prefab<TugOfWarEventPanel>("TugOfWarEventPanel");
 		Link(tugOfWar, "userSection.prefab", Prefab<TugOfWarUserList>("TugOfWarUserList"));
-		Fill((PrefabDictionary)Get(prefab.GetComponent<EventView>(), "eventSpecificPrefabs"), collection, Prefab<CollectionPathNode>("collection_path_node"), Prefab<BasicEventPanel>("BasicEventPanel"), tugOfWar);
+		// a finigacha event: its machine
+		GameObject finigacha = Prefab<FinigachaEventPanel>("FinigachaEventPanel");
+		Link(finigacha, "finigachaMachineViewInstantiator.prefab", Prefab<FinigachaMachineView>("FinigachaMachineView"));
+		// a shop event: its items on shelves of three
+		GameObject shop = Prefab<ShopEventPanel>("ShopEventPanel");
+		Link(shop, "shopItemInstantiator.prefab", Prefab<View.ShopEventItem>("ShopEventItem"));
+		Link(shop, "shelfInstantiator.prefab", Prefab("ShopEventShelf"));
+		Link(shop, "shopItemLayoutColumns", 3);
+		// an expert event: the expert's card and subjects
+		GameObject expert = Prefab<ExpertEventPanel>("ExpertEventPanel");
+		Link(expert, "expertFrameInstantiator.prefab", s_ExpertMenuItem);
+		Link(expert, "subjectSliderInstantiator.prefab", Prefab<View.ExpertSubjectDisplay>("ExpertSubjectDisplay"));
+		Link(expert, "cardInstantiator.prefab", Prefab("ExpertEventCard"));
+		Fill((PrefabDictionary)Get(prefab.GetComponent<EventView>(), "eventSpecificPrefabs"), collection, Prefab<CollectionPathNode>("collection_path_node"), Prefab<BasicEventPanel>("BasicEventPanel"), tugOfWar, finigacha, shop, expert);
 		return prefab;
 	}
 
@@ -328,6 +349,14 @@ public static class Scenes
 		Entry(messages, "LeaderboardRewardMessage", Prefab<View.LeaderboardMailboxMessage>("LeaderboardRewardMessage"));
 		Entry(messages, "FacebookMessage", Prefab<View.FacebookMailboxMessage>("FacebookMessage"));
 		Entry(messages, "TugOfWarResultMessage", Prefab<View.TugOfWarMailboxMessage>("TugOfWarResultMessage"));
+		return prefab;
+	}
+
+	// The home screen's ad theatre: the view and, beside it, its controller.
+	static GameObject AdTheatreView()
+	{
+		GameObject prefab = Prefab("AdTheatreView", typeof(View.AdTheatreView), typeof(View.AdTheatreViewController));
+		Set(prefab.GetComponent<View.AdTheatreViewController>(), "viewInstance", prefab.GetComponent<View.AdTheatreView>());
 		return prefab;
 	}
 

@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Live events: the shipped Star Hunt collection event and the Double XP flash event (started from the debug console).
+// Live events: the shipped Star Hunt collection event; Double XP, Capsule Fever, Prize Shop, Coach Quest
+// and Team Clash started from the debug console.
 public class EventTests : IDisposable
 {
 	// As a new process would, the next start reads the shipped reference data again (the console changes events in memory) on the real clock.
@@ -154,14 +155,69 @@ public class EventTests : IDisposable
 		Assert.Equal(coins + 500, Millionaire.Instance.User.ItemCount("soft_currency"));
 	}
 
+	[Fact]
+	public void FinigachaEventMachineGivesACapsuleForItsPrice()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EventStart capsule_fever");
+		long gems = Millionaire.Instance.User.ItemCount("hard_currency");
+
+		OpenEventPage("Capsule Fever");
+		Player.Click((JButton)Player.Field(Object.FindObjectOfType<FinigachaMachineView>(), "playButton"));
+		Play.Frames(600);
+		Player.CloseModals();
+
+		PlayerFinigachaClaimedReward capsule = Assert.Single(PlayerFinigachaMachineStore.Instance.GetMachine("lucky_capsules").ClaimedRewards);
+		Assert.Equal(gems - 5 + (capsule.ItemReference == "hard_currency" ? capsule.AmountRewarded : 0), Millionaire.Instance.User.ItemCount("hard_currency"));
+	}
+
+	[Fact]
+	public void ShopEventSellsAPrizeForTicketsWhileInStock()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EventStart prize_shop");
+		CommandHandlers.ExecuteCommand("EventAddProgress prize_shop 100");
+		long gems = Millionaire.Instance.User.ItemCount("hard_currency");
+
+		OpenEventPage("Prize Shop");
+		View.ShopEventItem prize = Array.Find(Object.FindObjectsOfType<View.ShopEventItem>(), item => ((ShopEventHelper.ShopItem)Player.Field(item, "shopItemData")).Reward.ItemReference == "hard_currency");
+		JButton buy = (JButton)Player.Field(prize, "actionButton");
+		Player.Click(buy);
+		Play.Frames(30);
+		Player.Click((JButton)Player.Field(Object.FindObjectOfType<PurchaseConfirmationModal>(), "purchaseButton"));
+		Play.Frames(300);
+		Player.CloseModals();
+
+		// 10 gems for 60 of the 100 tickets; the only one in stock
+		Assert.Equal(gems + 10, Millionaire.Instance.User.ItemCount("hard_currency"));
+		Assert.Equal(40, PlayerEventProgressStore.Get("prize_shop").Progress);
+		Assert.False(buy.Interactable);
+	}
+
+	[Fact]
+	public void ExpertEventUnlocksItsExpertThenGivesMoreCards()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EventStart coach_quest");
+		CommandHandlers.ExecuteCommand("EventAddProgress coach_quest 160");
+		Assert.False(PlayerExpertStore.IsExpertOwned("expert_coach"));
+
+		OpenEventPage("Coach Quest");
+
+		// 50 stars unlock the Coach, 100 more give a card of the Coach; 10 are left
+		Assert.True(PlayerExpertStore.IsExpertOwned("expert_coach"));
+		Assert.Equal(1, PlayerEventProgressStore.Get("coach_quest").CurrentTierLoop);
+		Assert.Equal(10, PlayerEventProgressStore.Get("coach_quest").Progress);
+	}
+
 	// The home screen's event button, the list of events, the event's banner; the info modal shown on a first visit is closed.
-	static void OpenEventPage()
+	static void OpenEventPage(string name = "Star Hunt")
 	{
 		HomeView home = Object.FindObjectOfType<HomeView>();
 		Player.Click((JButton)Player.Field(home.GetComponentInChildren<EventButton>(), "button"));
 		Play.Frames(30);
 		ScrollList list = (ScrollList)Player.Field(Object.FindObjectOfType<EventListView>(), "scrollList");
-		Player.Click((JButton)Player.Field(list.Items[0], "button"));
+		Player.Click((JButton)Player.Field(list.Items.Find(banner => ((UnityEngine.UI.Text)Player.Field(banner, "titleText")).text == name), "button"));
 		Play.Frames(60);
 		Player.CloseModals();
 		Play.Frames(300);

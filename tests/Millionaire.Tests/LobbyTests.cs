@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static LobbyPlay;
 
 // The lobby as the player drives it: its tabs, the buttons on screen and the modals over them.
 public static class LobbyPlay
@@ -85,13 +86,13 @@ public class LobbyTests
 	public void EachTabOfTheNavigationBarShowsItsPanel()
 	{
 		Play.ToLobby();
-		LobbyPanelController panels = LobbyPlay.Field<LobbyPanelController>(LobbyPlay.Current, "lobbyPanels");
+		LobbyPanelController panels = Field<LobbyPanelController>(Current, "lobbyPanels");
 		Assert.IsType<HomeView>(panels.ActivePanel);
 
-		Assert.Same(LobbyPlay.Tab<StoreView>(), panels.ActivePanel);
-		Assert.Same(LobbyPlay.Tab<GachaView>(), panels.ActivePanel);
+		Assert.Same(Tab<StoreView>(), panels.ActivePanel);
+		Assert.Same(Tab<GachaView>(), panels.ActivePanel);
 		Assert.False(panels.GetPanel<StoreView>().gameObject.activeSelf);
-		Assert.Same(LobbyPlay.Tab<HomeView>(), panels.ActivePanel);
+		Assert.Same(Tab<HomeView>(), panels.ActivePanel);
 		Assert.True(panels.ActivePanel.gameObject.activeSelf);
 	}
 
@@ -100,20 +101,20 @@ public class LobbyTests
 	{
 		Play.ToLobby();
 		// the forced draws of a first box (the tracker is reset: its count outlives a restart within one process)
-		LobbyPlay.Command("ABAssign rigged_boxes");
-		LobbyPlay.Command("BoxResetForceDraws");
-		long gems = LobbyPlay.User.ItemCount("hard_currency"), lifelines = LobbyPlay.User.ItemCount("powerup_fifty_fifty");
+		Command("ABAssign rigged_boxes");
+		Command("BoxResetForceDraws");
+		long gems = User.ItemCount("hard_currency"), lifelines = User.ItemCount("powerup_fifty_fifty");
 
-		LobbyPlay.Tab<GachaView>();
-		GachaMenuItem bronze = Object.FindObjectsOfType<GachaMenuItem>().First(item => LobbyPlay.Field<Model.GiftBox>(item, "giftBox").Reference == "bronze");
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(bronze, "buyButton"));
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(LobbyPlay.TopModal<BoxPreviewModal>(), "buyButton"));
-		LobbyPlay.OpenBox();
+		Tab<GachaView>();
+		GachaMenuItem bronze = Object.FindObjectsOfType<GachaMenuItem>().First(item => Field<Model.GiftBox>(item, "giftBox").Reference == "bronze");
+		Click(Field<JButton>(bronze, "buyButton"));
+		Click(Field<JButton>(TopModal<BoxPreviewModal>(), "buyButton"));
+		OpenBox();
 
 		// the first box opened holds the forced draws (an expert, a lifeline) and a currency card
 		Assert.True(PlayerExpertStore.IsExpertOwned("expert_historian"));
-		Assert.Equal(lifelines + 1, LobbyPlay.User.ItemCount("powerup_fifty_fifty"));
-		Assert.InRange(LobbyPlay.User.ItemCount("hard_currency"), gems - 5, gems - 5 + 3);
+		Assert.Equal(lifelines + 1, User.ItemCount("powerup_fifty_fifty"));
+		Assert.InRange(User.ItemCount("hard_currency"), gems - 5, gems - 5 + 3);
 		Assert.Equal(1, Model.GiftBoxForcedDrawTracker.BoxesOpened);
 	}
 
@@ -121,31 +122,34 @@ public class LobbyTests
 	public void TheFreeBoxOpensWhenCollectedAndComesBackAfterItsInterval()
 	{
 		Play.ToLobby();
-		LobbyPlay.Command("PlayerStatsSetGameCount 3");
-		LobbyPlay.Reenter();
+		Command("PlayerStatsSetGameCount 3");
+		Reenter();
 		View.FreeCoins freeBox = Object.FindObjectOfType<View.FreeCoins>();
-		long coins = LobbyPlay.User.ItemCount("soft_currency");
+		long coins = User.ItemCount("soft_currency"), gems = User.ItemCount("hard_currency");
 
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(freeBox, "collectButton"));
-		Assert.True(LobbyPlay.Field<BoxOpenView>(LobbyPlay.Current, "boxOpenView").IsActive);
-		LobbyPlay.OpenBox();
+		Click(Field<JButton>(freeBox, "collectButton"));
+		BoxOpenView view = Field<BoxOpenView>(Current, "boxOpenView");
+		Assert.True(view.IsActive);
+		Assert.Equal("basic", Field<string>(view, "giftBoxReference"));
+		OpenBox();
 
-		Assert.True(LobbyPlay.User.ItemCount("soft_currency") > coins);
-		Assert.False(LobbyPlay.Field<JButton>(freeBox, "collectButton").gameObject.activeSelf);
+		// every box holds a card of coins or gems
+		Assert.True(User.ItemCount("soft_currency") > coins || User.ItemCount("hard_currency") > gems);
+		Assert.False(Field<JButton>(freeBox, "collectButton").gameObject.activeSelf);
 		Assert.InRange((Model.MoneyPot.ReadyTime - SystemTime.Now).TotalMinutes, 239, 240);
 	}
 
 	// The last free box of a streak (after two collected), collected: the better box, and after it the offer of a box for money.
 	static BoxPurchaseModal StreakOffer()
 	{
-		LobbyPlay.Command("ABAssign free_box_streak");
-		LobbyPlay.Command("PlayerStatsSetGameCount 3");
-		LobbyPlay.Reenter();
-		LobbyPlay.Command("FreeBoxStreakAdvance 2");
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(Object.FindObjectOfType<View.FreeCoins>(), "collectButton"));
-		Assert.Equal("bronze", LobbyPlay.Field<string>(LobbyPlay.Field<BoxOpenView>(LobbyPlay.Current, "boxOpenView"), "giftBoxReference"));
-		LobbyPlay.OpenBox();
-		BoxPurchaseModal offer = LobbyPlay.TopModal<BoxPurchaseModal>();
+		Command("ABAssign free_box_streak");
+		Command("PlayerStatsSetGameCount 3");
+		Reenter();
+		Command("FreeBoxStreakAdvance 2");
+		Click(Field<JButton>(Object.FindObjectOfType<View.FreeCoins>(), "collectButton"));
+		Assert.Equal("bronze", Field<string>(Field<BoxOpenView>(Current, "boxOpenView"), "giftBoxReference"));
+		OpenBox();
+		BoxPurchaseModal offer = TopModal<BoxPurchaseModal>();
 		Assert.NotNull(offer);
 		return offer;
 	}
@@ -154,16 +158,17 @@ public class LobbyTests
 	public void TheFreeBoxStreaksLastBoxIsBetterAndOffersABoxForMoneyThatIsCancelled()
 	{
 		Play.ToLobby();
-		long goldBoxes = LobbyPlay.User.ItemCount("gold"), coins = LobbyPlay.User.ItemCount("soft_currency");
-
 		BoxPurchaseModal offer = StreakOffer();
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(offer, "buyButton"));
-		Play.Until(() => LobbyPlay.TopModal<ConfirmationModal>() != null, 5f, "the failed purchase's message");
-
 		Assert.Equal(0, Model.FreeGiftboxStreak.Instance.Streak);
-		Assert.True(LobbyPlay.User.ItemCount("soft_currency") > coins);
-		Assert.Equal(goldBoxes, LobbyPlay.User.ItemCount("gold"));
+		string[] cards = GiftBoxItemStore.All(item => item.Id == "cards").Select(item => item.Reward).ToArray();
+		long[] held = cards.Select(card => User.ItemCount(card)).ToArray();
+
+		Click(Field<JButton>(offer, "buyButton"));
+		Play.Until(() => TopModal<ConfirmationModal>() != null, 5f, "the failed purchase's message");
+
+		Assert.Equal(held, cards.Select(card => User.ItemCount(card)).ToArray());
 		Assert.Equal(0, PlayerStats.GetUserInstance().TotalSpent);
+		Assert.Contains(Modals, m => m.ModalObj == offer);
 	}
 
 	[Fact]
@@ -173,29 +178,29 @@ public class LobbyTests
 		BoxPurchaseModal offer = StreakOffer();
 
 		// closing the offer asks first: "yes" keeps the offer
-		LobbyPlay.Click(LobbyPlay.Field<JButton[]>(offer, "closeButtons")[0]);
-		ConfirmationModal question = LobbyPlay.TopModal<ConfirmationModal>();
+		Click(Field<JButton[]>(offer, "closeButtons")[0]);
+		ConfirmationModal question = TopModal<ConfirmationModal>();
 		Assert.NotNull(question);
-		Assert.Equal("Open this box now?", LobbyPlay.Field<Text>(question, "description").text);
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(question, "okButton"));
-		Assert.Same(offer, LobbyPlay.TopModal<BoxPurchaseModal>());
+		Assert.Equal("Open this box now?", Field<Text>(question, "description").text);
+		Click(Field<JButton>(question, "okButton"));
+		Assert.Same(offer, TopModal<BoxPurchaseModal>());
 
 		// its close button leaves the offer, and the box opening ends
-		LobbyPlay.Click(LobbyPlay.Field<JButton[]>(offer, "closeButtons")[0]);
-		LobbyPlay.Click(LobbyPlay.Field<JButton[]>(LobbyPlay.TopModal<ConfirmationModal>(), "closeButtons")[0]);
-		Assert.DoesNotContain(LobbyPlay.Modals, m => m.ModalObj is ConfirmationModal || m.ModalObj is BoxPurchaseModal);
-		Assert.False(LobbyPlay.Field<BoxOpenView>(LobbyPlay.Current, "boxOpenView").IsActive);
+		Click(Field<JButton[]>(offer, "closeButtons")[0]);
+		Click(Field<JButton[]>(TopModal<ConfirmationModal>(), "closeButtons")[0]);
+		Assert.DoesNotContain(Modals, m => m.ModalObj is ConfirmationModal || m.ModalObj is BoxPurchaseModal);
+		Assert.False(Field<BoxOpenView>(Current, "boxOpenView").IsActive);
 	}
 
 	// In the experts tab (its guide, shown the first time, closed), taps the expert's card: its modal.
 	static ExpertModal OpenExpert(string expert)
 	{
-		LobbyPlay.Tab<ExpertView>();
-		ExpertInfoModal guide = LobbyPlay.TopModal<ExpertInfoModal>();
-		if (guide != null) LobbyPlay.Click(LobbyPlay.Field<JButton[]>(guide, "closeButtons")[0]);
+		Tab<ExpertView>();
+		ExpertInfoModal guide = TopModal<ExpertInfoModal>();
+		if (guide != null) Click(Field<JButton[]>(guide, "closeButtons")[0]);
 		ExpertMenuItem card = Object.FindObjectsOfType<ExpertMenuItem>().First(item => item.Expert != null && item.Expert.Reference == expert);
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(card, "button"));
-		ExpertModal modal = LobbyPlay.TopModal<ExpertModal>();
+		Click(Field<JButton>(card, "button"));
+		ExpertModal modal = TopModal<ExpertModal>();
 		Assert.NotNull(modal);
 		return modal;
 	}
@@ -205,81 +210,81 @@ public class LobbyTests
 	{
 		Play.ToLobby();
 		// the first card unlocks the expert, the two others are what level 2 asks, with 200 coins
-		LobbyPlay.Command("ItemGrant expert_historian 3");
-		long coins = LobbyPlay.User.ItemCount("soft_currency");
+		Command("ItemGrant expert_historian 3");
+		long coins = User.ItemCount("soft_currency");
 
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(OpenExpert("expert_historian"), "upgradeButton"));
-		ExpertUpgradeView upgrade = LobbyPlay.Field<ExpertUpgradeView>(LobbyPlay.Current, "expertUpgradeView");
+		Click(Field<JButton>(OpenExpert("expert_historian"), "upgradeButton"));
+		ExpertUpgradeView upgrade = Field<ExpertUpgradeView>(Current, "expertUpgradeView");
 		Assert.True(upgrade.gameObject.activeSelf);
 		Play.Frames(120);
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(upgrade, "clickAnywhereButton"));
+		Click(Field<JButton>(upgrade, "clickAnywhereButton"));
 
 		Assert.False(upgrade.gameObject.activeSelf);
 		Assert.Equal(2, PlayerExpertStore.Get("expert_historian").Level);
-		Assert.Equal(0, LobbyPlay.User.ItemCount("expert_historian"));
-		Assert.Equal(coins - 200, LobbyPlay.User.ItemCount("soft_currency"));
+		Assert.Equal(0, User.ItemCount("expert_historian"));
+		Assert.Equal(coins - 200, User.ItemCount("soft_currency"));
 	}
 
 	[Fact]
 	public void AnExpertUpgradeWithoutTheCoinsOpensTheOutOfCoinsModal()
 	{
 		Play.ToLobby();
-		LobbyPlay.Command("ItemGrant expert_historian 3");
-		LobbyPlay.Command("ItemConsume soft_currency 900");
+		Command("ItemGrant expert_historian 3");
+		Command("ItemConsume soft_currency 900");
 
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(OpenExpert("expert_historian"), "upgradeButton"));
+		Click(Field<JButton>(OpenExpert("expert_historian"), "upgradeButton"));
 
-		Assert.NotNull(LobbyPlay.TopModal<OutOfCurrencyModal>());
+		Assert.NotNull(TopModal<OutOfCurrencyModal>());
 		Assert.Equal(1, PlayerExpertStore.Get("expert_historian").Level);
-		Assert.Equal(2, LobbyPlay.User.ItemCount("expert_historian"));
-		Assert.Equal(100, LobbyPlay.User.ItemCount("soft_currency"));
+		Assert.Equal(2, User.ItemCount("expert_historian"));
+		Assert.Equal(100, User.ItemCount("soft_currency"));
 	}
 
 	[Fact]
 	public void ACosmeticBoughtWithGemsCanBeWorn()
 	{
 		Play.ToLobby();
-		LobbyPlay.Command("ABAssign purchasable_ar");
-		LobbyPlay.Reenter();
-		long gems = LobbyPlay.User.ItemCount("hard_currency");
+		Command("ABAssign purchasable_ar");
+		Reenter();
+		long gems = User.ItemCount("hard_currency");
 
-		LobbyPlay.Tab<CustomizationView>();
+		Tab<CustomizationView>();
 		CosmeticMenuItem hat = Object.FindObjectsOfType<CosmeticMenuItem>().First(item => item.ItemReference == "hat_top_hat");
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(hat, "button"));
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(LobbyPlay.TopModal<PurchaseConfirmationModal>(), "purchaseButton"));
-		Play.Until(() => LobbyPlay.TopModal<CosmeticItemReceivedModal>() != null, 15f, "the new item's modal");
-		Assert.Equal(gems - 20, LobbyPlay.User.ItemCount("hard_currency"));
-		Assert.Equal(1, LobbyPlay.User.ItemCount("hat_top_hat"));
+		Click(Field<JButton>(hat, "button"));
+		Click(Field<JButton>(TopModal<PurchaseConfirmationModal>(), "purchaseButton"));
+		Play.Until(() => TopModal<CosmeticItemReceivedModal>() != null, 15f, "the new item's modal");
+		Assert.Equal(gems - 20, User.ItemCount("hard_currency"));
+		Assert.Equal(1, User.ItemCount("hat_top_hat"));
 
-		LobbyPlay.Click(LobbyPlay.Field<JButton[]>(LobbyPlay.TopModal<CosmeticItemReceivedModal>(), "closeButtons")[0]);
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(hat, "button"));
+		Click(Field<JButton[]>(TopModal<CosmeticItemReceivedModal>(), "closeButtons")[0]);
+		Click(Field<JButton>(hat, "button"));
 		Assert.Equal("hat_top_hat", Model.EquippedItems.GetEquippedItemRef(Model.EquippableItem.Slots.Hat));
-		Assert.True(LobbyPlay.Field<GameObject>(hat, "checkMark").activeSelf);
+		Assert.True(Field<GameObject>(hat, "checkMark").activeSelf);
 	}
 
 	[Fact]
 	public void ADailyGoalReachedGrantsItsRewardWhenClaimed()
 	{
 		Play.ToLobby();
-		LobbyPlay.Command("XPLevel 1");
-		LobbyPlay.Reenter();
+		Command("XPLevel 1");
+		Reenter();
 
-		LobbyPlay.Click(LobbyPlay.Field<NotificationBadgeButton>(Object.FindObjectOfType<HomeView>(), "goalsButton").Button);
+		Click(Field<NotificationBadgeButton>(Object.FindObjectOfType<HomeView>(), "goalsButton").Button);
 		Play.Frames(60);
 		GoalEntry entry = Object.FindObjectsOfType<GoalEntry>().First(e => !e.PlayerGoalData.ProgressCompleted);
 		Model.PlayerGoal goal = entry.PlayerGoalData;
-		Assert.False(LobbyPlay.Field<JButton>(entry, "claimButton").gameObject.activeSelf);
-		LobbyPlay.Command("GoalApplyProgress " + goal.GoalReference + " " + goal.ProgressRequirement);
+		Assert.False(Field<JButton>(entry, "claimButton").gameObject.activeSelf);
+		Command("GoalApplyProgress " + goal.GoalReference + " " + goal.ProgressRequirement);
 		Play.Frames(60);
-		long coins = LobbyPlay.User.ItemCount("soft_currency");
+		long coins = User.ItemCount("soft_currency");
 
 		entry = Object.FindObjectsOfType<GoalEntry>().First(e => e.PlayerGoalData.GoalReference == goal.GoalReference);
 		Assert.True(goal.ProgressCompleted);
-		Play.Until(() => LobbyPlay.Field<JButton>(entry, "claimButton").gameObject.activeInHierarchy, 10f, "the claim button");
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(entry, "claimButton"));
+		Play.Until(() => Field<JButton>(entry, "claimButton").gameObject.activeInHierarchy, 10f, "the claim button");
+		Click(Field<JButton>(entry, "claimButton"));
 		Play.Until(() => !Object.FindObjectsOfType<GoalEntry>().Any(e => e.PlayerGoalData.GoalReference == goal.GoalReference), 15f, "the claimed goal to go");
 
-		Assert.Equal(coins + goal.GoalModel.FirstReward.Amount, LobbyPlay.User.ItemCount("soft_currency"));
+		Assert.Equal(coins + goal.GoalModel.FirstReward.Amount, User.ItemCount("soft_currency"));
 		Assert.True(goal.RewardClaimed);
 	}
 
@@ -287,22 +292,22 @@ public class LobbyTests
 	public void AnAchievementsTierReachedGrantsItsRewardWhenClaimed()
 	{
 		Play.ToLobby();
-		LobbyPlay.Command("ABAssign achievements");
-		LobbyPlay.Command("XPLevel 1");
-		LobbyPlay.Reenter();
-		LobbyPlay.Command("AchievementRecordProgress finish_games 10");
-		long gems = LobbyPlay.User.ItemCount("hard_currency");
+		Command("ABAssign achievements");
+		Command("XPLevel 1");
+		Reenter();
+		Command("AchievementRecordProgress finish_games 10");
+		long gems = User.ItemCount("hard_currency");
 
-		LobbyPlay.Click(LobbyPlay.Field<NotificationBadgeButton>(Object.FindObjectOfType<HomeView>(), "goalsButton").Button);
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(LobbyPlay.Field<View.TabButton>(Object.FindObjectOfType<GoalsView>(), "achievementsTabButton"), "button"));
+		Click(Field<NotificationBadgeButton>(Object.FindObjectOfType<HomeView>(), "goalsButton").Button);
+		Click(Field<JButton>(Field<View.TabButton>(Object.FindObjectOfType<GoalsView>(), "achievementsTabButton"), "button"));
 		AchievementEntry entry = Object.FindObjectsOfType<AchievementEntry>().First(e => e.Achievement.Reference == "finish_games");
-		Play.Until(() => LobbyPlay.Field<JButton>(entry, "claimButton").gameObject.activeInHierarchy, 10f, "the claim button");
+		Play.Until(() => Field<JButton>(entry, "claimButton").gameObject.activeInHierarchy, 10f, "the claim button");
 		AchievementEntry notReached = Object.FindObjectsOfType<AchievementEntry>().First(e => e.Achievement.Reference == "win_coins");
-		Assert.False(LobbyPlay.Field<JButton>(notReached, "claimButton").gameObject.activeInHierarchy);
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(entry, "claimButton"));
+		Assert.False(Field<JButton>(notReached, "claimButton").gameObject.activeInHierarchy);
+		Click(Field<JButton>(entry, "claimButton"));
 		Play.Frames(600);
 
-		Assert.Equal(gems + 5, LobbyPlay.User.ItemCount("hard_currency"));
+		Assert.Equal(gems + 5, User.ItemCount("hard_currency"));
 		Assert.False(PlayerAchievementStore.IsClaimable("finish_games"));
 	}
 
@@ -310,19 +315,19 @@ public class LobbyTests
 	public void AMailedGiftIsGrantedWhenOpened()
 	{
 		Play.ToLobby();
-		LobbyPlay.Command("MailboxCreate hard_currency 7");
-		NotificationBadgeButton mailbox = LobbyPlay.Field<NotificationBadgeButton>(Object.FindObjectOfType<HomeView>(), "mailboxButton");
-		Assert.Equal("1", LobbyPlay.Field<Text>(mailbox.Badge, "notificationText").text);
-		long gems = LobbyPlay.User.ItemCount("hard_currency");
+		Command("MailboxCreate hard_currency 7");
+		NotificationBadgeButton mailbox = Field<NotificationBadgeButton>(Object.FindObjectOfType<HomeView>(), "mailboxButton");
+		Assert.Equal("1", Field<Text>(mailbox.Badge, "notificationText").text);
+		long gems = User.ItemCount("hard_currency");
 
-		LobbyPlay.Click(mailbox.Button);
+		Click(mailbox.Button);
 		Assert.False(mailbox.Badge.gameObject.activeSelf);
 		View.MailboxMessage gift = Object.FindObjectsOfType<View.MailboxMessage>().First(m => m.MessageModel.MessageType == Model.MailboxMessage.ADMIN_GRANT);
-		LobbyPlay.Click(LobbyPlay.Field<JButton>(gift, "openButton"));
+		Click(Field<JButton>(gift, "openButton"));
 		Play.Frames(10);
 
-		Assert.Equal(gems + 7, LobbyPlay.User.ItemCount("hard_currency"));
-		Assert.NotNull(LobbyPlay.TopModal<ItemClaimModal>());
+		Assert.Equal(gems + 7, User.ItemCount("hard_currency"));
+		Assert.NotNull(TopModal<ItemClaimModal>());
 		Assert.DoesNotContain(Object.FindObjectsOfType<View.MailboxMessage>(), m => m.MessageModel.MessageType == Model.MailboxMessage.ADMIN_GRANT);
 		Assert.Empty(MailboxMessageStore.AllValid());
 	}
@@ -332,10 +337,10 @@ public class LobbyTests
 	{
 		Play.ToLobby();
 		ExpertModal modal = OpenExpert("expert_historian");
-		Utilities.PrefabInstantiator frame = LobbyPlay.Field<Utilities.PrefabInstantiator>(modal, "expertFrameInstantiator");
+		Utilities.PrefabInstantiator frame = Field<Utilities.PrefabInstantiator>(modal, "expertFrameInstantiator");
 		ExpertMenuItem first = frame.InstantiatedObject.GetComponent<ExpertMenuItem>();
 		Assert.Equal("expert_historian", first.Expert.Reference);
-		LobbyPlay.Click(LobbyPlay.Field<JButton[]>(modal, "closeButtons")[0]);
+		Click(Field<JButton[]>(modal, "closeButtons")[0]);
 
 		OpenExpert("expert_scientist");
 		ExpertMenuItem second = frame.InstantiatedObject.GetComponent<ExpertMenuItem>();
@@ -347,5 +352,148 @@ public class LobbyTests
 		Assert.True(second.gameObject.activeInHierarchy);
 		// the prefab itself stays as it was
 		Assert.Null(Resources.Load<GameObject>("Prefabs/Host/ExpertMenuItem").GetComponent<ExpertMenuItem>().Expert);
+	}
+
+	[Fact]
+	public void TheDailyCalendarGrantsEachDaysRewardOnce()
+	{
+		Play.ToLobby();
+		Command("ABAssign daily_calendar");
+		Command("XPLevel 2");
+		Reenter();
+		NotificationBadgeButton calendar = Field<NotificationBadgeButton>(Object.FindObjectOfType<HomeView>(), "calendarButton");
+		Assert.True(calendar.Badge.gameObject.activeSelf);
+		long coins = User.ItemCount("soft_currency"), lifelines = User.ItemCount("powerup_fifty_fifty");
+
+		Click(calendar.Button);
+		DailyCalendarModal modal = TopModal<DailyCalendarModal>();
+		Click(Field<JButton>(modal, "collectButton"));
+		Assert.Equal(coins + 100, User.ItemCount("soft_currency"));
+		Assert.False(Field<JButton>(modal, "collectButton").gameObject.activeSelf);
+		Play.Frames(10);
+		Assert.False(calendar.Badge.gameObject.activeSelf);
+
+		try
+		{
+			// the next day: the second day's reward (or, when a month ends, the first day's of the next month)
+			bool monthEnds = SystemTime.Now.AddDays(1).Month != SystemTime.Now.Month;
+			Command("ServerTimeAdjust 24");
+			Play.Frames(10);
+			Assert.True(calendar.Badge.gameObject.activeSelf);
+			Click(Field<JButton[]>(modal, "closeButtons")[0]);
+			Click(calendar.Button);
+			Click(Field<JButton>(TopModal<DailyCalendarModal>(), "collectButton"));
+			Assert.Equal(monthEnds ? lifelines : lifelines + 1, User.ItemCount("powerup_fifty_fifty"));
+			Assert.Equal(monthEnds ? coins + 200 : coins + 100, User.ItemCount("soft_currency"));
+		}
+		finally { Command("ServerTimeReturn"); }
+	}
+
+	// A game from the lobby won up to the fifth question's box (lost at the seventh), up to the Results.
+	static void PlayAGameThatWinsABox()
+	{
+		GamePlay.StartFromLobby();
+		while (GamePlay.Question.Index < 6)
+		{
+			GamePlay.Answer(true);
+			GamePlay.Continue();
+		}
+		GamePlay.Answer(false);
+		GamePlay.Continue();
+	}
+
+	// Back in the lobby after such a game: the box's cell, its unlock started from its preview.
+	static View.GiftBoxCell BoxUnlocking()
+	{
+		PlayAGameThatWinsABox();
+		JButton lobby = (JButton)GamePlay.F(Object.FindObjectOfType<ResultsView>(), "lobbyButton");
+		Play.Until(() => { GamePlay.CloseModals(); return lobby.gameObject.activeInHierarchy; }, 20, "the lobby button");
+		GamePlay.Click(lobby);
+		Play.Until(() => Play.Scene == "Lobby" && Current != null, what: "the Lobby");
+		Play.Frames(30);
+		View.GiftBoxCell cell = Field<GiftBoxCellContainer>(Object.FindObjectOfType<HomeView>(), "giftBoxCellContainer").Cells.First(c => !c.CellModel.IsEmpty);
+		Assert.Equal(Model.GiftBoxCell.GiftBoxCellStates.Locked, cell.CellModel.GetBoxCellState());
+		Click(Field<JButton>(cell, "cellButton"));
+		Click(Field<JButton>(TopModal<BoxPreviewModal>(), "startButton"));
+		Assert.Equal(Model.GiftBoxCell.GiftBoxCellStates.Active, cell.CellModel.GetBoxCellState());
+		return cell;
+	}
+
+	[Fact]
+	public void ABoxWonInAGameIsUnlockedAndRushedWithGemsFromItsCell()
+	{
+		Play.ToLobby();
+		View.GiftBoxCell cell = BoxUnlocking();
+
+		Command("ServerTimeFreeze");
+		try
+		{
+			// rushing it without the gems (the clock stands still, so that the rush's price, which falls with the time left, stays)
+			Command("ItemConsume hard_currency " + User.ItemCount("hard_currency"));
+			Click(Field<JButton>(cell, "cellButton"));
+			Click(Field<JButton>(TopModal<BoxPreviewModal>(), "rushButton"));
+			Assert.NotNull(TopModal<OutOfCurrencyModal>());
+			Assert.Equal(Model.GiftBoxCell.GiftBoxCellStates.Active, cell.CellModel.GetBoxCellState());
+			Command("ForceCloseModals");
+
+			// and with them: the gems go, the box opens
+			Command("ItemGrant hard_currency " + cell.CellModel.CompleteCost);
+			Click(Field<JButton>(cell, "cellButton"));
+			Click(Field<JButton>(TopModal<BoxPreviewModal>(), "rushButton"));
+			BoxOpenView view = Field<BoxOpenView>(Current, "boxOpenView");
+			Assert.True(view.IsActive);
+			Assert.True(cell.CellModel.IsEmpty);
+			// (what is left is what the box's cards hold)
+			Assert.Equal(Field<Model.GrantedItems>(view, "rewards").Total.Amount("hard_currency"), User.ItemCount("hard_currency"));
+		}
+		finally { Command("ServerTimeReturn"); }
+	}
+
+	[Fact]
+	public void ClaimedGoalsFillTheMetaGoalWhoseRewardIsClaimedOnceFull()
+	{
+		Play.ToLobby();
+		Command("ABAssign goal_completion_reward");
+		Command("XPLevel 1");
+		Reenter();
+		Click(Field<NotificationBadgeButton>(Object.FindObjectOfType<HomeView>(), "goalsButton").Button);
+		Play.Frames(60);
+		Assert.Equal("weekly_1", PlayerMetaGoalHelper.GetActiveMetaGoal().Reference);
+
+		// a daily goal claimed counts one point
+		Model.PlayerGoal goal = Object.FindObjectsOfType<GoalEntry>().First(e => !e.PlayerGoalData.ProgressCompleted).PlayerGoalData;
+		Command("GoalApplyProgress " + goal.GoalReference + " " + goal.ProgressRequirement);
+		Play.Until(() => Object.FindObjectsOfType<GoalEntry>().Any(e => e.PlayerGoalData == goal && Field<JButton>(e, "claimButton").gameObject.activeInHierarchy), 10f, "the goal's claim button");
+		Click(Field<JButton>(Object.FindObjectsOfType<GoalEntry>().First(e => e.PlayerGoalData == goal), "claimButton"));
+		Assert.Equal(1, PlayerMetaGoalHelper.GetActiveMetaGoal().Progress);
+
+		// the meta goal full, its reward is claimed and the next one starts
+		Command("MetaGoalApplyProgress 2");
+		MetaGoalView meta = Object.FindObjectOfType<MetaGoalView>();
+		Play.Until(() => Field<JButton>(meta, "claimButton").gameObject.activeInHierarchy, 10f, "the meta goal's claim button");
+		long gems = User.ItemCount("hard_currency");
+		Click(Field<JButton>(meta, "claimButton"));
+
+		Assert.Equal(gems + 10, User.ItemCount("hard_currency"));
+		Assert.Equal("weekly_2", PlayerMetaGoalHelper.GetActiveMetaGoal().Reference);
+	}
+
+	[Fact]
+	public void AnAdTakesItsMinutesOffABoxsUnlockAndTheReadyBoxIsCollected()
+	{
+		Play.ToLobby();
+		View.GiftBoxCell cell = BoxUnlocking();
+		Assert.InRange((cell.CellModel.CompleteTime - SystemTime.Now).TotalMinutes, 14, 15);
+
+		// the bronze box's quarter of an hour goes with the half hour an ad takes off
+		Click(Field<JButton>(cell, "cellButton"));
+		BoxPreviewModal preview = TopModal<BoxPreviewModal>();
+		Click(Field<JButton>(Field<RewardedAdButton>(preview, "rewardedAdButton"), "actionButton"));
+		Assert.Equal(Model.GiftBoxCell.GiftBoxCellStates.Ready, cell.CellModel.GetBoxCellState());
+		Click(Field<JButton[]>(preview, "closeButtons")[0]);
+
+		Click(Field<JButton>(cell, "cellButton"));
+		Assert.True(Field<BoxOpenView>(Current, "boxOpenView").IsActive);
+		Assert.True(cell.CellModel.IsEmpty);
 	}
 }

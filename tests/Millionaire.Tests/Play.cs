@@ -61,6 +61,7 @@ public static class Play
 		foreach (string file in Directory.GetFiles(DataPath))
 			if (Path.GetFileName(file) != Path.GetFileName(Database.DBPath)) File.Delete(file);
 		PlayerPrefs.DeleteAll();
+		Facebook.Unity.FB.LogOut();
 	}
 
 	static void Drain()

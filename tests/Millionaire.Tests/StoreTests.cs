@@ -64,6 +64,26 @@ public class StoreTests
 		Assert.Equal(gems - 10, User.ItemCount("hard_currency"));
 		Assert.Equal(coins + 1000, User.ItemCount("soft_currency"));
 		Assert.Equal(0, PlayerStats.GetUserInstance().TotalSpent);
+		// the top bar shows them
+		Play.Frames(180);
+		TopBar bar = Object.FindObjectOfType<TopBar>();
+		Assert.Equal(TextFormatter.Cash(coins + 1000), Field<Text>(bar, "softText").text);
+		Assert.Equal(TextFormatter.Cash(gems - 10), Field<Text>(bar, "hardText").text);
+	}
+
+	[Fact]
+	public void TheTopBarsGemsButtonOpensTheStoreAtItsGems()
+	{
+		Play.ToLobby();
+		TopBar bar = Object.FindObjectOfType<TopBar>();
+		Assert.Equal(TextFormatter.Cash(User.ItemCount("hard_currency")), Field<Text>(bar, "hardText").text);
+
+		Click(Field<JButton>(bar, "hardStoreButton"));
+		Play.Frames(10);
+
+		LobbyPanelController panels = Field<LobbyPanelController>(Current, "lobbyPanels");
+		Assert.IsType<StoreView>(panels.ActivePanel);
+		Assert.Equal(0.5f, Field<ScrollRect>(panels.ActivePanel, "scrollRect").normalizedPosition.y, 3);
 	}
 
 	[Fact]
@@ -177,5 +197,150 @@ public class StoreTests
 		Click(Field<JButton>(view, "closeButton"));
 		Assert.False(view.gameObject.activeSelf);
 		Assert.False(Field<MiniStoreController>(Current, "miniStoreController").Showing);
+	}
+
+	// The VIP banner of the store's offers section, where VIP is on sale: its upsell modal.
+	static VipUpsellModal VipOffer()
+	{
+		Command("ABAssign vip");
+		Reenter();
+		Tab<StoreView>();
+		Click(Field<JButton>(Object.FindObjectOfType<StoreSectionContentOffer>(), "vipBanner"));
+		VipUpsellModal offer = TopModal<VipUpsellModal>();
+		Assert.NotNull(offer);
+		return offer;
+	}
+
+	[Fact]
+	public void VipBoughtWithRealMoneyIsCancelledAndGrantsNothing()
+	{
+		Play.ToLobby();
+		VipUpsellModal offer = VipOffer();
+
+		Click(Field<JButton>(offer, "buyButton"));
+		Play.Until(() => TopModal<ConfirmationModal>() != null, 5f, "the failed purchase's message");
+
+		Assert.Equal("Sorry!", Field<Text>(TopModal<ConfirmationModal>(), "title").text);
+		Assert.DoesNotContain(Modals, m => m.ModalObj is VipUpsellModal);
+		Assert.False(VIPHelper.CheckIfVipIsActiveAndUpdateExpiryTracking());
+		Assert.True(Ads.EligibleForInterstitialAd || User.Level < Ads.InterstitialAdMinLevel);
+		Assert.False(VIPBenefitsHelper.EligibleForRemoveAds);
+	}
+
+	[Fact]
+	public void APaidVipPurchaseMakesThePlayerAVipWithItsPerks()
+	{
+		Play.ToLobby();
+		VipUpsellModal offer = VipOffer();
+
+		StoreStandIn.PayNextPurchaseForTest();
+		Click(Field<JButton>(offer, "buyButton"));
+		Play.Until(() => TopModal<ConfirmationModal>() != null, 5f, "the VIP's welcome");
+
+		Assert.Equal("Welcome, VIP!", Field<Text>(TopModal<ConfirmationModal>(), "title").text);
+		Assert.True(VIPHelper.CheckIfVipIsActiveAndUpdateExpiryTracking());
+		Assert.InRange((Model.PlayerVIPTracker.Instance.VipEndTime - SystemTime.Now).TotalDays, 29.9, 30);
+		Assert.True(VIPBenefitsHelper.EligibleForRemoveAds);
+		Assert.Equal(120, Model.MoneyPot.IntervalInMinutes);
+		// back in the store, VIP is no longer on sale
+		Click(Field<JButton[]>(TopModal<ConfirmationModal>(), "closeButtons")[0]);
+		Tab<HomeView>();
+		Assert.False(Field<StoreSection>(Tab<StoreView>(), "offerSection").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void FromTheAdsLevelOnAGamesEndShowsAnInterstitialAdBeforeTheResults()
+	{
+		Play.ToLobby();
+		Command("XPLevel 4");
+		Assert.Equal(Ads.InterstitialAdMinLevel, User.Level);
+
+		// a game past its versus phase (won at the fifth question), lost at the seventh
+		GamePlay.StartFromLobby();
+		while (GamePlay.Question.Index < 6)
+		{
+			GamePlay.Answer(true);
+			GamePlay.Continue();
+		}
+		GamePlay.Answer(false);
+		bool interstitial = false;
+		Play.Until(() =>
+		{
+			interstitial |= Play.Scene == "InterstitialAd";
+			if (Play.Scene == "Game" && GamePlay.Current != null) GamePlay.CloseModals();
+			return Play.Scene == "Results";
+		}, 30f, "the Results");
+
+		Assert.True(interstitial);
+	}
+
+	// With offers on, coming into the lobby (with no modal open) shows the new offer: the starter pack's panel.
+	static LTOPanel StarterPack()
+	{
+		Command("ABAssign lto");
+		Command("ForceCloseModals");
+		Reenter();
+		Assert.NotNull(TopModal<LTOModal>());
+		LTOPanel panel = Object.FindObjectOfType<LTOPanel>();
+		Assert.Equal("starter_pack", Field<Model.PlayerOffer>(panel, "playerOffer").OfferReference);
+		return panel;
+	}
+
+	[Fact]
+	public void TheOfferShownOnEnteringTheLobbyIsCancelledWhenBoughtAndStaysOn()
+	{
+		Play.ToLobby();
+		LTOPanel panel = StarterPack();
+		long gems = User.ItemCount("hard_currency");
+
+		Click(Field<JButton>(panel, "buyButton"));
+		Play.Until(() => TopModal<ConfirmationModal>() != null, 5f, "the failed purchase's message");
+
+		Assert.Equal(gems, User.ItemCount("hard_currency"));
+		Assert.True(OfferManager.HasActiveOffer);
+		Click(Field<JButton[]>(TopModal<ConfirmationModal>(), "closeButtons")[0]);
+		Click(Field<JButton[]>(TopModal<LTOModal>(), "closeButtons")[0]);
+		Assert.True(Field<JButton>(Object.FindObjectOfType<HomeView>(), "lTOButton").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void APaidOfferGrantsItsGemsAndEnds()
+	{
+		Play.ToLobby();
+		LTOPanel panel = StarterPack();
+		long gems = User.ItemCount("hard_currency");
+
+		StoreStandIn.PayNextPurchaseForTest();
+		Click(Field<JButton>(panel, "buyButton"));
+		Play.Until(() => User.ItemCount("hard_currency") > gems, 5f, "the offer's gems");
+
+		Assert.Equal(gems + 60, User.ItemCount("hard_currency"));
+		Assert.False(OfferManager.HasActiveOffer);
+		Play.Frames(10);
+		Assert.False(Field<JButton>(Object.FindObjectOfType<HomeView>(), "lTOButton").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheAdTheatresVideosFillItsGoalsWhoseRewardsAreClaimed()
+	{
+		Play.ToLobby();
+		Command("ABAssign ad_theatre");
+		Command("XPLevel 9");
+		Reenter();
+		Command("ForceCloseModals");
+		GameObject theatreButton = Field<Utilities.PrefabInstantiator>(Object.FindObjectOfType<HomeView>(), "adTheatreButtonInstantiator").InstantiatedObject;
+		Assert.False(Object.FindObjectOfType<RewardedAdButton>(), "the theatre takes the free coins ad's place");
+
+		Click(theatreButton.GetComponent<JButton>());
+		AdTheatreGoalEntry coinsGoal = Object.FindObjectsOfType<AdTheatreGoalEntry>().First(e => Field<JText>(e, "description").TextComponent.text == "Coins");
+		Assert.False(Field<JButton>(coinsGoal, "claimRewardButton").gameObject.activeSelf);
+		long coins = User.ItemCount("soft_currency");
+		Click(Field<JButton>(coinsGoal, "watchAdButton"));
+		Play.Until(() => Field<JButton>(coinsGoal, "claimRewardButton").gameObject.activeInHierarchy, 5f, "the goal's claim button");
+		Assert.Equal(1, GoalPlacementStore.AdTheatreMetaPlacement.AssociatedPlayerGoals.WhereActive.First().Progress);
+		Click(Field<JButton>(coinsGoal, "claimRewardButton"));
+
+		Assert.Equal(coins + 150, User.ItemCount("soft_currency"));
+		Play.Until(() => Object.FindObjectsOfType<AdTheatreGoalEntry>().Length == 2, 10f, "the claimed goal to go");
 	}
 }

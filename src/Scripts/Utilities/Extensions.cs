@@ -48,12 +48,13 @@ public static class QueueExtensions
 		});
 	}
 
+	// (what the step was given goes on to the next step)
 	public static void EnqueueImmediateConsuming<T>(this Queue<Action<T>> queue, UnityAction action)
 	{
-		queue.Enqueue(_ =>
+		queue.Enqueue(arg =>
 		{
 			action();
-			queue.Consume();
+			queue.Consume(arg);
 		});
 	}
 

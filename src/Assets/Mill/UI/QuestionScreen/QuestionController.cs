@@ -96,6 +96,7 @@ public class QuestionController : EventListeningBehaviour, ISubViewController {
         var powerupUsageInfo = new PowerupUsageLogInfo(mode.Stage.Reference, activeQuestion.Index, mode.LoggingRoundReference());
         if (canBuyPowerup) {
             PerformPowerupEffect(powerup, ref powerupUsageInfo);
+            this.activeQuestion.UsePowerUp(powerup);
             var demandResource = Game.PowerUps.ConsumePowerupItemInGame(powerup, this.powerUpTracker, user, cost, powerupUsageInfo);
             OnQuestionPowerupUsed(new UsedPowerUpData(powerup, demandResource, cost, mode.LoggingRoundReference()));
         } else {
