@@ -52,9 +52,20 @@ public static class Scenes
 		s_Modals.Clear();
 		foreach (Type type in typeof(GenericModal).Assembly.GetTypes())
 			if (typeof(GenericModal).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters) s_Modals.Add(Modal(type));
+		// a themed event's info is the collection event's info modal under a prefab name of its own
+		s_Modals.Add(Modal(typeof(CollectionEventInfoModal), "ThemedEventInfoModal"));
 		Link(s_Modals.Find(m => m.GetComponent<UseExpertModal>()), "expertList.prefab", useExpertItem);
 		Link(s_Modals.Find(m => m.GetComponent<ExpertAnswerModal>()), "expertInstantiator.prefab", expertMenuItem);
 		Link(s_Modals.Find(m => m.GetComponent<ExpertModal>()), "expertFrameInstantiator.prefab", expertMenuItem);
+		// the friend expert lifeline: a friend's card (up to five stars for the question's subject), and the panels shown when no friend
+		// can be called
+		GameObject friendExpertItem = Prefab<View.UseFriendExpertModalItem>("UseFriendExpertModalItem");
+		List<GameObject> stars = new List<GameObject>();
+		for (int star = 1; star <= 5; star++) stars.Add(Child<Image>(friendExpertItem.transform, "Star" + star).gameObject);
+		Link(friendExpertItem, "filledStars", stars);
+		GameObject friendExperts = s_Modals.Find(m => m.GetComponent<UseFriendExpertModal>());
+		Link(friendExperts, "expertList.prefab", friendExpertItem);
+		Hide(friendExperts.GetComponent<UseFriendExpertModal>(), "connectPanel", "invitePanel");
 		// the VIP offer: its perks in two rows
 		GameObject vipUpsell = s_Modals.Find(m => m.GetComponent<VipUpsellModal>());
 		Link(vipUpsell, "benefitsRows", new List<Utilities.MultiPrefabInstantiator> { Child<Utilities.MultiPrefabInstantiator>(vipUpsell.transform, "Row1"), Child<Utilities.MultiPrefabInstantiator>(vipUpsell.transform, "Row2") });
@@ -101,7 +112,7 @@ public static class Scenes
 		Entry(icons, "eventicon", Prefab("EventIcon", typeof(Image)));
 		GameObject home = Panel<HomeView>("Home", "lobby.tab.home", "home_tab");
 		Link(home, "freeGiftBoxPanelInstantiator.prefab", freeCoins);
-		Fill((PrefabDictionary)Get(Get(home.GetComponent<HomeView>(), "subViewInstantiator"), "prefabDictionary"), LeaderboardView(), StageView(expertMenuItem), EventView(), MailboxView(), AdTheatreView());
+		Fill((PrefabDictionary)Get(Get(home.GetComponent<HomeView>(), "subViewInstantiator"), "prefabDictionary"), LeaderboardView(), StageView(expertMenuItem), EventView(), MailboxView(), AdTheatreView(), StageUnlockView());
 		GameObject customization = Panel<CustomizationView>("Customization", "lobby.tab.customization", "customization_tab");
 		Tabs(Get(customization.GetComponent<CustomizationView>(), "cosmeticItemPanels"), 0, navigationBarCell,
 			Panel<CosmeticItemsPanel>("Accessory", "customizationpanel.accessory", "customize_accessory_tab"),
@@ -141,6 +152,8 @@ public static class Scenes
 			LobbyController lobby = Canvas<LobbyController>();
 			Tabs(Get(lobby, "lobbyPanels"), 2, navigationBarCell, lobbyPanels);
 			Hide(lobby, "miniStoreController.view");
+			// rewards granted outside a box (goals, the calendar, the console) show the same cards as a box
+			Set(Get(Get(lobby, "obtainRewardsView"), "rewardCardInfoInstantiator"), "prefab", s_CardInfo);
 			TopBar();
 		});
 		Scene("Game", () =>
@@ -150,7 +163,7 @@ public static class Scenes
 			progress.Add(Child<PvPProgressController>(game, "PvPProgressController"));
 			progress.Add(Child<TargetBlasterProgressController>(game, "TargetBlasterProgressController"));
 			object question = Get(Get(game, "questionController"), "view");
-			Lifelines(question, "powerup_fifty_fifty", "powerup_audience", "powerup_question_swap", "powerup_expert");
+			Lifelines(question, "powerup_fifty_fifty", "powerup_audience", "powerup_question_swap", "powerup_expert", "powerup_friend_expert");
 			foreach (string answer in new[] { "answerA", "answerB", "answerC", "answerD" }) Link(question, answer + ".expertInstantiator.prefab", expertMenuItem);
 			Lifelines(Get(progress[0], "view"), "powerup_milestone_maker");
 			// the game shows one sub view at a time
@@ -161,7 +174,9 @@ public static class Scenes
 		});
 		Scene("Results", () =>
 		{
-			Hide(Canvas<ResultsController>(), "miniStoreController.view");
+			ResultsController results = Canvas<ResultsController>();
+			Hide(results, "miniStoreController.view");
+			Set(Get(Get(results, "obtainRewardsView"), "rewardCardInfoInstantiator"), "prefab", s_CardInfo);
 			TopBar();
 		});
 		Scene("Loader", () => Set(Get(Canvas<LoaderView>(), "loadingComponentsInstantiator"), "prefab", loadingComponents));
@@ -265,6 +280,15 @@ public static class Scenes
 		return prefab;
 	}
 
+	// The home screen's note of a stage the player's level opened: it grows in, then a tap closes it.
+	static GameObject StageUnlockView()
+	{
+		GameObject prefab = Prefab<View.StageUnlock>("StageUnlock");
+		TweenAnimator animator = (TweenAnimator)Get(prefab.GetComponent<View.StageUnlock>(), "animator");
+		((List<TweenAnimationItem>)Get(animator, "enterItemList")).Add(new TweenAnimationItem(prefab, TweenAnimator.AnimationTypes.ScaleUp, LeanTweenType.linear, null, 0.5f, 0f, null, Vector3.zero, Vector3.one));
+		return prefab;
+	}
+
 	// The lobby's store: the offers section shows the offers' banners, the currency sections the purchases of their currency.
 	static GameObject StorePanel()
 	{
@@ -304,7 +328,10 @@ public static class Scenes
 		Link(expert, "expertFrameInstantiator.prefab", s_ExpertMenuItem);
 		Link(expert, "subjectSliderInstantiator.prefab", Prefab<View.ExpertSubjectDisplay>("ExpertSubjectDisplay"));
 		Link(expert, "cardInstantiator.prefab", Prefab("ExpertEventCard"));
-		Fill((PrefabDictionary)Get(prefab.GetComponent<EventView>(), "eventSpecificPrefabs"), collection, Prefab<CollectionPathNode>("collection_path_node"), Prefab<BasicEventPanel>("BasicEventPanel"), tugOfWar, finigacha, shop, expert);
+		// a bonus drop event's page: a shop of the boxes it affects
+		GameObject bonusDropShop = Prefab<EventPanelMiniGachaView>("bonus_drop_shop");
+		Fill((PrefabDictionary)Get(prefab.GetComponent<EventView>(), "eventSpecificPrefabs"), collection, Prefab<CollectionPathNode>("collection_path_node"), Prefab<BasicEventPanel>("BasicEventPanel"), tugOfWar, finigacha, shop, expert,
+			Prefab<RivalEventPanel>("RivalEventPanel"), Prefab<ThemedEventPanel>("ThemedEventPanel"), Prefab<BonusDropEventPanel>("BonusDropEventPanel"), bonusDropShop);
 		return prefab;
 	}
 
@@ -490,9 +517,9 @@ public static class Scenes
 	}
 
 	// A modal's prefab: the modal and its close button.
-	static GameObject Modal(Type type)
+	static GameObject Modal(Type type, string name = null)
 	{
-		GameObject prefab = Prefab(type.ToString(), type);
+		GameObject prefab = Prefab(name ?? type.ToString(), type);
 		Link(prefab.GetComponent(type), "closeButtons", new[] { Child<JButton>(prefab.transform, "CloseButton") });
 		return prefab;
 	}

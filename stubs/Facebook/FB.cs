@@ -2,7 +2,8 @@
 // Logging in grants the asked read permissions to the local player (id and name from MILLIONAIRE_PLAYER_ID / MILLIONAIRE_PLAYER_NAME),
 // or answers cancelled when MILLIONAIRE_SIGNIN=cancel. FB.API answers Graph requests from the local player's data, in the Graph's
 // shapes: /me and /<id> with the asked fields (id, name, first_name, last_name; no email is known), /<id>/picture a blank texture,
-// /me/friends an empty list; an unknown id or a request without a token gets the Graph's 400 error. Nothing is sent anywhere.
+// /me/friends the local player's friends (none unless MILLIONAIRE_FB_FRIENDS lists them as "id:Name,id:Name"), whom /<id> and
+// /<id>/picture answer too; an unknown id or a request without a token gets the Graph's 400 error. Nothing is sent anywhere.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +28,8 @@ namespace Facebook.Unity
 		public static string LocalPlayerId { get; set; } = Environment.GetEnvironmentVariable("MILLIONAIRE_PLAYER_ID") ?? "100000000000001";
 		public static string LocalPlayerName { get; set; } = Environment.GetEnvironmentVariable("MILLIONAIRE_PLAYER_NAME") ?? "Local Player";
 		public static bool SignInCancelled { get; set; } = Environment.GetEnvironmentVariable("MILLIONAIRE_SIGNIN") == "cancel";
+		// The local player's friends on Facebook: their ids and names.
+		public static Dictionary<string, string> Friends { get; set; } = ParseFriends(Environment.GetEnvironmentVariable("MILLIONAIRE_FB_FRIENDS"));
 
 		public static bool IsInitialized { get; private set; }
 
@@ -93,10 +96,10 @@ namespace Facebook.Unity
 			if (!IsLoggedIn && !(appToken && path[0] != "me"))
 				return Failure("An active access token must be used to query information about the current user.");
 			string id = path[0] == "me" ? LocalPlayerId : path[0];
-			if (id != LocalPlayerId)
+			if (id != LocalPlayerId && !Friends.ContainsKey(id))
 				return Failure("Unsupported get request. Object with ID '" + id + "' does not exist, cannot be loaded due to missing permissions, or does not support this operation.");
 			if (path.Length == 1)
-				return Success(Fields(parameters.ContainsKey("fields") ? parameters["fields"] : "id,name"));
+				return Success(Fields(id, parameters.ContainsKey("fields") ? parameters["fields"] : "id,name"));
 			if (path.Length == 2 && path[1] == "picture")
 			{
 				int width, height;
@@ -106,18 +109,32 @@ namespace Facebook.Unity
 					height = width;
 				return new Result { RawResult = "", Texture = new Texture2D(width, height) };
 			}
-			if (path.Length == 2 && path[1] == "friends")
-				return Success(new Dictionary<string, object> { { "data", new List<object>() }, { "summary", new Dictionary<string, object> { { "total_count", 0 } } } });
+			if (path.Length == 2 && path[1] == "friends" && id == LocalPlayerId)
+			{
+				var friends = Friends.Keys.Select(friend => (object)Fields(friend, parameters.ContainsKey("fields") ? parameters["fields"] : "id,name")).ToList();
+				return Success(new Dictionary<string, object> { { "data", friends }, { "summary", new Dictionary<string, object> { { "total_count", friends.Count } } } });
+			}
 			return Failure("Unknown path components: /" + string.Join("/", path.Skip(1)));
 		}
 
-		static Dictionary<string, object> Fields(string fields)
+		static Dictionary<string, string> ParseFriends(string list)
 		{
-			string name = LocalPlayerName.Trim();
+			var friends = new Dictionary<string, string>();
+			foreach (string friend in (list ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] idAndName = friend.Split(new[] { ':' }, 2);
+				friends[idAndName[0].Trim()] = idAndName.Length > 1 ? idAndName[1].Trim() : idAndName[0].Trim();
+			}
+			return friends;
+		}
+
+		static Dictionary<string, object> Fields(string id, string fields)
+		{
+			string name = (id == LocalPlayerId ? LocalPlayerName : Friends[id]).Trim();
 			int space = name.IndexOf(' ');
 			var known = new Dictionary<string, object>
 			{
-				{ "id", LocalPlayerId },
+				{ "id", id },
 				{ "name", name },
 				{ "first_name", space < 0 ? name : name.Substring(0, space) },
 				{ "last_name", space < 0 ? "" : name.Substring(space + 1).Trim() }
@@ -127,7 +144,7 @@ namespace Facebook.Unity
 				if (known.ContainsKey(field))
 					answer[field] = known[field];
 			if (!answer.ContainsKey("id"))
-				answer["id"] = LocalPlayerId;	// the Graph always gives the id
+				answer["id"] = id;	// the Graph always gives the id
 			return answer;
 		}
 

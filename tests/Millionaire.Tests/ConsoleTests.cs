@@ -58,6 +58,43 @@ public class ConsoleTests
 	}
 
 	[Fact]
+	public void ExpertGrantLegendaryForStageShowsTheStagesExpertsThenItsLegendary()
+	{
+		PlatformUi.ToLobby();
+
+		Assert.True(PlatformUi.Command("ExpertGrantLegendaryForStage stage_01"));
+
+		View.ObtainRewardsView rewards = (View.ObtainRewardsView)PlatformUi.Get(Object.FindObjectOfType<LobbyController>(), "obtainRewardsView");
+		Assert.True(rewards.gameObject.activeSelf);
+		Assert.Equal(ExpertStore.Get("expert_historian").Name, ((UnityEngine.UI.Text)PlatformUi.Get(rewards.GetComponentInChildren<RewardCardInfo>(), "cardNameText")).text);
+		// a card a few seconds each, then the view closes
+		Play.Until(() => !rewards.gameObject.activeSelf, 30, "the cards to end");
+		foreach (Model.Expert expert in ExpertStore.All(expert => expert.UnlockStageReference == "stage_01" && !expert.Legendary))
+			Assert.True(PlayerExpertStore.IsExpertOwned(expert.Reference), expert.Reference);
+		// with all of them the stage's legendary expert comes, shown on its own
+		ExpertUpgradeView legendary = (ExpertUpgradeView)PlatformUi.Get(Object.FindObjectOfType<LobbyController>(), "expertUpgradeView");
+		Assert.True(legendary.gameObject.activeSelf);
+		Assert.Equal("expert_legend_host", ((Model.PlayerExpert)PlatformUi.Get(legendary, "expert")).Reference);
+		Assert.True(PlayerExpertStore.IsExpertOwned("expert_legend_host"));
+	}
+
+	[Fact]
+	public void VIPClaimFreeTrialIfEligibleGivesANewPlayerTheTrialOnce()
+	{
+		PlatformUi.ToLobby();
+		PlatformUi.Command("ABAssign vip");
+
+		Assert.True(PlatformUi.Command("VIPClaimFreeTrialIfEligible"));
+		Assert.True(VIPHelper.CheckIfVipIsActiveAndUpdateExpiryTracking());
+		System.DateTime end = Model.PlayerVIPTracker.Instance.VipEndTime;
+		Assert.InRange((end - SystemTime.Now).TotalDays, 2.9, 3);
+
+		// the trial is used: a second claim changes nothing
+		Assert.True(PlatformUi.Command("VIPClaimFreeTrialIfEligible"));
+		Assert.Equal(end, Model.PlayerVIPTracker.Instance.VipEndTime);
+	}
+
+	[Fact]
 	public void EveryCommandIsRegisteredWhileItsOwnerRuns()
 	{
 		PlatformUi.ToLobby();

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Live events: the shipped Star Hunt collection event; Double XP, Capsule Fever, Prize Shop, Coach Quest
-// and Team Clash started from the debug console.
+// Live events: the shipped Star Hunt collection event; Double XP, Capsule Fever, Prize Shop, Coach Quest, Team Clash and the
+// coin bonus, speed-up, bonus drop and discount days flash events started from the debug console.
 public class EventTests : IDisposable
 {
 	// As a new process would, the next start reads the shipped reference data again (the console changes events in memory) on the real clock.
@@ -210,8 +210,109 @@ public class EventTests : IDisposable
 		Assert.Equal(10, PlayerEventProgressStore.Get("coach_quest").Progress);
 	}
 
-	// The home screen's event button, the list of events, the event's banner; the info modal shown on a first visit is closed.
-	static void OpenEventPage(string name = "Star Hunt")
+	[Fact]
+	public void CoinBonusFlashEventPaysHalfAGamesCoinsAgain()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EventStart coin_bonus");
+		long coins = Millionaire.Instance.User.ItemCount("soft_currency");
+
+		ResultsData results = Player.PlayGame(6);
+
+		// the first stage costs 100 coins
+		int won = results.PlayerRewards.Amounts.GetBaseAmount("soft_currency");
+		Assert.True(won > 0);
+		Assert.Equal(won / 2, results.PlayerRewards.Amounts.GetTotalAmountOfItemDueToBonus("soft_currency", Model.BonusItemReason.FlashEventBonusSoftCurrency));
+		Assert.Equal(coins - 100 + won + won / 2, Millionaire.Instance.User.ItemCount("soft_currency"));
+	}
+
+	[Fact]
+	public void SpeedUpFlashEventHalvesTheUnlockOfABoxWonInAGame()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EventStart speed_up");
+		Player.PlayGame(6);
+		Player.CloseModals();
+
+		View.GiftBoxCell cell = LobbyPlay.Field<GiftBoxCellContainer>(Object.FindObjectOfType<HomeView>(), "giftBoxCellContainer").Cells.Find(c => !c.CellModel.IsEmpty);
+		LobbyPlay.Click(LobbyPlay.Field<JButton>(cell, "cellButton"));
+		LobbyPlay.Click(LobbyPlay.Field<JButton>(LobbyPlay.TopModal<BoxPreviewModal>(), "startButton"));
+
+		// the bronze box's quarter of an hour, halved
+		Assert.Equal("bronze", cell.CellModel.GiftBoxReference);
+		Assert.InRange((cell.CellModel.CompleteTime - SystemTime.Now).TotalMinutes, 7, 7.5);
+		Assert.InRange(cell.CellModel.FlashEventTimeDiscount, 7.49, 7.5);
+	}
+
+	[Fact]
+	public void BonusDropFlashEventPageSellsBoxesWhoseLifelinesComeWithOneMore()
+	{
+		Play.ToLobby();
+		// the first box opened holds a 50:50 (forced draws)
+		CommandHandlers.ExecuteCommand("ABAssign rigged_boxes");
+		CommandHandlers.ExecuteCommand("BoxResetForceDraws");
+		CommandHandlers.ExecuteCommand("EventStart bonus_drop");
+		long lifelines = Millionaire.Instance.User.ItemCount("powerup_fifty_fifty");
+
+		OpenEventPage("Bonus Drop");
+		ScrollList shop = (ScrollList)Player.Field(Object.FindObjectOfType<EventPanelMiniGachaView>(), "scrollList");
+		Assert.Equal(new[] { "bronze", "silver", "gold" }, shop.Items.ConvertAll(item => ((Model.GiftBox)Player.Field(item, "giftBox")).Reference));
+		LobbyPlay.Click((JButton)Player.Field(shop.Items[0], "buyButton"));
+		BoxPreviewModal preview = LobbyPlay.TopModal<BoxPreviewModal>();
+		Play.Frames(30);
+		Assert.Equal("Includes a bonus Lifeline (x1)!", ((UnityEngine.UI.Text)Player.Field(preview, "bonusInfoText")).text);
+		LobbyPlay.Click((JButton)Player.Field(preview, "buyButton"));
+		Model.GrantedItems cards = (Model.GrantedItems)Player.Field(Player.Field(LobbyPlay.Current, "boxOpenView"), "rewards");
+		LobbyPlay.OpenBox();
+
+		int drawn = cards.BaseItemAmounts.Amount("powerup_fifty_fifty");
+		Assert.True(drawn > 0);
+		Assert.Equal(drawn, cards.GetTotalAmountOfItemDueToBonus("powerup_fifty_fifty", Model.BonusItemReason.FlashEventBonusDrop));
+		Assert.Equal(lifelines + 2 * drawn, Millionaire.Instance.User.ItemCount("powerup_fifty_fifty"));
+	}
+
+	[Fact]
+	public void DiscountDaysFlashEventHalvesTheCostOfItsStage()
+	{
+		Play.ToLobby();
+		// (the reference data read again, as after an update: the stages the carousel shows are the new ones)
+		CommandHandlers.ExecuteCommand("DebugReloadRefData");
+		CommandHandlers.ExecuteCommand("DebugSkipEarlyGame");
+		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, 30, "the Lobby");
+		CommandHandlers.ExecuteCommand("ABAssign flash_event_discount_days");
+		CommandHandlers.ExecuteCommand("EventStart discount_days");
+		Player.ToLobby();
+		Player.CloseModals();
+		long coins = Millionaire.Instance.User.ItemCount("soft_currency");
+
+		Player.Click((JButton)Player.Field(Object.FindObjectOfType<HomeView>(), "campaignButton"));
+		Play.Frames(30);
+		StageView stages = Object.FindObjectOfType<StageView>();
+		Player.Click((JButton)Player.Field(Player.Field(stages, "stageCarousel"), "previousPanelArrow"));
+		Play.Frames(30);
+
+		// Prime Time's 300 coins, half off, rounded up to a hundred
+		Assert.Equal(StageStore.Get("stage_02").Name, ((UnityEngine.UI.Text)Player.Field(stages, "stageNameText")).text);
+		Assert.Equal(TextFormatter.Cash(200, 1, true), ((UnityEngine.UI.Text)Player.Field(stages, "costCurrencyText")).text);
+		Assert.Equal("50% off", ((UnityEngine.UI.Text)Player.Field(Player.Field(stages, "flashEventRibbon"), "labelText")).text);
+		Player.Click((JButton)Player.Field(stages, "playButton"));
+		Play.Until(() => GamePlay.AtQuestion, 60, "the first question");
+		Assert.Equal(coins - 200, Millionaire.Instance.User.ItemCount("soft_currency"));
+	}
+
+	[Fact]
+	public void DiscountDaysStayOffOutsideTheirABTest()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EventStart discount_days");
+
+		Assert.DoesNotContain(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "discount_days");
+		Assert.Equal(300, StageStore.Get("stage_02").GetEventAdjustedCost(Millionaire.Instance.User.Level).Amount("soft_currency"));
+	}
+
+	// The home screen's event button, the list of events, the event's banner; then (closeModals) the modals shown over the page,
+	// such as the info modal of a first visit, are closed.
+	internal static void OpenEventPage(string name = "Star Hunt", bool closeModals = true)
 	{
 		HomeView home = Object.FindObjectOfType<HomeView>();
 		Player.Click((JButton)Player.Field(home.GetComponentInChildren<EventButton>(), "button"));
@@ -219,6 +320,7 @@ public class EventTests : IDisposable
 		ScrollList list = (ScrollList)Player.Field(Object.FindObjectOfType<EventListView>(), "scrollList");
 		Player.Click((JButton)Player.Field(list.Items.Find(banner => ((UnityEngine.UI.Text)Player.Field(banner, "titleText")).text == name), "button"));
 		Play.Frames(60);
+		if (!closeModals) return;
 		Player.CloseModals();
 		Play.Frames(300);
 	}

@@ -241,6 +241,26 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void AStageOpenedByTheLevelIsShownOnComingBackUntilTapped()
+	{
+		Play.ToLobby();
+		Command("XPLevel 2");
+		Reenter();
+
+		View.StageUnlock unlock = Object.FindObjectOfType<View.StageUnlock>();
+		Assert.NotNull(unlock);
+		Assert.Equal(StageStore.Get("stage_02").Name, Field<Text>(unlock, "stageNameText").text);
+		Play.Until(() => Field<JButton>(unlock, "tapAnywhereButton").Interactable, 5f, "the stage to come in");
+		Click(Field<JButton>(unlock, "tapAnywhereButton"));
+		Play.Frames(30);
+
+		Assert.False(unlock.gameObject.activeInHierarchy);
+		// the lobby's queue goes on: it shows the next of its offers
+		Reenter();
+		Assert.Null(Object.FindObjectOfType<View.StageUnlock>());
+	}
+
+	[Fact]
 	public void ACosmeticBoughtWithGemsCanBeWorn()
 	{
 		Play.ToLobby();

@@ -90,7 +90,8 @@ public class PlayerStats : PlayerData
     [JsonAlias("collected_experts")]
     public int TotalCollectedExperts { get; private set; }
 
-    // Kept from before the streaks moved to PlayerStreaksProgress (15.0.0).
+    // The player's last login: their friends see from it whether they still play (FriendExpertManager). The login
+    // streak moved to PlayerStreaksProgress (15.0.0), which sets it with each login.
     [JsonAlias("last_login_time")]
     public DateTime LastLoginTime { get; private set; }
 
@@ -163,6 +164,13 @@ public class PlayerStats : PlayerData
     {
         var stats = GetUserInstance();
         stats.MillionDollarWins = millionDollarWins;
+        stats.Write();
+    }
+
+    public static void RecordLogin(DateTime loginTime)
+    {
+        var stats = GetUserInstance();
+        stats.LastLoginTime = loginTime;
         stats.Write();
     }
 

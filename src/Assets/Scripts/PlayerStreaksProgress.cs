@@ -50,6 +50,7 @@ namespace Model
 			CurrentLoginStreak = NextStreak(LastLoginTime, time, CurrentLoginStreak);
 			LastLoginTime = time;
 			Write();
+			PlayerStats.RecordLogin(time);
 		}
 
 		public void UpdateLastGamePlayedTimeAndStreakAfterPlayingGame()

@@ -65,6 +65,7 @@ public static class StageStore
 	public static void AddFromList(Stage[] list)
 	{
 		entries = new Dictionary<string, Stage>();
+		campaignStages = null;
 		foreach (var entry in list) entries.Add(entry.Reference, entry);
 	}
 
