@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Ninja.Data;
-using Model;
+//using Model.Utils;
 using Model;
 
 public static class PlayerGoalStore

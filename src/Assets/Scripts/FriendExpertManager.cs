@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Model;
-using static Model.Question;
-using static Model.Stage;
+//using Model.Question;
+//using Model.Stage;
 
 public static class FriendExpertManager
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using static Model.Stage;
+//using Model.Stage;
 using UnityEngine.Assertions;
 
 #pragma warning disable 0067

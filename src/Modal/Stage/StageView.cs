@@ -441,7 +441,7 @@ public class StageView : HomeSubView {
             stageCarousel.ToggleAllInput(false);
         });
         q.Enqueue((UnityAction resume) => {
-            stageCarousel.SelectCarouselItem(srcStageIdx, true, onComplete: resume);
+            stageCarousel.SelectCarouselItem(srcStageIdx, false, onComplete: resume);
         });
         q.Enqueue((UnityAction resume) => {
             animator.PlayEnterAnimation(resume);

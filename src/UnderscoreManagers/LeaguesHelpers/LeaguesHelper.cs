@@ -261,7 +261,7 @@ public static class LeaguesHelper {
 
       using (var transaction = new Transaction()) {
         CurSeasonEndTime = curSeasonResponse.League.CurEndTime;
-        rolloverData.Write();
+        rolloverData.Write(true);
         transaction.Commit();
       }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Utilities;
+//using Model.Utilities;
 
 namespace Model
 {

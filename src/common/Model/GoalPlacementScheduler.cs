@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Model;
+//using Model.Meta;
 using Utilities;
 
 namespace Model

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using Model;
-using Utilities;
+//using Model.Meta;
+//using Model.Utilities;
 
 namespace Model
 {

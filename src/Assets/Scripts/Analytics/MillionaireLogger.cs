@@ -8,6 +8,7 @@ using Velrilix.Library.Analog.Events.Base;
 using Velrilix.Library.Web;
 using Commands;
 using Firebase.Analytics;
+//using NativeSharingManager = Utilities.NativeSharingManager;
 
 public class MillionaireLogger : VelrilixServices.SingletonMonoBehaviour<MillionaireLogger> {
 

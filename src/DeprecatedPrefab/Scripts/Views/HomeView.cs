@@ -446,7 +446,9 @@ public class HomeView : LobbyNavigationPanel
             frame: EquippedItems.GetEquippedItemRef(EquippableItem.Slots.Frame),
             stamp: EquippedItems.GetEquippedItemRef(EquippableItem.Slots.Stamp),
             location: "lobby",
-            isSelf: true
+            isSelf: true,
+            fbId: "-1",
+            entityId: "-1"
             );
         
         EventManager.Trigger(EventKeys.ShowPlayerProfileView, data);

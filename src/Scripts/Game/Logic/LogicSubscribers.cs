@@ -1,8 +1,8 @@
 using System;
-using static Millionaire;
+//using Millionaire;
 using Model;
 using Opencoding.CommandHandlerSystem;
-using static Game.PowerUps;
+//using PowerUps;
 using UnityEngine;
 
 namespace Game

@@ -160,7 +160,7 @@ public class ExpertUpgradeView : MonoBehaviour {
 					   null, new ExpertMenuItem.ExpertOptionsData(false, false, true, true, animationType == AnimationType.UPGRADE, true, true));
 
 		for (int i = 0; i < subjectSliders.Count; i++) {
-			subjectSliders[i].Initialize(expertModel, (Question.SubjectType)(i + 1), new View.ExpertSubjectDisplay.SubjectDisplayOptionsData(false));
+			subjectSliders[i].Initialize(expertModel, (Question.SubjectType)(i + 1));
 		}
 	}
 

@@ -87,7 +87,16 @@ namespace View
 
             expertInstantiator.DestroyAllObjects();
 
-            var options = new ExpertOptionsData(false, false, false);
+            var options = new ExpertOptionsData(
+                false,
+                false,
+                false,
+                false,
+                false,
+                true,
+                true,
+                false
+            );
             List<Expert> experts = PlayerExpertStore.GetExpertsForStage(this.data.Stage.Reference, false);
 
             var smallExperts = experts.Filter(expert => !expert.Legendary);

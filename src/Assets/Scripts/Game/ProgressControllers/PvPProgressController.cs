@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Game;
 using Model;
 
-using static Millionaire;
+//using Millionaire;
 using static Model.FTUE;
 using UnityEngine;
 using UnityEngine.Events;

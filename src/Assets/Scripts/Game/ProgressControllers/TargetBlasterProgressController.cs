@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Game;
 using Model;
 
-using static Millionaire;
+//using Millionaire;
 using UnityEngine;
 using UnityEngine.Events;
 

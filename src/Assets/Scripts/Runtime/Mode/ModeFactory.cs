@@ -1,4 +1,4 @@
-using static Millionaire;
+//using Millionaire;
 
 namespace Game {
     public class ModeFactory {

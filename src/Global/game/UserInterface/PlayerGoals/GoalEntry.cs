@@ -69,7 +69,9 @@ public class GoalEntry : GoalEntryBase
       reward,
       PlayerGoalData.Progress,
       PlayerGoalData.ProgressRequirement,
-      PlayerGoalData.ProgressLastSeen));
+      PlayerGoalData.ProgressLastSeen,
+      true,
+      true));
     if (goal.GoalModel.Type == Goal.FulfillmentType.WatchRewardedAd)
     {
       rewardedAdButton.Initialize("daily_goal", "goal_panel", EventManager.Action(EventKeys.GoalUpdate, false));

@@ -1,6 +1,6 @@
 using System;
 using Model;
-using static Game.PowerUps;
+//using PowerUps;
 
 namespace Game
 {

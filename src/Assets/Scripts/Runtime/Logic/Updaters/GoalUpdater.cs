@@ -1,5 +1,5 @@
 using System.Linq;
-using static Millionaire;
+//using Millionaire;
 using Model;
 using UnityEngine.Events;
 using Utilities;

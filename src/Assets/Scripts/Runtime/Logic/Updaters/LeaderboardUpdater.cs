@@ -1,5 +1,5 @@
 using Leagues;
-using static Millionaire;
+//using Millionaire;
 using Model;
 
 namespace Game {

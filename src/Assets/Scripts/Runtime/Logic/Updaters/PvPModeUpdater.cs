@@ -1,5 +1,5 @@
 using System;
-using static Millionaire;
+//using Millionaire;
 using Model;
 
 namespace Game {

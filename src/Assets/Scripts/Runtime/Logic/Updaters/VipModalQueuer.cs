@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static Millionaire;
+//using Millionaire;
 using Model;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using static Millionaire;
+//using Millionaire;
 using Model;
 
 namespace Game {

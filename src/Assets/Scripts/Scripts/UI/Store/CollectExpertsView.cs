@@ -35,7 +35,8 @@ public class CollectExpertsView : MonoBehaviour
         Expert legendaryExpert = experts.Find(expert => expert.Legendary);
         experts.Remove(legendaryExpert);
         int expertCount = UnityEngine.Mathf.Min(experts.Count, MaxExpertCount);
-        var regularOption = new ExpertMenuItem.ExpertOptionsData(false, false, false);
+        var regularOption = new ExpertMenuItem.ExpertOptionsData(false, false,
+            false, true, false, false, true, false);
         for (int i = 0; i < expertCount; i++)
         {
             Expert curExpert = experts[i];
@@ -47,7 +48,8 @@ public class CollectExpertsView : MonoBehaviour
 
         legendaryExpertInstantiator.DestroyObject();
         ExpertMenuItem legendaryExpertMenuItem = legendaryExpertInstantiator.Instantiate<ExpertMenuItem>();
-        var legendaryOption = new ExpertMenuItem.ExpertOptionsData(false, false, false);
+        var legendaryOption = new ExpertMenuItem.ExpertOptionsData(false, false,
+            false, false, false, false, true, false);
         legendaryExpertMenuItem.Initialize(expertCount + 1, legendaryExpert,
             (int) Millionaire.Instance.User.ItemCount(legendaryExpert.Reference), null, legendaryOption);
 

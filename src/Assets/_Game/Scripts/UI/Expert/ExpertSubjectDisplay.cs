@@ -57,7 +57,7 @@ public class ExpertSubjectDisplay : MonoBehaviour
     }
   }
 
-  public void Initialize(Expert expert, Question.SubjectType subject, SubjectDisplayOptionsData options)
+  public void Initialize(Expert expert, Question.SubjectType subject, SubjectDisplayOptionsData options = default)
   {
     this.expert = expert;
     this.subject = subject;

@@ -1,8 +1,9 @@
 using Model;
-using static Millionaire;
+//using Millionaire.Models.Ab;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+//using HighlightTag = Backend.TranslationStore.HighlightTag;
 using View;
 using Utilities;
 

@@ -4,7 +4,7 @@ using Game;
 using static Game.PowerUps;
 using UnityEngine;
 using UnityEngine.Events;
-using static Millionaire;
+//using Millionaire.Models.Ab;
 using Model;
 using System.Linq;
 using View;

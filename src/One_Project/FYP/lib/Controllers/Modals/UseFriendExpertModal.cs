@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game;
-using static Game.PowerUps;
+//using Game.PowerUps;
 using Model;
 using UnityEngine;
 using UnityEngine.Events;

@@ -62,7 +62,8 @@ namespace View {
     private void InstantiateExpertIcon(Expert expert) {
       expertInstantiator.DestroyObject();
       ExpertMenuItem expertMenuItem = expertInstantiator.Instantiate<ExpertMenuItem>();
-      expertMenuItem.Initialize(0, expert, 1, null, new ExpertMenuItem.ExpertOptionsData(false, false, false));
+      expertMenuItem.Initialize(0, expert, 1, null, new ExpertMenuItem.ExpertOptionsData(false, true, false,
+          false, false, true, true, false));
     }
   }
 }
