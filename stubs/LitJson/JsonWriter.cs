@@ -15,22 +15,8 @@ namespace VelrilixServices.LitJson
 
 		public void WriteObjectEnd() { writer.WriteEndObject(); }
 
-		public void WriteArrayStart() { writer.WriteStartArray(); }
-
-		public void WriteArrayEnd() { writer.WriteEndArray(); }
-
 		public void WritePropertyName(string propertyName) { writer.WritePropertyName(propertyName); }
 
-		public void Write(bool boolean) { writer.WriteValue(boolean); }
-
-		public void Write(int number) { writer.WriteValue(number); }
-
-		public void Write(long number) { writer.WriteValue(number); }
-
 		public void Write(double number) { writer.WriteValue(number); }
-
-		public void Write(decimal number) { writer.WriteValue(number); }
-
-		public void Write(string str) { writer.WriteValue(str); }
 	}
 }

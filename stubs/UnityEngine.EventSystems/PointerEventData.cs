@@ -10,6 +10,5 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData
 	{
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
 	}
 }

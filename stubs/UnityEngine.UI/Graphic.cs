@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity UI, not available here): colour, material and raycast state, and a mesh that is rebuilt once a frame when dirty (OnPopulateMesh, then each IMeshModifier on the object, which checks itself whether it is active). Nothing is drawn.
+// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity UI, not available here): colour and material, and a mesh that is rebuilt once a frame when dirty (OnPopulateMesh, then each IMeshModifier on the object, which checks itself whether it is active). Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -13,14 +13,11 @@ namespace UnityEngine.UI
 
 		Color m_Color = Color.white;
 		Material m_Material;
-		bool m_RaycastTarget = true;
 		[NonSerialized] bool m_VertsDirty;
 
 		public virtual Color color { get { return m_Color; } set { if (m_Color == value) return; m_Color = value; SetVerticesDirty(); } }
 		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
-		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
 		public virtual void SetAllDirty() { SetVerticesDirty(); }
 

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
 		RectOffset m_Padding = new RectOffset();
 
 		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-		public TextAnchor childAlignment { get; set; }
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -23,7 +22,6 @@ namespace UnityEngine.UI
 	public class GridLayoutGroup : LayoutGroup
 	{
 		public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-		public Vector2 spacing { get; set; }
 		public int constraintCount { get; set; } = 2;
 	}
 

@@ -10,15 +10,12 @@ namespace UnityEngine.UI
 		Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public Vector2 velocity { get; set; }
 
 		// (0, 1) is the top left, where a freshly filled list starts.
 		public Vector2 normalizedPosition { get { return m_NormalizedPosition; } set { m_NormalizedPosition = value; velocity = Vector2.zero; } }
-		public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); } }
-		public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); } }
 
 		public virtual void StopMovement() { velocity = Vector2.zero; }
 	}

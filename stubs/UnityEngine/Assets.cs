@@ -83,16 +83,13 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string name, float value) { m_Values[name] = value; }
-		public float GetFloat(string name) { object v; return m_Values.TryGetValue(name, out v) ? (float)v : 0f; }
 	}
 
 	public class TextAsset : Object
 	{
 		readonly byte[] m_Bytes;
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
-		public byte[] bytes { get { return m_Bytes; } }
 		public override string ToString() { return text; }
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine scheduler and yield instructions (Unity engine, not available here): Coroutine, WaitForSeconds(Realtime), WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation, and Invoke timers.
+// Stand-in for Unity's coroutine scheduler and yield instructions (Unity engine, not available here): Coroutine, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation, and Invoke timers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,24 +22,6 @@ namespace UnityEngine
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
-	}
-
-	// Counts unscaled frame time from the first check.
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float m_Seconds;
-		float m_WaitUntil = -1f;
-		public WaitForSecondsRealtime(float time) { m_Seconds = time; }
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (m_WaitUntil < 0f) m_WaitUntil = Time.realtimeSinceStartup + m_Seconds;
-				if (Time.realtimeSinceStartup < m_WaitUntil) return true;
-				m_WaitUntil = -1f;
-				return false;
-			}
-		}
 	}
 
 	public class AsyncOperation : YieldInstruction
@@ -202,12 +184,6 @@ namespace UnityEngine
 			if (routine != null && routine.m_Owner == owner) Finish(routine);
 		}
 
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine co in s_All.ToArray())
-				if (co.m_Owner == owner && co.m_Routine == routine) Finish(co);
-		}
-
 		internal static void StopAll(HashSet<MonoBehaviour> owners)
 		{
 			foreach (Coroutine co in s_All.ToArray())
@@ -224,11 +200,6 @@ namespace UnityEngine
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 		{
 			s_Invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_Invokes.Exists(i => i.owner == owner && (method == null || i.method == method));
 		}
 
 		internal static void RunInvokes()

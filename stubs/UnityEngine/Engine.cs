@@ -33,7 +33,7 @@ namespace UnityEngine
 		static readonly List<Action> s_Updaters = new List<Action>();
 		static readonly List<Action> s_Resetters = new List<Action>();
 
-		// The frame: scene loads, Start, Update, tweens and MEC, Invoke, coroutines, LateUpdate, due Destroys, end-of-frame coroutines.
+		// The frame: scene loads, Start, Update, tweens, Invoke, coroutines, LateUpdate, due Destroys, end-of-frame coroutines.
 		public static void Step(float deltaTime)
 		{
 			if (deltaTime < 0f) deltaTime = 0f;
@@ -86,7 +86,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 		}
 
-		// Lets an add-on (LeanTween, MEC) run each frame after Update and clear its state on Reset.
+		// Lets an add-on (LeanTween) run each frame after Update and clear its state on Reset.
 		internal static void AddUpdater(Action update, Action reset)
 		{
 			s_Updaters.Add(update);
@@ -151,7 +151,6 @@ namespace UnityEngine
 
 		internal static void Root(GameObject go) { if (!go.m_Asset) s_Roots.Add(go); }
 		internal static void Unroot(GameObject go) { s_Roots.Remove(go); }
-		internal static int RootIndex(GameObject go) { return s_Roots.IndexOf(go); }
 		internal static IEnumerable<GameObject> Roots() { return s_Roots.ToArray(); }
 
 		// Marks a hierarchy as an asset (a prefab): out of the scene, never updated, found or unloaded.

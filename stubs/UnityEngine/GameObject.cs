@@ -14,23 +14,15 @@ namespace UnityEngine
 		internal Scene m_Scene;
 		string m_Tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
 			Engine.Register(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		public Transform transform { get { return m_Components.Count > 0 ? (Transform)m_Components[0] : null; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get { return m_Tag; } set { m_Tag = value; } }
-		public Scene scene { get { return transform.root.gameObject.m_Scene; } }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
@@ -82,7 +74,6 @@ namespace UnityEngine
 				if (c is T t) results.Add(t);
 		}
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
@@ -96,7 +87,6 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
 		{
 			results.Clear();
@@ -126,26 +116,6 @@ namespace UnityEngine
 					foreach (Component c in t.gameObject.m_Components)
 						if (c is T x) l.Add(x);
 			return l.ToArray();
-		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject root in Engine.Roots())
-			{
-				if (!root.activeInHierarchy) continue;
-				if (name.Contains("/"))
-				{
-					string n = name.TrimStart('/');
-					int slash = n.IndexOf('/');
-					if (root.name != n.Substring(0, slash)) continue;
-					Transform t = root.transform.Find(n.Substring(slash + 1));
-					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-					continue;
-				}
-				foreach (GameObject go in Engine.Subtree(root, false))
-					if (go.name == name) return go;
-			}
-			return null;
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -1,24 +1,15 @@
 // Stand-in for UnityEngine's remaining engine parts (Unity engine, not available here): Canvas, CanvasGroup, UIVertex, Camera, Animator, ParticleSystem, AnimationCurve, Gradient, Input, Screen, SystemInfo, QualitySettings, Caching, JsonUtility; plain state holders, nothing is drawn.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-
 	[Serializable]
 	public class RectOffset
 	{
-		public int left;
-		public int right;
 		public int top;
-		public int bottom;
 		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-		public int horizontal { get { return left + right; } }
-		public int vertical { get { return top + bottom; } }
 	}
 
 	public sealed class Canvas : Behaviour
@@ -30,7 +21,6 @@ namespace UnityEngine
 	public sealed class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
 	}
 
 	public struct UIVertex
@@ -64,7 +54,6 @@ namespace UnityEngine
 	// Nothing animates here: every state lasts no time.
 	public struct AnimatorStateInfo
 	{
-		internal int m_Hash;
 		public float length { get { return 0f; } }
 	}
 
@@ -83,14 +72,12 @@ namespace UnityEngine
 		}
 	}
 
-	// Keeps parameters, triggers and the state asked for; plays no animation, but a trigger that its controller knows consumes it and
+	// Keeps parameters and triggers; plays no animation, but a trigger that its controller knows consumes it and
 	// sends that clip's events on time, while the Animator stays active and enabled (disabling it drops them, as Unity resets it).
 	public sealed class Animator : Behaviour
 	{
-		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
 		readonly HashSet<int> m_Triggers = new HashSet<int>();
-		int m_State;
 
 		static readonly List<KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>> s_Pending = new List<KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>>();
 
@@ -130,7 +117,6 @@ namespace UnityEngine
 			return (int)~crc;
 		}
 
-		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id)
 		{
 			m_Triggers.Add(id);
@@ -141,16 +127,9 @@ namespace UnityEngine
 			foreach (var e in events)
 				s_Pending.Add(new KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>(this, new KeyValuePair<float, KeyValuePair<string, int>>(Time.time + e.Key / speed, e.Value)));
 		}
-		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { m_Bools[id] = value; }
-		public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(StringToHash(name), out v) && v; }
-		public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
-		public float GetFloat(string name) { float v; return m_Floats.TryGetValue(StringToHash(name), out v) ? v : 0f; }
 
-		// Going to a state consumes the triggers set before it.
-		public void Play(string stateName) { Play(StringToHash(stateName)); }
-		public void Play(int stateNameHash) { m_State = stateNameHash; m_Triggers.Clear(); }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_Hash = m_State }; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 	}
 
 	public sealed class ParticleSystem : Component
@@ -163,12 +142,8 @@ namespace UnityEngine
 			public bool enabled { get { return m_System.m_Emitting; } set { m_System.m_Emitting = value; } }
 		}
 
-		bool m_Playing;
 		bool m_Emitting = true;
-		public bool isPlaying { get { return m_Playing; } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }
-		public void Play() { m_Playing = true; }
-		public void Stop() { m_Playing = false; }
 	}
 
 	[Serializable]
@@ -178,8 +153,6 @@ namespace UnityEngine
 		public float value;
 		public float inTangent;
 		public float outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
 	// Hermite curve through its keys (Unity's evaluation).
@@ -264,31 +237,12 @@ namespace UnityEngine
 	{
 		public static int width { get { return 1080; } }
 		public static int height { get { return 1920; } }
-		public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get { return "Desktop"; } }
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-
-		// Stable per data folder: kept in a file beside the player prefs.
-		public static string deviceUniqueIdentifier
-		{
-			get
-			{
-				string path = Path.Combine(Application.persistentDataPath, "device_id");
-				try
-				{
-					if (File.Exists(path)) return File.ReadAllText(path).Trim();
-					string id = Guid.NewGuid().ToString("N");
-					Directory.CreateDirectory(Application.persistentDataPath);
-					File.WriteAllText(path, id);
-					return id;
-				}
-				catch (IOException) { return "0000000000000000"; }
-			}
-		}
 	}
 
 	public static class QualitySettings

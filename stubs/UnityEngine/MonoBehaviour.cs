@@ -14,14 +14,9 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
 
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
-		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
 		public void StopAllCoroutines() { Coroutines.StopAll(new HashSet<MonoBehaviour> { this }); }
 
-		public void Invoke(string methodName, float time) { Coroutines.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Coroutines.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Coroutines.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { Coroutines.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return Coroutines.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return Coroutines.IsInvoking(this, methodName); }
 	}
 }

@@ -19,7 +19,6 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequest : IDisposable
 	{
-		const string NoConnection = "Cannot connect to destination host";
 		readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 		bool m_Sent;
 
@@ -31,7 +30,6 @@ namespace UnityEngine.Networking
 		public bool isNetworkError { get { return m_Sent; } }
 		public bool isHttpError { get { return false; } }
 		public long responseCode { get { return 0; } }
-		public string error { get { return m_Sent ? NoConnection : null; } }
 
 		public static UnityWebRequest Put(string uri, string bodyData) { return new UnityWebRequest(uri, "PUT"); }
 		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) { return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() }; }

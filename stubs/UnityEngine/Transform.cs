@@ -58,8 +58,6 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-		public int GetSiblingIndex() { return m_Parent == null ? Engine.RootIndex(gameObject) : m_Parent.m_Children.IndexOf(this); }
-
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null) return;
@@ -70,20 +68,6 @@ namespace UnityEngine
 
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				Transform found = null;
-				foreach (Transform c in t.m_Children)
-					if (c.name == part) { found = c; break; }
-				if (found == null) return null;
-				t = found;
-			}
-			return t;
-		}
 
 		public IEnumerator GetEnumerator()
 		{
@@ -175,12 +159,6 @@ namespace UnityEngine
 		{
 			hasChanged = true;
 			if (gameObject != null) Engine.DimensionsChanged(gameObject);
-		}
-
-		public Vector2 offsetMin
-		{
-			get { return m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
-			set { Vector2 d = value - offsetMin; sizeDelta = m_SizeDelta - d; m_AnchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot); }
 		}
 
 		public Vector2 offsetMax
