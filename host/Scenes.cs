@@ -32,43 +32,43 @@ public static class Scenes
 
 		// an expert's card: its portrait (one layer) in a frame
 		GameObject expertItem = Prefab<View.ExpertItem>("ExpertItem");
-		Link(expertItem, "images", new List<Image> { Child<Image>(expertItem.transform, "ImgPortrait") });
+		Set(expertItem, "images", new List<Image> { Child<Image>(expertItem.transform, "ImgPortrait") });
 		GameObject expertMenuItem = Prefab<ExpertMenuItem>("ExpertMenuItem");
-		Link(expertMenuItem, "expertInstantiator.prefab", expertItem);
+		Set(expertMenuItem, "expertInstantiator.prefab", expertItem);
 		s_ExpertMenuItem = expertMenuItem;
 		// a reward card (an expert's shows the expert), and a card drawn from a box: the card, and its animator beside the script that
 		// passes on its clips' events (intro ends: 0, reveal ends: 1)
 		s_RewardCard = Prefab<View.RewardCard>("RewardCard");
-		Link(s_RewardCard, "expertInstantiator.prefab", expertItem);
+		Set(s_RewardCard, "expertInstantiator.prefab", expertItem);
 		s_CardInfo = Prefab<RewardCardInfo>("RewardCardInfo");
-		Link(s_CardInfo, "rewardCard.expertInstantiator.prefab", expertItem);
+		Set(s_CardInfo, "rewardCard.expertInstantiator.prefab", expertItem);
 		AnimationEventCallBack cardEvents = (AnimationEventCallBack)Get(s_CardInfo.GetComponent<RewardCardInfo>(), "cardAnimatorCallBack");
 		Animator cardAnimator = cardEvents.gameObject.AddComponent<Animator>();
 		cardAnimator.runtimeAnimatorController = Clips(("CardIntro", 0.5f, "AnimationEvent", 0), ("CardReveal", 0.5f, "AnimationEvent", 1));
 		Set(s_CardInfo.GetComponent<RewardCardInfo>(), "cardAnimator", cardAnimator);
 		GameObject useExpertItem = Prefab<View.UseExpertModalItem>("UseExpertModalItem");
-		Link(useExpertItem, "expertInstantiator.prefab", expertMenuItem);
+		Set(useExpertItem, "expertInstantiator.prefab", expertMenuItem);
 
 		s_Modals.Clear();
 		foreach (Type type in typeof(GenericModal).Assembly.GetTypes())
 			if (typeof(GenericModal).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters) s_Modals.Add(Modal(type));
 		// a themed event's info is the collection event's info modal under a prefab name of its own
 		s_Modals.Add(Modal(typeof(CollectionEventInfoModal), "ThemedEventInfoModal"));
-		Link(s_Modals.Find(m => m.GetComponent<UseExpertModal>()), "expertList.prefab", useExpertItem);
-		Link(s_Modals.Find(m => m.GetComponent<ExpertAnswerModal>()), "expertInstantiator.prefab", expertMenuItem);
-		Link(s_Modals.Find(m => m.GetComponent<ExpertModal>()), "expertFrameInstantiator.prefab", expertMenuItem);
+		Set(s_Modals.Find(m => m.GetComponent<UseExpertModal>()), "expertList.prefab", useExpertItem);
+		Set(s_Modals.Find(m => m.GetComponent<ExpertAnswerModal>()), "expertInstantiator.prefab", expertMenuItem);
+		Set(s_Modals.Find(m => m.GetComponent<ExpertModal>()), "expertFrameInstantiator.prefab", expertMenuItem);
 		// the friend expert lifeline: a friend's card (up to five stars for the question's subject), and the panels shown when no friend
 		// can be called
 		GameObject friendExpertItem = Prefab<View.UseFriendExpertModalItem>("UseFriendExpertModalItem");
 		List<GameObject> stars = new List<GameObject>();
 		for (int star = 1; star <= 5; star++) stars.Add(Child<Image>(friendExpertItem.transform, "Star" + star).gameObject);
-		Link(friendExpertItem, "filledStars", stars);
+		Set(friendExpertItem, "filledStars", stars);
 		GameObject friendExperts = s_Modals.Find(m => m.GetComponent<UseFriendExpertModal>());
-		Link(friendExperts, "expertList.prefab", friendExpertItem);
+		Set(friendExperts, "expertList.prefab", friendExpertItem);
 		Hide(friendExperts.GetComponent<UseFriendExpertModal>(), "connectPanel", "invitePanel");
 		// the VIP offer: its perks in two rows
 		GameObject vipUpsell = s_Modals.Find(m => m.GetComponent<VipUpsellModal>());
-		Link(vipUpsell, "benefitsRows", new List<Utilities.MultiPrefabInstantiator> { Child<Utilities.MultiPrefabInstantiator>(vipUpsell.transform, "Row1"), Child<Utilities.MultiPrefabInstantiator>(vipUpsell.transform, "Row2") });
+		Set(vipUpsell, "benefitsRows", new List<Utilities.MultiPrefabInstantiator> { Child<Utilities.MultiPrefabInstantiator>(vipUpsell.transform, "Row1"), Child<Utilities.MultiPrefabInstantiator>(vipUpsell.transform, "Row2") });
 		// the offers modal: its panels in a row
 		object offers = Get(s_Modals.Find(m => m.GetComponent<LTOModal>()).GetComponent<LTOModal>(), "panelCarousel");
 		Set(offers, "carouselLayoutGroup", ((Transform)Get(offers, "carouselTransform")).gameObject.AddComponent<HorizontalLayoutGroup>());
@@ -76,11 +76,11 @@ public static class Scenes
 		GameObject calendar = s_Modals.Find(m => m.GetComponent<DailyCalendarModal>());
 		List<DailyCalendarItem> days = new List<DailyCalendarItem>();
 		for (int day = 1; day <= 7; day++) days.Add(Child<DailyCalendarItem>(calendar.transform, "Day" + day));
-		Link(calendar, "calendarItems", days);
+		Set(calendar, "calendarItems", days);
 		// the level up modal: its continue button and the gem that flies to the top bar
 		GameObject levelUp = s_Modals.Find(m => m.GetComponent<LevelUpModal>());
-		Link(levelUp, "continueButtons", new[] { Child<JButton>(levelUp.transform, "ContinueButton") });
-		Link(levelUp, "gemIcons", new[] { (RectTransform)Child<Image>(levelUp.transform, "GemIcon").transform });
+		Set(levelUp, "continueButtons", new[] { Child<JButton>(levelUp.transform, "ContinueButton") });
+		Set(levelUp, "gemIcons", new[] { (RectTransform)Child<Image>(levelUp.transform, "GemIcon").transform });
 		// the audience's votes: a bar and a percentage per answer
 		GameObject audience = s_Modals.Find(m => m.GetComponent<AskAudienceModal>());
 		List<Slider> bars = new List<Slider>();
@@ -92,9 +92,9 @@ public static class Scenes
 			barImages.Add(Child<Image>(bars[bars.Count - 1], "Fill"));
 			percentages.Add(Child<Text>(audience.transform, "Percentage" + answer));
 		}
-		Link(audience, "barSliders", bars);
-		Link(audience, "barImages", barImages);
-		Link(audience, "percentageText", percentages);
+		Set(audience, "barSliders", bars);
+		Set(audience, "barImages", barImages);
+		Set(audience, "percentageText", percentages);
 		GameObject loadingComponents = Prefab<LoadingComponents>("LoadingComponents");
 		GameObject navigationBarCell = Prefab<NavigationBarCell>("NavigationBarCell");
 		GameObject freeCoins = Prefab<View.FreeCoins>("FreeCoins");
@@ -102,8 +102,8 @@ public static class Scenes
 		s_Box = Prefab("Box", typeof(Box), typeof(GiftBoxAnimator), typeof(Animator));
 		s_Box.GetComponent<Animator>().runtimeAnimatorController = Clips(("DropTrigger", 0.5f, "AnimationFinished", 0), ("OpenTrigger", 0.5f, "AnimationFinished", 0));
 		Set(s_Box.GetComponent<GiftBoxAnimator>(), "boxAnimator", s_Box.GetComponent<Animator>());
-		Link(freeCoins, "boxInstantiator.prefab", s_Box);
-		Link(s_Modals.Find(m => m.GetComponent<OutOfCurrencyModal>()), "freeGiftBoxPanelInstantiator.prefab", freeCoins);
+		Set(freeCoins, "boxInstantiator.prefab", s_Box);
+		Set(s_Modals.Find(m => m.GetComponent<OutOfCurrencyModal>()), "freeGiftBoxPanelInstantiator.prefab", freeCoins);
 		// the icons of gift boxes and experts are a box and an expert's card (other items' art is absent)
 		PrefabDictionary icons = (PrefabDictionary)Get(millionaire.GetComponent<ItemIconHelper>(), "itemIconsDictionary");
 		Entry(icons, "box", s_Box);
@@ -111,16 +111,16 @@ public static class Scenes
 		// an event's points: the event's icon
 		Entry(icons, "eventicon", Prefab("EventIcon", typeof(Image)));
 		GameObject home = Panel<HomeView>("Home", "lobby.tab.home", "home_tab");
-		Link(home, "freeGiftBoxPanelInstantiator.prefab", freeCoins);
-		Fill((PrefabDictionary)Get(Get(home.GetComponent<HomeView>(), "subViewInstantiator"), "prefabDictionary"), LeaderboardView(), StageView(expertMenuItem), EventView(), MailboxView(), AdTheatreView(), StageUnlockView());
+		Set(home, "freeGiftBoxPanelInstantiator.prefab", freeCoins);
+		Fill((PrefabDictionary)Get(home.GetComponent<HomeView>(), "subViewInstantiator.prefabDictionary"), LeaderboardView(), StageView(expertMenuItem), EventView(), MailboxView(), AdTheatreView(), StageUnlockView());
 		GameObject customization = Panel<CustomizationView>("Customization", "lobby.tab.customization", "customization_tab");
 		Tabs(Get(customization.GetComponent<CustomizationView>(), "cosmeticItemPanels"), 0, navigationBarCell,
 			Panel<CosmeticItemsPanel>("Accessory", "customizationpanel.accessory", "customize_accessory_tab"),
 			Panel<CosmeticItemsPanel>("Frame", "customizationpanel.frame", "customize_frame_tab"),
 			Panel<CosmeticItemsPanel>("Pattern", "customizationpanel.pattern", "customize_pattern_tab"));
 		GameObject experts = Panel<ExpertView>("Experts", "lobby.tab.experts", "experts_tab");
-		Link(experts, "expertSectionPrefab.expertListInstantiator.prefab", expertMenuItem);
-		Link(experts, "expertSectionPrefab.legendaryExpertInstantiator.prefab", expertMenuItem);
+		Set(experts, "expertSectionPrefab.expertListInstantiator.prefab", expertMenuItem);
+		Set(experts, "expertSectionPrefab.legendaryExpertInstantiator.prefab", expertMenuItem);
 		GameObject[] lobbyPanels =
 		{
 			StorePanel(),
@@ -137,7 +137,7 @@ public static class Scenes
 			GameObject view = new GameObject("SplashView");
 			view.SetActive(false);
 			SplashView splashView = view.AddComponent<SplashView>();
-			Set(Get(splashView, "loadingComponentsInstantiator"), "prefab", loadingComponents);
+			Set(splashView, "loadingComponentsInstantiator.prefab", loadingComponents);
 			SplashController splash = Canvas<SplashController>();
 			Object.DestroyImmediate(((Component)Get(splash, "splashView")).gameObject);
 			view.transform.SetParent(splash.transform, false);
@@ -153,7 +153,7 @@ public static class Scenes
 			Tabs(Get(lobby, "lobbyPanels"), 2, navigationBarCell, lobbyPanels);
 			Hide(lobby, "miniStoreController.view");
 			// rewards granted outside a box (goals, the calendar, the console) show the same cards as a box
-			Set(Get(Get(lobby, "obtainRewardsView"), "rewardCardInfoInstantiator"), "prefab", s_CardInfo);
+			Set(lobby, "obtainRewardsView.rewardCardInfoInstantiator.prefab", s_CardInfo);
 			TopBar();
 		});
 		Scene("Game", () =>
@@ -162,9 +162,9 @@ public static class Scenes
 			List<ProgressController> progress = (List<ProgressController>)Get(game, "progressControllers");
 			progress.Add(Child<PvPProgressController>(game, "PvPProgressController"));
 			progress.Add(Child<TargetBlasterProgressController>(game, "TargetBlasterProgressController"));
-			object question = Get(Get(game, "questionController"), "view");
+			object question = Get(game, "questionController.view");
 			Lifelines(question, "powerup_fifty_fifty", "powerup_audience", "powerup_question_swap", "powerup_expert", "powerup_friend_expert");
-			foreach (string answer in new[] { "answerA", "answerB", "answerC", "answerD" }) Link(question, answer + ".expertInstantiator.prefab", expertMenuItem);
+			foreach (string answer in new[] { "answerA", "answerB", "answerC", "answerD" }) Set(question, answer + ".expertInstantiator.prefab", expertMenuItem);
 			Lifelines(Get(progress[0], "view"), "powerup_milestone_maker");
 			// the game shows one sub view at a time
 			Hide(game, "matchmakingController.view", "questionController.view", "miniStoreController.view");
@@ -176,12 +176,13 @@ public static class Scenes
 		{
 			ResultsController results = Canvas<ResultsController>();
 			Hide(results, "miniStoreController.view");
-			Set(Get(Get(results, "obtainRewardsView"), "rewardCardInfoInstantiator"), "prefab", s_CardInfo);
+			Set(results, "obtainRewardsView.rewardCardInfoInstantiator.prefab", s_CardInfo);
 			TopBar();
 		});
-		Scene("Loader", () => Set(Get(Canvas<LoaderView>(), "loadingComponentsInstantiator"), "prefab", loadingComponents));
+		Action loader = () => Set(Canvas<LoaderView>(), "loadingComponentsInstantiator.prefab", loadingComponents);
+		Scene("Loader", loader);
 		Scene("InterstitialAd", () => Canvas<InterstitialAdView>());
-		Scene("PvPLoader", () => Set(Get(Canvas<LoaderView>(), "loadingComponentsInstantiator"), "prefab", loadingComponents));
+		Scene("PvPLoader", loader);
 		Scene("ForceUpdate", () => Canvas<ForceUpdateController>());
 		Scene("ForceRestart", () => Canvas<ForceRestartView>());
 	}
@@ -189,13 +190,8 @@ public static class Scenes
 	// A child object of a scene object, holding a component of the scene.
 	static T Child<T>(Component parent, string name) where T : Component
 	{
-		return Child<T>(parent.transform, name);
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component
-	{
 		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent, false);
+		child.transform.SetParent(parent.transform, false);
 		return child.AddComponent<T>();
 	}
 
@@ -235,7 +231,7 @@ public static class Scenes
 	{
 		Set(controller, "initialPanelIndex", initialIndex);
 		Fill((PrefabDictionary)Get(controller, "panelPrefabs"), panels);
-		Set(Get(controller, "navigationBar"), "navBarCellPrefab", cell);
+		Set(controller, "navigationBar.navBarCellPrefab", cell);
 	}
 
 	// A lobby tab: its panel prefab with the name, title and logging name the prefab's data gives it.
@@ -265,7 +261,7 @@ public static class Scenes
 			Set(data, "Button", Child<View.TabButton>(prefab.transform, types[i] + "Tab"));
 			leaderboards.SetValue(data, i);
 		}
-		Link(prefab, "leaderboards", leaderboards);
+		Set(prefab, "leaderboards", leaderboards);
 		return prefab;
 	}
 
@@ -274,7 +270,7 @@ public static class Scenes
 	{
 		GameObject prefab = Prefab<StageView>("StageView");
 		foreach (string instantiator in new[] { "legendaryExpertInstantiator", "collectExpertsView.expertMenuItemInstantiator", "collectExpertsView.legendaryExpertInstantiator" })
-			Link(prefab, instantiator + ".prefab", expertMenuItem);
+			Set(prefab, instantiator + ".prefab", expertMenuItem);
 		object carousel = Get(prefab.GetComponent<StageView>(), "stageCarousel");
 		Set(carousel, "carouselLayoutGroup", ((Transform)Get(carousel, "carouselTransform")).gameObject.AddComponent<HorizontalLayoutGroup>());
 		return prefab;
@@ -294,9 +290,9 @@ public static class Scenes
 	{
 		GameObject prefab = Panel<StoreView>("Store", "lobby.tab.store", "store_tab");
 		StoreView store = prefab.GetComponent<StoreView>();
-		Set(Get(store, "offerSection"), "storeSectionContent", Child<StoreSectionContentOffer>((Component)Get(store, "offerSection"), "Offers"));
+		Set(store, "offerSection.storeSectionContent", Child<StoreSectionContentOffer>((Component)Get(store, "offerSection"), "Offers"));
 		foreach (string section in new[] { "hardCurrencySection", "softCurrencySection" })
-			Set(Get(store, section), "storeSectionContent", Child<StoreSectionContentCurrency>((Component)Get(store, section), "Purchases"));
+			Set(store, section + ".storeSectionContent", Child<StoreSectionContentCurrency>((Component)Get(store, section), "Purchases"));
 		return prefab;
 	}
 
@@ -311,23 +307,23 @@ public static class Scenes
 		Utilities.SplinePointGrid path = Child<Utilities.SplinePointGrid>(pages, "Path");
 		Set(carousel, "carouselLayoutGroup", pages.gameObject.AddComponent<HorizontalLayoutGroup>());
 		Set(carousel, "carouselItems", new List<GameObject> { path.gameObject });
-		Link(collection, "grids", new[] { path });
+		Set(collection, "grids", new[] { path });
 		// a tug of war: the team's players and the rewards by rank
 		GameObject tugOfWar = Prefab<TugOfWarEventPanel>("TugOfWarEventPanel");
-		Link(tugOfWar, "userSection.prefab", Prefab<TugOfWarUserList>("TugOfWarUserList"));
+		Set(tugOfWar, "userSection.prefab", Prefab<TugOfWarUserList>("TugOfWarUserList"));
 		// a finigacha event: its machine
 		GameObject finigacha = Prefab<FinigachaEventPanel>("FinigachaEventPanel");
-		Link(finigacha, "finigachaMachineViewInstantiator.prefab", Prefab<FinigachaMachineView>("FinigachaMachineView"));
+		Set(finigacha, "finigachaMachineViewInstantiator.prefab", Prefab<FinigachaMachineView>("FinigachaMachineView"));
 		// a shop event: its items on shelves of three
 		GameObject shop = Prefab<ShopEventPanel>("ShopEventPanel");
-		Link(shop, "shopItemInstantiator.prefab", Prefab<View.ShopEventItem>("ShopEventItem"));
-		Link(shop, "shelfInstantiator.prefab", Prefab("ShopEventShelf"));
-		Link(shop, "shopItemLayoutColumns", 3);
+		Set(shop, "shopItemInstantiator.prefab", Prefab<View.ShopEventItem>("ShopEventItem"));
+		Set(shop, "shelfInstantiator.prefab", Prefab("ShopEventShelf"));
+		Set(shop, "shopItemLayoutColumns", 3);
 		// an expert event: the expert's card and subjects
 		GameObject expert = Prefab<ExpertEventPanel>("ExpertEventPanel");
-		Link(expert, "expertFrameInstantiator.prefab", s_ExpertMenuItem);
-		Link(expert, "subjectSliderInstantiator.prefab", Prefab<View.ExpertSubjectDisplay>("ExpertSubjectDisplay"));
-		Link(expert, "cardInstantiator.prefab", Prefab("ExpertEventCard"));
+		Set(expert, "expertFrameInstantiator.prefab", s_ExpertMenuItem);
+		Set(expert, "subjectSliderInstantiator.prefab", Prefab<View.ExpertSubjectDisplay>("ExpertSubjectDisplay"));
+		Set(expert, "cardInstantiator.prefab", Prefab("ExpertEventCard"));
 		// a bonus drop event's page: a shop of the boxes it affects
 		GameObject bonusDropShop = Prefab<EventPanelMiniGachaView>("bonus_drop_shop");
 		Fill((PrefabDictionary)Get(prefab.GetComponent<EventView>(), "eventSpecificPrefabs"), collection, Prefab<CollectionPathNode>("collection_path_node"), Prefab<BasicEventPanel>("BasicEventPanel"), tugOfWar, finigacha, shop, expert,
@@ -347,11 +343,11 @@ public static class Scenes
 	// expert (its animator, on it, counts the stage's experts up mid-clip and ends telling it).
 	static void BoxOpenView(object view)
 	{
-		Set(Get(view, "boxContainer"), "prefab", s_Box);
-		Set(Get(view, "rewardCardInfoInstantiator"), "prefab", s_CardInfo);
-		Set(Get(view, "summaryRewardCardInstantiator"), "prefab", s_RewardCard);
+		Set(view, "boxContainer.prefab", s_Box);
+		Set(view, "rewardCardInfoInstantiator.prefab", s_CardInfo);
+		Set(view, "summaryRewardCardInstantiator.prefab", s_RewardCard);
 		Component legendary = (Component)Get(view, "legendaryExpertNotification");
-		Set(Get(legendary, "expertInstantiator"), "prefab", s_ExpertMenuItem);
+		Set(legendary, "expertInstantiator.prefab", s_ExpertMenuItem);
 		Animator animator = legendary.gameObject.AddComponent<Animator>();
 		animator.runtimeAnimatorController = Clips(("NotificationPopupTrigger", 0.5f, "TweenOwnedStageExperts", 0), ("NotificationPopupTrigger", 1.5f, "AnimationComplete", 0));
 		Set(legendary, "animator", animator);
@@ -360,7 +356,7 @@ public static class Scenes
 	// The view that shows an expert unlocked or upgraded: the expert's card, and its animator, on it, whose entering clips end telling it.
 	static void ExpertUpgradeView(Component view)
 	{
-		Set(Get(view, "expertMenuItemInstantiator"), "prefab", s_ExpertMenuItem);
+		Set(view, "expertMenuItemInstantiator.prefab", s_ExpertMenuItem);
 		Animator animator = view.gameObject.AddComponent<Animator>();
 		animator.runtimeAnimatorController = Clips(("EnterTrigger", 1f, "OnDoneAnimationEnter", 0), ("UnlockTrigger", 1f, "OnDoneAnimationEnter", 0),
 			("LegendaryEnterTrigger", 1f, "OnDoneAnimationEnter", 0));
@@ -371,7 +367,7 @@ public static class Scenes
 	static GameObject MailboxView()
 	{
 		GameObject prefab = Prefab<MailboxView>("MailboxView");
-		PrefabDictionary messages = (PrefabDictionary)Get(Get(prefab.GetComponent<MailboxView>(), "scrollList"), "prefabDictionary");
+		PrefabDictionary messages = (PrefabDictionary)Get(prefab.GetComponent<MailboxView>(), "scrollList.prefabDictionary");
 		Entry(messages, "AdminGrantItemMessage", Prefab<View.ItemGrantMailboxMessage>("AdminGrantItemMessage"));
 		Entry(messages, "LeaderboardRewardMessage", Prefab<View.LeaderboardMailboxMessage>("LeaderboardRewardMessage"));
 		Entry(messages, "FacebookMessage", Prefab<View.FacebookMailboxMessage>("FacebookMessage"));
@@ -399,15 +395,7 @@ public static class Scenes
 	// A PrefabDictionary's entries, keyed by the prefabs' names.
 	static void Fill(PrefabDictionary dictionary, params GameObject[] prefabs)
 	{
-		IList entries = (IList)Get(dictionary, "entries");
-		Type entryType = typeof(PrefabDictionary).GetNestedType("Entry", BindingFlags.NonPublic);
-		foreach (GameObject prefab in prefabs)
-		{
-			object entry = Activator.CreateInstance(entryType, true);
-			Set(entry, "Key", prefab.name);
-			Set(entry, "Prefab", prefab);
-			entries.Add(entry);
-		}
+		foreach (GameObject prefab in prefabs) Entry(dictionary, prefab.name, prefab);
 	}
 
 	// Resources/BuildSettings.asset: one environment, active, whose server is this machine (answered in-process by the server stand-in).
@@ -445,36 +433,31 @@ public static class Scenes
 		return prefab;
 	}
 
-	// Sets the serialized field at the end of a path of fields ("a.b.c") from a component of a prefab or scene object.
-	static void Link(object owner, string path, object value)
-	{
-		if (owner is GameObject go) owner = go.GetComponents<MonoBehaviour>()[0];
-		string[] fields = path.Split('.');
-		for (int i = 0; i < fields.Length - 1; i++) owner = Get(owner, fields[i]);
-		Set(owner, fields[fields.Length - 1], value);
-	}
-
 	// Objects of a scene that start hidden (the code shows them), by their paths of fields.
 	static void Hide(object owner, params string[] paths)
 	{
 		foreach (string path in paths)
 		{
-			object target = owner;
-			foreach (string field in path.Split('.')) target = Get(target, field);
+			object target = Get(owner, path);
 			(target as GameObject ?? ((Component)target).gameObject).SetActive(false);
 		}
 	}
 
-	// A serialized field's value, as the scene data holds it.
-	static object Get(object target, string field)
+	// A serialized field's value, as the scene data holds it, at the end of a path of fields ("a.b.c"); the tests read scene objects with it too.
+	public static object Get(object target, string path)
 	{
-		return Field(target, field).GetValue(target);
+		foreach (string field in path.Split('.')) target = Field(target, field).GetValue(target);
+		return target;
 	}
 
-	// A serialized private field, as the scene or asset data sets it.
-	static void Set(object target, string field, object value)
+	// Sets a serialized private field, as the scene or asset data does, at the end of a path of fields ("a.b.c") from an object
+	// or from a prefab's or scene object's component.
+	static void Set(object owner, string path, object value)
 	{
-		Field(target, field).SetValue(target, value);
+		if (owner is GameObject go) owner = go.GetComponents<MonoBehaviour>()[0];
+		int last = path.LastIndexOf('.');
+		if (last >= 0) owner = Get(owner, path.Remove(last));
+		Field(owner, path.Substring(last + 1)).SetValue(owner, value);
 	}
 
 	static FieldInfo Field(object target, string name)
@@ -511,7 +494,7 @@ public static class Scenes
 			BoxOpenView(Get(controller, "boxOpenView"));
 			ExpertUpgradeView((Component)Get(controller, "expertUpgradeView"));
 			object modals = controller.GetType().GetProperty("BaseModalsHandler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
-			Fill((PrefabDictionary)Get(Get(modals, "modalInstantiator"), "prefabDictionary"), s_Modals.ToArray());
+			Fill((PrefabDictionary)Get(modals, "modalInstantiator.prefabDictionary"), s_Modals.ToArray());
 		}
 		return controller;
 	}
@@ -520,7 +503,7 @@ public static class Scenes
 	static GameObject Modal(Type type, string name = null)
 	{
 		GameObject prefab = Prefab(name ?? type.ToString(), type);
-		Link(prefab.GetComponent(type), "closeButtons", new[] { Child<JButton>(prefab.transform, "CloseButton") });
+		Set(prefab.GetComponent(type), "closeButtons", new[] { Child<JButton>(prefab.transform, "CloseButton") });
 		return prefab;
 	}
 }

@@ -6,7 +6,9 @@
 // /<id>/picture answer too; an unknown id or a request without a token gets the Graph's 400 error. Nothing is sent anywhere.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
+using System.Web;
 using Facebook.MiniJSON;
 using UnityEngine;
 using Velrilix.Core;
@@ -83,12 +85,10 @@ namespace Facebook.Unity
 		{
 			string[] pathAndQuery = query.TrimStart('/').Split(new[] { '?' }, 2);
 			var parameters = new Dictionary<string, string>(formData);
-			if (pathAndQuery.Length > 1)
-				foreach (string pair in pathAndQuery[1].Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-				{
-					string[] keyValue = pair.Split(new[] { '=' }, 2);
-					parameters[Uri.UnescapeDataString(keyValue[0])] = keyValue.Length > 1 ? Uri.UnescapeDataString(keyValue[1]) : "";
-				}
+			NameValueCollection pairs = HttpUtility.ParseQueryString(pathAndQuery.Length > 1 ? pathAndQuery[1] : "");
+			foreach (string key in pairs)
+				parameters[key] = pairs[key];
+			string fields = parameters.GetValueOrDefault("fields", "id,name");
 			string[] path = pathAndQuery[0].Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 			bool appToken = parameters.ContainsKey("access_token");
 			if (path.Length == 0)
@@ -99,19 +99,19 @@ namespace Facebook.Unity
 			if (id != LocalPlayerId && !Friends.ContainsKey(id))
 				return Failure("Unsupported get request. Object with ID '" + id + "' does not exist, cannot be loaded due to missing permissions, or does not support this operation.");
 			if (path.Length == 1)
-				return Success(Fields(id, parameters.ContainsKey("fields") ? parameters["fields"] : "id,name"));
+				return Success(Fields(id, fields));
 			if (path.Length == 2 && path[1] == "picture")
 			{
 				int width, height;
-				if (!int.TryParse(parameters.ContainsKey("width") ? parameters["width"] : "", out width))
+				if (!int.TryParse(parameters.GetValueOrDefault("width"), out width))
 					width = 50;
-				if (!int.TryParse(parameters.ContainsKey("height") ? parameters["height"] : "", out height))
+				if (!int.TryParse(parameters.GetValueOrDefault("height"), out height))
 					height = width;
 				return new Result { RawResult = "", Texture = new Texture2D(width, height) };
 			}
 			if (path.Length == 2 && path[1] == "friends" && id == LocalPlayerId)
 			{
-				var friends = Friends.Keys.Select(friend => (object)Fields(friend, parameters.ContainsKey("fields") ? parameters["fields"] : "id,name")).ToList();
+				var friends = Friends.Keys.Select(friend => (object)Fields(friend, fields)).ToList();
 				return Success(new Dictionary<string, object> { { "data", friends }, { "summary", new Dictionary<string, object> { { "total_count", friends.Count } } } });
 			}
 			return Failure("Unknown path components: /" + string.Join("/", path.Skip(1)));

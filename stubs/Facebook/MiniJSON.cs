@@ -1,10 +1,9 @@
 // Stand-in for Facebook.MiniJSON's Json (the JSON reader/writer shipped with the Facebook SDK for Unity, not available here): it really
 // parses and writes, through Newtonsoft.Json, in MiniJSON's shapes: objects as Dictionary<string, object>, arrays as List<object>,
-// whole numbers as long, others as double; null for text that is not JSON.
-using System.Collections.Generic;
-using System.Linq;
+// whole numbers as long, others as double; null for text that is not JSON. Reading hands on to the LitJson stand-in's JsonMapper,
+// which reads a value of type object in these same shapes.
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using VelrilixServices.LitJson;
 
 namespace Facebook.MiniJSON
 {
@@ -16,9 +15,9 @@ namespace Facebook.MiniJSON
 				return null;
 			try
 			{
-				return Plain(JsonConvert.DeserializeObject<JToken>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }));
+				return JsonMapper.ToObject<object>(json);
 			}
-			catch (JsonException)
+			catch (VelrilixServices.LitJson.JsonException)
 			{
 				return null;
 			}
@@ -27,28 +26,6 @@ namespace Facebook.MiniJSON
 		public static string Serialize(object obj)
 		{
 			return JsonConvert.SerializeObject(obj);
-		}
-
-		static object Plain(JToken token)
-		{
-			switch (token == null ? JTokenType.Null : token.Type)
-			{
-				case JTokenType.Object:
-					return ((JObject)token).Properties().ToDictionary(p => p.Name, p => Plain(p.Value));
-				case JTokenType.Array:
-					return token.Select(Plain).ToList();
-				case JTokenType.Integer:
-					object value = ((JValue)token).Value;
-					return value is long ? value : (object)(double)token;
-				case JTokenType.Float:
-					return (double)token;
-				case JTokenType.Boolean:
-					return (bool)token;
-				case JTokenType.String:
-					return (string)token;
-				default:
-					return null;
-			}
 		}
 	}
 }

@@ -1,8 +1,8 @@
 // Stand-in for the LeanTween tweening add-on (LeanTween, LTDescr, LeanTweenType, LTBezierPath; not available here): tweens run on the engine's frame clock, call onUpdate with the eased value and onComplete at the end, and stop when their object is destroyed.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public enum LeanTweenType
 {
@@ -57,6 +57,7 @@ public class LTDescr
 	public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
 	public LTDescr setOrientToPath2d(bool doesOrient2d) { m_OrientToPath2d = doesOrient2d; return this; }
 
+	// The eases the game asks for; any other runs linear.
 	internal float Ease(float r)
 	{
 		switch (m_Ease)
@@ -65,17 +66,9 @@ public class LTDescr
 			case LeanTweenType.easeInQuad: return r * r;
 			case LeanTweenType.easeOutQuad: return 1f - (1f - r) * (1f - r);
 			case LeanTweenType.easeInOutQuad: return r < 0.5f ? 2f * r * r : 1f - Mathf.Pow(-2f * r + 2f, 2f) / 2f;
-			case LeanTweenType.easeInCubic: return r * r * r;
 			case LeanTweenType.easeOutCubic: return 1f - Mathf.Pow(1f - r, 3f);
 			case LeanTweenType.easeInOutCubic: return r < 0.5f ? 4f * r * r * r : 1f - Mathf.Pow(-2f * r + 2f, 3f) / 2f;
-			case LeanTweenType.easeInQuart: return r * r * r * r;
 			case LeanTweenType.easeOutQuart: return 1f - Mathf.Pow(1f - r, 4f);
-			case LeanTweenType.easeInOutQuart: return r < 0.5f ? 8f * r * r * r * r : 1f - Mathf.Pow(-2f * r + 2f, 4f) / 2f;
-			case LeanTweenType.easeInQuint: return r * r * r * r * r;
-			case LeanTweenType.easeOutQuint: return 1f - Mathf.Pow(1f - r, 5f);
-			case LeanTweenType.easeInOutQuint: return r < 0.5f ? 16f * r * r * r * r * r : 1f - Mathf.Pow(-2f * r + 2f, 5f) / 2f;
-			case LeanTweenType.easeInSine: return 1f - Mathf.Cos(r * Mathf.PI / 2f);
-			case LeanTweenType.easeOutSine: return Mathf.Sin(r * Mathf.PI / 2f);
 			case LeanTweenType.easeInOutSine: return -(Mathf.Cos(Mathf.PI * r) - 1f) / 2f;
 			case LeanTweenType.easeInExpo: return r <= 0f ? 0f : Mathf.Pow(2f, 10f * r - 10f);
 			case LeanTweenType.easeOutExpo: return r >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * r);
@@ -83,30 +76,13 @@ public class LTDescr
 			case LeanTweenType.easeInCirc: return 1f - Mathf.Sqrt(1f - r * r);
 			case LeanTweenType.easeOutCirc: return Mathf.Sqrt(1f - (r - 1f) * (r - 1f));
 			case LeanTweenType.easeInOutCirc: return r < 0.5f ? (1f - Mathf.Sqrt(1f - 4f * r * r)) / 2f : (Mathf.Sqrt(1f - Mathf.Pow(-2f * r + 2f, 2f)) + 1f) / 2f;
-			case LeanTweenType.easeInBack: return 2.70158f * r * r * r - 1.70158f * r * r;
 			case LeanTweenType.easeOutBack: return 1f + 2.70158f * Mathf.Pow(r - 1f, 3f) + 1.70158f * Mathf.Pow(r - 1f, 2f);
 			case LeanTweenType.easeInOutBack: return r < 0.5f ? (4f * r * r * (3.5949095f * 2f * r - 2.5949095f)) / 2f : (Mathf.Pow(2f * r - 2f, 2f) * (3.5949095f * (r * 2f - 2f) + 2.5949095f) + 2f) / 2f;
-			case LeanTweenType.easeOutBounce: return Bounce(r);
-			case LeanTweenType.easeInBounce: return 1f - Bounce(1f - r);
-			case LeanTweenType.easeInOutBounce: return r < 0.5f ? (1f - Bounce(1f - 2f * r)) / 2f : (1f + Bounce(2f * r - 1f)) / 2f;
-			case LeanTweenType.easeOutElastic: return r <= 0f ? 0f : r >= 1f ? 1f : Mathf.Pow(2f, -10f * r) * Mathf.Sin((r * 10f - 0.75f) * (2f * Mathf.PI / 3f)) + 1f;
-			case LeanTweenType.easeInElastic: return r <= 0f ? 0f : r >= 1f ? 1f : -Mathf.Pow(2f, 10f * r - 10f) * Mathf.Sin((r * 10f - 10.75f) * (2f * Mathf.PI / 3f));
 			default: return r;
 		}
 	}
 
-	static float Bounce(float r)
-	{
-		if (r < 1f / 2.75f) return 7.5625f * r * r;
-		if (r < 2f / 2.75f) { r -= 1.5f / 2.75f; return 7.5625f * r * r + 0.75f; }
-		if (r < 2.5f / 2.75f) { r -= 2.25f / 2.75f; return 7.5625f * r * r + 0.9375f; }
-		r -= 2.625f / 2.75f;
-		return 7.5625f * r * r + 0.984375f;
-	}
-
 	internal void CallOnComplete() { if (onComplete != null) onComplete(); }
-
-	internal LTDescr SetFrom(Vector3 from) { m_From = from; return this; }
 }
 
 public class LeanTween
@@ -122,8 +98,6 @@ public class LeanTween
 		s_Tweens.Add(d);
 		return d;
 	}
-
-	static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return Vector3.LerpUnclamped(a, b, t); }
 
 	// One frame of every tween: delay, eased value, ping-pong loops, completion.
 	static void Update()
@@ -149,8 +123,7 @@ public class LeanTween
 			bool end = d.m_Passed >= d.time;
 			float r = d.time <= 0f ? 1f : Mathf.Clamp01(d.m_Passed / d.time);
 			float e = d.Ease(d.m_Direction > 0f ? r : 1f - r);
-			try { d.m_Apply(Lerp(d.m_From, d.m_To, e), e); }
-			catch (Exception ex) { Debug.LogException(ex); }
+			Engine.Guard(() => d.m_Apply(Vector3.LerpUnclamped(d.m_From, d.m_To, e), e));
 			if (!end) continue;
 			if (!d.m_PingPong || d.m_LoopCount == 0 || d.m_LoopCount == 1)
 			{
@@ -176,7 +149,7 @@ public class LeanTween
 
 	public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time)
 	{
-		return Add(gameObject, time, null, new Vector3(to, 0f, 0f), (v, e) => callOnUpdate(v.x)).SetFrom(new Vector3(from, 0f, 0f));
+		return Add(gameObject, time, () => new Vector3(from, 0f, 0f), new Vector3(to, 0f, 0f), (v, e) => callOnUpdate(v.x));
 	}
 
 	public static LTDescr value(GameObject gameObject, Action<Color> callOnUpdate, Color from, Color to, float time)
@@ -257,19 +230,12 @@ public class LeanTween
 		return Add(gameObject, time, () => t.eulerAngles, to, (v, e) => t.eulerAngles = v);
 	}
 
-	// Tweens the color of the object's UI graphic (its component with a Color `color` property).
+	// Tweens the color of the object's UI graphic, from its color when the tween starts.
 	public static LTDescr color(RectTransform rectTrans, Color to, float time)
 	{
-		Component graphic = null;
-		PropertyInfo prop = null;
-		foreach (Component c in rectTrans.GetComponents<Component>())
-		{
-			prop = c.GetType().GetProperty("color", typeof(Color));
-			if (prop != null && prop.CanWrite) { graphic = c; break; }
-		}
+		Graphic graphic = rectTrans.GetComponent<Graphic>();
 		Color from = Color.white;
-		LTDescr d = Add(rectTrans.gameObject, time, null, Vector3.zero, (v, e) => { if (graphic != null) prop.SetValue(graphic, Color.LerpUnclamped(from, to, e)); });
-		d.m_GetFrom = () => { if (graphic != null) from = (Color)prop.GetValue(graphic); return Vector3.zero; };
-		return d;
+		return Add(rectTrans.gameObject, time, () => { if (graphic != null) from = graphic.color; return Vector3.zero; }, Vector3.zero,
+			(v, e) => { if (graphic != null) graphic.color = Color.LerpUnclamped(from, to, e); });
 	}
 }

@@ -27,7 +27,7 @@ namespace VelrilixServices.LitJson
 
 		// by exact type of the value written
 		static readonly Dictionary<Type, Action<object, JsonWriter>> exporters = new Dictionary<Type, Action<object, JsonWriter>>();
-		// by type read into, then by the JSON value's type (int, long, double, string, bool)
+		// by type read into, then by the JSON value's type (long, double, string, bool)
 		static readonly Dictionary<Type, Dictionary<Type, Func<object, object>>> importers = new Dictionary<Type, Dictionary<Type, Func<object, object>>>();
 
 		static readonly NJ.JsonSerializer baseSerializer = CreateSerializer(false);
@@ -86,8 +86,8 @@ namespace VelrilixServices.LitJson
 			serializer = CreateSerializer(true);
 		}
 
-		/// <summary>A JSON value of type TJson (int, long, double, string or bool) read into a TValue goes through
-		/// the importer from now on; a JSON int also reaches a long or double importer.</summary>
+		/// <summary>A JSON value of type TJson (long, double, string or bool) read into a TValue goes through
+		/// the importer from now on.</summary>
 		public static void RegisterImporter<TJson, TValue>(ImporterFunc<TJson, TValue> importer)
 		{
 			Dictionary<Type, Func<object, object>> byJson;
@@ -314,32 +314,13 @@ namespace VelrilixServices.LitJson
 			{
 				JToken token = JToken.Load(reader);
 				object value = token is JValue ? Plain(token) : null;
-				if (value != null)
+				Func<object, object> importer;
+				if (value != null && importers.TryGetValue(value.GetType(), out importer))
 				{
-					foreach (Type json in JsonTypes(value))
-					{
-						Func<object, object> importer;
-						if (importers.TryGetValue(json, out importer))
-						{
-							return importer(Convert.ChangeType(value, json, CultureInfo.InvariantCulture));
-						}
-					}
+					return importer(value);
 				}
 				// no importer for this JSON value: mapped as without importers
 				return token.ToObject(objectType, baseSerializer);
-			}
-
-			// an integer that fits an int is an int in the JSON, and also reaches long and double importers
-			static Type[] JsonTypes(object value)
-			{
-				if (value is long)
-				{
-					long number = (long)value;
-					return number >= int.MinValue && number <= int.MaxValue
-						? new[] { typeof(int), typeof(long), typeof(double) }
-						: new[] { typeof(long), typeof(double) };
-				}
-				return new[] { value.GetType() };
 			}
 		}
 

@@ -1,7 +1,8 @@
 // Stand-in for MoPub's SDK for Unity (MoPubBase, MoPubAndroid, MoPubManager's ad events; not available here): no real ad. A requested
 // ad loads at once (MoPubManager.OnRewardedVideoLoadedEvent / OnInterstitialLoadedEvent), or reports no fill when NoFill is set
-// (MILLIONAIRE_ADS_NOFILL=1); a shown rewarded ad reports shown, rewarded and closed, so the reward path runs; a shown interstitial
-// reports shown and dismissed; loaded ads go when the program ends (Engine.Reset). GDPR: consent stays unknown; ForceGdprApplicable marks GDPR as applying.
+// (MILLIONAIRE_ADS_NOFILL=1); a shown rewarded ad reports rewarded and closed, so the reward path runs; a shown interstitial
+// reports dismissed; loaded ads go when the program ends (Engine.Reset). GDPR: consent stays unknown (no ad asks for it), whether
+// or not ForceGdprApplicable was called.
 using System;
 using System.Collections.Generic;
 
@@ -10,23 +11,19 @@ public static class MoPubManager
 	public static event Action<string> OnRewardedVideoLoadedEvent;
 	public static event Action<string, string> OnRewardedVideoFailedEvent;
 	public static event Action<string, string> OnRewardedVideoFailedToPlayEvent;
-	public static event Action<string> OnRewardedVideoShownEvent;
 	public static event Action<string, string, float> OnRewardedVideoReceivedRewardEvent;
 	public static event Action<string> OnRewardedVideoClosedEvent;
 	public static event Action<string> OnInterstitialLoadedEvent;
 	public static event Action<string, string> OnInterstitialFailedEvent;
-	public static event Action<string> OnInterstitialShownEvent;
 	public static event Action<string> OnInterstitialDismissedEvent;
 
 	internal static void RewardedVideoLoaded(string adUnitId) { if (OnRewardedVideoLoadedEvent != null) OnRewardedVideoLoadedEvent(adUnitId); }
 	internal static void RewardedVideoFailed(string adUnitId, string error) { if (OnRewardedVideoFailedEvent != null) OnRewardedVideoFailedEvent(adUnitId, error); }
 	internal static void RewardedVideoFailedToPlay(string adUnitId, string error) { if (OnRewardedVideoFailedToPlayEvent != null) OnRewardedVideoFailedToPlayEvent(adUnitId, error); }
-	internal static void RewardedVideoShown(string adUnitId) { if (OnRewardedVideoShownEvent != null) OnRewardedVideoShownEvent(adUnitId); }
 	internal static void RewardedVideoReceivedReward(string adUnitId, string label, float amount) { if (OnRewardedVideoReceivedRewardEvent != null) OnRewardedVideoReceivedRewardEvent(adUnitId, label, amount); }
 	internal static void RewardedVideoClosed(string adUnitId) { if (OnRewardedVideoClosedEvent != null) OnRewardedVideoClosedEvent(adUnitId); }
 	internal static void InterstitialLoaded(string adUnitId) { if (OnInterstitialLoadedEvent != null) OnInterstitialLoadedEvent(adUnitId); }
 	internal static void InterstitialFailed(string adUnitId, string error) { if (OnInterstitialFailedEvent != null) OnInterstitialFailedEvent(adUnitId, error); }
-	internal static void InterstitialShown(string adUnitId) { if (OnInterstitialShownEvent != null) OnInterstitialShownEvent(adUnitId); }
 	internal static void InterstitialDismissed(string adUnitId) { if (OnInterstitialDismissedEvent != null) OnInterstitialDismissedEvent(adUnitId); }
 }
 
@@ -36,11 +33,7 @@ public class MoPubBase
 	{
 		public enum Status
 		{
-			Unknown,
-			Denied,
-			DoNotTrack,
-			PotentialWhitelist,
-			Consented
+			Unknown
 		}
 	}
 
@@ -53,12 +46,10 @@ public class MoPubBase
 	// The ads loaded go with the program that loaded them (Engine.Reset ends it).
 	static MoPubBase() { UnityEngine.Engine.AddUpdater(() => { }, () => { s_LoadedRewarded.Clear(); s_LoadedInterstitials.Clear(); }); }
 
-	public static Consent.Status CurrentConsentStatus { get; private set; }
-	public static bool? IsGdprApplicable { get; private set; }
+	public static Consent.Status CurrentConsentStatus { get; }
 
 	public static void ForceGdprApplicable()
 	{
-		IsGdprApplicable = true;
 	}
 
 	public static void RequestRewardedVideo(string adUnitId)
@@ -84,7 +75,6 @@ public class MoPubBase
 			MoPubManager.RewardedVideoFailedToPlay(adUnitId, "No ad loaded");
 			return;
 		}
-		MoPubManager.RewardedVideoShown(adUnitId);
 		MoPubManager.RewardedVideoReceivedReward(adUnitId, "", 0f);	// the unspecified reward, as for an ad unit that names none
 		MoPubManager.RewardedVideoClosed(adUnitId);
 	}
@@ -112,7 +102,6 @@ public class MoPubBase
 			MoPubManager.InterstitialFailed(adUnitId, "No ad loaded");
 			return;
 		}
-		MoPubManager.InterstitialShown(adUnitId);
 		MoPubManager.InterstitialDismissed(adUnitId);
 	}
 }

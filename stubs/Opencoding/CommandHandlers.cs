@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Numerics;
 using System.Reflection;
 using System.Text;
 using Opencoding.Console;
@@ -144,7 +145,6 @@ namespace Opencoding.CommandHandlerSystem
 
 		static bool TryConvert(string text, Type type, out object value)
 		{
-			CultureInfo invariant = CultureInfo.InvariantCulture;
 			value = null;
 			if (type == typeof(string))
 			{
@@ -167,34 +167,22 @@ namespace Opencoding.CommandHandlerSystem
 				return value != null;
 			}
 			if (type == typeof(int))
-			{
-				int i;
-				bool ok = int.TryParse(text, NumberStyles.Integer, invariant, out i);
-				value = i;
-				return ok;
-			}
+				return TryParse<int>(text, NumberStyles.Integer, out value);
 			if (type == typeof(long))
-			{
-				long l;
-				bool ok = long.TryParse(text, NumberStyles.Integer, invariant, out l);
-				value = l;
-				return ok;
-			}
+				return TryParse<long>(text, NumberStyles.Integer, out value);
 			if (type == typeof(float))
-			{
-				float f;
-				bool ok = float.TryParse(text, NumberStyles.Float, invariant, out f);
-				value = f;
-				return ok;
-			}
+				return TryParse<float>(text, NumberStyles.Float, out value);
 			if (type == typeof(double))
-			{
-				double d;
-				bool ok = double.TryParse(text, NumberStyles.Float, invariant, out d);
-				value = d;
-				return ok;
-			}
+				return TryParse<double>(text, NumberStyles.Float, out value);
 			return false;
+		}
+
+		static bool TryParse<T>(string text, NumberStyles style, out object value) where T : INumber<T>
+		{
+			T number;
+			bool ok = T.TryParse(text, style, CultureInfo.InvariantCulture, out number);
+			value = number;
+			return ok;
 		}
 
 		static string TypeName(Type type)

@@ -18,9 +18,6 @@ namespace SwrveUnity
 		public enum LogLevel
 		{
 			Verbose,
-			Info,
-			Warning,
-			Error,
 			Disabled
 		}
 

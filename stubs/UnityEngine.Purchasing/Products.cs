@@ -1,5 +1,5 @@
-// Stand-in for Unity IAP's products (UnityEngine.Purchasing, not available here): what the store sells, with the id,
-// type and price the game registered for each.
+// Stand-in for Unity IAP's products (UnityEngine.Purchasing, not available here): what the store sells, with the id
+// and price the game registered for each (the stand-in store's own id for a product is that same id).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,22 +8,18 @@ namespace UnityEngine.Purchasing
 {
 	public enum ProductType
 	{
-		Consumable,
-		NonConsumable,
-		Subscription
+		Consumable
 	}
 
 	public class ProductDefinition
 	{
 		public readonly string id;
 		public readonly string storeSpecificId;
-		public readonly ProductType type;
 
-		internal ProductDefinition(string id, string storeSpecificId, ProductType type)
+		internal ProductDefinition(string id)
 		{
 			this.id = id;
-			this.storeSpecificId = storeSpecificId;
-			this.type = type;
+			storeSpecificId = id;
 		}
 	}
 
@@ -91,7 +87,7 @@ namespace UnityEngine.Purchasing
 				? "$" + price.ToString("0.00", CultureInfo.InvariantCulture)
 				: price.ToString("0.00", CultureInfo.InvariantCulture) + " " + isoCurrencyCode;
 			products.RemoveAll(product => product.definition.id == id);
-			products.Add(new Product(new ProductDefinition(id, id, type), new ProductMetadata(priceString, isoCurrencyCode, price)));
+			products.Add(new Product(new ProductDefinition(id), new ProductMetadata(priceString, isoCurrencyCode, price)));
 			return this;
 		}
 	}

@@ -10,9 +10,7 @@ namespace UnityEngine.Purchasing
 {
 	public enum InitializationFailureReason
 	{
-		PurchasingUnavailable,
-		NoProductsAvailable,
-		AppNotKnown
+		NoProductsAvailable
 	}
 
 	public enum PurchaseFailureReason
@@ -21,10 +19,7 @@ namespace UnityEngine.Purchasing
 		ExistingPurchasePending,
 		ProductUnavailable,
 		SignatureInvalid,
-		UserCancelled,
-		PaymentDeclined,
-		DuplicateTransaction,
-		Unknown
+		UserCancelled
 	}
 
 	public enum PurchaseProcessingResult

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI's rect clipping (Unity UI, not available here): IClippable, RectMask2D keeping its registered clippables, and MaskUtilities finding the mask above a clippable. Nothing is drawn, so no clip rect is ever applied.
-using System.Collections.Generic;
+// Stand-in for UnityEngine.UI's rect clipping (Unity UI, not available here): IClippable, RectMask2D, and MaskUtilities finding the mask above a clippable. Nothing is drawn, so no clip rect is ever applied and a mask needs no list of its clippables.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -15,10 +14,8 @@ namespace UnityEngine.UI
 
 	public class RectMask2D : UIBehaviour
 	{
-		readonly HashSet<IClippable> m_Clippables = new HashSet<IClippable>();
-
-		public void AddClippable(IClippable clippable) { m_Clippables.Add(clippable); }
-		public void RemoveClippable(IClippable clippable) { m_Clippables.Remove(clippable); }
+		public void AddClippable(IClippable clippable) { }
+		public void RemoveClippable(IClippable clippable) { }
 	}
 
 	public static class MaskUtilities

@@ -9,33 +9,26 @@ namespace UnityEngine.UI
 	{
 		static readonly List<Graphic> s_Dirty = new List<Graphic>();
 		static readonly VertexHelper s_VertexHelper = new VertexHelper();
-		static bool s_Hooked;
+
+		static Graphic() { Engine.AddUpdater(RebuildDirty, s_Dirty.Clear); }
 
 		Color m_Color = Color.white;
-		Material m_Material;
 		[NonSerialized] bool m_VertsDirty;
 
 		public virtual Color color { get { return m_Color; } set { if (m_Color == value) return; m_Color = value; SetVerticesDirty(); } }
-		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+		public virtual Material material { get; set; }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-
-		public virtual void SetAllDirty() { SetVerticesDirty(); }
 
 		public virtual void SetVerticesDirty()
 		{
 			if (m_VertsDirty) return;
 			m_VertsDirty = true;
-			if (!s_Hooked)
-			{
-				s_Hooked = true;
-				Engine.AddUpdater(RebuildDirty, s_Dirty.Clear);
-			}
 			s_Dirty.Add(this);
 		}
 
 		public Rect GetPixelAdjustedRect() { return rectTransform.rect; }
 
-		protected override void OnEnable() { SetAllDirty(); }
+		protected override void OnEnable() { SetVerticesDirty(); }
 
 		protected override void OnRectTransformDimensionsChange() { SetVerticesDirty(); }
 

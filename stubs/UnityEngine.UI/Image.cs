@@ -8,7 +8,7 @@ namespace UnityEngine.UI
 		public Sprite sprite
 		{
 			get { return m_Sprite; }
-			set { if ((object)m_Sprite == value) return; m_Sprite = value; SetAllDirty(); }
+			set { if ((object)m_Sprite == value) return; m_Sprite = value; SetVerticesDirty(); }
 		}
 	}
 }

@@ -5,9 +5,7 @@ namespace UnityEngine.UI
 {
 	public abstract class LayoutGroup : UIBehaviour
 	{
-		RectOffset m_Padding = new RectOffset();
-
-		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
+		public RectOffset padding { get; set; } = new RectOffset();
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup

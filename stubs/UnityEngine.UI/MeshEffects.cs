@@ -19,12 +19,11 @@ namespace UnityEngine.UI
 		public abstract void ModifyMesh(VertexHelper vh);
 	}
 
-	// Adds a copy of the mesh, moved by effectDistance and tinted effectColor, under the original.
+	// Adds a copy of the mesh, moved by effectDistance and tinted effectColor (times the graphic's alpha), under the original.
 	public class Shadow : BaseMeshEffect
 	{
 		Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
 		Vector2 m_EffectDistance = new Vector2(1f, -1f);
-		bool m_UseGraphicAlpha = true;
 
 		public Color effectColor
 		{
@@ -43,7 +42,7 @@ namespace UnityEngine.UI
 				UIVertex s = v;
 				s.position += (Vector3)m_EffectDistance;
 				Color32 c = m_EffectColor;
-				if (m_UseGraphicAlpha) c.a = (byte)(c.a * v.color.a / 255);
+				c.a = (byte)(c.a * v.color.a / 255);
 				s.color = c;
 				output.Add(s);
 			}

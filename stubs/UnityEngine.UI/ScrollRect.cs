@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.ScrollRect (Unity UI, not available here): content and viewport, scroll directions, a normalized scroll position kept as state (nothing is laid out or dragged) and the velocity that StopMovement zeroes.
+// Stand-in for UnityEngine.UI.ScrollRect (Unity UI, not available here): content, scroll directions, a normalized scroll position kept as state (nothing is laid out or dragged) and the velocity that StopMovement zeroes.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -6,7 +6,6 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour
 	{
 		[SerializeField] RectTransform m_Content;
-		[SerializeField] RectTransform m_Viewport;
 		Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }

@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine's asset types (Unity engine, not available here): Sprite, Texture2D, Material, Shader, TextAsset, AudioClip and ScriptableObject as plain state holders (no pixels are drawn).
+// Stand-in for UnityEngine's asset types (Unity engine, not available here): Sprite, Texture2D, Material, TextAsset, AudioClip and ScriptableObject as plain state holders (no pixels are drawn).
 using System;
 using System.Buffers.Binary;
-using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 
@@ -48,14 +47,12 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Rect textureRect { get { return rect; } }
+		public Rect textureRect { get; private set; }
 		public Vector2 textureRectOffset { get { return Vector2.zero; } }
-		public Vector2 pivot { get; private set; }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+			return new Sprite { texture = texture, textureRect = rect, name = texture != null ? texture.name : "" };
 		}
 
 		// A blank sprite (what Resources gives for art that does not exist here).
@@ -67,22 +64,13 @@ namespace UnityEngine
 		}
 	}
 
-	public class Shader : Object { }
-
+	// Nothing is drawn, so a material keeps only its name (no shader, no property values).
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
-		readonly Shader m_Shader;
+		internal Material() { }
+		public Material(Material source) { name = source.name; }
 
-		public Material(Shader shader) { m_Shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source)
-		{
-			m_Shader = source.m_Shader;
-			name = source.name;
-			foreach (KeyValuePair<string, object> kv in source.m_Values) m_Values[kv.Key] = kv.Value;
-		}
-
-		public void SetFloat(string name, float value) { m_Values[name] = value; }
+		public void SetFloat(string name, float value) { }
 	}
 
 	public class TextAsset : Object
@@ -107,14 +95,10 @@ namespace UnityEngine
 
 		static void CallIfPresent(object target, string method)
 		{
-			for (Type b = target.GetType(); b != null && b != typeof(ScriptableObject); b = b.BaseType)
-			{
-				MethodInfo m = b.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-				if (m == null) continue;
-				try { m.Invoke(target, null); }
-				catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-				return;
-			}
+			MethodInfo m = Coroutines.FindMethod(target.GetType(), method, 0);
+			if (m == null) return;
+			try { m.Invoke(target, null); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
 		}
 	}
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Routine;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Wait;
 		internal float m_WaitUntil;
@@ -85,7 +84,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine };
+			Coroutine co = new Coroutine { m_Owner = owner };
 			co.m_Stack.Push(routine);
 			s_All.Add(co);
 			Advance(co);
@@ -197,9 +196,9 @@ namespace UnityEngine
 			s_Invokes.Add(new Invocation { owner = owner, method = method, time = Time.time + time, rate = rate });
 		}
 
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
+		internal static void CancelInvoke(MonoBehaviour owner)
 		{
-			s_Invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
+			s_Invokes.RemoveAll(i => i.owner == owner);
 		}
 
 		internal static void RunInvokes()
@@ -208,8 +207,7 @@ namespace UnityEngine
 			{
 				if (i.owner.m_Destroyed) { s_Invokes.Remove(i); continue; }
 				if (Time.time < i.time || !i.owner.gameObject.activeInHierarchy) continue;
-				if (i.rate < 0f) s_Invokes.Remove(i);
-				else i.time += Mathf.Max(i.rate, 0.0001f);
+				i.time += Mathf.Max(i.rate, 0.0001f);
 				MethodInfo m = FindMethod(i.owner.GetType(), i.method, 0);
 				if (m == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
 				else Engine.Call(i.owner, m);

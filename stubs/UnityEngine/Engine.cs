@@ -10,9 +10,6 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
-		public static float realtimeSinceStartup { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 	}
@@ -29,7 +26,7 @@ namespace UnityEngine
 		static readonly List<GameObject> s_Roots = new List<GameObject>();
 		static readonly List<GameObject> s_Assets = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
-		static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly List<Object> s_PendingDestroy = new List<Object>();
 		static readonly List<Action> s_Updaters = new List<Action>();
 		static readonly List<Action> s_Resetters = new List<Action>();
 
@@ -38,9 +35,6 @@ namespace UnityEngine
 		{
 			if (deltaTime < 0f) deltaTime = 0f;
 			Time.frameCount++;
-			Time.unscaledDeltaTime = deltaTime;
-			Time.unscaledTime += deltaTime;
-			Time.realtimeSinceStartup += deltaTime;
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.time += Time.deltaTime;
 
@@ -81,7 +75,7 @@ namespace UnityEngine
 			Social.Reset();
 			PlayerPrefs.Unload();
 			Application.QuitRequested = false;
-			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0f;
+			Time.time = Time.deltaTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 		}
@@ -104,24 +98,17 @@ namespace UnityEngine
 			Script s;
 			if (s_Scripts.TryGetValue(t, out s)) return s;
 			s = new Script();
-			foreach (FieldInfo f in typeof(Script).GetFields())
-			{
-				for (Type b = t; b != null && b != typeof(MonoBehaviour); b = b.BaseType)
-				{
-					MethodInfo m = b.GetMethod(f.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-					if (m != null) { f.SetValue(s, m); break; }
-				}
-			}
+			foreach (FieldInfo f in typeof(Script).GetFields()) f.SetValue(s, Coroutines.FindMethod(t, f.Name, 0));
 			s_Scripts[t] = s;
 			return s;
 		}
 
-		internal static void Call(MonoBehaviour mb, MethodInfo m)
+		internal static void Call(MonoBehaviour mb, MethodInfo m, params object[] args)
 		{
 			if (m == null) return;
 			try
 			{
-				object r = m.Invoke(mb, null);
+				object r = m.Invoke(mb, args);
 				if (r is System.Collections.IEnumerator e) mb.StartCoroutine(e);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
@@ -139,19 +126,13 @@ namespace UnityEngine
 
 		internal static void Register(GameObject go)
 		{
-			GameObject prev = Component.s_Constructing;
-			Component.s_Constructing = go;
-			RectTransform t;
-			try { t = new RectTransform(); }
-			finally { Component.s_Constructing = prev; }
-			go.m_Components.Add(t);
+			Create(go, typeof(RectTransform));
 			go.m_Scene = SceneManager.GetActiveScene();
 			s_Roots.Add(go);
 		}
 
 		internal static void Root(GameObject go) { if (!go.m_Asset) s_Roots.Add(go); }
 		internal static void Unroot(GameObject go) { s_Roots.Remove(go); }
-		internal static IEnumerable<GameObject> Roots() { return s_Roots.ToArray(); }
 
 		// Marks a hierarchy as an asset (a prefab): out of the scene, never updated, found or unloaded.
 		internal static void MakeAsset(GameObject go)
@@ -174,10 +155,11 @@ namespace UnityEngine
 					yield return g;
 		}
 
-		internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
+		// Active objects and their components of a type, in hierarchy order.
+		internal static IEnumerable<Object> FindObjects(Type type)
 		{
 			foreach (GameObject root in s_Roots.ToArray())
-				foreach (GameObject go in Subtree(root, includeInactive))
+				foreach (GameObject go in Subtree(root, false))
 				{
 					if (type.IsInstanceOfType(go)) yield return go;
 					foreach (Component c in go.m_Components.ToArray())
@@ -214,7 +196,6 @@ namespace UnityEngine
 			try { c = (Component)Activator.CreateInstance(type, true); }
 			catch (TargetInvocationException e) { throw e.InnerException ?? e; }
 			finally { Component.s_Constructing = prev; }
-			c.m_GameObject = go;
 			go.m_Components.Add(c);
 			if (c is MonoBehaviour mb)
 			{
@@ -298,33 +279,22 @@ namespace UnityEngine
 		public static void ApplicationPause(bool paused)
 		{
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-			{
-				if (mb.m_Destroyed || !mb.m_Awoken) continue;
-				for (Type b = mb.GetType(); b != null && b != typeof(MonoBehaviour); b = b.BaseType)
-				{
-					MethodInfo m = b.GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(bool) }, null);
-					if (m == null) continue;
-					try { m.Invoke(mb, new object[] { paused }); }
-					catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-					break;
-				}
-			}
+				if (!mb.m_Destroyed && mb.m_Awoken) Call(mb, Coroutines.FindMethod(mb.GetType(), "OnApplicationPause", 1), paused);
 		}
 
 		// ---- destroy ----
 
-		internal static void Destroy(Object obj, float t)
+		// Destroy: the object goes at the end of the frame (after LateUpdate).
+		internal static void Destroy(Object obj)
 		{
-			if (!Object.IsAlive(obj)) return;
-			s_PendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+			if (Object.IsAlive(obj)) s_PendingDestroy.Add(obj);
 		}
 
 		static void RunPendingDestroys()
 		{
-			if (s_PendingDestroy.Count == 0) return;
-			List<KeyValuePair<Object, float>> due = s_PendingDestroy.FindAll(p => p.Value <= Time.time);
-			s_PendingDestroy.RemoveAll(p => p.Value <= Time.time);
-			foreach (KeyValuePair<Object, float> p in due) DestroyNow(p.Key);
+			Object[] due = s_PendingDestroy.ToArray();
+			s_PendingDestroy.Clear();
+			foreach (Object o in due) DestroyNow(o);
 		}
 
 		internal static void DestroyNow(Object obj)

@@ -66,46 +66,44 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); GetComponents(l); return l.ToArray(); }
-		public void GetComponents<T>(List<T> results)
+		public T[] GetComponents<T>()
 		{
-			results.Clear();
+			List<T> l = new List<T>();
 			foreach (Component c in m_Components)
-				if (c is T t) results.Add(t);
+				if (c is T t) l.Add(t);
+			return l.ToArray();
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
+		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			foreach (GameObject go in Engine.Subtree(this, includeInactive))
 			{
-				Component c = go.GetComponent(type);
-				if (c != null) return c;
+				Component c = go.GetComponent(typeof(T));
+				if (c != null) return (T)(object)c;
 			}
-			return null;
+			return default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { List<T> l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			results.Clear();
+			List<T> l = new List<T>();
 			foreach (GameObject go in Engine.Subtree(this, includeInactive))
 				foreach (Component c in go.m_Components)
-					if (c is T t) results.Add(t);
+					if (c is T t) l.Add(t);
+			return l.ToArray();
 		}
 
 		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-		public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-		public Component GetComponentInParent(Type type, bool includeInactive)
+		public T GetComponentInParent<T>(bool includeInactive)
 		{
 			for (Transform t = transform; t != null; t = t.parent)
 			{
 				if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
+				Component c = t.gameObject.GetComponent(typeof(T));
+				if (c != null) return (T)(object)c;
 			}
-			return null;
+			return default(T);
 		}
 
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -118,13 +116,6 @@ namespace UnityEngine
 			return l.ToArray();
 		}
 
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject root in Engine.Roots())
-				foreach (GameObject go in Engine.Subtree(root, false))
-					if (go.m_Tag == tag) l.Add(go);
-			return l.ToArray();
-		}
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return Array.FindAll(FindObjectsOfType<GameObject>(), go => go.m_Tag == tag); }
 	}
 }

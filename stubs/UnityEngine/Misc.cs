@@ -9,7 +9,6 @@ namespace UnityEngine
 	public class RectOffset
 	{
 		public int top;
-		public RectOffset() { }
 	}
 
 	public sealed class Canvas : Behaviour
@@ -26,12 +25,10 @@ namespace UnityEngine
 	public struct UIVertex
 	{
 		public Vector3 position;
-		public Vector3 normal;
-		public Vector4 tangent;
 		public Color32 color;
 		public Vector4 uv0;
 
-		public static UIVertex simpleVert = new UIVertex { position = Vector3.zero, normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f), color = new Color32(255, 255, 255, 255) };
+		public static UIVertex simpleVert = new UIVertex { position = Vector3.zero, color = new Color32(255, 255, 255, 255) };
 	}
 
 	public sealed class Camera : Behaviour
@@ -62,45 +59,38 @@ namespace UnityEngine
 	// the Animator's object), at their times into the clip. The host gives these to the prefabs whose scripts wait on such events.
 	public class RuntimeAnimatorController : Object
 	{
-		internal readonly Dictionary<int, List<KeyValuePair<float, KeyValuePair<string, int>>>> m_Events = new Dictionary<int, List<KeyValuePair<float, KeyValuePair<string, int>>>>();
+		internal readonly Dictionary<int, List<(float time, string function, int parameter)>> m_Events = new Dictionary<int, List<(float, string, int)>>();
 
 		public void AddEvent(string trigger, float time, string functionName, int intParameter = 0)
 		{
 			int id = Animator.StringToHash(trigger);
-			if (!m_Events.ContainsKey(id)) m_Events[id] = new List<KeyValuePair<float, KeyValuePair<string, int>>>();
-			m_Events[id].Add(new KeyValuePair<float, KeyValuePair<string, int>>(time, new KeyValuePair<string, int>(functionName, intParameter)));
+			if (!m_Events.ContainsKey(id)) m_Events[id] = new List<(float, string, int)>();
+			m_Events[id].Add((time, functionName, intParameter));
 		}
 	}
 
-	// Keeps parameters and triggers; plays no animation, but a trigger that its controller knows consumes it and
-	// sends that clip's events on time, while the Animator stays active and enabled (disabling it drops them, as Unity resets it).
+	// Plays no animation and keeps no parameters, but a trigger that its controller knows sends that clip's events on time,
+	// while the Animator stays active and enabled (disabling it drops them, as Unity resets it).
 	public sealed class Animator : Behaviour
 	{
-		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-		readonly HashSet<int> m_Triggers = new HashSet<int>();
-
-		static readonly List<KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>> s_Pending = new List<KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>>();
+		static readonly List<(Animator animator, float due, string function, int parameter)> s_Pending = new List<(Animator, float, string, int)>();
 
 		static Animator() { Engine.AddUpdater(SendDueEvents, s_Pending.Clear); }
 
-		public float speed { get; set; } = 1f;
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
 		static void SendDueEvents()
 		{
 			foreach (var pending in s_Pending.ToArray())
 			{
-				Animator animator = pending.Key;
-				if (!animator.isActiveAndEnabled) { s_Pending.Remove(pending); continue; }
-				if (Time.time < pending.Value.Key) continue;
+				if (!pending.animator.isActiveAndEnabled) { s_Pending.Remove(pending); continue; }
+				if (Time.time < pending.due) continue;
 				s_Pending.Remove(pending);
-				KeyValuePair<string, int> call = pending.Value.Value;
-				foreach (MonoBehaviour script in animator.gameObject.GetComponents<MonoBehaviour>())
+				foreach (MonoBehaviour script in pending.animator.gameObject.GetComponents<MonoBehaviour>())
 				{
-					System.Reflection.MethodInfo withInt = Coroutines.FindMethod(script.GetType(), call.Key, 1);
-					System.Reflection.MethodInfo plain = withInt == null ? Coroutines.FindMethod(script.GetType(), call.Key, 0) : null;
-					if (withInt != null) Engine.Guard(() => withInt.Invoke(script, new object[] { call.Value }));
-					else if (plain != null) Engine.Call(script, plain);
+					System.Reflection.MethodInfo withInt = Coroutines.FindMethod(script.GetType(), pending.function, 1);
+					if (withInt != null) Engine.Call(script, withInt, pending.parameter);
+					else Engine.Call(script, Coroutines.FindMethod(script.GetType(), pending.function, 0));
 				}
 			}
 		}
@@ -119,15 +109,12 @@ namespace UnityEngine
 
 		public void SetTrigger(int id)
 		{
-			m_Triggers.Add(id);
-			List<KeyValuePair<float, KeyValuePair<string, int>>> events;
+			List<(float time, string function, int parameter)> events;
 			if (runtimeAnimatorController == null || !runtimeAnimatorController.m_Events.TryGetValue(id, out events) || !isActiveAndEnabled) return;
-			m_Triggers.Remove(id);
-			s_Pending.RemoveAll(pending => pending.Key == this);
-			foreach (var e in events)
-				s_Pending.Add(new KeyValuePair<Animator, KeyValuePair<float, KeyValuePair<string, int>>>(this, new KeyValuePair<float, KeyValuePair<string, int>>(Time.time + e.Key / speed, e.Value)));
+			s_Pending.RemoveAll(pending => pending.animator == this);
+			foreach (var e in events) s_Pending.Add((this, Time.time + e.time, e.function, e.parameter));
 		}
-		public void SetBool(int id, bool value) { m_Bools[id] = value; }
+		public void SetBool(int id, bool value) { }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 	}

@@ -17,6 +17,6 @@ namespace UnityEngine
 		public void StopAllCoroutines() { Coroutines.StopAll(new HashSet<MonoBehaviour> { this }); }
 
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Coroutines.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Coroutines.CancelInvoke(this, null); }
+		public void CancelInvoke() { Coroutines.CancelInvoke(this); }
 	}
 }

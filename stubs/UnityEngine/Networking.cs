@@ -19,22 +19,19 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequest : IDisposable
 	{
-		readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 		bool m_Sent;
 
-		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; downloadHandler = new DownloadHandler(); }
-
-		public string url { get; set; }
 		public string method { get; set; }
-		public DownloadHandler downloadHandler { get; set; }
+		public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
 		public bool isNetworkError { get { return m_Sent; } }
 		public bool isHttpError { get { return false; } }
 		public long responseCode { get { return 0; } }
 
-		public static UnityWebRequest Put(string uri, string bodyData) { return new UnityWebRequest(uri, "PUT"); }
-		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) { return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAssetBundle() }; }
+		public static UnityWebRequest Put(string uri, string bodyData) { return new UnityWebRequest { method = "PUT" }; }
+		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) { return new UnityWebRequest { method = "GET", downloadHandler = new DownloadHandlerAssetBundle() }; }
 
-		public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
+		// Nothing is sent, so the headers go nowhere.
+		public void SetRequestHeader(string name, string value) { }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -52,7 +49,7 @@ namespace UnityEngine
 {
 	public class AssetBundleRequest : AsyncOperation
 	{
-		public Object asset { get; internal set; }
+		public Object asset { get; }
 	}
 
 	public class AssetBundle : Object

@@ -30,7 +30,7 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			if (o == null && other != null) return false;
+			if ((object)o == null && other != null) return false;
 			return this == o;
 		}
 
@@ -38,7 +38,7 @@ namespace UnityEngine
 
 		public override string ToString() { return IsAlive(this) ? name + " (" + GetType().FullName + ")" : "null"; }
 
-		public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
+		public static void Destroy(Object obj) { Engine.Destroy(obj); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
@@ -48,14 +48,13 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object
 		{
-			foreach (Object o in Engine.FindObjects(typeof(T), false)) return (T)o;
+			foreach (Object o in Engine.FindObjects(typeof(T))) return (T)o;
 			return null;
 		}
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType<T>(false); }
-		public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<T> list = new List<T>();
-			foreach (Object o in Engine.FindObjects(typeof(T), includeInactive)) list.Add((T)o);
+			foreach (Object o in Engine.FindObjects(typeof(T))) list.Add((T)o);
 			return list.ToArray();
 		}
 	}

@@ -55,7 +55,7 @@ namespace UnityEngine
 			string name = Path.GetFileName(path);
 			if (type == typeof(Sprite)) o = Sprite.Blank(name);
 			else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(4, 4) { name = name };
-			else if (type == typeof(Material)) o = new Material((Shader)null) { name = name };
+			else if (type == typeof(Material)) o = new Material { name = name };
 			else if (type == typeof(AudioClip)) o = new AudioClip { name = name };
 			else return null;
 			s_Placeholders[key] = o;

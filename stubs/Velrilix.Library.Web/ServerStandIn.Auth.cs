@@ -103,7 +103,7 @@ namespace Velrilix.Library.Web
 		private static void IdentityMapping(Call call, string service)
 		{
 			var mappings = new JObject();
-			foreach (string serviceId in call.Query.TryGetValue(service + "Ids", out var ids) ? ids : new System.Collections.Generic.List<string>())
+			foreach (string serviceId in call.Query.GetValues(service + "Ids") ?? new string[0])
 			{
 				var account = AccountWith(service, serviceId);
 				if (account != null)
@@ -135,8 +135,8 @@ namespace Velrilix.Library.Web
 		// The credential a provider's sign-in carries: its parameter "<provider>_id" ("guest_id", "facebook_id"...).
 		private static string CredentialOf(Call call, string provider)
 		{
-			var value = call.Body[provider + "_id"];
-			return value == null || value.Type == JTokenType.Null || value.ToString() == string.Empty ? null : value.ToString();
+			string credential = (string)call.Body[provider + "_id"];
+			return string.IsNullOrEmpty(credential) ? null : credential;
 		}
 
 		private static Account AccountWith(string provider, string credential)

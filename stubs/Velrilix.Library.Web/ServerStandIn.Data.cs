@@ -68,11 +68,8 @@ namespace Velrilix.Library.Web
 
 		private static void DepotsChecksum(Call call)
 		{
-			using (var sha = SHA1.Create())
-			{
-				byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Depots(call).ToString(Formatting.None)));
-				Reply(call, 200, new JObject { { "checksum", BitConverter.ToString(hash).Replace("-", string.Empty).ToLowerInvariant() } });
-			}
+			byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Depots(call).ToString(Formatting.None)));
+			Reply(call, 200, new JObject { { "checksum", Convert.ToHexStringLower(hash) } });
 		}
 
 		private static void InventoryToken(Call call)

@@ -16,7 +16,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
@@ -125,12 +124,8 @@ namespace Velrilix.Library.Web
 		private static List<JObject> Leagues()
 		{
 			var refData = Resources.Load("refData") as TextAsset;
-			var depots = new JObject();
-			if (refData != null)
-			{
-				var reader = new JsonTextReader(new StringReader(refData.text)) { DateParseHandling = DateParseHandling.None };
-				depots = JObject.Load(reader);
-			}
+			var depots = refData == null ? new JObject()
+				: JsonConvert.DeserializeObject<JObject>(refData.text, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
 			var depot = depots.Properties().FirstOrDefault(property => Regex.IsMatch(property.Name, @"^league\d"));
 			var entities = depot == null ? new JArray() : depot.Value["entities"] as JArray ?? new JArray();
 			return entities.Select(entity => entity["document"] as JObject)

@@ -7,8 +7,9 @@
 // The routes are listed in Handle; an unknown route gets 404.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
-using System.Linq;
+using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -52,7 +53,7 @@ namespace Velrilix.Library.Web
 			public string Path;
 			public bool IsGet;
 			public JObject Body;
-			public Dictionary<string, List<string>> Query;
+			public NameValueCollection Query;
 			public Account Caller;
 		}
 
@@ -119,18 +120,7 @@ namespace Velrilix.Library.Web
 			var call = new Call { Wire = wire, Path = uri.AbsolutePath, IsGet = wire.Method == "GET" };
 
 			call.Body = string.IsNullOrEmpty(wire.Body) ? new JObject() : JObject.Parse(wire.Body);
-			call.Query = new Dictionary<string, List<string>>();
-			foreach (var pair in uri.Query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				int equals = pair.IndexOf('=');
-				string key = Uri.UnescapeDataString(equals < 0 ? pair : pair.Substring(0, equals));
-				string value = equals < 0 ? string.Empty : Uri.UnescapeDataString(pair.Substring(equals + 1));
-				if (!call.Query.ContainsKey(key))
-				{
-					call.Query[key] = new List<string>();
-				}
-				call.Query[key].Add(value);
-			}
+			call.Query = HttpUtility.ParseQueryString(uri.Query);
 
 			// The caller: the account of the access token it carries, else of the user id it names.
 			string userId = null;

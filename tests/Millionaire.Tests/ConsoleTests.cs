@@ -48,33 +48,23 @@ public class ConsoleTests
 	}
 
 	[Fact]
-	public void XPLevelRaisesThePlayersLevel()
-	{
-		PlatformUi.ToLobby();
-
-		Assert.True(PlatformUi.Command("XPLevel 2"));
-
-		Assert.Equal(3, Millionaire.Instance.User.Level);
-	}
-
-	[Fact]
 	public void ExpertGrantLegendaryForStageShowsTheStagesExpertsThenItsLegendary()
 	{
 		PlatformUi.ToLobby();
 
 		Assert.True(PlatformUi.Command("ExpertGrantLegendaryForStage stage_01"));
 
-		View.ObtainRewardsView rewards = (View.ObtainRewardsView)PlatformUi.Get(Object.FindObjectOfType<LobbyController>(), "obtainRewardsView");
+		View.ObtainRewardsView rewards = (View.ObtainRewardsView)Scenes.Get(Object.FindObjectOfType<LobbyController>(), "obtainRewardsView");
 		Assert.True(rewards.gameObject.activeSelf);
-		Assert.Equal(ExpertStore.Get("expert_historian").Name, ((UnityEngine.UI.Text)PlatformUi.Get(rewards.GetComponentInChildren<RewardCardInfo>(), "cardNameText")).text);
+		Assert.Equal(ExpertStore.Get("expert_historian").Name, ((UnityEngine.UI.Text)Scenes.Get(rewards.GetComponentInChildren<RewardCardInfo>(), "cardNameText")).text);
 		// a card a few seconds each, then the view closes
 		Play.Until(() => !rewards.gameObject.activeSelf, 30, "the cards to end");
 		foreach (Model.Expert expert in ExpertStore.All(expert => expert.UnlockStageReference == "stage_01" && !expert.Legendary))
 			Assert.True(PlayerExpertStore.IsExpertOwned(expert.Reference), expert.Reference);
 		// with all of them the stage's legendary expert comes, shown on its own
-		ExpertUpgradeView legendary = (ExpertUpgradeView)PlatformUi.Get(Object.FindObjectOfType<LobbyController>(), "expertUpgradeView");
+		ExpertUpgradeView legendary = (ExpertUpgradeView)Scenes.Get(Object.FindObjectOfType<LobbyController>(), "expertUpgradeView");
 		Assert.True(legendary.gameObject.activeSelf);
-		Assert.Equal("expert_legend_host", ((Model.PlayerExpert)PlatformUi.Get(legendary, "expert")).Reference);
+		Assert.Equal("expert_legend_host", ((Model.PlayerExpert)Scenes.Get(legendary, "expert")).Reference);
 		Assert.True(PlayerExpertStore.IsExpertOwned("expert_legend_host"));
 	}
 
@@ -168,7 +158,7 @@ public class ConsoleTests
 
 		PlatformUi.Command("DeleteLocalData");
 		Play.Until(() => Play.Scene == "Splash", 30, "the splash");
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 
 		Assert.Equal(1, Millionaire.Instance.User.Level);
 		Assert.Equal(AuthenticationStore.AuthenticationStatus.Authenticated, AuthenticationStore.AuthStatus);

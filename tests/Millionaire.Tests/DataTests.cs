@@ -14,14 +14,6 @@ public class DataTests
 		return Database.CountQuery(query, parameters);
 	}
 
-	// A first start, with the bundled packs that a first start's migration stores (Play's fresh start empties the
-	// questions table of a database kept open across starts; storing the bundled packs when missing is the game's own step).
-	static void ToLobbyWithTheBundledQuestions()
-	{
-		Play.ToLobby();
-		QuestionStore.LoadInitialQuestions();
-	}
-
 	[Fact]
 	public void DeletingLocalDataRebuildsTheDatabaseWithEveryMigrationAndTheBundledQuestions()
 	{
@@ -94,7 +86,7 @@ public class DataTests
 	[Fact]
 	public void QuestionsOfADifficultyComeFromTheBundledPacksAndRepeatOnlyOnceAllAreSeen()
 	{
-		ToLobbyWithTheBundledQuestions();
+		Play.ToLobby();
 		QuestionStore.MarkSeen(QuestionStore.PickOne(8));
 
 		var seen = new HashSet<string>();
@@ -114,13 +106,20 @@ public class DataTests
 		Assert.Equal(4, QuestionStore.UnseenQuestionCount(8));
 	}
 
-	// What the server publishes, written into its own stored state (the file it keeps in the data folder).
+	static string ServerFile { get { return Path.Combine(Play.DataPath, "server_stand_in.json"); } }
+
+	// What the server keeps: its stored state (the file it keeps in the data folder).
+	internal static JObject Server()
+	{
+		return File.Exists(ServerFile) ? JObject.Parse(File.ReadAllText(ServerFile)) : new JObject();
+	}
+
+	// What the server publishes, written into its stored state.
 	internal static void OnServer(Action<JObject> change)
 	{
-		string path = Path.Combine(Play.DataPath, "server_stand_in.json");
-		JObject state = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+		JObject state = Server();
 		change(state);
-		File.WriteAllText(path, state.ToString());
+		File.WriteAllText(ServerFile, state.ToString());
 	}
 
 	static JObject Pack(string reference, bool global, int version, params string[] questions)
@@ -141,7 +140,7 @@ public class DataTests
 	[Fact]
 	public void AThemedPackIsDownloadedOnRequestAndItsQuestionsStayOutOfGlobalPicks()
 	{
-		ToLobbyWithTheBundledQuestions();
+		Play.ToLobby();
 		OnServer(server => server["Packs"] = new JArray(Pack("theme_space_en", false, 1, "space_1:3", "space_2:3", "space_3:4")));
 
 		Factory.Pack missing = null, fetched = null;
@@ -163,7 +162,7 @@ public class DataTests
 	[Fact]
 	public void RunningLowOnQuestionsFetchesANewGlobalPackOfThePlayersLanguage()
 	{
-		ToLobbyWithTheBundledQuestions();
+		Play.ToLobby();
 		JObject german = Pack("questions_de_2", true, 1, "de_1:1");
 		german["locale"] = "de";
 		OnServer(server => server["Packs"] = new JArray(Pack("theme_art_en", false, 1, "art_1:1"), german, Pack("questions_en_2", true, 1, "more_1:1", "more_2:1")));
@@ -180,7 +179,7 @@ public class DataTests
 	[Fact]
 	public void ANewerVersionOfABundledPackOnTheServerAddsItsQuestionsAndKeepsWhatWasSeen()
 	{
-		ToLobbyWithTheBundledQuestions();
+		Play.ToLobby();
 		Model.Question seenOne = QuestionStore.PickOne(2);
 		QuestionStore.MarkSeen(seenOne);
 		OnServer(server => server["Packs"] = new JArray(Pack("questions_en", true, 2, seenOne.Reference + ":2", "q_new_1:2", "q_new_2:2")));
@@ -204,13 +203,6 @@ public class DataTests
 		refData["settings22.0.0"]["entities"].Single(e => (string)e["document"]["reference"] == "answer_time")["document"]["value"] = answerTime;
 		refData["en-translation22.0.0"]["entities"].Single(e => (string)e["document"]["reference"] == "ok")["document"]["en"] = okText;
 		return refData;
-	}
-
-	static void ToLobbyAgain()
-	{
-		Play.Start(false);
-		Play.Until(() => Play.Scene == "Lobby" && UnityEngine.Object.FindObjectOfType<LobbyController>() != null, what: "the Lobby");
-		Play.Frames(30);
 	}
 
 	[Fact]
@@ -238,12 +230,12 @@ public class DataTests
 		Play.ToLobby();
 		File.WriteAllText(ReferenceDataStore.RefDataPath, RefDataWith("45", "Okay").ToString());
 
-		ToLobbyAgain();
+		Play.ToLobby(false);
 		Assert.Equal(45, SettingsStore.GetInt("answer_time"));
 		Assert.Equal("Okay", (string)TranslationStore.Get("ok"));
 
 		UnityEngine.PlayerPrefs.SetString("last_shipped_refdata_loaded", "0.9");
-		ToLobbyAgain();
+		Play.ToLobby(false);
 		Assert.Equal(30, SettingsStore.GetInt("answer_time"));
 		Assert.Equal(ShippedRefData, File.ReadAllText(ReferenceDataStore.RefDataPath));
 	}
@@ -254,7 +246,7 @@ public class DataTests
 		Play.ToLobby();
 		OnServer(server => server["Depots"] = RefDataWith("45", "Okay"));
 
-		ToLobbyAgain();
+		Play.ToLobby(false);
 
 		Assert.Equal(45, SettingsStore.GetInt("answer_time"));
 		Assert.Equal("Okay", (string)TranslationStore.Get("ok"));
@@ -293,7 +285,7 @@ public class DataTests
 		Assert.DoesNotContain("Instance", stored.Keys);
 
 		var before = Model.PlayerVIPTracker.Instance;
-		ToLobbyAgain();
+		Play.ToLobby(false);
 
 		var after = Model.PlayerVIPTracker.Instance;
 		Assert.NotSame(before, after);

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using Xunit;
@@ -27,8 +26,7 @@ public class EventTests : IDisposable
 
 		Assert.True(results.CollectionEventPoints > 0);
 		Assert.Equal(results.CollectionEventPoints, PlayerEventProgressStore.Get("star_hunt").Progress);
-		Play.Start(false);
-		Play.Until(() => Play.Scene == "Lobby", what: "the Lobby");
+		Play.ToLobby(false);
 		Assert.Equal(results.CollectionEventPoints, PlayerEventProgressStore.Get("star_hunt").Progress);
 	}
 
@@ -70,7 +68,7 @@ public class EventTests : IDisposable
 	public void ConsoleStopEndsAnEventAndTheLobbyDropsIt()
 	{
 		Play.ToLobby();
-		EventButton button = (EventButton)Player.Field(Object.FindObjectOfType<HomeView>(), "eventButton");
+		EventButton button = (EventButton)Scenes.Get(Object.FindObjectOfType<HomeView>(), "eventButton");
 		Assert.True(button.gameObject.activeSelf);
 
 		CommandHandlers.ExecuteCommand("EventStop star_hunt");
@@ -99,15 +97,15 @@ public class EventTests : IDisposable
 		Player.ToLobby();
 		Player.CloseModals();
 
-		Player.Click((JButton)Player.Field(Object.FindObjectOfType<HomeView>().GetComponentInChildren<EventButton>(), "button"));
+		GamePlay.Click((JButton)Scenes.Get(Object.FindObjectOfType<HomeView>().GetComponentInChildren<EventButton>(), "button"));
 		Play.Frames(30);
 
-		ScrollList list = (ScrollList)Player.Field(Object.FindObjectOfType<LobbyEventView>(), "scrollList");
+		ScrollList list = (ScrollList)Scenes.Get(Object.FindObjectOfType<LobbyEventView>(), "scrollList");
 		Assert.Equal(new[] { "Double XP: Now on", "Star Hunt: Ended" }, list.Items.ConvertAll(banner =>
-			((UnityEngine.UI.Text)Player.Field(banner, "titleText")).text + ": " + ((UnityEngine.UI.Text)Player.Field(banner, "optionalSubtitleText")).text));
-		Player.Click((JButton)Player.Field(list.Items[1], "button"));
+			((UnityEngine.UI.Text)Scenes.Get(banner, "titleText")).text + ": " + ((UnityEngine.UI.Text)Scenes.Get(banner, "optionalSubtitleText")).text));
+		GamePlay.Click((JButton)Scenes.Get(list.Items[1], "button"));
 		Play.Frames(30);
-		Assert.NotNull(Array.Find(Object.FindObjectsOfType<InactiveEventModal>(), modal => modal.gameObject.activeInHierarchy));
+		Assert.NotNull(PlatformUi.OnScreen<InactiveEventModal>());
 	}
 
 	[Fact]
@@ -118,10 +116,10 @@ public class EventTests : IDisposable
 		CommandHandlers.ExecuteCommand("EventStop star_hunt 3600");
 
 		Player.ToLobby();
-		Assert.NotNull(Array.Find(Object.FindObjectsOfType<EventEndingSoonModal>(), modal => modal.gameObject.activeInHierarchy));
+		Assert.NotNull(PlatformUi.OnScreen<EventEndingSoonModal>());
 		Player.CloseModals();
 		Player.ToLobby();
-		Assert.Null(Array.Find(Object.FindObjectsOfType<EventEndingSoonModal>(), modal => modal.gameObject.activeInHierarchy));
+		Assert.Null(PlatformUi.OnScreen<EventEndingSoonModal>());
 	}
 
 	[Fact]
@@ -140,13 +138,13 @@ public class EventTests : IDisposable
 		Player.CloseModals();
 		long coins = Millionaire.Instance.User.ItemCount("soft_currency");
 		long gems = Millionaire.Instance.User.ItemCount("hard_currency");
-		Player.Click(((NotificationBadgeButton)Player.Field(Object.FindObjectOfType<HomeView>(), "mailboxButton")).Button);
+		GamePlay.Click(((NotificationBadgeButton)Scenes.Get(Object.FindObjectOfType<HomeView>(), "mailboxButton")).Button);
 		Play.Frames(30);
-		ScrollList mail = (ScrollList)Player.Field(Object.FindObjectOfType<MailboxView>(), "scrollList");
+		ScrollList mail = (ScrollList)Scenes.Get(Object.FindObjectOfType<MailboxView>(), "scrollList");
 		MonoBehaviour result = mail.Items.Find(item => ((View.MailboxMessage)item).MessageModel.ItemReference.StartsWith("team_clash"));
-		Player.Click((JButton)Player.Field(result, "openButton"));
+		GamePlay.Click((JButton)Scenes.Get(result, "openButton"));
 		Play.Frames(60);
-		Player.Click((JButton)Player.Field(Object.FindObjectOfType<TugOfWarRewardsModal>(), "claimButton"));
+		GamePlay.Click((JButton)Scenes.Get(Object.FindObjectOfType<TugOfWarRewardsModal>(), "claimButton"));
 		Play.Frames(300);
 		Player.CloseModals();
 
@@ -163,7 +161,7 @@ public class EventTests : IDisposable
 		long gems = Millionaire.Instance.User.ItemCount("hard_currency");
 
 		OpenEventPage("Capsule Fever");
-		Player.Click((JButton)Player.Field(Object.FindObjectOfType<FinigachaMachineView>(), "playButton"));
+		GamePlay.Click((JButton)Scenes.Get(Object.FindObjectOfType<FinigachaMachineView>(), "playButton"));
 		Play.Frames(600);
 		Player.CloseModals();
 
@@ -180,11 +178,11 @@ public class EventTests : IDisposable
 		long gems = Millionaire.Instance.User.ItemCount("hard_currency");
 
 		OpenEventPage("Prize Shop");
-		View.ShopEventItem prize = Array.Find(Object.FindObjectsOfType<View.ShopEventItem>(), item => ((ShopEventHelper.ShopItem)Player.Field(item, "shopItemData")).Reward.ItemReference == "hard_currency");
-		JButton buy = (JButton)Player.Field(prize, "actionButton");
-		Player.Click(buy);
+		View.ShopEventItem prize = Array.Find(Object.FindObjectsOfType<View.ShopEventItem>(), item => ((ShopEventHelper.ShopItem)Scenes.Get(item, "shopItemData")).Reward.ItemReference == "hard_currency");
+		JButton buy = (JButton)Scenes.Get(prize, "actionButton");
+		GamePlay.Click(buy);
 		Play.Frames(30);
-		Player.Click((JButton)Player.Field(Object.FindObjectOfType<PurchaseConfirmationModal>(), "purchaseButton"));
+		GamePlay.Click((JButton)Scenes.Get(Object.FindObjectOfType<PurchaseConfirmationModal>(), "purchaseButton"));
 		Play.Frames(300);
 		Player.CloseModals();
 
@@ -255,14 +253,14 @@ public class EventTests : IDisposable
 		long lifelines = Millionaire.Instance.User.ItemCount("powerup_fifty_fifty");
 
 		OpenEventPage("Bonus Drop");
-		ScrollList shop = (ScrollList)Player.Field(Object.FindObjectOfType<EventPanelMiniGachaView>(), "scrollList");
-		Assert.Equal(new[] { "bronze", "silver", "gold" }, shop.Items.ConvertAll(item => ((Model.GiftBox)Player.Field(item, "giftBox")).Reference));
-		LobbyPlay.Click((JButton)Player.Field(shop.Items[0], "buyButton"));
+		ScrollList shop = (ScrollList)Scenes.Get(Object.FindObjectOfType<EventPanelMiniGachaView>(), "scrollList");
+		Assert.Equal(new[] { "bronze", "silver", "gold" }, shop.Items.ConvertAll(item => ((Model.GiftBox)Scenes.Get(item, "giftBox")).Reference));
+		LobbyPlay.Click((JButton)Scenes.Get(shop.Items[0], "buyButton"));
 		BoxPreviewModal preview = LobbyPlay.TopModal<BoxPreviewModal>();
 		Play.Frames(30);
-		Assert.Equal("Includes a bonus Lifeline (x1)!", ((UnityEngine.UI.Text)Player.Field(preview, "bonusInfoText")).text);
-		LobbyPlay.Click((JButton)Player.Field(preview, "buyButton"));
-		Model.GrantedItems cards = (Model.GrantedItems)Player.Field(Player.Field(LobbyPlay.Current, "boxOpenView"), "rewards");
+		Assert.Equal("Includes a bonus Lifeline (x1)!", ((UnityEngine.UI.Text)Scenes.Get(preview, "bonusInfoText")).text);
+		LobbyPlay.Click((JButton)Scenes.Get(preview, "buyButton"));
+		Model.GrantedItems cards = (Model.GrantedItems)Scenes.Get(Scenes.Get(LobbyPlay.Current, "boxOpenView"), "rewards");
 		LobbyPlay.OpenBox();
 
 		int drawn = cards.BaseItemAmounts.Amount("powerup_fifty_fifty");
@@ -278,25 +276,23 @@ public class EventTests : IDisposable
 		// (the reference data read again, as after an update: the stages the carousel shows are the new ones)
 		CommandHandlers.ExecuteCommand("DebugReloadRefData");
 		CommandHandlers.ExecuteCommand("DebugSkipEarlyGame");
-		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, 30, "the Lobby");
+		Play.UntilLobby();
 		CommandHandlers.ExecuteCommand("ABAssign flash_event_discount_days");
 		CommandHandlers.ExecuteCommand("EventStart discount_days");
 		Player.ToLobby();
 		Player.CloseModals();
 		long coins = Millionaire.Instance.User.ItemCount("soft_currency");
 
-		Player.Click((JButton)Player.Field(Object.FindObjectOfType<HomeView>(), "campaignButton"));
-		Play.Frames(30);
-		StageView stages = Object.FindObjectOfType<StageView>();
-		Player.Click((JButton)Player.Field(Player.Field(stages, "stageCarousel"), "previousPanelArrow"));
+		StageView stages = GamePlay.Stages();
+		GamePlay.Click((JButton)Scenes.Get(Scenes.Get(stages, "stageCarousel"), "previousPanelArrow"));
 		Play.Frames(30);
 
 		// Prime Time's 300 coins, half off, rounded up to a hundred
-		Assert.Equal(StageStore.Get("stage_02").Name, ((UnityEngine.UI.Text)Player.Field(stages, "stageNameText")).text);
-		Assert.Equal(TextFormatter.Cash(200, 1, true), ((UnityEngine.UI.Text)Player.Field(stages, "costCurrencyText")).text);
-		Assert.Equal("50% off", ((UnityEngine.UI.Text)Player.Field(Player.Field(stages, "flashEventRibbon"), "labelText")).text);
-		Player.Click((JButton)Player.Field(stages, "playButton"));
-		Play.Until(() => GamePlay.AtQuestion, 60, "the first question");
+		Assert.Equal(StageStore.Get("stage_02").Name, ((UnityEngine.UI.Text)Scenes.Get(stages, "stageNameText")).text);
+		Assert.Equal(TextFormatter.Cash(200, 1, true), ((UnityEngine.UI.Text)Scenes.Get(stages, "costCurrencyText")).text);
+		Assert.Equal("50% off", ((UnityEngine.UI.Text)Scenes.Get(Scenes.Get(stages, "flashEventRibbon"), "labelText")).text);
+		GamePlay.Click((JButton)Scenes.Get(stages, "playButton"));
+		GamePlay.UntilQuestion();
 		Assert.Equal(coins - 200, Millionaire.Instance.User.ItemCount("soft_currency"));
 	}
 
@@ -315,10 +311,10 @@ public class EventTests : IDisposable
 	internal static void OpenEventPage(string name = "Star Hunt", bool closeModals = true)
 	{
 		HomeView home = Object.FindObjectOfType<HomeView>();
-		Player.Click((JButton)Player.Field(home.GetComponentInChildren<EventButton>(), "button"));
+		GamePlay.Click((JButton)Scenes.Get(home.GetComponentInChildren<EventButton>(), "button"));
 		Play.Frames(30);
-		ScrollList list = (ScrollList)Player.Field(Object.FindObjectOfType<EventListView>(), "scrollList");
-		Player.Click((JButton)Player.Field(list.Items.Find(banner => ((UnityEngine.UI.Text)Player.Field(banner, "titleText")).text == name), "button"));
+		ScrollList list = (ScrollList)Scenes.Get(Object.FindObjectOfType<EventListView>(), "scrollList");
+		GamePlay.Click((JButton)Scenes.Get(list.Items.Find(banner => ((UnityEngine.UI.Text)Scenes.Get(banner, "titleText")).text == name), "button"));
 		Play.Frames(60);
 		if (!closeModals) return;
 		Player.CloseModals();
@@ -329,29 +325,14 @@ public class EventTests : IDisposable
 // The player's hands in the tests of events, leaderboards and leagues.
 static class Player
 {
-	public static object Field(object owner, string name)
-	{
-		for (Type type = owner.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (field != null) return field.GetValue(owner);
-		}
-		throw new MissingFieldException(owner.GetType().Name, name);
-	}
-
-	public static void Click(JButton button)
-	{
-		button.ButtonComponent.onClick.Invoke();
-	}
-
 	// Closes the modals shown, and those that follow them, until none is left.
 	public static void CloseModals()
 	{
 		for (int round = 0; round < 10; round++)
 		{
-			GenericModal modal = Array.Find(Object.FindObjectsOfType<GenericModal>(), m => m.gameObject.activeInHierarchy);
+			GenericModal modal = PlatformUi.OnScreen<GenericModal>();
 			if (modal == null) return;
-			Click(((JButton[])Field(modal, "closeButtons"))[0]);
+			GamePlay.Click(((JButton[])Scenes.Get(modal, "closeButtons"))[0]);
 			Play.Frames(120);
 		}
 	}
@@ -360,48 +341,15 @@ static class Player
 	public static void ToLobby()
 	{
 		CommandHandlers.ExecuteCommand("DebugLoadScene Lobby");
-		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, what: "the Lobby");
-		Play.Frames(60);
+		Play.UntilLobby();
+		Play.Frames(30);
 	}
 
 	// From the Lobby, a game of the first stage: `correct` right answers, then a wrong one; back to the Lobby. Returns what the game ended with.
 	public static ResultsData PlayGame(int correct)
 	{
-		// the bundled questions a first start's database is made with (Play's fresh start empties the tables, keeping the migrations)
-		QuestionStore.LoadInitialQuestions(true);
-		ResultsData before = Millionaire.Instance.ResultsData;
-		Click((JButton)Field(Object.FindObjectOfType<HomeView>(), "campaignButton"));
-		Play.Frames(30);
-		Click((JButton)Field(Object.FindObjectOfType<StageView>(), "playButton"));
-		Play.Until(() => Play.Scene == "Game" && Object.FindObjectOfType<GameController>() != null, 30, "the game");
-		GameController game = Object.FindObjectOfType<GameController>();
-		Game.Logic logic = (Game.Logic)Field(game, "logic");
-		object question = Field(Field(game, "questionController"), "view");
-		Play.Until(() =>
-		{
-			object progress = Field(game, "progressController");
-			if (progress != null)
-			{
-				progress = Field(progress, "view");
-				if (((GameObject)Field(progress, "phaseResultPanel")).activeInHierarchy) Click((JButton)Field(progress, "phaseResultCloseButton"));
-				if (((JButton)Field(progress, "tapToContinueButton")).gameObject.activeInHierarchy) Click((JButton)Field(progress, "tapToContinueButton"));
-			}
-			foreach (GenericModal modal in Object.FindObjectsOfType<GenericModal>())
-				if (modal.gameObject.activeInHierarchy) Click(((JButton[])Field(modal, "closeButtons"))[0]);
-			if (((Component)question).gameObject.activeInHierarchy && logic.ActiveQuestion.Result == Game.QuestionResult.None)
-			{
-				foreach (string name in new[] { "answerA", "answerB", "answerC", "answerD" })
-				{
-					object answer = Field(question, name);
-					if (((Model.Answer)Field(answer, "answer")).Correct == logic.ActiveQuestion.Index < correct)
-					{
-						Click((JButton)Field(answer, "button"));
-						break;
-					}
-				}
-			}
-			return Millionaire.Instance.ResultsData != before;
-		}, 600, "the end of the game");
+		GamePlay.StartFromLobby();
+		GamePlay.LoseAt(correct);
 		ResultsData results = Millionaire.Instance.ResultsData;
 		ToLobby();
 		return results;

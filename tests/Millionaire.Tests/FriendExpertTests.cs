@@ -20,17 +20,15 @@ public class FriendExpertTests
 		FB.LocalPlayerId = FriendFacebookId;
 		FB.LocalPlayerName = "Ann Friend";
 		PlatformUi.Click(splash, "facebookButton");
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 		GamePlay.StartFromLobby();
 		GamePlay.Answer(false);
 		GamePlay.Continue();
 
-		FB.LogOut();
-		FB.LocalPlayerId = "100000000000001";
-		FB.LocalPlayerName = "Local Player";
+		Forget();
 		FB.Friends = new Dictionary<string, string> { { FriendFacebookId, "Ann Friend" } };
 		PlatformUi.Command("DeleteLocalData");
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 		PlatformUi.Command("ABAssign phone_friend_expert");
 		PlatformUi.Command("XPLevel 2");
 	}
@@ -50,7 +48,7 @@ public class FriendExpertTests
 
 	static UseFriendExpertModal CallAFriend()
 	{
-		GamePlay.Click(GamePlay.F(Lifeline, "button"));
+		GamePlay.UsePowerUp("powerup_friend_expert");
 		Play.Frames(30);
 		return PlatformUi.Shown<UseFriendExpertModal>();
 	}
@@ -61,24 +59,23 @@ public class FriendExpertTests
 		try
 		{
 			WithAFriendWhoPlays();
-			PlatformUi.Click(PlatformUi.OpenSettings(), "facebookButton");
-			Play.Frames(30);
+			PlatformUi.FacebookFromSettings();
 			GamePlay.CloseModals();
 			GamePlay.StartFromLobby();
-			Assert.Equal("1", ((Text)GamePlay.F(Lifeline, "quantityText")).text);
+			Assert.Equal("1", ((Text)Scenes.Get(Lifeline, "quantityText")).text);
 
 			View.UseFriendExpertModalItem friend = Assert.Single(CallAFriend().GetComponentsInChildren<View.UseFriendExpertModalItem>());
-			Assert.Equal("Ann", ((Text)GamePlay.F(friend, "friendName")).text);
-			GamePlay.Click(GamePlay.F(friend, "useButton"));
+			Assert.Equal("Ann", ((Text)Scenes.Get(friend, "friendName")).text);
+			GamePlay.Click(Scenes.Get(friend, "useButton"));
 			Play.Frames(30);
 
 			// a friend's first answer is right, and they can't be called again before they play again
 			Assert.True(PlatformUi.Shown<ExpertAnswerModal>().gameObject.activeInHierarchy);
-			object rightAnswer = GamePlay.F(GamePlay.QuestionScreen, "answer" + "ABCD"[GamePlay.Question.CorrectAnswerIndex]);
-			Assert.NotNull(((Utilities.PrefabInstantiator)GamePlay.F(rightAnswer, "avatarInstantiator")).InstantiatedObject);
+			object rightAnswer = Scenes.Get(GamePlay.QuestionScreen, "answer" + "ABCD"[GamePlay.Question.CorrectAnswerIndex]);
+			Assert.NotNull(((Utilities.PrefabInstantiator)Scenes.Get(rightAnswer, "avatarInstantiator")).InstantiatedObject);
 			Assert.Contains("powerup_friend_expert", GamePlay.Question.UsedPowerUps);
 			Assert.Equal(FriendExpertManager.FriendExpertState.UnTagged, FriendExpertManager.FriendExperts.Values.Single().State);
-			Assert.Equal("0", ((Text)GamePlay.F(Lifeline, "quantityText")).text);
+			Assert.Equal("0", ((Text)Scenes.Get(Lifeline, "quantityText")).text);
 		}
 		finally { Forget(); }
 	}
@@ -89,8 +86,7 @@ public class FriendExpertTests
 		try
 		{
 			WithAFriendWhoPlays();
-			PlatformUi.Click(PlatformUi.OpenSettings(), "facebookButton");
-			Play.Frames(30);
+			PlatformUi.FacebookFromSettings();
 			GamePlay.CloseModals();
 			PlatformUi.Command("ServerTimeAdjust 360");
 			GamePlay.StartFromLobby();
@@ -98,8 +94,8 @@ public class FriendExpertTests
 			UseFriendExpertModal modal = CallAFriend();
 
 			Assert.Equal(FriendExpertManager.FriendExpertState.Unavailable, FriendExpertManager.FriendExperts.Values.Single().State);
-			Assert.Equal("0", ((Text)GamePlay.F(Lifeline, "quantityText")).text);
-			Assert.True(((GameObject)GamePlay.F(modal, "invitePanel")).activeSelf);
+			Assert.Equal("0", ((Text)Scenes.Get(Lifeline, "quantityText")).text);
+			Assert.True(((GameObject)Scenes.Get(modal, "invitePanel")).activeSelf);
 			Assert.Empty(modal.GetComponentsInChildren<View.UseFriendExpertModalItem>());
 		}
 		finally
@@ -117,8 +113,7 @@ public class FriendExpertTests
 		PlatformUi.ToLobby();
 		try
 		{
-			PlatformUi.Click(PlatformUi.OpenSettings(), "facebookButton");
-			Play.Frames(30);
+			PlatformUi.FacebookFromSettings();
 			GamePlay.CloseModals();
 			PlatformUi.Command("FacebookFakeFriends");
 			Assert.True(FriendManager.Friends.ContainsKey(AuthenticationStore.UserId));
@@ -126,8 +121,8 @@ public class FriendExpertTests
 
 			Assert.True(PlatformUi.Command("UseFriendExpert"));
 			View.UseFriendExpertModalItem self = Assert.Single(PlatformUi.Shown<UseFriendExpertModal>().GetComponentsInChildren<View.UseFriendExpertModalItem>());
-			Assert.Equal(AuthenticationStore.UserId, ((FriendExpertManager.FriendExpertInfo)GamePlay.F(self, "friendExpertInfo")).UserId);
-			GamePlay.Click(GamePlay.F(self, "useButton"));
+			Assert.Equal(AuthenticationStore.UserId, ((FriendExpertManager.FriendExpertInfo)Scenes.Get(self, "friendExpertInfo")).UserId);
+			GamePlay.Click(Scenes.Get(self, "useButton"));
 			Play.Frames(30);
 
 			Assert.True(PlatformUi.Shown<ExpertAnswerModal>().gameObject.activeInHierarchy);
@@ -145,25 +140,23 @@ public class FriendExpertTests
 		GamePlay.StartFromLobby();
 
 		UseFriendExpertModal modal = CallAFriend();
-		Assert.True(((GameObject)GamePlay.F(modal, "connectPanel")).activeSelf);
+		Assert.True(((GameObject)Scenes.Get(modal, "connectPanel")).activeSelf);
 		Assert.Empty(modal.GetComponentsInChildren<View.UseFriendExpertModalItem>());
 		Assert.Empty(GamePlay.Question.UsedPowerUps);
 		GamePlay.CloseModals();
 		GamePlay.Answer(false);
 		GamePlay.Continue();
-		JButton lobby = (JButton)GamePlay.F(Object.FindObjectOfType<ResultsView>(), "lobbyButton");
-		Play.Until(() => { GamePlay.CloseModals(); return lobby.gameObject.activeInHierarchy; }, 20, "the lobby button");
-		GamePlay.Click(lobby);
+		GamePlay.ResultsToLobby();
 		// the new stage the level opened is shown first
 		Play.Until(() =>
 		{
 			View.StageUnlock unlock = Object.FindObjectOfType<View.StageUnlock>();
-			if (unlock != null && ((JButton)GamePlay.F(unlock, "tapAnywhereButton")).Interactable) GamePlay.Click(GamePlay.F(unlock, "tapAnywhereButton"));
-			return Object.FindObjectsOfType<FacebookSignInModal>().Any(m => m.gameObject.activeInHierarchy);
+			if (unlock != null && ((JButton)Scenes.Get(unlock, "tapAnywhereButton")).Interactable) GamePlay.Click(Scenes.Get(unlock, "tapAnywhereButton"));
+			return PlatformUi.OnScreen<FacebookSignInModal>() != null;
 		}, 30, "the Facebook sign-in modal");
 
 		FacebookSignInModal signIn = PlatformUi.Shown<FacebookSignInModal>();
-		Assert.True(((GameObject)PlatformUi.Get(signIn, "phoneFriendConnectInfoSection")).activeSelf);
+		Assert.True(((GameObject)Scenes.Get(signIn, "phoneFriendConnectInfoSection")).activeSelf);
 		PlatformUi.Click(signIn, "signInButton");
 		Play.Frames(30);
 		Assert.True(AuthenticationStore.AuthenticatedWith(FacebookManager.AuthProvider));

@@ -1,50 +1,50 @@
-using System;
-using System.Reflection;
 using Game;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static LobbyPlay;
 
 // Drives a game as the player does: the lobby's buttons, the answers, the power-up buttons and the taps between questions.
 public static class GamePlay
 {
-	public static object F(object owner, string name)
-	{
-		for (Type t = owner.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) return f.GetValue(owner);
-		}
-		throw new MissingFieldException(owner.GetType().Name, name);
-	}
-
 	// A tap on a button on screen.
 	public static void Click(object button)
 	{
 		JButton jButton = (JButton)button;
-		Assert.True(jButton.gameObject.activeInHierarchy, jButton.name + " is on screen");
+		Assert.True(jButton.gameObject.activeInHierarchy, jButton.name + " is not on screen");
 		jButton.ButtonComponent.onClick.Invoke();
 	}
 
 	public static GameController Current { get { return Object.FindObjectOfType<GameController>(); } }
-	public static Logic GameLogic { get { return (Logic)F(Current, "logic"); } }
+	public static Logic GameLogic { get { return (Logic)Scenes.Get(Current, "logic"); } }
 	public static ActiveQuestion Question { get { return GameLogic.ActiveQuestion; } }
-	public static QuestionView QuestionScreen { get { return (QuestionView)F(F(Current, "questionController"), "view"); } }
-	public static object Ladder { get { return F(F(Current, "progressController"), "view"); } }
+	public static QuestionView QuestionScreen { get { return (QuestionView)Scenes.Get(Current, "questionController.view"); } }
+	public static object Ladder { get { return Scenes.Get(Current, "progressController.view"); } }
 
 	// The question screen waits for an answer.
 	public static bool AtQuestion
 	{
-		get { return Play.Scene == "Game" && QuestionScreen.gameObject.activeInHierarchy && Question.Result == QuestionResult.None; }
+		get { return Play.Scene == "Game" && Current != null && QuestionScreen.gameObject.activeInHierarchy && Question.Result == QuestionResult.None; }
+	}
+
+	public static void UntilQuestion()
+	{
+		Play.Until(() => AtQuestion, 60, "the first question");
+	}
+
+	// The home screen's campaign button: the stage carousel.
+	public static StageView Stages()
+	{
+		Click(Scenes.Get(Object.FindObjectOfType<HomeView>(), "campaignButton"));
+		Play.Frames(30);
+		return Object.FindObjectOfType<StageView>();
 	}
 
 	// The home screen's campaign button, then the stage's play button, up to the first question.
 	public static void StartFromLobby()
 	{
-		Click(F(Object.FindObjectOfType<HomeView>(), "campaignButton"));
-		Play.Frames(10);
-		Click(F(Object.FindObjectOfType<StageView>(), "playButton"));
-		Play.Until(() => Play.Scene == "Game" && Current != null && AtQuestion, 60, "the first question");
+		Click(Scenes.Get(Stages(), "playButton"));
+		UntilQuestion();
 	}
 
 	// Taps through what stands between two questions (the versus result, tap to continue, modals) up to the next question or the Results.
@@ -56,8 +56,8 @@ public static class GamePlay
 			if (Play.Scene != "Game" || Current == null) return false;
 			if (AtQuestion) return true;
 			object view = Ladder;
-			if (view is PvPProgressView && ((GameObject)F(view, "phaseResultPanel")).activeInHierarchy) Click(F(view, "phaseResultCloseButton"));
-			if (((JButton)F(view, "tapToContinueButton")).gameObject.activeInHierarchy) Click(F(view, "tapToContinueButton"));
+			if (view is PvPProgressView && ((GameObject)Scenes.Get(view, "phaseResultPanel")).activeInHierarchy) Click(Scenes.Get(view, "phaseResultCloseButton"));
+			if (((JButton)Scenes.Get(view, "tapToContinueButton")).gameObject.activeInHierarchy) Click(Scenes.Get(view, "tapToContinueButton"));
 			CloseModals();
 			return false;
 		}, 60, "the next question or the results");
@@ -66,7 +66,7 @@ public static class GamePlay
 	public static void CloseModals()
 	{
 		foreach (GenericModal modal in Object.FindObjectsOfType<GenericModal>())
-			if (modal.gameObject.activeInHierarchy) Click(((JButton[])F(modal, "closeButtons"))[0]);
+			if (modal.gameObject.activeInHierarchy) Click(((JButton[])Scenes.Get(modal, "closeButtons"))[0]);
 	}
 
 	// Taps the right or a wrong answer of the question on screen.
@@ -74,45 +74,60 @@ public static class GamePlay
 	{
 		foreach (string name in new[] { "answerA", "answerB", "answerC", "answerD" })
 		{
-			View.Answer answer = (View.Answer)F(QuestionScreen, name);
-			if (((Model.Answer)F(answer, "answer")).Correct == correct && ((JButton)F(answer, "button")).Interactable)
+			View.Answer answer = (View.Answer)Scenes.Get(QuestionScreen, name);
+			if (((Model.Answer)Scenes.Get(answer, "answer")).Correct == correct && ((JButton)Scenes.Get(answer, "button")).Interactable)
 			{
-				Click(F(answer, "button"));
+				Click(Scenes.Get(answer, "button"));
 				return;
 			}
 		}
 		Assert.Fail("no " + (correct ? "right" : "wrong") + " answer to tap");
 	}
 
+	// Answers right up to the question with the index given (the versus phase is won at the fifth).
+	public static void ClimbTo(int index)
+	{
+		while (Question.Index < index)
+		{
+			Answer(true);
+			Continue();
+		}
+	}
+
+	// Answers right up to the question with the index given, and wrong there: on to the Results.
+	public static void LoseAt(int index)
+	{
+		ClimbTo(index);
+		Answer(false);
+		Continue();
+	}
+
 	// The power-up button of the question screen (or of the money ladder) for the power-up.
 	public static View.PowerUpButton PowerUpButton(object view, string reference)
 	{
-		return ((System.Collections.Generic.List<View.PowerUpButton>)F(view, "powerUpButtons")).Find(b => (string)F(b, "powerupReference") == reference);
+		return ((System.Collections.Generic.List<View.PowerUpButton>)Scenes.Get(view, "powerUpButtons")).Find(b => (string)Scenes.Get(b, "powerupReference") == reference);
+	}
+
+	// A tap on the question screen's button of the power-up.
+	public static void UsePowerUp(string reference)
+	{
+		Click(Scenes.Get(PowerUpButton(QuestionScreen, reference), "button"));
+	}
+
+	// The Results' lobby button, once the modals over it are closed.
+	public static void ResultsToLobby()
+	{
+		JButton lobby = (JButton)Scenes.Get(Object.FindObjectOfType<ResultsView>(), "lobbyButton");
+		Play.Until(() => { CloseModals(); return lobby.gameObject.activeInHierarchy; }, 20, "the lobby button");
+		Click(lobby);
 	}
 }
 
 public class GameTests
 {
-	static Model.User User { get { return Millionaire.Instance.User; } }
-
 	static string Text(object owner, string field)
 	{
-		return ((UnityEngine.UI.Text)GamePlay.F(owner, field)).text;
-	}
-
-	static void Console(string line)
-	{
-		Opencoding.CommandHandlerSystem.CommandHandlers.ExecuteCommand(line);
-	}
-
-	// Answers right up to the question with the index given (the versus phase is won at the fifth).
-	static void ClimbTo(int index)
-	{
-		while (GamePlay.Question.Index < index)
-		{
-			GamePlay.Answer(true);
-			GamePlay.Continue();
-		}
+		return ((UnityEngine.UI.Text)Scenes.Get(owner, field)).text;
 	}
 
 	static ResultsView Results { get { return Object.FindObjectOfType<ResultsView>(); } }
@@ -121,19 +136,16 @@ public class GameTests
 	public void PlayOnAStageFromTheLobbyStartsAGameOfThatStage()
 	{
 		Play.ToLobby();
-		Console("DebugSkipEarlyGame");
-		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, 30, "the Lobby");
-		Play.Frames(30);
-		GamePlay.Click(GamePlay.F(Object.FindObjectOfType<HomeView>(), "campaignButton"));
-		Play.Frames(30);
-		StageView stages = Object.FindObjectOfType<StageView>();
-		GamePlay.Click(GamePlay.F(GamePlay.F(stages, "stageCarousel"), "previousPanelArrow"));
+		Command("DebugSkipEarlyGame");
+		Play.UntilLobby();
+		StageView stages = GamePlay.Stages();
+		GamePlay.Click(Scenes.Get(Scenes.Get(stages, "stageCarousel"), "previousPanelArrow"));
 		Play.Frames(30);
 		Assert.Equal(StageStore.Get("stage_02").Name, Text(stages, "stageNameText"));
 		long coins = User.ItemCount("soft_currency");
-		GamePlay.Click(GamePlay.F(stages, "playButton"));
+		GamePlay.Click(Scenes.Get(stages, "playButton"));
 		Play.Until(() => Play.Scene == "PvPLoader", 10, "the PvP loader");
-		Play.Until(() => Play.Scene == "Game" && GamePlay.Current != null && GamePlay.AtQuestion, 60, "the first question");
+		GamePlay.UntilQuestion();
 
 		Assert.Equal("stage_02", Millionaire.Instance.GameParameters.Mode.Stage.Reference);
 		Assert.Equal(coins - 300, User.ItemCount("soft_currency"));
@@ -176,10 +188,7 @@ public class GameTests
 	{
 		Play.ToLobby();
 		GamePlay.StartFromLobby();
-		GamePlay.Answer(true);
-		GamePlay.Continue();
-		GamePlay.Answer(false);
-		GamePlay.Continue();
+		GamePlay.LoseAt(1);
 
 		Assert.Equal("Results", Play.Scene);
 		Assert.Equal(TextFormatter.Cash(0), Text(Results, "cashText"));
@@ -191,7 +200,7 @@ public class GameTests
 	{
 		Play.ToLobby();
 		GamePlay.StartFromLobby();
-		ClimbTo(6);
+		GamePlay.ClimbTo(6);
 		Assert.True(GamePlay.GameLogic.TierInfos[4].IsSafe);
 		GamePlay.Answer(false);
 		GamePlay.Continue();
@@ -220,9 +229,9 @@ public class GameTests
 	{
 		Play.ToLobby();
 		GamePlay.StartFromLobby();
-		JButton walkAway = (JButton)GamePlay.F(GamePlay.QuestionScreen, "walkAwayButton");
+		JButton walkAway = (JButton)Scenes.Get(GamePlay.QuestionScreen, "walkAwayButton");
 		Assert.False(walkAway.gameObject.activeInHierarchy);
-		ClimbTo(7);
+		GamePlay.ClimbTo(7);
 		Assert.True(walkAway.gameObject.activeInHierarchy);
 		GamePlay.Click(walkAway);
 		GamePlay.Continue();
@@ -236,16 +245,16 @@ public class GameTests
 	{
 		Play.ToLobby();
 		GamePlay.StartFromLobby();
-		GamePlay.Click(GamePlay.F(GamePlay.PowerUpButton(GamePlay.QuestionScreen, "powerup_fifty_fifty"), "button"));
+		GamePlay.UsePowerUp("powerup_fifty_fifty");
 
 		Assert.Equal(1, User.ItemCount("powerup_fifty_fifty"));
 		Assert.Equal(2, GamePlay.Question.DisabledAnswers.Count);
 		Assert.DoesNotContain(GamePlay.Question.CorrectAnswerIndex, GamePlay.Question.DisabledAnswers);
 		int open = 0;
 		foreach (string name in new[] { "answerA", "answerB", "answerC", "answerD" })
-			if (((JButton)GamePlay.F(GamePlay.F(GamePlay.QuestionScreen, name), "button")).Interactable) open++;
+			if (((JButton)Scenes.Get(Scenes.Get(GamePlay.QuestionScreen, name), "button")).Interactable) open++;
 		Assert.Equal(2, open);
-		Assert.False(((JButton)GamePlay.F(GamePlay.PowerUpButton(GamePlay.QuestionScreen, "powerup_fifty_fifty"), "button")).Interactable);
+		Assert.False(((JButton)Scenes.Get(GamePlay.PowerUpButton(GamePlay.QuestionScreen, "powerup_fifty_fifty"), "button")).Interactable);
 	}
 
 	[Fact]
@@ -253,14 +262,14 @@ public class GameTests
 	{
 		Play.ToLobby();
 		GamePlay.StartFromLobby();
-		GamePlay.Click(GamePlay.F(GamePlay.PowerUpButton(GamePlay.QuestionScreen, "powerup_audience"), "button"));
+		GamePlay.UsePowerUp("powerup_audience");
 		Play.Frames(30);
 
 		Assert.Equal(1, User.ItemCount("powerup_audience"));
 		AskAudienceModal modal = Object.FindObjectOfType<AskAudienceModal>();
 		Assert.True(modal.gameObject.activeInHierarchy);
 		float total = 0;
-		foreach (UnityEngine.UI.Slider bar in (System.Collections.Generic.List<UnityEngine.UI.Slider>)GamePlay.F(modal, "barSliders")) total += bar.value;
+		foreach (UnityEngine.UI.Slider bar in (System.Collections.Generic.List<UnityEngine.UI.Slider>)Scenes.Get(modal, "barSliders")) total += bar.value;
 		Assert.Equal(1f, total, 2);
 	}
 
@@ -270,7 +279,7 @@ public class GameTests
 		Play.ToLobby();
 		GamePlay.StartFromLobby();
 		Model.Question before = GamePlay.Question.Question;
-		GamePlay.Click(GamePlay.F(GamePlay.PowerUpButton(GamePlay.QuestionScreen, "powerup_question_swap"), "button"));
+		GamePlay.UsePowerUp("powerup_question_swap");
 		Play.Frames(30);
 
 		Assert.Equal(0, User.ItemCount("powerup_question_swap"));
@@ -285,18 +294,18 @@ public class GameTests
 	public void AnExpertsFirstAnswerPointsAtTheRightAnswer()
 	{
 		Play.ToLobby();
-		Console("ExpertGrantAll");
+		Command("ExpertGrantAll");
 		GamePlay.StartFromLobby();
-		GamePlay.Click(GamePlay.F(GamePlay.PowerUpButton(GamePlay.QuestionScreen, "powerup_expert"), "button"));
+		GamePlay.UsePowerUp("powerup_expert");
 		Play.Frames(30);
 		View.UseExpertModalItem item = Object.FindObjectOfType<UseExpertModal>().GetComponentsInChildren<View.UseExpertModalItem>()[0];
-		Model.PlayerExpert expert = (Model.PlayerExpert)GamePlay.F(item, "expert");
-		GamePlay.Click(GamePlay.F(item, "button"));
+		Model.PlayerExpert expert = (Model.PlayerExpert)Scenes.Get(item, "expert");
+		GamePlay.Click(Scenes.Get(item, "button"));
 		Play.Frames(30);
 
 		Assert.True(Object.FindObjectOfType<ExpertAnswerModal>().gameObject.activeInHierarchy);
-		object rightAnswer = GamePlay.F(GamePlay.QuestionScreen, "answer" + "ABCD"[GamePlay.Question.CorrectAnswerIndex]);
-		Assert.NotNull(((Utilities.PrefabInstantiator)GamePlay.F(rightAnswer, "expertInstantiator")).InstantiatedObject);
+		object rightAnswer = Scenes.Get(GamePlay.QuestionScreen, "answer" + "ABCD"[GamePlay.Question.CorrectAnswerIndex]);
+		Assert.NotNull(((Utilities.PrefabInstantiator)Scenes.Get(rightAnswer, "expertInstantiator")).InstantiatedObject);
 		Assert.False(expert.IsReady);
 		Assert.Contains("powerup_expert", GamePlay.Question.UsedPowerUps);
 	}
@@ -305,13 +314,13 @@ public class GameTests
 	public void APowerUpWithoutItemsIsBoughtWithGemsAndCounted()
 	{
 		Play.ToLobby();
-		Console("ItemConsume powerup_fifty_fifty 2");
+		Command("ItemConsume powerup_fifty_fifty 2");
 		GamePlay.StartFromLobby();
 		View.PowerUpButton button = GamePlay.PowerUpButton(GamePlay.QuestionScreen, "powerup_fifty_fifty");
 		Assert.Equal("10", Text(button, "costText"));
-		GamePlay.Click(GamePlay.F(button, "button"));
+		GamePlay.Click(Scenes.Get(button, "button"));
 
-		Model.PowerUpTracker tracker = (Model.PowerUpTracker)GamePlay.F(GamePlay.Current, "powerUpTracker");
+		Model.PowerUpTracker tracker = (Model.PowerUpTracker)Scenes.Get(GamePlay.Current, "powerUpTracker");
 		Assert.Equal(1, tracker[PowerUpStore.Get("powerup_fifty_fifty")].ImpulsePurchaseCount);
 		Assert.Equal(15, User.ItemCount("hard_currency"));
 		Assert.Equal(2, GamePlay.Question.DisabledAnswers.Count);
@@ -321,14 +330,13 @@ public class GameTests
 	public void WithoutGemsOrItemsAPowerUpCannotBeUsed()
 	{
 		Play.ToLobby();
-		Console("ItemConsume powerup_fifty_fifty 2");
-		Console("ItemConsume hard_currency 25");
+		Command("ItemConsume powerup_fifty_fifty 2");
+		Command("ItemConsume hard_currency 25");
 		GamePlay.StartFromLobby();
-		View.PowerUpButton button = GamePlay.PowerUpButton(GamePlay.QuestionScreen, "powerup_fifty_fifty");
-		GamePlay.Click(GamePlay.F(button, "button"));
+		GamePlay.UsePowerUp("powerup_fifty_fifty");
 
 		Assert.Empty(GamePlay.Question.DisabledAnswers);
-		Model.PowerUpTracker tracker = (Model.PowerUpTracker)GamePlay.F(GamePlay.Current, "powerUpTracker");
+		Model.PowerUpTracker tracker = (Model.PowerUpTracker)Scenes.Get(GamePlay.Current, "powerUpTracker");
 		Assert.Equal(0, tracker[PowerUpStore.Get("powerup_fifty_fifty")].ImpulsePurchaseCount);
 	}
 
@@ -336,13 +344,13 @@ public class GameTests
 	public void AnExtraLifeLetsThePlayerAnswerAgain()
 	{
 		Play.ToLobby();
-		Console("ABAssign extra_life_lifeline");
+		Command("ABAssign extra_life_lifeline");
 		GamePlay.StartFromLobby();
 		GamePlay.Answer(false);
 		Play.Frames(30);
 		ExtraLifeLifelineModal modal = Object.FindObjectOfType<ExtraLifeLifelineModal>();
 		Assert.True(modal.gameObject.activeInHierarchy);
-		GamePlay.Click(GamePlay.F(modal, "buyButton"));
+		GamePlay.Click(Scenes.Get(modal, "buyButton"));
 		Play.Frames(30);
 
 		Assert.Single(GamePlay.Question.DisabledAnswers);
@@ -356,16 +364,16 @@ public class GameTests
 	public void TheMilestoneMakerMakesTheTierReachedSafe()
 	{
 		Play.ToLobby();
-		Console("ABAssign milestone_maker");
-		Console("ItemGrant powerup_milestone_maker 1");
+		Command("ABAssign milestone_maker");
+		Command("ItemGrant powerup_milestone_maker 1");
 		GamePlay.StartFromLobby();
-		ClimbTo(7);
+		GamePlay.ClimbTo(7);
 		GamePlay.Answer(true);
 		Play.Until(() => ((MonoBehaviour)GamePlay.Ladder).gameObject.activeInHierarchy, 20, "the money ladder");
 		Play.Frames(10);
 		View.PowerUpButton button = GamePlay.PowerUpButton(GamePlay.Ladder, "powerup_milestone_maker");
 		Assert.True(button.gameObject.activeInHierarchy);
-		GamePlay.Click(GamePlay.F(button, "button"));
+		GamePlay.Click(Scenes.Get(button, "button"));
 
 		Assert.True(GamePlay.GameLogic.TierInfos[7].IsSafe);
 		Assert.Equal(0, User.ItemCount("powerup_milestone_maker"));
@@ -379,7 +387,7 @@ public class GameTests
 	public void ALevelUpIsShownOnTheResultsBeforeTheWayBackToTheLobby()
 	{
 		Play.ToLobby();
-		Console("XPAlmostLevel");
+		Command("XPAlmostLevel");
 		GamePlay.StartFromLobby();
 		GamePlay.Answer(false);
 		GamePlay.Continue();
@@ -388,32 +396,31 @@ public class GameTests
 		Assert.Equal(2, User.Level);
 		LevelUpModal levelUp = Object.FindObjectOfType<LevelUpModal>();
 		Assert.True(levelUp.gameObject.activeInHierarchy);
-		JButton lobby = (JButton)GamePlay.F(Results, "lobbyButton");
+		JButton lobby = (JButton)Scenes.Get(Results, "lobbyButton");
 		Assert.False(lobby.gameObject.activeInHierarchy);
-		GamePlay.Click(((JButton[])GamePlay.F(levelUp, "continueButtons"))[0]);
+		GamePlay.Click(((JButton[])Scenes.Get(levelUp, "continueButtons"))[0]);
 		Play.Until(() => lobby.gameObject.activeInHierarchy, 20, "the lobby button");
 		GamePlay.Click(lobby);
-		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, 30, "the Lobby");
+		Play.UntilLobby();
 	}
 
 	[Fact]
 	public void PlayAgainOnTheResultsStartsTheSameStageAgain()
 	{
 		Play.ToLobby();
-		Console("DebugSkipEarlyGame");
-		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, 30, "the Lobby");
-		Play.Frames(30);
+		Command("DebugSkipEarlyGame");
+		Play.UntilLobby();
 		// the play again offer follows the first collect of the free gift box
-		GamePlay.Click(GamePlay.F(Object.FindObjectOfType<View.FreeCoins>(), "collectButton"));
+		GamePlay.Click(Scenes.Get(Object.FindObjectOfType<View.FreeCoins>(), "collectButton"));
 		GamePlay.StartFromLobby();
 		string stage = Millionaire.Instance.GameParameters.Mode.Stage.Reference;
 		GamePlay.Answer(false);
 		GamePlay.Continue();
-		JButton again = (JButton)GamePlay.F(Results, "playAgainButton");
+		JButton again = (JButton)Scenes.Get(Results, "playAgainButton");
 		Play.Until(() => again.gameObject.activeInHierarchy, 20, "the play again button");
 		long coins = User.ItemCount("soft_currency");
 		GamePlay.Click(again);
-		Play.Until(() => Play.Scene == "Game" && GamePlay.Current != null && GamePlay.AtQuestion, 60, "the next game's first question");
+		GamePlay.UntilQuestion();
 
 		Assert.Equal(stage, Millionaire.Instance.GameParameters.Mode.Stage.Reference);
 		Assert.Equal(coins - StageStore.Get(stage).SoftCost, User.ItemCount("soft_currency"));
@@ -424,16 +431,14 @@ public class GameTests
 	public void ATargetBlasterEventsStagePlaysToItsTargetForTheTiersReward()
 	{
 		Play.ToLobby();
-		Console("EventStart target_blaster");
+		Command("EventStart target_blaster");
 		Play.Frames(60);
-		GamePlay.Click(GamePlay.F(Object.FindObjectOfType<HomeView>(), "campaignButton"));
-		Play.Frames(10);
-		StageView stages = Object.FindObjectOfType<StageView>();
-		GamePlay.Click(GamePlay.F(GamePlay.F(stages, "stageCarousel"), "nextPanelArrow"));
+		StageView stages = GamePlay.Stages();
+		GamePlay.Click(Scenes.Get(Scenes.Get(stages, "stageCarousel"), "nextPanelArrow"));
 		Play.Frames(30);
 		Assert.Equal(StageStore.Get("stage_target_blaster").Name, Text(stages, "stageNameText"));
-		GamePlay.Click(GamePlay.F(stages, "playButton"));
-		Play.Until(() => Play.Scene == "Game" && GamePlay.Current != null && GamePlay.AtQuestion, 60, "the first question");
+		GamePlay.Click(Scenes.Get(stages, "playButton"));
+		GamePlay.UntilQuestion();
 		Assert.IsType<TargetBlasterMode>(Millionaire.Instance.GameParameters.Mode);
 		Assert.Equal(3, GamePlay.GameLogic.TierInfos.Count);
 		long coins = User.ItemCount("soft_currency");
@@ -459,11 +464,11 @@ public class GameTests
 		GamePlay.Continue();
 		Play.Frames(60);
 		Assert.Equal("50", Text(Results, "xpText"));
-		GamePlay.Click(GamePlay.F(GamePlay.F(Results, "xpAdButton"), "actionButton"));
+		GamePlay.Click(Scenes.Get(Scenes.Get(Results, "xpAdButton"), "actionButton"));
 		Play.Frames(90);
 
 		Assert.Equal(100, User.ItemCount("xp"));
 		Assert.Equal("100", Text(Results, "xpText"));
-		Assert.False(((MonoBehaviour)GamePlay.F(Results, "xpAdButton")).gameObject.activeSelf);
+		Assert.False(((MonoBehaviour)Scenes.Get(Results, "xpAdButton")).gameObject.activeSelf);
 	}
 }

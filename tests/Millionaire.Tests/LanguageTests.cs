@@ -1,7 +1,5 @@
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 // The game's language, chosen in the settings modal: the texts and the questions of the language chosen.
 public class LanguageTests
@@ -9,7 +7,7 @@ public class LanguageTests
 	// Picks the language in the settings modal's list: the game asks before it changes.
 	static ConfirmationModal ChooseInSettings(string language)
 	{
-		Dropdown languages = (Dropdown)PlatformUi.Get(PlatformUi.OpenSettings(), "languageDropDown");
+		Dropdown languages = (Dropdown)Scenes.Get(PlatformUi.OpenSettings(), "languageDropDown");
 		languages.value = languages.options.FindIndex(option => option.text == language);
 		Play.Frames(10);
 		return PlatformUi.Shown<ConfirmationModal>();
@@ -32,23 +30,21 @@ public class LanguageTests
 			Assert.Equal("Change the language to Deutsch?", PlatformUi.Confirmation().description);
 			PlatformUi.Click(confirmation, "okButton");
 			Play.Until(() => Play.Scene == "Loader", 10, "the loader");
-			PlatformUi.UntilLobby();
+			Play.UntilLobby();
 			GamePlay.CloseModals();
 
 			Assert.Equal("de", LocaleManager.LangKey);
 			Assert.StartsWith("Gast ", AuthenticationStore.UserName);
-			GamePlay.Click(GamePlay.F(Object.FindObjectOfType<HomeView>(), "campaignButton"));
-			Play.Frames(10);
-			StageView stages = Object.FindObjectOfType<StageView>();
-			Assert.Equal("Studio Eins", ((Text)GamePlay.F(stages, "stageNameText")).text);
-			GamePlay.Click(GamePlay.F(stages, "playButton"));
-			Play.Until(() => Play.Scene == "Game" && GamePlay.Current != null && GamePlay.AtQuestion, 60, "the first question");
+			StageView stages = GamePlay.Stages();
+			Assert.Equal("Studio Eins", ((Text)Scenes.Get(stages, "stageNameText")).text);
+			GamePlay.Click(Scenes.Get(stages, "playButton"));
+			GamePlay.UntilQuestion();
 
 			// every question of the ladder is a German one, up to the million
 			while (Play.Scene == "Game")
 			{
 				Assert.Equal("de", GamePlay.Question.Question.Locale);
-				Assert.Equal(GamePlay.Question.Question.Text, ((Text)GamePlay.F(GamePlay.QuestionScreen, "questionText")).text);
+				Assert.Equal(GamePlay.Question.Question.Text, ((Text)Scenes.Get(GamePlay.QuestionScreen, "questionText")).text);
 				GamePlay.Answer(true);
 				GamePlay.Continue();
 			}
@@ -64,12 +60,12 @@ public class LanguageTests
 		try
 		{
 			ConfirmationModal confirmation = ChooseInSettings("Deutsch");
-			PlatformUi.Click(((JButton[])PlatformUi.Get(confirmation, "closeButtons"))[0]);
+			GamePlay.Click(((JButton[])Scenes.Get(confirmation, "closeButtons"))[0]);
 			Play.Frames(30);
 
 			Assert.Equal("en", LocaleManager.LangKey);
 			Assert.Equal("Lobby", Play.Scene);
-			Dropdown languages = (Dropdown)PlatformUi.Get(PlatformUi.Shown<SettingsModal>(), "languageDropDown");
+			Dropdown languages = (Dropdown)Scenes.Get(PlatformUi.Shown<SettingsModal>(), "languageDropDown");
 			Assert.Equal("English", languages.options[languages.value].text);
 		}
 		finally { BackToEnglish(); }

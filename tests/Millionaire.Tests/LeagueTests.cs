@@ -22,13 +22,13 @@ public class LeagueTests : IDisposable
 		Assert.True(results.TotalSoftCurrency > 0);
 
 		View.LeaderboardView board = OpenLeaderboards();
-		Player.Click(Tab(board, 0));
+		GamePlay.Click(Tab(board, 0));
 		Play.Frames(10);
 
 		LeaderboardManager.Entity self = LeaderboardHelper.LeaderboardScores["weekly_coins"].SelfEntity;
 		Assert.Equal(results.TotalSoftCurrency, self.Score);
 		Assert.Equal(1, self.Rank);
-		Assert.Equal(TextFormatter.Cash(self.Score), ((Text)Player.Field(Player.Field(board, "userEntry"), "scoreText")).text);
+		Assert.Equal(TextFormatter.Cash(self.Score), ((Text)Scenes.Get(Scenes.Get(board, "userEntry"), "scoreText")).text);
 	}
 
 	[Fact]
@@ -37,9 +37,9 @@ public class LeagueTests : IDisposable
 		Play.ToLobby();
 		View.LeaderboardView board = OpenLeaderboards();
 
-		Assert.Equal(1, Player.Field(board, "currentLeaderboardIndex"));
-		Assert.True(((GameObject)Player.Field(board, "leaguesLockedSection")).activeSelf);
-		Assert.Equal("Leagues unlock at level 5", ((Text)Player.Field(board, "leaguesLockedSectionText")).text);
+		Assert.Equal(1, Scenes.Get(board, "currentLeaderboardIndex"));
+		Assert.True(((GameObject)Scenes.Get(board, "leaguesLockedSection")).activeSelf);
+		Assert.Equal("Leagues unlock at level 5", ((Text)Scenes.Get(board, "leaguesLockedSectionText")).text);
 	}
 
 	[Fact]
@@ -49,7 +49,7 @@ public class LeagueTests : IDisposable
 
 		Assert.True(LeaguesHelper.UserRegistered);
 		View.LeaderboardView board = OpenLeaderboards();
-		Assert.False(((GameObject)Player.Field(board, "leaguesLockedSection")).activeSelf);
+		Assert.False(((GameObject)Scenes.Get(board, "leaguesLockedSection")).activeSelf);
 		LeaguesHelper.LeagueDisplayData league = LeaguesHelper.LeagueData.Value;
 		Assert.Equal("bronze", league.LeagueTier.Reference);
 		Assert.Equal(AuthenticationStore.UserName, Assert.Single(league.Entries).UserName);
@@ -103,9 +103,8 @@ public class LeagueTests : IDisposable
 
 	static void Restart()
 	{
-		Play.Start(false);
-		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, what: "the Lobby");
-		Play.Frames(120);
+		Play.ToLobby(false);
+		Play.Frames(90);
 	}
 
 	// The home screen's leagues button (the leaderboards button while leagues are off).
@@ -113,13 +112,13 @@ public class LeagueTests : IDisposable
 	{
 		Player.CloseModals();
 		HomeView home = Object.FindObjectOfType<HomeView>();
-		Player.Click((JButton)Player.Field(Player.Field(home, "leaguesButton"), "button"));
+		GamePlay.Click((JButton)Scenes.Get(Scenes.Get(home, "leaguesButton"), "button"));
 		Play.Frames(30);
 		return Object.FindObjectOfType<View.LeaderboardView>();
 	}
 
 	static JButton Tab(View.LeaderboardView board, int index)
 	{
-		return (JButton)Player.Field(Player.Field(((Array)Player.Field(board, "leaderboards")).GetValue(index), "Button"), "button");
+		return (JButton)Scenes.Get(Scenes.Get(((Array)Scenes.Get(board, "leaderboards")).GetValue(index), "Button"), "button");
 	}
 }

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,19 +17,13 @@ public static class LobbyPlay
 	// A field of a scene object, as the scene data links it.
 	public static T Field<T>(object owner, string name)
 	{
-		for (Type t = owner.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(owner);
-		}
-		throw new MissingFieldException(owner.GetType().Name, name);
+		return (T)Scenes.Get(owner, name);
 	}
 
-	// A tap on a button the player can see.
+	// A tap on a button the player can see, and a frame.
 	public static void Click(JButton button)
 	{
-		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not on screen");
-		button.ButtonComponent.onClick.Invoke();
+		GamePlay.Click(button);
 		Play.Frames(1);
 	}
 
@@ -49,6 +41,14 @@ public static class LobbyPlay
 	public static T TopModal<T>() where T : GenericModal
 	{
 		return Modals.Count == 0 ? null : Modals[Modals.Count - 1].ModalObj as T;
+	}
+
+	// The modal on top, which must be of that kind.
+	public static T Opened<T>() where T : GenericModal
+	{
+		T modal = TopModal<T>();
+		Assert.NotNull(modal);
+		return modal;
 	}
 
 	// A line typed on the debug console.
@@ -139,9 +139,10 @@ public class LobbyTests
 		Assert.InRange((Model.MoneyPot.ReadyTime - SystemTime.Now).TotalMinutes, 239, 240);
 	}
 
-	// The last free box of a streak (after two collected), collected: the better box, and after it the offer of a box for money.
+	// A first start; the last free box of a streak (after two collected), collected: the better box, and after it the offer of a box for money.
 	static BoxPurchaseModal StreakOffer()
 	{
+		Play.ToLobby();
 		Command("ABAssign free_box_streak");
 		Command("PlayerStatsSetGameCount 3");
 		Reenter();
@@ -149,15 +150,12 @@ public class LobbyTests
 		Click(Field<JButton>(Object.FindObjectOfType<View.FreeCoins>(), "collectButton"));
 		Assert.Equal("bronze", Field<string>(Field<BoxOpenView>(Current, "boxOpenView"), "giftBoxReference"));
 		OpenBox();
-		BoxPurchaseModal offer = TopModal<BoxPurchaseModal>();
-		Assert.NotNull(offer);
-		return offer;
+		return Opened<BoxPurchaseModal>();
 	}
 
 	[Fact]
 	public void TheFreeBoxStreaksLastBoxIsBetterAndOffersABoxForMoneyThatIsCancelled()
 	{
-		Play.ToLobby();
 		BoxPurchaseModal offer = StreakOffer();
 		Assert.Equal(0, Model.FreeGiftboxStreak.Instance.Streak);
 		string[] cards = GiftBoxItemStore.All(item => item.Id == "cards").Select(item => item.Reward).ToArray();
@@ -174,13 +172,11 @@ public class LobbyTests
 	[Fact]
 	public void AConfirmationModalsButtonsRunTheirActionsAndDismissIt()
 	{
-		Play.ToLobby();
 		BoxPurchaseModal offer = StreakOffer();
 
 		// closing the offer asks first: "yes" keeps the offer
 		Click(Field<JButton[]>(offer, "closeButtons")[0]);
-		ConfirmationModal question = TopModal<ConfirmationModal>();
-		Assert.NotNull(question);
+		ConfirmationModal question = Opened<ConfirmationModal>();
 		Assert.Equal("Open this box now?", Field<Text>(question, "description").text);
 		Click(Field<JButton>(question, "okButton"));
 		Assert.Same(offer, TopModal<BoxPurchaseModal>());
@@ -200,9 +196,7 @@ public class LobbyTests
 		if (guide != null) Click(Field<JButton[]>(guide, "closeButtons")[0]);
 		ExpertMenuItem card = Object.FindObjectsOfType<ExpertMenuItem>().First(item => item.Expert != null && item.Expert.Reference == expert);
 		Click(Field<JButton>(card, "button"));
-		ExpertModal modal = TopModal<ExpertModal>();
-		Assert.NotNull(modal);
-		return modal;
+		return Opened<ExpertModal>();
 	}
 
 	[Fact]
@@ -409,28 +403,15 @@ public class LobbyTests
 		finally { Command("ServerTimeReturn"); }
 	}
 
-	// A game from the lobby won up to the fifth question's box (lost at the seventh), up to the Results.
-	static void PlayAGameThatWinsABox()
-	{
-		GamePlay.StartFromLobby();
-		while (GamePlay.Question.Index < 6)
-		{
-			GamePlay.Answer(true);
-			GamePlay.Continue();
-		}
-		GamePlay.Answer(false);
-		GamePlay.Continue();
-	}
-
-	// Back in the lobby after such a game: the box's cell, its unlock started from its preview.
+	// A first start, a game from the lobby won up to the fifth question's box (lost at the seventh), then back in the lobby: the
+	// box's cell, its unlock started from its preview.
 	static View.GiftBoxCell BoxUnlocking()
 	{
-		PlayAGameThatWinsABox();
-		JButton lobby = (JButton)GamePlay.F(Object.FindObjectOfType<ResultsView>(), "lobbyButton");
-		Play.Until(() => { GamePlay.CloseModals(); return lobby.gameObject.activeInHierarchy; }, 20, "the lobby button");
-		GamePlay.Click(lobby);
-		Play.Until(() => Play.Scene == "Lobby" && Current != null, what: "the Lobby");
-		Play.Frames(30);
+		Play.ToLobby();
+		GamePlay.StartFromLobby();
+		GamePlay.LoseAt(6);
+		GamePlay.ResultsToLobby();
+		Play.UntilLobby();
 		View.GiftBoxCell cell = Field<GiftBoxCellContainer>(Object.FindObjectOfType<HomeView>(), "giftBoxCellContainer").Cells.First(c => !c.CellModel.IsEmpty);
 		Assert.Equal(Model.GiftBoxCell.GiftBoxCellStates.Locked, cell.CellModel.GetBoxCellState());
 		Click(Field<JButton>(cell, "cellButton"));
@@ -442,7 +423,6 @@ public class LobbyTests
 	[Fact]
 	public void ABoxWonInAGameIsUnlockedAndRushedWithGemsFromItsCell()
 	{
-		Play.ToLobby();
 		View.GiftBoxCell cell = BoxUnlocking();
 
 		Command("ServerTimeFreeze");
@@ -501,7 +481,6 @@ public class LobbyTests
 	[Fact]
 	public void AnAdTakesItsMinutesOffABoxsUnlockAndTheReadyBoxIsCollected()
 	{
-		Play.ToLobby();
 		View.GiftBoxCell cell = BoxUnlocking();
 		Assert.InRange((cell.CellModel.CompleteTime - SystemTime.Now).TotalMinutes, 14, 15);
 

@@ -87,10 +87,16 @@ public static class Play
 		Assert.Fail("timed out waiting for " + (what ?? "the condition") + " (scene " + Scene + ")");
 	}
 
-	// A first start, signed in as a guest, up to the Lobby.
-	public static void ToLobby()
+	// A first start, signed in as a guest, up to the Lobby (or, not fresh, the next start on this machine).
+	public static void ToLobby(bool fresh = true)
 	{
-		Start();
+		Start(fresh);
+		UntilLobby();
+	}
+
+	// Steps frames until the Lobby is on screen, then half a second more.
+	public static void UntilLobby()
+	{
 		Until(() => Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, what: "the Lobby");
 		Frames(30);
 	}

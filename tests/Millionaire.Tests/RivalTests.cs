@@ -33,9 +33,9 @@ public class RivalTests : IDisposable
 		Assert.Equal(RivalEventHelper.State.ActiveRivalry, Rivals.GetState());
 		Assert.Equal(coins - 1000, Coins);
 		Assert.Equal(2000, rivalry.GeneratedBounty.Reward.Amount);
-		object panel = Player.Field(Object.FindObjectOfType<RivalEventPanel>(), "activeRivalryContent");
+		object panel = Scenes.Get(Object.FindObjectOfType<RivalEventPanel>(), "activeRivalryContent");
 		Assert.True(((Component)panel).gameObject.activeInHierarchy);
-		Assert.Equal(rivalry.RivalOpponentData.Name, ((Text)Player.Field(panel, "opponentName")).text);
+		Assert.Equal(rivalry.RivalOpponentData.Name, ((Text)Scenes.Get(panel, "opponentName")).text);
 
 		// a game's coins count for the player; the console adds what the rival will have made by the end
 		Player.ToLobby();
@@ -45,8 +45,8 @@ public class RivalTests : IDisposable
 		RivalEventRewardsModal result = EndRivalry();
 		coins = Coins;
 
-		Assert.Equal("Winner", ((Text)Player.Field(result, "title")).text);
-		Player.Click((JButton)Player.Field(result, "claimButton"));
+		Assert.Equal("Winner", ((Text)Scenes.Get(result, "title")).text);
+		GamePlay.Click((JButton)Scenes.Get(result, "claimButton"));
 		Play.Frames(300);
 		Player.CloseModals();
 		Assert.Equal(coins + 2000, Coins);
@@ -64,8 +64,8 @@ public class RivalTests : IDisposable
 		RivalEventRewardsModal result = EndRivalry();
 		long coins = Coins;
 
-		Assert.Equal("Tie", ((Text)Player.Field(result, "title")).text);
-		Player.Click((JButton)Player.Field(result, "claimButton"));
+		Assert.Equal("Tie", ((Text)Scenes.Get(result, "title")).text);
+		GamePlay.Click((JButton)Scenes.Get(result, "claimButton"));
 		Play.Frames(300);
 		Player.CloseModals();
 		Assert.Equal(coins + 1000, Coins);
@@ -81,9 +81,9 @@ public class RivalTests : IDisposable
 		RivalEventRewardsModal result = EndRivalry();
 		long coins = Coins;
 
-		Assert.Equal("You lost", ((Text)Player.Field(result, "title")).text);
-		Assert.False(((JButton)Player.Field(result, "claimButton")).gameObject.activeSelf);
-		Player.Click((JButton)Player.Field(result, "continueButton"));
+		Assert.Equal("You lost", ((Text)Scenes.Get(result, "title")).text);
+		Assert.False(((JButton)Scenes.Get(result, "claimButton")).gameObject.activeSelf);
+		GamePlay.Click((JButton)Scenes.Get(result, "continueButton"));
 		Play.Frames(60);
 		Assert.Equal(coins, Coins);
 		Assert.Equal(RivalEventHelper.State.BountySelect, Rivals.GetState());
@@ -99,7 +99,7 @@ public class RivalTests : IDisposable
 
 		PickTheFirstBounty();
 
-		Assert.NotNull(Array.Find(Object.FindObjectsOfType<OutOfCurrencyModal>(), modal => modal.gameObject.activeInHierarchy));
+		Assert.NotNull(PlatformUi.OnScreen<OutOfCurrencyModal>());
 		Assert.Equal(RivalEventHelper.State.BountySelect, Rivals.GetState());
 		Assert.Equal(coins, Coins);
 	}
@@ -112,9 +112,9 @@ public class RivalTests : IDisposable
 		CommandHandlers.ExecuteCommand("ServerTimeAdjust 7 0 0");
 		Play.Frames(120);
 
-		ConfirmationModal over = Array.Find(Object.FindObjectsOfType<ConfirmationModal>(), modal => modal.gameObject.activeInHierarchy);
-		Assert.Equal("Rivalry over", ((Text)Player.Field(over, "title")).text);
-		Player.Click((JButton)Player.Field(over, "okButton"));
+		ConfirmationModal over = PlatformUi.OnScreen<ConfirmationModal>();
+		Assert.Equal("Rivalry over", ((Text)Scenes.Get(over, "title")).text);
+		GamePlay.Click((JButton)Scenes.Get(over, "okButton"));
 		Play.Frames(60);
 
 		Assert.DoesNotContain(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "rivals");
@@ -136,10 +136,10 @@ public class RivalTests : IDisposable
 	// The page's first bounty (1000 coins for 2000), selected and confirmed; the search for a rival runs its course.
 	static ActiveRivalry PickTheFirstBounty()
 	{
-		ScrollList bounties = (ScrollList)Player.Field(Player.Field(Object.FindObjectOfType<RivalEventPanel>(), "bountySelectContent"), "bountyList");
+		ScrollList bounties = (ScrollList)Scenes.Get(Scenes.Get(Object.FindObjectOfType<RivalEventPanel>(), "bountySelectContent"), "bountyList");
 		View.RivalEventBounty bounty = (View.RivalEventBounty)bounties.Items[0];
-		Player.Click((JButton)Player.Field(bounty, "fullsizeSelectButton"));
-		Player.Click((JButton)Player.Field(bounty, "confirmButton"));
+		GamePlay.Click((JButton)Scenes.Get(bounty, "fullsizeSelectButton"));
+		GamePlay.Click((JButton)Scenes.Get(bounty, "confirmButton"));
 		Play.Frames(300);
 		return Rivals.GetState() == RivalEventHelper.State.ActiveRivalry ? Rivals.GetActiveRivalry() : null;
 	}
@@ -151,6 +151,6 @@ public class RivalTests : IDisposable
 		Player.ToLobby();
 		Player.CloseModals();
 		EventTests.OpenEventPage("Rivals", false);
-		return Array.Find(Object.FindObjectsOfType<RivalEventRewardsModal>(), modal => modal.gameObject.activeInHierarchy);
+		return PlatformUi.OnScreen<RivalEventRewardsModal>();
 	}
 }

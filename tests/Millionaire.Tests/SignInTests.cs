@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,7 +18,7 @@ public class SignInTests
 		SplashView splash = PlatformUi.ToSignInButtons();
 
 		PlatformUi.Click(splash, "facebookButton");
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 
 		Assert.Equal(AuthenticationStore.AuthenticationStatus.Authenticated, AuthenticationStore.AuthStatus);
 		Assert.True(AuthenticationStore.AuthenticatedWith(FacebookManager.AuthProvider));
@@ -42,7 +41,7 @@ public class SignInTests
 			Play.Frames(30);
 			Assert.Equal("Splash", Play.Scene);
 			Assert.Equal(AuthenticationStore.AuthenticationStatus.Unauthenticated, AuthenticationStore.AuthStatus);
-			Assert.True(((GameObject)PlatformUi.Get(splash, "preAuthContent")).activeInHierarchy);
+			Assert.True(((GameObject)Scenes.Get(splash, "preAuthContent")).activeInHierarchy);
 		}
 		finally
 		{
@@ -50,7 +49,7 @@ public class SignInTests
 		}
 
 		PlatformUi.Click(splash, "nativeButton");
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 		Assert.True(AuthenticationStore.AuthenticatedWith(NativeGamesPlatform.AuthProvider));
 		Assert.Equal("Local Player", AuthenticationStore.UserName);
 	}
@@ -63,7 +62,7 @@ public class SignInTests
 		string accessToken = WebController.AccessToken;
 
 		PlatformUi.Relaunch();
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 
 		Assert.Equal(AuthenticationStore.AuthenticationStatus.Authenticated, AuthenticationStore.AuthStatus);
 		Assert.Equal(userId, AuthenticationStore.UserId);
@@ -94,18 +93,15 @@ public class SignInTests
 	public void SettingsSignsOutOfFacebookOnlyWhileThePlatformStaysLinked()
 	{
 		PlatformUi.ToLobby();
-		SettingsModal settings = PlatformUi.OpenSettings();
-		PlatformUi.Click(settings, "facebookButton");
-		Play.Frames(30);
-		PlatformUi.CloseConfirmation();
+		SettingsModal settings = PlatformUi.FacebookFromSettings();
 		// Facebook and the guest: Facebook cannot be signed out of
-		Assert.False(((JButton)PlatformUi.Get(settings, "facebookButton")).gameObject.activeSelf);
+		Assert.False(((JButton)Scenes.Get(settings, "facebookButton")).gameObject.activeSelf);
 
 		PlatformUi.Click(settings, "gamePlatformButton");
 		Play.Frames(30);
 		PlatformUi.CloseConfirmation();
 		Assert.True(AuthenticationStore.AuthenticatedWith(NativeGamesPlatform.AuthProvider));
-		Assert.Equal("Sign out", ((Text)PlatformUi.Get(settings, "facebookButtonText")).text);
+		Assert.Equal("Sign out", ((Text)Scenes.Get(settings, "facebookButtonText")).text);
 
 		PlatformUi.Click(settings, "facebookButton");
 		Play.Frames(30);
@@ -114,8 +110,7 @@ public class SignInTests
 		Assert.False(AuthenticationStore.AuthenticatedWith(FacebookManager.AuthProvider));
 		Assert.Equal("Local Player", AuthenticationStore.UserName);
 		// the server's account holds the guest and the platform only
-		var server = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Play.DataPath, "server_stand_in.json")));
-		Assert.Equal(new[] { "google_play", "guest" }, server["Accounts"][AuthenticationStore.UserId]["Credentials"].Children<Newtonsoft.Json.Linq.JProperty>().Select(p => p.Name).OrderBy(n => n));
+		Assert.Equal(new[] { "google_play", "guest" }, SyncTests.ServerAccount()["Credentials"].Children<Newtonsoft.Json.Linq.JProperty>().Select(p => p.Name).OrderBy(n => n));
 	}
 
 	[Fact]
@@ -123,12 +118,12 @@ public class SignInTests
 	{
 		SplashView splash = PlatformUi.ToSignInButtons();
 		PlatformUi.Click(splash, "facebookButton");
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 		string facebookPlayer = AuthenticationStore.UserId;
 
 		// the player starts over on this device: a new guest, still signed in to Facebook
 		PlatformUi.Command("DeleteLocalData");
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 		Assert.NotEqual(facebookPlayer, AuthenticationStore.UserId);
 		PlatformUi.Click(PlatformUi.OpenSettings(), "facebookButton");
 		Play.Frames(30);
@@ -141,10 +136,7 @@ public class SignInTests
 	public void ForgetMeUnlinksTheSocialAccountsAndKeepsTheGuest()
 	{
 		PlatformUi.ToLobby();
-		SettingsModal settings = PlatformUi.OpenSettings();
-		PlatformUi.Click(settings, "facebookButton");
-		Play.Frames(30);
-		PlatformUi.CloseConfirmation();
+		SettingsModal settings = PlatformUi.FacebookFromSettings();
 
 		PlatformUi.Click(settings, "forgetMeButton");
 		Play.Frames(10);
@@ -165,9 +157,9 @@ public class SignInTests
 		PlatformUi.Click(settings, "contactUsButton");
 		Play.Frames(10);
 		SupportModal support = PlatformUi.Shown<SupportModal>();
-		((InputField)PlatformUi.Get(support, "email")).text = "player@example.com";
-		((InputField)PlatformUi.Get(support, "message")).text = "The studio lights flicker.";
-		((View.DropdownMenuWithTitle)PlatformUi.Get(support, "category")).DropdownComponent.value = 1;
+		((InputField)Scenes.Get(support, "email")).text = "player@example.com";
+		((InputField)Scenes.Get(support, "message")).text = "The studio lights flicker.";
+		((View.DropdownMenuWithTitle)Scenes.Get(support, "category")).DropdownComponent.value = 1;
 
 		PlatformUi.Offline(true);
 		try
@@ -190,7 +182,6 @@ public class SignInTests
 	[Fact]
 	public void FreshStartOfflineShowsTheSignInErrorThenSignsInOnceOnline()
 	{
-		FB.LogOut();
 		PlatformUi.NewSession();
 		PlatformUi.Offline(true);
 		try
@@ -206,7 +197,7 @@ public class SignInTests
 			PlatformUi.Offline(false);
 		}
 
-		PlatformUi.UntilLobby();
+		Play.UntilLobby();
 		Assert.True(AuthenticationStore.AuthenticatedWith(GuestAuth.AuthProvider));
 	}
 
@@ -221,7 +212,7 @@ public class SignInTests
 		try
 		{
 			PlatformUi.Relaunch();
-			PlatformUi.UntilLobby();
+			Play.UntilLobby();
 			Assert.Equal(3, Millionaire.Instance.User.Level);
 			Assert.Equal(userId, AuthenticationStore.UserId);
 			Assert.False(SystemTime.HasServerTime);
@@ -234,7 +225,7 @@ public class SignInTests
 
 		OfflineModal offline = PlatformUi.Reconnect();
 
-		Assert.Equal("Connected!", ((Text)PlatformUi.Get(offline, "title")).text);
+		Assert.Equal("Connected!", ((Text)Scenes.Get(offline, "title")).text);
 		Assert.True(SystemTime.HasServerTime);
 		Assert.True(AuthenticationStore.TokenIsValid);
 	}
@@ -248,7 +239,7 @@ public class SignInTests
 		Engine.ApplicationPause(true);
 		Engine.ApplicationPause(false);
 		Play.Frames(10);
-		JButton indicator = (JButton)PlatformUi.Get(Object.FindObjectOfType<HomeView>(), "connectionIssueButton");
+		JButton indicator = (JButton)Scenes.Get(Object.FindObjectOfType<HomeView>(), "connectionIssueButton");
 		Assert.True(indicator.gameObject.activeInHierarchy);
 
 		PlatformUi.Reconnect();
@@ -265,31 +256,21 @@ public class SignInTests
 // network off and on, restart the program.
 static class PlatformUi
 {
-	public static object Get(object target, string field)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (info != null) return info.GetValue(target);
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
-	}
-
-	public static void Click(JButton button)
-	{
-		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not on screen");
-		button.ButtonComponent.onClick.Invoke();
-	}
-
 	public static void Click(object view, string button)
 	{
-		Click((JButton)Get(view, button));
+		GamePlay.Click(Scenes.Get(view, button));
+	}
+
+	// The modal of that kind on screen, if there is one.
+	public static T OnScreen<T>() where T : GenericModal
+	{
+		return Object.FindObjectsOfType<T>().FirstOrDefault(m => m.gameObject.activeInHierarchy);
 	}
 
 	// The modal of that kind on screen.
 	public static T Shown<T>() where T : GenericModal
 	{
-		T modal = Object.FindObjectsOfType<T>().FirstOrDefault(m => m.gameObject.activeInHierarchy);
+		T modal = OnScreen<T>();
 		Assert.True(modal != null, "no " + typeof(T).Name + " on screen");
 		return modal;
 	}
@@ -298,12 +279,12 @@ static class PlatformUi
 	public static (string title, string description) Confirmation()
 	{
 		ConfirmationModal modal = Shown<ConfirmationModal>();
-		return (((Text)Get(modal, "title")).text, ((Text)Get(modal, "description")).text);
+		return (((Text)Scenes.Get(modal, "title")).text, ((Text)Scenes.Get(modal, "description")).text);
 	}
 
 	public static void CloseConfirmation()
 	{
-		Click(((JButton[])Get(Shown<ConfirmationModal>(), "closeButtons"))[0]);
+		GamePlay.Click(((JButton[])Scenes.Get(Shown<ConfirmationModal>(), "closeButtons"))[0]);
 		Play.Frames(10);
 	}
 
@@ -324,6 +305,16 @@ static class PlatformUi
 		Click(Object.FindObjectOfType<TopBar>(), "settingsButton");
 		Play.Frames(10);
 		return Shown<SettingsModal>();
+	}
+
+	// Signs in to Facebook from the settings modal, and closes what it says: the settings modal.
+	public static SettingsModal FacebookFromSettings()
+	{
+		SettingsModal settings = OpenSettings();
+		Click(settings, "facebookButton");
+		Play.Frames(30);
+		CloseConfirmation();
+		return settings;
 	}
 
 	// What the game writes to its log while the action runs.
@@ -351,10 +342,9 @@ static class PlatformUi
 		return ran;
 	}
 
-	// A first start that is not signed in to Facebook on this device.
+	// A first start in a new process.
 	public static void ToLobby()
 	{
-		FB.LogOut();
 		NewSession();
 		Play.ToLobby();
 	}
@@ -371,20 +361,13 @@ static class PlatformUi
 		StandAloneAuthHelper.HasSeenConnectModalInCurrentSession = false;
 	}
 
-	public static void UntilLobby()
-	{
-		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, 60, "the Lobby");
-		Play.Frames(30);
-	}
-
 	// A first start where the splash offers its sign-in buttons (not a reduced launch that signs in a guest at once).
 	public static SplashView ToSignInButtons()
 	{
-		FB.LogOut();
 		NewSession();
 		Play.Start();
 		ConsoleCommands.ABAssign("reduced_launch_new_users", "Control");
-		Play.Until(() => Object.FindObjectOfType<SplashView>() != null && ((GameObject)Get(Object.FindObjectOfType<SplashView>(), "preAuthContent")).activeInHierarchy, 30, "the sign-in buttons");
+		Play.Until(() => Object.FindObjectOfType<SplashView>() != null && ((GameObject)Scenes.Get(Object.FindObjectOfType<SplashView>(), "preAuthContent")).activeInHierarchy, 30, "the sign-in buttons");
 		return Object.FindObjectOfType<SplashView>();
 	}
 

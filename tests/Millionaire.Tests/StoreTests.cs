@@ -14,9 +14,7 @@ public class StoreTests
 		Tab<StoreView>();
 		StoreMenuItemBase item = Object.FindObjectsOfType<StoreMenuItemBase>().First(i => Field<Model.Purchase>(i, "purchase").Reference == purchase);
 		Click(Field<JButton>(item, "buyButton"));
-		PurchaseConfirmationModal modal = TopModal<PurchaseConfirmationModal>();
-		Assert.NotNull(modal);
-		Click(Field<JButton>(modal, "purchaseButton"));
+		Click(Field<JButton>(Opened<PurchaseConfirmationModal>(), "purchaseButton"));
 	}
 
 	[Fact]
@@ -119,8 +117,7 @@ public class StoreTests
 		Click(Field<JButton>(button, "actionButton"));
 
 		Assert.Equal(coins + 50, User.ItemCount("soft_currency"));
-		ItemClaimModal claim = TopModal<ItemClaimModal>();
-		Assert.NotNull(claim);
+		Assert.NotNull(TopModal<ItemClaimModal>());
 	}
 
 	[Fact]
@@ -199,22 +196,20 @@ public class StoreTests
 		Assert.False(Field<MiniStoreController>(Current, "miniStoreController").Showing);
 	}
 
-	// The VIP banner of the store's offers section, where VIP is on sale: its upsell modal.
+	// A first start; the VIP banner of the store's offers section, where VIP is on sale: its upsell modal.
 	static VipUpsellModal VipOffer()
 	{
+		Play.ToLobby();
 		Command("ABAssign vip");
 		Reenter();
 		Tab<StoreView>();
 		Click(Field<JButton>(Object.FindObjectOfType<StoreSectionContentOffer>(), "vipBanner"));
-		VipUpsellModal offer = TopModal<VipUpsellModal>();
-		Assert.NotNull(offer);
-		return offer;
+		return Opened<VipUpsellModal>();
 	}
 
 	[Fact]
 	public void VipBoughtWithRealMoneyIsCancelledAndGrantsNothing()
 	{
-		Play.ToLobby();
 		VipUpsellModal offer = VipOffer();
 
 		Click(Field<JButton>(offer, "buyButton"));
@@ -230,7 +225,6 @@ public class StoreTests
 	[Fact]
 	public void APaidVipPurchaseMakesThePlayerAVipWithItsPerks()
 	{
-		Play.ToLobby();
 		VipUpsellModal offer = VipOffer();
 
 		StoreStandIn.PayNextPurchaseForTest();
@@ -257,11 +251,7 @@ public class StoreTests
 
 		// a game past its versus phase (won at the fifth question), lost at the seventh
 		GamePlay.StartFromLobby();
-		while (GamePlay.Question.Index < 6)
-		{
-			GamePlay.Answer(true);
-			GamePlay.Continue();
-		}
+		GamePlay.ClimbTo(6);
 		GamePlay.Answer(false);
 		bool interstitial = false;
 		Play.Until(() =>
@@ -274,9 +264,10 @@ public class StoreTests
 		Assert.True(interstitial);
 	}
 
-	// With offers on, coming into the lobby (with no modal open) shows the new offer: the starter pack's panel.
+	// A first start; with offers on, coming into the lobby (with no modal open) shows the new offer: the starter pack's panel.
 	static LTOPanel StarterPack()
 	{
+		Play.ToLobby();
 		Command("ABAssign lto");
 		Command("ForceCloseModals");
 		Reenter();
@@ -289,7 +280,6 @@ public class StoreTests
 	[Fact]
 	public void TheOfferShownOnEnteringTheLobbyIsCancelledWhenBoughtAndStaysOn()
 	{
-		Play.ToLobby();
 		LTOPanel panel = StarterPack();
 		long gems = User.ItemCount("hard_currency");
 
@@ -306,7 +296,6 @@ public class StoreTests
 	[Fact]
 	public void APaidOfferGrantsItsGemsAndEnds()
 	{
-		Play.ToLobby();
 		LTOPanel panel = StarterPack();
 		long gems = User.ItemCount("hard_currency");
 

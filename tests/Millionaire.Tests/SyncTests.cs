@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -7,16 +6,10 @@ using Xunit;
 // The player's data kept on the server: uploads, another device's data, revisions granted by the server.
 public class SyncTests
 {
-	static JObject ServerAccount()
+	// The player's account as the server keeps it.
+	internal static JObject ServerAccount()
 	{
-		return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(Play.DataPath, "server_stand_in.json")))["Accounts"][AuthenticationStore.UserId];
-	}
-
-	static void ToLobbyAgain()
-	{
-		Play.Start(false);
-		Play.Until(() => Play.Scene == "Lobby" && Object.FindObjectOfType<LobbyController>() != null, what: "the Lobby");
-		Play.Frames(30);
+		return (JObject)DataTests.Server()["Accounts"][AuthenticationStore.UserId];
 	}
 
 	static void Background()
@@ -49,7 +42,7 @@ public class SyncTests
 			var account = server["Accounts"][AuthenticationStore.UserId];
 			account["Items"]["player_item:soft_currency"]["quantity"] = 4321;
 		});
-		ToLobbyAgain();
+		Play.ToLobby(false);
 		Assert.Equal(1000, Millionaire.Instance.User.ItemCount("soft_currency"));
 
 		DataTests.OnServer(server =>
@@ -58,7 +51,7 @@ public class SyncTests
 			account["Items"]["player_item:soft_currency"]["quantity"] = 5000;
 			account["InventoryToken"] = "synced-on-another-device";
 		});
-		ToLobbyAgain();
+		Play.ToLobby(false);
 
 		Assert.Equal(5000, Millionaire.Instance.User.ItemCount("soft_currency"));
 	}
@@ -78,7 +71,7 @@ public class SyncTests
 
 		Background();
 		Play.Until(() => !ServerAccount()["Revisions"].Any(), 5, "the revision consumed");
-		ToLobbyAgain();
+		Play.ToLobby(false);
 		Assert.Single(MailboxMessageStore.All(), m => m.MessageType == Model.MailboxMessage.ADMIN_GRANT);
 	}
 
@@ -89,7 +82,7 @@ public class SyncTests
 		DataTests.OnServer(server => ((JArray)server["Accounts"][AuthenticationStore.UserId]["Revisions"]).Add(
 			new JObject { { "id", "mod-1" }, { "item_reference", "player_item:hard_currency" }, { "attribute", "quantity" }, { "value", 250 }, { "reason", 3 } }));
 
-		ToLobbyAgain();
+		Play.ToLobby(false);
 
 		Assert.Equal(250, Millionaire.Instance.User.ItemCount("hard_currency"));
 	}

@@ -30,16 +30,16 @@ public class ThemedTests : IDisposable
 		// the event's page, its play button: the room's stage, its event shown over it; the middle bet doubles its 100 coins
 		EventTests.OpenEventPage("Space Room");
 		Assert.NotNull(Object.FindObjectOfType<ThemedEventPanel>());
-		Player.Click((JButton)Player.Field(Object.FindObjectOfType<EventViewInfoSection>(), "actionButton"));
+		GamePlay.Click((JButton)Scenes.Get(Object.FindObjectOfType<EventViewInfoSection>(), "actionButton"));
 		Play.Frames(30);
 		StageView stages = Object.FindObjectOfType<StageView>();
-		Assert.Equal("Space Room", ((Text)Player.Field(stages, "stageNameText")).text);
-		Assert.True(((Component)Player.Field(stages, "themedStageInfo")).gameObject.activeSelf);
-		Player.Click((JButton)Player.Field(Player.Field(Player.Field(stages, "betButtons"), "increaseBetButton"), "button"));
+		Assert.Equal("Space Room", ((Text)Scenes.Get(stages, "stageNameText")).text);
+		Assert.True(((Component)Scenes.Get(stages, "themedStageInfo")).gameObject.activeSelf);
+		GamePlay.Click((JButton)Scenes.Get(Scenes.Get(Scenes.Get(stages, "betButtons"), "increaseBetButton"), "button"));
 		Play.Frames(5);
-		Assert.Equal("200", ((Text)Player.Field(stages, "costCurrencyText")).text);
-		Player.Click((JButton)Player.Field(stages, "playButton"));
-		Play.Until(() => GamePlay.AtQuestion, 60, "the first question");
+		Assert.Equal("200", ((Text)Scenes.Get(stages, "costCurrencyText")).text);
+		GamePlay.Click((JButton)Scenes.Get(stages, "playButton"));
+		GamePlay.UntilQuestion();
 
 		Assert.IsType<Game.ThemedPvPMode>(Millionaire.Instance.GameParameters.Mode);
 		Assert.Equal(coins - 200, Millionaire.Instance.User.ItemCount("soft_currency"));
@@ -47,13 +47,7 @@ public class ThemedTests : IDisposable
 		Assert.InRange(themed, 3, 5);
 
 		// ten right answers, then a wrong one
-		while (GamePlay.Question.Index < 10)
-		{
-			GamePlay.Answer(true);
-			GamePlay.Continue();
-		}
-		GamePlay.Answer(false);
-		GamePlay.Continue();
+		GamePlay.LoseAt(10);
 		ResultsData results = Millionaire.Instance.ResultsData;
 		Assert.Equal(results.CollectionEventPoints, PlayerEventProgressStore.Get("space_room").Progress);
 		Assert.InRange(results.CollectionEventPoints, 20, 79);

@@ -69,7 +69,7 @@ public class TimeTests
 		Assert.DoesNotContain("Local notification", PlatformUi.Output(() => Engine.ApplicationPause(true)));
 		Engine.ApplicationPause(false);
 		PlatformUi.Click(settings, "toggleNotifications");
-		PlatformUi.Click(((JButton[])PlatformUi.Get(settings, "closeButtons"))[0]);
+		GamePlay.Click(((JButton[])Scenes.Get(settings, "closeButtons"))[0]);
 		// back from the background the game has no server time until the player reconnects
 		PlatformUi.Reconnect();
 
@@ -85,7 +85,7 @@ public class TimeTests
 		PlatformUi.ToLobby();
 		PlatformUi.Command("DebugLoadScene Game");
 		Play.Until(() => Object.FindObjectsOfType<QuestionView>().Any(view => view.gameObject.activeInHierarchy), 30, "the first question");
-		Text cash = (Text)PlatformUi.Get(Object.FindObjectOfType<QuestionView>(), "cashText");
+		Text cash = (Text)Scenes.Get(Object.FindObjectOfType<QuestionView>(), "cashText");
 		Assert.Equal("100", cash.text);
 
 		PlatformUi.Command("SkipQuestions 9");

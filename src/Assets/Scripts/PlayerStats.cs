@@ -225,12 +225,12 @@ public class PlayerStats : PlayerData
     {
         string key = subject.ToString();
         float points = 1f + questionIndex * SettingsStore.GetFloat("player_stats.category_point_modifier");
-        questionCounts[key] = GetQuestionCountForSubject(subject) + 1;
-        questionPoints[key] = Get(questionPoints, key) + points;
+        questionCounts.CreateOrAddToCount(key, 1);
+        questionPoints.CreateOrAddToCount(key, points);
         if (answeredCorrectly)
         {
-            correctCounts[key] = Get(correctCounts, key) + 1;
-            correctPoints[key] = Get(correctPoints, key) + points;
+            correctCounts.CreateOrAddToCount(key, 1);
+            correctPoints.CreateOrAddToCount(key, points);
         }
         Write();
     }

@@ -16,7 +16,7 @@ public static class UserAvatar
 			{
 				var texture = new Texture2D(2, 2);
 				texture.LoadImage(File.ReadAllBytes(AvatarPath));
-				avatar = SpriteOf(texture);
+				avatar = texture.SpriteFromTexture2D();
 			}
 			return avatar != null ? avatar : DefaultAvatar;
 		}
@@ -25,14 +25,9 @@ public static class UserAvatar
 	public static void WriteUserAvatarToDisk(Texture2D texture)
 	{
 		File.WriteAllBytes(AvatarPath, texture.EncodeToPNG());
-		avatar = SpriteOf(texture);
+		avatar = texture.SpriteFromTexture2D();
 		EventManager.Trigger(EventKeys.AvatarUpdate);
 	}
 
 	private static string AvatarPath { get { return Path.Combine(Application.persistentDataPath, "user_avatar.png"); } }
-
-	private static Sprite SpriteOf(Texture2D texture)
-	{
-		return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-	}
 }

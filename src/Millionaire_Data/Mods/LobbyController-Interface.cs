@@ -338,8 +338,8 @@ public class LobbyController : BaseController {
                 return;
             }
             string source = PurchaseExtensions.PriceString(simpleVIPPurchase);
-            VipUpsellModal.ShowReason reason = renew ? VipUpsellModal.ShowReason.Renew : VipUpsellModal.ShowReason.Upsell;
-            VipUpsellModalData obj = new VipUpsellModalData(renew ? VipUpsellModal.Type.Renew : VipUpsellModal.Type.Upsell, reason, source, VIPPurchaseData.ForPaidProduct(simpleVIPPurchase), resume, resume, resume);
+            VipUpsellModal.ShowReason reason = renew ? VipUpsellModal.ShowReason.RenewPrompt : VipUpsellModal.ShowReason.UpsellPrompt;
+            VipUpsellModalData obj = new VipUpsellModalData(renew ? VipUpsellModal.Type.Renew : VipUpsellModal.Type.Default, reason, source, VIPPurchaseData.ForPaidProduct(simpleVIPPurchase), resume, resume, resume);
             ShowVIPUpsellModal(obj);
         }, null);
     }

@@ -4,7 +4,7 @@ using Model;
 
 public static class EnumExtensions
 {
-	// The value as analytics name it: ShowReason.AfterGame -> "after_game".
+	// The value as analytics name it: ShowReason.UpsellPrompt -> "upsell_prompt".
 	public static string LoggingReference(this Enum value)
 	{
 		return value.ToString().Underscore();

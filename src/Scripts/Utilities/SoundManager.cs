@@ -1,14 +1,11 @@
 using UnityEngine;
 
 // The game's sounds and music. There is no sound device here: it keeps the player's sound and music
-// switches (in PlayerPrefs) and the music that should be playing, and plays nothing.
+// switches (in PlayerPrefs) and plays nothing.
 public static class SoundManager
 {
 	const string SOUND_KEY = "sound_enabled";
 	const string MUSIC_KEY = "music_enabled";
-
-	// The music that would be playing.
-	public static string CurrentMusic { get; private set; }
 
 	public static bool SoundEnabled
 	{
@@ -28,6 +25,5 @@ public static class SoundManager
 
 	public static void SetMusic(string musicName)
 	{
-		CurrentMusic = musicName;
 	}
 }

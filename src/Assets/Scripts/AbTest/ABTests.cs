@@ -12,8 +12,7 @@ public static class ABTests
 	{
 		A,
 		B,
-		C,
-		D
+		C
 	}
 
 	const string LOCAL_ASSIGNMENTS_KEY = "local_ab_assignments";

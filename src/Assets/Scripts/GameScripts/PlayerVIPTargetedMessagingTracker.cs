@@ -58,7 +58,7 @@ namespace Model
 
 		public static void RecordActionCompleteForBenefit(string benefitReference)
 		{
-			instance.actionsSinceMessageShown[benefitReference] = GetNumActionsCompletedForBenefitSinceMessageLastShown(benefitReference) + 1;
+			instance.actionsSinceMessageShown.CreateOrAddToCount(benefitReference, 1);
 			instance.Write();
 		}
 

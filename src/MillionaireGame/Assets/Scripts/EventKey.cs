@@ -1,36 +1,18 @@
-using System.Collections.Generic;
-
 // The name of an event on the EventManager's bus, for events that carry no argument.
 // Keys are compared by identity; each also registers under its name for EventManager.ActionByName.
 public class EventKey
 {
-	public readonly string Name;
-
 	public EventKey(string name)
 	{
-		Name = name;
 		EventManager.Register(name, this);
-	}
-
-	public override string ToString()
-	{
-		return Name;
 	}
 }
 
 // The name of an event whose triggers carry an argument of type T to the listeners.
 public class EventKey<T>
 {
-	public readonly string Name;
-
 	public EventKey(string name)
 	{
-		Name = name;
 		EventManager.Register(name, this);
-	}
-
-	public override string ToString()
-	{
-		return Name;
 	}
 }

@@ -9,7 +9,6 @@ public static class IAPSegmentHelper
 	{
 		List<IAPSegment> qualifying = IAPSegmentStore.All(segment => segment.Enabled &&
 			(segment.SegmentCriteria == null || System.Array.TrueForAll(segment.SegmentCriteria, criteria => criteria.FulfillsCriteria(stats))));
-		qualifying.Sort((a, b) => a.Priority.CompareTo(b.Priority));
-		return qualifying.Count == 0 ? null : qualifying[0];
+		return qualifying.Count == 0 ? null : qualifying.MinItem(segment => segment.Priority);
 	}
 }

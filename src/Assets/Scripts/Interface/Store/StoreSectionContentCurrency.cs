@@ -21,7 +21,7 @@ public class StoreSectionContentCurrency : StoreSectionContentBase
 
 		var segment = IAPSegmentHelper.GetSegmentForShop(PlayerStats.GetUserInstance());
 		var segmentPurchases = segment == null ? new List<IAPSegmentPurchase>()
-			: new List<IAPSegmentPurchase>(segment.SegmentPurchases).FindAll(sp => sp.Purchase != null && sp.Purchase.Output[0].ItemReference == data.Currency);
+			: segment.SegmentPurchases.Filter(sp => sp.Purchase != null && sp.Purchase.Output[0].ItemReference == data.Currency);
 		segmentPurchases.Sort((a, b) => a.Purchase.InputQuantity.CompareTo(b.Purchase.InputQuantity));
 
 		if (segmentPurchases.Count > 0)

@@ -9,28 +9,19 @@ namespace Model
     {
         public class Entry
         {
-            private readonly Func<int> activeQuestionIndex;
-            private readonly List<int> impulsePurchaseQuestionIndices = new List<int>();
-
-            public Entry(Func<int> activeQuestionIndex)
-            {
-                this.activeQuestionIndex = activeQuestionIndex;
-            }
-
-            public int ImpulsePurchaseCount { get { return impulsePurchaseQuestionIndices.Count; } }
+            public int ImpulsePurchaseCount { get; private set; }
 
             public void IncrementImpulsePurchaseCount()
             {
-                impulsePurchaseQuestionIndices.Add(activeQuestionIndex());
+                ImpulsePurchaseCount++;
             }
         }
 
-        private readonly Func<int> activeQuestionIndex;
         private readonly Dictionary<string, Entry> entries = new Dictionary<string, Entry>();
 
+        // The prices need only how many impulse purchases were made, not at which question (activeQuestionIndex).
         public PowerUpTracker(Func<int> activeQuestionIndex)
         {
-            this.activeQuestionIndex = activeQuestionIndex;
         }
 
         public Entry this[PowerUp powerUp]
@@ -40,7 +31,7 @@ namespace Model
                 Entry entry;
                 if (!entries.TryGetValue(powerUp.Reference, out entry))
                 {
-                    entry = new Entry(activeQuestionIndex);
+                    entry = new Entry();
                     entries[powerUp.Reference] = entry;
                 }
                 return entry;

@@ -7,7 +7,12 @@ public static class LitJsonFloatExporterOverride
 {
 	public static void Register()
 	{
-		JsonMapper.RegisterExporter<float>((value, writer) =>
-			writer.Write(double.Parse(value.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)));
+		JsonMapper.RegisterExporter<float>(Write);
+	}
+
+	// UnityTypeBindings' components too.
+	internal static void Write(float value, JsonWriter writer)
+	{
+		writer.Write(double.Parse(value.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 	}
 }

@@ -21,7 +21,7 @@ public static class UnityTypeBindings
 		for (int i = 0; i < namesAndValues.Length; i += 2)
 		{
 			writer.WritePropertyName((string)namesAndValues[i]);
-			writer.Write(double.Parse(((float)namesAndValues[i + 1]).ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
+			LitJsonFloatExporterOverride.Write((float)namesAndValues[i + 1], writer);
 		}
 		writer.WriteObjectEnd();
 	}

@@ -34,8 +34,8 @@ namespace Game {
             }
 
             VipUpsellModalData vipUpsellModalData = new VipUpsellModalData(
-                promptUserRenewVIP ? VipUpsellModal.Type.UpsellRenewal : VipUpsellModal.Type.UpsellInitialPurchase,
-                promptUserRenewVIP ? VipUpsellModal.ShowReason.Renewal : VipUpsellModal.ShowReason.AfterGame,
+                promptUserRenewVIP ? VipUpsellModal.Type.Renew : VipUpsellModal.Type.Default,
+                promptUserRenewVIP ? VipUpsellModal.ShowReason.RenewPrompt : VipUpsellModal.ShowReason.UpsellPrompt,
                 purchase.PriceString(),
                 VIPPurchaseData.ForPaidProduct(purchase));
             

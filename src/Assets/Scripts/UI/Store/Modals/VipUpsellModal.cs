@@ -16,11 +16,7 @@ public class VipUpsellModal : VipPurchaseModal<VipUpsellModalData>
   public enum Type
   {
     Default,
-    Renew,
-    // Other names the callers use for the same two modals.
-    Upsell = Default,
-    UpsellInitialPurchase = Default,
-    UpsellRenewal = Renew
+    Renew
   }
 
   public enum ShowReason
@@ -28,12 +24,7 @@ public class VipUpsellModal : VipPurchaseModal<VipUpsellModalData>
     UpsellPrompt,
     ShopBannerTapped,
     ShopNoAdsBannerTapped,
-    RenewPrompt,
-    // Other names the callers use for the two prompts (after a game or in the lobby).
-    Upsell = UpsellPrompt,
-    AfterGame = UpsellPrompt,
-    Renew = RenewPrompt,
-    Renewal = RenewPrompt
+    RenewPrompt
   }
 
   [SerializeField] private JButton buyButton = null;

@@ -9,14 +9,9 @@ namespace Utilities {
      * cancelled. This device has no notification centre: a scheduled notification is kept and written to the log.
      */
     public class LocalNotificationManager : SingletonMonoBehaviour<LocalNotificationManager>, INotificationScheduler {
-        private struct ScheduledNotification {
-            public int Id;
-            public string GroupId;
-        }
-
         private Dictionary<ILocalNotificationCreator, int> creators = new Dictionary<ILocalNotificationCreator, int>();
         private Func<bool> canSchedule;
-        private readonly List<ScheduledNotification> scheduled = new List<ScheduledNotification>();
+        private readonly List<string> scheduled = new List<string>();
 
         public void Initialize(Dictionary<ILocalNotificationCreator, int> notifications, Func<bool> canScheduleNotifications) {
             creators = notifications;
@@ -35,7 +30,7 @@ namespace Utilities {
 
         public void CancelAll() {
             if (scheduled.Count > 0) {
-                UnityEngine.Debug.Log("Local notifications cancelled: " + string.Join(", ", scheduled.ConvertAll(notification => notification.Id + " (" + notification.GroupId + ")")));
+                UnityEngine.Debug.Log("Local notifications cancelled: " + string.Join(", ", scheduled));
             }
             scheduled.Clear();
         }
@@ -45,7 +40,7 @@ namespace Utilities {
             if (!creators.TryGetValue(creator, out id) || time < SystemTime.Now.AddSeconds(SettingsStore.GetInt("local_notification_min_schedule_time_seconds"))) {
                 return;
             }
-            scheduled.Add(new ScheduledNotification { Id = id, GroupId = groupId });
+            scheduled.Add(id + " (" + groupId + ")");
             UnityEngine.Debug.Log("Local notification " + id + " (" + groupId + ", " + key + ") scheduled for " + time.ToString("u") + ": " + message);
         }
     }

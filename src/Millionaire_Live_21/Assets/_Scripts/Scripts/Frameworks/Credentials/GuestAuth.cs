@@ -80,10 +80,7 @@ public static class GuestAuth
 
         public void Login(Action<bool> callback)
         {
-            if (callback != null)
-            {
-                callback(true);
-            }
+            callback.SafeInvoke(true);
         }
 
         // A guest has no picture: the default avatar.

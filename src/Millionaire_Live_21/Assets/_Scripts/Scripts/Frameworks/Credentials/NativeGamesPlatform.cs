@@ -88,13 +88,10 @@ public static class NativeGamesPlatform
         {
             if (Social.localUser.authenticated)
             {
-                if (callback != null) callback(true);
+                callback.SafeInvoke(true);
                 return;
             }
-            Social.localUser.Authenticate(success =>
-            {
-                if (callback != null) callback(success);
-            });
+            Social.localUser.Authenticate(success => callback.SafeInvoke(success));
         }
 
         // The service gives no picture here: the default avatar.
@@ -140,9 +137,9 @@ public static class NativeGamesPlatform
                 {
                     AuthenticationStore.UnlinkAccount(this, callback ?? (success => { }));
                 }
-                else if (callback != null)
+                else
                 {
-                    callback(false);
+                    callback.SafeInvoke(false);
                 }
             });
         }
