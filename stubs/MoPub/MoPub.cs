@@ -44,7 +44,7 @@ public class MoPubBase
 	static readonly HashSet<string> s_LoadedInterstitials = new HashSet<string>();
 
 	// The ads loaded go with the program that loaded them (Engine.Reset ends it).
-	static MoPubBase() { UnityEngine.Engine.AddUpdater(() => { }, () => { s_LoadedRewarded.Clear(); s_LoadedInterstitials.Clear(); }); }
+	static MoPubBase() { UnityEngine.Engine.AddUpdater(null, () => { s_LoadedRewarded.Clear(); s_LoadedInterstitials.Clear(); }); }
 
 	public static Consent.Status CurrentConsentStatus { get; }
 

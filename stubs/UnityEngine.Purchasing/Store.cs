@@ -98,7 +98,7 @@ namespace UnityEngine.Purchasing
 			if (!registered)
 			{
 				registered = true;
-				Engine.AddUpdater(() => { }, () => payNext = false);
+				Engine.AddUpdater(null, () => payNext = false);
 			}
 			payNext = true;
 		}

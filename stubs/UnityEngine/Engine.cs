@@ -80,10 +80,10 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 		}
 
-		// Lets an add-on (LeanTween) run each frame after Update and clear its state on Reset.
+		// Lets an add-on (LeanTween) run each frame after Update (none: only reset) and clear its state on Reset.
 		internal static void AddUpdater(Action update, Action reset)
 		{
-			s_Updaters.Add(update);
+			if (update != null) s_Updaters.Add(update);
 			s_Resetters.Add(reset);
 		}
 

@@ -18,7 +18,7 @@ namespace Velrilix.Core
 			if (!registered)
 			{
 				registered = true;
-				Engine.AddUpdater(() => { }, running.Clear);
+				Engine.AddUpdater(null, running.Clear);
 			}
 		}
 
