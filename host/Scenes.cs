@@ -17,6 +17,7 @@ public static class Scenes
 	static GameObject s_RewardCard;
 	static GameObject s_CardInfo;
 	static GameObject s_ExpertMenuItem;
+	static GameObject s_GiftBoxCell;
 
 	// Registers the prefab, the assets and every scene; loaded (if given) hears each scene's name as it loads.
 	public static void Register(Action<string> loaded = null)
@@ -81,6 +82,12 @@ public static class Scenes
 		GameObject levelUp = s_Modals.Find(m => m.GetComponent<LevelUpModal>());
 		Set(levelUp, "continueButtons", new[] { Child<JButton>(levelUp.transform, "ContinueButton") });
 		Set(levelUp, "gemIcons", new[] { (RectTransform)Child<Image>(levelUp.transform, "GemIcon").transform });
+		Set(levelUp, "watchAdButtonsInstantiators", new[] { Child<Utilities.PrefabInstantiator>(levelUp.transform, "WatchAdButton") });
+		// a guided step's modal: its tap-anywhere button on a canvas of its own, above what the step highlights; its popup holds the host's
+		// picture, name and words (the tap-anywhere note is placed apart)
+		GameObject ftue = s_Modals.Find(m => m.GetComponent<FTUEModal>());
+		((JButton)Get(ftue.GetComponent<FTUEModal>(), "fullScreenButton")).gameObject.AddComponent<Canvas>();
+		Nest(ftue, "panel", "description", "descriptionLayoutElement", "nameText", "expertInstantiator", "gameHostInstantiator");
 		// the audience's votes: a bar and a percentage per answer
 		GameObject audience = s_Modals.Find(m => m.GetComponent<AskAudienceModal>());
 		List<Slider> bars = new List<Slider>();
@@ -103,7 +110,34 @@ public static class Scenes
 		s_Box.GetComponent<Animator>().runtimeAnimatorController = Clips(("DropTrigger", 0.5f, "AnimationFinished", 0), ("OpenTrigger", 0.5f, "AnimationFinished", 0));
 		Set(s_Box.GetComponent<GiftBoxAnimator>(), "boxAnimator", s_Box.GetComponent<Animator>());
 		Set(freeCoins, "boxInstantiator.prefab", s_Box);
-		Set(s_Modals.Find(m => m.GetComponent<OutOfCurrencyModal>()), "freeGiftBoxPanelInstantiator.prefab", freeCoins);
+		// the gift box grind's banner (on the home screen and in its info modal): its box
+		GameObject grindBanner = Prefab<View.GiftBoxGrindBanner>("GiftBoxGrindBanner");
+		Set(grindBanner, "boxInstantiator.prefab", s_Box);
+		Set(s_Modals.Find(m => m.GetComponent<GiftBoxGrindInfoModal>()), "giftBoxGrindBannerInstantiator.prefab", grindBanner);
+		// the offer to upgrade a box won: the two boxes, and the animator (on the script that passes on its clip's event) that drops the
+		// better box in and ends telling it
+		GameObject upgrade = s_Modals.Find(m => m.GetComponent<GiftboxUpgradeModal>());
+		Set(upgrade, "curGiftboxInstantiator.prefab", s_Box);
+		Set(upgrade, "upgradeGiftboxInstantiator.prefab", s_Box);
+		Component upgradeEvents = (Component)Get(upgrade.GetComponent<GiftboxUpgradeModal>(), "contentAnimator");
+		Animator upgradeAnimator = upgradeEvents.gameObject.AddComponent<Animator>();
+		upgradeAnimator.runtimeAnimatorController = Clips(("DropAndSlide", 0.5f, "AnimationComplete", 0));
+		Set(upgradeEvents, "contentAnimator", upgradeAnimator);
+		GameObject outOfCurrency = s_Modals.Find(m => m.GetComponent<OutOfCurrencyModal>());
+		Set(outOfCurrency, "freeGiftBoxPanelInstantiator.prefab", freeCoins);
+		// the out of currency modal's sections: the time until the free box, the currency's icon, the free box
+		Nest(outOfCurrency, "timerContainer", "replenishText", "replenishItemTimer");
+		Nest(outOfCurrency, "iconContainer", "iconInstantiator");
+		Nest(outOfCurrency, "freeGiftBoxContainer", "freeGiftBoxPanelInstantiator");
+		// an expert's modal: the upgrade's coins in the cost section, the cooldown's timer, rush (its gems on it) and ad buttons in the timer section
+		GameObject expertModal = s_Modals.Find(m => m.GetComponent<ExpertModal>());
+		Nest(expertModal, "costSectionContentContainer", "upgradeSoftCurrencyCostText");
+		Nest(expertModal, "timerSection", "timer", "rushButton", "watchAdButton");
+		Nest(expertModal, "rushButton", "rushCostText");
+		// a gift box cell: the time to unlock on its locked panel, the gems to rush on its complete panel
+		s_GiftBoxCell = Prefab<View.GiftBoxCell>("GiftBoxCell");
+		Nest(s_GiftBoxCell, "lockedPanel", "timeText");
+		Nest(s_GiftBoxCell, "completePanel", "completeCostText");
 		// the icons of gift boxes and experts are a box and an expert's card (other items' art is absent)
 		PrefabDictionary icons = (PrefabDictionary)Get(millionaire.GetComponent<ItemIconHelper>(), "itemIconsDictionary");
 		Entry(icons, "box", s_Box);
@@ -112,6 +146,10 @@ public static class Scenes
 		Entry(icons, "eventicon", Prefab("EventIcon", typeof(Image)));
 		GameObject home = Panel<HomeView>("Home", "lobby.tab.home", "home_tab");
 		Set(home, "freeGiftBoxPanelInstantiator.prefab", freeCoins);
+		Set(home, "giftboxGrindBannerInstantiator.prefab", grindBanner);
+		Set(home, "giftBoxCellContainer.cellInstantiator.prefab", s_GiftBoxCell);
+		// the stage mastery count in its section
+		Nest(home, "stageMasterySection", "stageMasteryText");
 		Fill((PrefabDictionary)Get(home.GetComponent<HomeView>(), "subViewInstantiator.prefabDictionary"), LeaderboardView(), StageView(expertMenuItem), EventView(), MailboxView(), AdTheatreView(), StageUnlockView());
 		GameObject customization = Panel<CustomizationView>("Customization", "lobby.tab.customization", "customization_tab");
 		Tabs(Get(customization.GetComponent<CustomizationView>(), "cosmeticItemPanels"), 0, navigationBarCell,
@@ -165,10 +203,16 @@ public static class Scenes
 			object question = Get(game, "questionController.view");
 			Lifelines(question, "powerup_fifty_fifty", "powerup_audience", "powerup_question_swap", "powerup_expert", "powerup_friend_expert");
 			foreach (string answer in new[] { "answerA", "answerB", "answerC", "answerD" }) Set(question, answer + ".expertInstantiator.prefab", expertMenuItem);
+			// an answer's percentage (the audience's, or the cheat's mark): its picture and text in it, shown and hidden with it
+			foreach (string answer in new[] { "answerA", "answerB", "answerC", "answerD" }) Nest(Get(question, answer), "percentage", "percentageImage", "percentageText");
 			Lifelines(Get(progress[0], "view"), "powerup_milestone_maker");
 			// the game shows one sub view at a time
 			Hide(game, "matchmakingController.view", "questionController.view", "miniStoreController.view");
 			Hide(progress[0], "view.phaseResultPanel", "view.tapToContinueButton");
+			// the opponent's name in the opponent's part of the ladder
+			Nest(progress[0], "view.opponentContainer", "view.opponentNameText");
+			// a phase's result: the box won and the close button on its panel
+			Nest(progress[0], "view.phaseResultPanel", "view.phaseResultRewardInstantiator", "view.phaseResultCloseButton");
 			progress.ForEach(controller => Hide(controller, "view"));
 			TopBar();
 		});
@@ -176,6 +220,15 @@ public static class Scenes
 		{
 			ResultsController results = Canvas<ResultsController>();
 			Hide(results, "miniStoreController.view");
+			Set(results, "view.giftBoxCells.cellInstantiator.prefab", s_GiftBoxCell);
+			// each reward won in its part of the rewards' layout: the box, the coins, the XP and the event's points (with their ad buttons);
+			// the cost of another game on its button
+			object view = Get(results, "view");
+			Nest(view, "rewardsLayout.rewardBoxInstantiatorContainer", "rewardBoxInstantiator");
+			Nest(view, "rewardsLayout.softCurrencyContainer", "softCurrencyText", "coinsAdButton");
+			Nest(view, "rewardsLayout.xpContainer", "xpText", "xpAdButton");
+			Nest(view, "rewardsLayout.eventPointsContainer", "eventPointsText", "eventPointsAdButton");
+			Nest(view, "playAgainButton", "playAgainCostText");
 			Set(results, "obtainRewardsView.rewardCardInfoInstantiator.prefab", s_CardInfo);
 			TopBar();
 		});
@@ -242,6 +295,8 @@ public static class Scenes
 		Set(panel, "panelName", name);
 		Set(panel, "panelNameTranslationKey", titleKey);
 		Set(panel, "uiEventName", uiEventName);
+		// hidden until its tab is selected
+		prefab.SetActive(false);
 		return prefab;
 	}
 
@@ -273,6 +328,22 @@ public static class Scenes
 			Set(prefab, instantiator + ".prefab", expertMenuItem);
 		object carousel = Get(prefab.GetComponent<StageView>(), "stageCarousel");
 		Set(carousel, "carouselLayoutGroup", ((Transform)Get(carousel, "carouselTransform")).gameObject.AddComponent<HorizontalLayoutGroup>());
+		// it grows in as it shows a stage (an opened stage's unlock waits for it)
+		((List<TweenAnimationItem>)Get(prefab.GetComponent<StageView>(), "animator.enterItemList")).Add(new TweenAnimationItem(prefab, TweenAnimator.AnimationTypes.ScaleUp, LeanTweenType.linear, null, 0.5f, 0f, null, Vector3.zero, Vector3.one));
+		// the cost to play on the play button; the reward, its box, the event's points and the legendary expert in the info section; the
+		// unlock level (and reward) in the locked sections; the mastery stars' button and progress in their section
+		Nest(prefab, "playButton", "costCurrencyText");
+		Nest(prefab, "stageInfoSection", "currencyRewardText", "boxInstantiator", "eventPointsRewardSection", "expertSection");
+		Nest(prefab, "eventPointsRewardSection", "eventPointRewardText", "eventPointsIcon");
+		Nest(prefab, "expertSection", "legendaryExpertInstantiator", "unlockedExpertCount");
+		Nest(prefab, "lockedSectionsContainer", "lockedSectionNoReward", "lockedSectionWithReward");
+		Nest(prefab, "lockedSectionNoReward", "lockedLevelTextNoReward");
+		Nest(prefab, "lockedSectionWithReward", "lockedLevelTextWithReward", "lockedSectionStageRewardDisplay");
+		Nest(prefab, "stageMasteryView.starsSection", "stageMasteryView.popupButton", "stageMasteryView.progressBar", "stageMasteryView.popup");
+		Nest(prefab, "stageMasteryView.popup", "stageMasteryView.popupText");
+		// the popups over it: the stage's experts (the legendary expert's card opens it) and the mastery stars' note
+		StageView view = prefab.GetComponent<StageView>();
+		Set(view, "popups", new List<GameObject> { ((Component)Get(view, "collectExpertsView")).gameObject, (GameObject)Get(view, "stageMasteryView.popup") });
 		return prefab;
 	}
 
@@ -313,7 +384,15 @@ public static class Scenes
 		Set(tugOfWar, "userSection.prefab", Prefab<TugOfWarUserList>("TugOfWarUserList"));
 		// a finigacha event: its machine
 		GameObject finigacha = Prefab<FinigachaEventPanel>("FinigachaEventPanel");
-		Set(finigacha, "finigachaMachineViewInstantiator.prefab", Prefab<FinigachaMachineView>("FinigachaMachineView"));
+		GameObject machine = Prefab<FinigachaMachineView>("FinigachaMachineView");
+		Set(finigacha, "finigachaMachineViewInstantiator.prefab", machine);
+		// its capsules: the animator, beside the script that passes on its clip's event, whose becoming claimed clip ends telling it
+		GameObject capsule = Prefab<FinigachaViewCapsule>("FinigachaViewCapsule");
+		Component capsuleEvents = (Component)Get(capsule.GetComponent<FinigachaViewCapsule>(), "animator");
+		Animator capsuleAnimator = capsuleEvents.gameObject.AddComponent<Animator>();
+		capsuleAnimator.runtimeAnimatorController = Clips(("BecomeClaimedTrigger", 0.5f, "OnBecomeClaimedComplete", 0));
+		Set(capsuleEvents, "animator", capsuleAnimator);
+		Set(machine, "featuredItemsList.prefab", capsule);
 		// a shop event: its items on shelves of three
 		GameObject shop = Prefab<ShopEventPanel>("ShopEventPanel");
 		Set(shop, "shopItemInstantiator.prefab", Prefab<View.ShopEventItem>("ShopEventItem"));
@@ -409,6 +488,7 @@ public static class Scenes
 			Port = 80,
 			AdjustEnvironment = com.adjust.sdk.AdjustEnvironment.Sandbox,
 			SonyEnvironment = Sony.DataCollection.STAGE.DEV,
+			AnalogApiKey = "local",
 			AnalogEndpoint = "http://localhost/analog",
 			ScrubUrl = "http://localhost/scrub",
 		};
@@ -431,6 +511,18 @@ public static class Scenes
 		foreach (Type component in components) prefab.AddComponent(component);
 		Resources.RegisterPrefab("Prefabs/Host/" + name, prefab);
 		return prefab;
+	}
+
+	// Objects of a prefab that its data holds inside a section (shown and hidden with it), by their paths of fields.
+	static void Nest(object owner, string section, params string[] paths)
+	{
+		if (owner is GameObject go) owner = go.GetComponents<MonoBehaviour>()[0];
+		object parent = Get(owner, section);
+		foreach (string path in paths)
+		{
+			object child = Get(owner, path);
+			(child as GameObject ?? ((Component)child).gameObject).transform.SetParent((parent as GameObject ?? ((Component)parent).gameObject).transform, false);
+		}
 	}
 
 	// Objects of a scene that start hidden (the code shows them), by their paths of fields.
@@ -499,11 +591,16 @@ public static class Scenes
 		return controller;
 	}
 
-	// A modal's prefab: the modal and its close button.
+	// A modal's prefab: the modal and its close button (its own where it has one, a guided step's is its tap-anywhere button; the level up
+	// modal has none, its continue button closes it).
 	static GameObject Modal(Type type, string name = null)
 	{
 		GameObject prefab = Prefab(name ?? type.ToString(), type);
-		Set(prefab.GetComponent(type), "closeButtons", new[] { Child<JButton>(prefab.transform, "CloseButton") });
+		if (type == typeof(LevelUpModal)) return prefab;
+		FieldInfo field = type.GetField(type == typeof(FTUEModal) ? "fullScreenButton" : "closeButton", BindingFlags.Instance | BindingFlags.NonPublic);
+		object own = field == null ? null : field.GetValue(prefab.GetComponent(type));
+		JButton close = own as JButton ?? (own is GameObject button ? button.AddComponent<JButton>() : Child<JButton>(prefab.transform, "CloseButton"));
+		Set(prefab.GetComponent(type), "closeButtons", new[] { close });
 		return prefab;
 	}
 }

@@ -212,11 +212,23 @@ namespace UnityEngine
 
 	public enum KeyCode { None = 0, Escape = 27 }
 
-	// Nothing is ever pressed.
+	// No touch comes through here; a key the player lets go (the phone's back key is Escape) is up for the next frame only.
 	public static class Input
 	{
+		static KeyCode s_Up;
+		static int s_UpFrame = -1;
+
+		static Input() { Engine.AddUpdater(null, () => s_UpFrame = -1); }
+
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return key == s_Up && Time.frameCount == s_UpFrame; }
+
+		// The host's (or a test's) key release: GetKeyUp answers true for it during the next frame.
+		public static void ReleaseKey(KeyCode key)
+		{
+			s_Up = key;
+			s_UpFrame = Time.frameCount + 1;
+		}
 	}
 
 	// A fixed portrait phone screen.

@@ -1,4 +1,4 @@
-// Stand-in for Unity's networking and asset-bundle loading (UnityWebRequest, DownloadHandler(AssetBundle), WWW, AssetBundle; Unity engine, not available here): no address is contacted, every request answers as a failed network request and no bundle exists, so the callers' error paths run.
+// Stand-in for Unity's networking and asset-bundle loading (UnityWebRequest, DownloadHandler(AssetBundle), WWW, AssetBundle; Unity engine, not available here): no address is contacted, every request answers as a failed network request (but those for the push service, which its in-process stand-in Velrilix.Library.Web.PushServiceStandIn answers) and no bundle exists, so the callers' error paths run.
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +6,7 @@ namespace UnityEngine.Networking
 {
 	public class DownloadHandler : IDisposable
 	{
-		public string text { get { return ""; } }
+		public string text { get; internal set; } = "";
 		public void Dispose() { }
 	}
 
@@ -20,14 +20,17 @@ namespace UnityEngine.Networking
 	public class UnityWebRequest : IDisposable
 	{
 		bool m_Sent;
+		string m_Url;
+		string m_Body;
+		long m_ResponseCode;
 
 		public string method { get; set; }
 		public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
-		public bool isNetworkError { get { return m_Sent; } }
-		public bool isHttpError { get { return false; } }
-		public long responseCode { get { return 0; } }
+		public bool isNetworkError { get { return m_Sent && m_ResponseCode == 0; } }
+		public bool isHttpError { get { return m_ResponseCode >= 400; } }
+		public long responseCode { get { return m_ResponseCode; } }
 
-		public static UnityWebRequest Put(string uri, string bodyData) { return new UnityWebRequest { method = "PUT" }; }
+		public static UnityWebRequest Put(string uri, string bodyData) { return new UnityWebRequest { method = "PUT", m_Url = uri, m_Body = bodyData }; }
 		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) { return new UnityWebRequest { method = "GET", downloadHandler = new DownloadHandlerAssetBundle() }; }
 
 		// Nothing is sent, so the headers go nowhere.
@@ -36,6 +39,8 @@ namespace UnityEngine.Networking
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			m_Sent = true;
+			string text;
+			if (Velrilix.Library.Web.PushServiceStandIn.Answer(method, m_Url, m_Body, out m_ResponseCode, out text)) downloadHandler.text = text;
 			UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
 			op.Complete();
 			return op;
@@ -82,12 +87,14 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 
-	// Android's Java bridge, as on a platform without Java: calls do nothing and return nothing.
+	// Android's Java bridge, as on a platform without Java: calls do nothing and return nothing, but the push library's
+	// fetchToken, which answers the device's push token (made on this machine, one a run).
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		static readonly string s_PushToken = Guid.NewGuid().ToString("N");
+		public T Call<T>(string methodName, params object[] args) { return methodName == "fetchToken" ? (T)(object)s_PushToken : default(T); }
 		public T GetStatic<T>(string fieldName) { return default(T); }
 		public void Dispose() { }
 	}

@@ -1,7 +1,7 @@
 // Stand-in for the game's server, data part: reference data, A/B tests, question packs and the player's data.
 //
 //   GET  /factory/api/packs -> 200 [{reference, url, locale, id, active_version, global}]: the packs the server holds
-//        (none at first: only those the game ships exist), each downloadable at its url:
+//        (at first the themed packs the reference data names), each downloadable at its url:
 //   GET  /factory/api/packs/<reference> -> 200 {reference, locale, id, active_version, global, categories}; 404 unknown.
 //   POST /refds/depots {depots, alt_value_criteria} -> 200 {depot: {entities}}: those of the asked depots that the
 //        server holds; {} (no update) while it holds none beyond what the game ships.

@@ -41,9 +41,10 @@ namespace Velrilix.Library.Web
 			public Dictionary<string, Board> Boards = new Dictionary<string, Board>();
 			public Dictionary<string, Season> Seasons = new Dictionary<string, Season>();
 			// Reference data depots (by depot reference) and question packs (with their questions) published on the
-			// server beyond what the game ships: none at first.
+			// server beyond what the game ships: at first no depot, and the themed packs that the reference data names
+			// (the Space Room's, in English and German: Resources/theme_space*.json).
 			public JObject Depots = new JObject();
-			public JArray Packs = new JArray();
+			public JArray Packs = new JArray(ThemedPack("theme_space"), ThemedPack("theme_space_de"));
 		}
 
 		// What one request brings: its route, parameters (JSON body or query string) and the account it comes from.
@@ -55,6 +56,11 @@ namespace Velrilix.Library.Web
 			public JObject Body;
 			public NameValueCollection Query;
 			public Account Caller;
+		}
+
+		private static JObject ThemedPack(string reference)
+		{
+			return JObject.Parse(Resources.Load<TextAsset>(reference).text);
 		}
 
 		private static State state;

@@ -190,6 +190,21 @@ public class ConsoleTests
 		}
 	}
 
+	// The phone's lines of the host: a tap reaches the button on screen whose path ends with the name, `back` closes the modal on top.
+	[Fact]
+	public void TheHostsTapAndBackLinesOpenAndCloseAModal()
+	{
+		PlatformUi.ToLobby();
+
+		Program.Run("tap TopBar/settingsButton");
+		Play.Frames(10);
+		SettingsModal settings = PlatformUi.Shown<SettingsModal>();
+		Program.Run("back");
+		Play.Frames(30);
+
+		Assert.False(settings.gameObject.activeInHierarchy);
+	}
+
 	// Runs the host on a data folder; the lines go to its standard input once it shows the Lobby.
 	static (int, string) Host(string data, string offline, params string[] lines)
 	{

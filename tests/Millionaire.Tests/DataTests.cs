@@ -273,6 +273,7 @@ public class DataTests
 	public void PlayerDataRecordsKeepTheirMembersUnderTheirJsonNamesAcrossARestart()
 	{
 		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("ABAssign vip Control");
 		var shown = new DateTime(2030, 5, 6, 7, 8, 9, DateTimeKind.Utc);
 		Model.PlayerVIPTracker.Instance.UpdateUpsellShownTracking(shown);
 		Model.PlayerVIPTracker.Instance.VipTimeHasExpiredAndRenewModalNotShown = true;

@@ -53,6 +53,7 @@ public class EventTests : IDisposable
 	public void ConsoleStartsAFlashEventWhoseBonusXpTheGameGrants()
 	{
 		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("ABAssign extra_life_lifeline Control");
 		Assert.DoesNotContain(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "double_xp");
 		CommandHandlers.ExecuteCommand("EventStart double_xp");
 		Assert.Contains(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "double_xp");
@@ -167,6 +168,28 @@ public class EventTests : IDisposable
 
 		PlayerFinigachaClaimedReward capsule = Assert.Single(PlayerFinigachaMachineStore.Instance.GetMachine("lucky_capsules").ClaimedRewards);
 		Assert.Equal(gems - 5 + (capsule.ItemReference == "hard_currency" ? capsule.AmountRewarded : 0), Millionaire.Instance.User.ItemCount("hard_currency"));
+	}
+
+	[Fact]
+	public void FinigachaMachineIsPulledAgainOnceItsCapsuleIsClaimed()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("EventStart capsule_fever");
+		// each pull costs more gems than the one before
+		CommandHandlers.ExecuteCommand("ItemGrant hard_currency 100");
+
+		OpenEventPage("Capsule Fever");
+		JButton play = (JButton)Scenes.Get(Object.FindObjectOfType<FinigachaMachineView>(), "playButton");
+		for (int pull = 0; pull < 3; pull++)
+		{
+			Play.Until(() => play.gameObject.activeInHierarchy && play.Interactable, 30, "the play button");
+			GamePlay.Click(play);
+			Play.Frames(600);
+			Player.CloseModals();
+		}
+
+		Assert.Equal(3, PlayerFinigachaMachineStore.Instance.GetMachine("lucky_capsules").ClaimedRewards.Count);
+		Play.Until(() => play.gameObject.activeInHierarchy, 30, "the play button");
 	}
 
 	[Fact]
@@ -300,6 +323,7 @@ public class EventTests : IDisposable
 	public void DiscountDaysStayOffOutsideTheirABTest()
 	{
 		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("ABAssign flash_event_discount_days Control");
 		CommandHandlers.ExecuteCommand("EventStart discount_days");
 
 		Assert.DoesNotContain(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "discount_days");

@@ -21,6 +21,7 @@ public class FriendExpertTests
 		FB.LocalPlayerName = "Ann Friend";
 		PlatformUi.Click(splash, "facebookButton");
 		Play.UntilLobby();
+		PlatformUi.Command("ABAssign extra_life_lifeline Control");
 		GamePlay.StartFromLobby();
 		GamePlay.Answer(false);
 		GamePlay.Continue();
@@ -135,6 +136,7 @@ public class FriendExpertTests
 	public void WithoutFacebookTheLifelineOffersToConnectAndTheLobbyAsksAgain()
 	{
 		PlatformUi.ToLobby();
+		PlatformUi.Command("ABAssign extra_life_lifeline Control");
 		PlatformUi.Command("XPLevel 2");
 		GamePlay.CloseModals();
 		GamePlay.StartFromLobby();
@@ -147,11 +149,12 @@ public class FriendExpertTests
 		GamePlay.Answer(false);
 		GamePlay.Continue();
 		GamePlay.ResultsToLobby();
-		// the new stage the level opened is shown first
+		// the new stage the level opened is shown first, then the guided step after a first game
 		Play.Until(() =>
 		{
 			View.StageUnlock unlock = Object.FindObjectOfType<View.StageUnlock>();
 			if (unlock != null && ((JButton)Scenes.Get(unlock, "tapAnywhereButton")).Interactable) GamePlay.Click(Scenes.Get(unlock, "tapAnywhereButton"));
+			if (FTUEManager.IsActive()) GamePlay.CloseModals();
 			return PlatformUi.OnScreen<FacebookSignInModal>() != null;
 		}, 30, "the Facebook sign-in modal");
 

@@ -2,10 +2,30 @@ using System.Linq;
 using Xunit;
 using static LobbyPlay;
 
-// The first-time flows of the shipped tutorial version (3): they run without tutorial steps in the data (the FTUE depot
-// holds none), as the starter questions, the new player's coins, the experts tab's guide and the console's FTUE commands.
+// The first-time flows of the shipped tutorial version (3): the guided steps of the FTUE depot, the starter questions, the new
+// player's coins, the experts tab's guide and the console's FTUE commands.
 public class FtueTests
 {
+	[Fact]
+	public void TheFirstGamesMatchmakingWaitsForItsGuidedStepToBeTappedAway()
+	{
+		Play.ToLobby();
+		GamePlay.Click(Field<JButton>(GamePlay.Stages(), "playButton"));
+		Play.Until(() => FTUEManager.IsActive("ftue_matchmaking"), 30, "the matchmaking's step");
+		FTUEModal step = Opened<FTUEModal>();
+		Assert.Equal("We found you an opponent! Answer more questions right than they do to win the round.", Field<UnityEngine.UI.Text>(step, "description").text);
+		Play.Frames(300);
+		Assert.Same(step, TopModal<FTUEModal>());
+
+		// a tap anywhere: on to the ladder's step, then the first question
+		Click(Field<JButton>(step, "fullScreenButton"));
+		GamePlay.UntilQuestion();
+		Assert.True(PlayerAchievementStore.IsComplete("ftue_matchmaking"));
+		Assert.True(PlayerAchievementStore.IsComplete("ftue_money_ladder_rules"));
+		Play.Frames(30);
+		Assert.False(step.gameObject.activeInHierarchy, "the guided step is still on screen");
+	}
+
 	[Fact]
 	public void TheFirstGameServesTheStarterQuestionsOnePerDifficulty()
 	{
@@ -73,7 +93,7 @@ public class FtueTests
 	}
 
 	[Fact]
-	public void FTUECompleteAndFTUEResetMarkAFirstTimeStepDoneAndUndone()
+	public void FTUECompleteAndFTUEResetMarkFirstTimeStepsDoneAndUndone()
 	{
 		Play.ToLobby();
 
@@ -82,5 +102,11 @@ public class FtueTests
 		Assert.True(PlayerAchievementStore.IsComplete("ftue_lobby_collect_bank"));
 		Command("FTUEReset ftue_lobby_collect_bank");
 		Assert.False(PlayerAchievementStore.IsComplete("ftue_lobby_collect_bank"));
+
+		// without a name: every guided step
+		Command("FTUEComplete");
+		Assert.All(FTUEStore.AllKeys(), step => Assert.True(PlayerAchievementStore.IsComplete(step)));
+		Command("FTUEReset");
+		Assert.DoesNotContain(FTUEStore.AllKeys(), PlayerAchievementStore.IsComplete);
 	}
 }

@@ -21,23 +21,40 @@ public static class GamePlay
 	public static QuestionView QuestionScreen { get { return (QuestionView)Scenes.Get(Current, "questionController.view"); } }
 	public static object Ladder { get { return Scenes.Get(Current, "progressController.view"); } }
 
-	// The question screen waits for an answer.
+	// The question screen waits for an answer (no guided step over it).
 	public static bool AtQuestion
 	{
-		get { return Play.Scene == "Game" && Current != null && QuestionScreen.gameObject.activeInHierarchy && Question.Result == QuestionResult.None; }
+		get { return Play.Scene == "Game" && Current != null && QuestionScreen.gameObject.activeInHierarchy && Question.Result == QuestionResult.None && !FTUEManager.IsActive(); }
 	}
 
+	// Up to the first question, tapping away the guided steps of a first game (and the ladder's tap to continue, where the mini store is on).
 	public static void UntilQuestion()
 	{
-		Play.Until(() => AtQuestion, 60, "the first question");
+		Play.Until(() =>
+		{
+			if (FTUEManager.IsActive()) CloseModals();
+			else if (Play.Scene == "Game" && Current != null && ((JButton)Scenes.Get(Ladder, "tapToContinueButton")).gameObject.activeInHierarchy) Click(Scenes.Get(Ladder, "tapToContinueButton"));
+			return AtQuestion;
+		}, 60, "the first question");
 	}
 
-	// The home screen's campaign button: the stage carousel.
+	// The home screen's campaign button: the stage carousel (its guided step of a first visit tapped away; a stage the level opened is
+	// unlocked on it first: its note tapped, its gift collected).
 	public static StageView Stages()
 	{
 		Click(Scenes.Get(Object.FindObjectOfType<HomeView>(), "campaignButton"));
 		Play.Frames(30);
-		return Object.FindObjectOfType<StageView>();
+		if (FTUEManager.IsActive()) CloseModals();
+		StageView stages = Object.FindObjectOfType<StageView>();
+		JButton play = (JButton)Scenes.Get(stages, "playButton");
+		if (!play.Interactable) Play.Until(() =>
+		{
+			View.StageUnlock unlock = Object.FindObjectOfType<View.StageUnlock>();
+			if (unlock != null && ((JButton)Scenes.Get(unlock, "tapAnywhereButton")).Interactable) Click(Scenes.Get(unlock, "tapAnywhereButton"));
+			CloseModals();
+			return StageUnlockHelper.CalculateDistanceToHus(User.Level) == 0 && play.Interactable;
+		}, 20, "the stages the level opened");
+		return stages;
 	}
 
 	// The home screen's campaign button, then the stage's play button, up to the first question.
@@ -63,10 +80,11 @@ public static class GamePlay
 		}, 60, "the next question or the results");
 	}
 
+	// Taps each modal's close button (the level up modal has none: its continue button).
 	public static void CloseModals()
 	{
 		foreach (GenericModal modal in Object.FindObjectsOfType<GenericModal>())
-			if (modal.gameObject.activeInHierarchy) Click(((JButton[])Scenes.Get(modal, "closeButtons"))[0]);
+			if (modal.gameObject.activeInHierarchy) Click(((JButton[])Scenes.Get(modal, modal is LevelUpModal ? "continueButtons" : "closeButtons"))[0]);
 	}
 
 	// Taps the right or a wrong answer of the question on screen.
@@ -155,6 +173,17 @@ public class GameTests
 	}
 
 	[Fact]
+	public void TheLadderNamesTheOpponentTheMatchmakingFound()
+	{
+		Play.ToLobby();
+		GamePlay.StartFromLobby();
+
+		string name = Millionaire.Instance.GameParameters.Mode.OpponentData.Name;
+		Assert.False(string.IsNullOrEmpty(name));
+		Assert.Equal(name, Text(GamePlay.Ladder, "opponentNameText"));
+	}
+
+	[Fact]
 	public void RightAnswersClimbTheLadderToTheMillion()
 	{
 		Play.ToLobby();
@@ -187,6 +216,7 @@ public class GameTests
 	public void AWrongAnswerEndsTheGameWithNothingBeforeAMilestone()
 	{
 		Play.ToLobby();
+		Command("ABAssign extra_life_lifeline Control");
 		GamePlay.StartFromLobby();
 		GamePlay.LoseAt(1);
 
@@ -214,6 +244,7 @@ public class GameTests
 	public void RunningOutOfTimeEndsTheGame()
 	{
 		Play.ToLobby();
+		Command("ABAssign extra_life_lifeline Control");
 		GamePlay.StartFromLobby();
 		Play.Until(() => GamePlay.Question.Result != QuestionResult.None, 40, "the time out");
 		Assert.Equal(QuestionResult.TimeOut, GamePlay.Question.Result);
@@ -387,6 +418,7 @@ public class GameTests
 	public void ALevelUpIsShownOnTheResultsBeforeTheWayBackToTheLobby()
 	{
 		Play.ToLobby();
+		Command("ABAssign extra_life_lifeline Control");
 		Command("XPAlmostLevel");
 		GamePlay.StartFromLobby();
 		GamePlay.Answer(false);
@@ -459,6 +491,7 @@ public class GameTests
 	public void WatchingAnAdOnTheResultsDoublesTheXpWon()
 	{
 		Play.ToLobby();
+		Command("ABAssign extra_life_lifeline Control");
 		GamePlay.StartFromLobby();
 		GamePlay.Answer(false);
 		GamePlay.Continue();
@@ -470,5 +503,29 @@ public class GameTests
 		Assert.Equal(100, User.ItemCount("xp"));
 		Assert.Equal("100", Text(Results, "xpText"));
 		Assert.False(((MonoBehaviour)Scenes.Get(Results, "xpAdButton")).gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AGamesAnalogEventsHoldItsStageAnswersCostRewardAndEnd()
+	{
+		Play.ToLobby();
+		Command("ABAssign extra_life_lifeline Control");
+		GamePlay.StartFromLobby();
+		string first = GamePlay.Question.Question.Reference;
+		GamePlay.Answer(true);
+		GamePlay.Continue();
+		string second = GamePlay.Question.Question.Reference;
+		GamePlay.Answer(false);
+		GamePlay.Continue();
+
+		// what the game's own analytics queued for this match
+		var sent = new System.Collections.Generic.List<Velrilix.Library.Analog.Events.Base.BaseEvent>((System.Collections.Generic.Queue<Velrilix.Library.Analog.Events.Base.BaseEvent>)Scenes.Get(AnalogAnalytics.Instance, "queue"));
+		var match = sent.FindAll(e => e.Data.TryGetValue("match_id", out object id) && (string)id == MillionaireLogger.Instance.MatchId);
+		Assert.Equal("stage_01", match.Find(e => e.Name == "match_start").Data["stage"]);
+		Assert.Equal(-100L, match.Find(e => e.Name == "match_start_spend").Data["delta"]);
+		var answers = match.FindAll(e => e.Name == "answer_question");
+		Assert.Equal(new object[] { first, true, second, false }, new[] { answers[0].Data["question"], answers[0].Data["correct"], answers[1].Data["question"], answers[1].Data["correct"] });
+		Assert.Equal(User.ItemCount("xp"), match.Find(e => e.Name == "match_end_reward" && (string)e.Data["item"] == "xp").Data["delta"]);
+		Assert.Equal(2.0, match.Find(e => e.Name == "match_end").Data["question_number"]);
 	}
 }

@@ -1,4 +1,7 @@
+using System.Linq;
+using UnityEngine;
 using UnityEngine.UI;
+using VelrilixServices.LitJson;
 using Xunit;
 
 // The game's language, chosen in the settings modal: the texts and the questions of the language chosen.
@@ -18,6 +21,14 @@ public class LanguageTests
 	{
 		LocaleManager.SetLangKey("en");
 		PlatformUi.NewSession();
+	}
+
+	// Every text of the shipped English depot has its German entry: a key added to one language only fails here.
+	[Fact]
+	public void EveryEnglishTextHasAGermanOne()
+	{
+		Model.ReferenceData refData = JsonMapper.ToObject<Model.ReferenceData>(((TextAsset)Resources.Load("refData")).text);
+		Assert.Empty(refData.Translation_en.All().Select(text => text.Reference).Except(refData.Translation_de.All().Select(text => text.Reference)));
 	}
 
 	[Fact]

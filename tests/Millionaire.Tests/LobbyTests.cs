@@ -238,6 +238,7 @@ public class LobbyTests
 	public void AStageOpenedByTheLevelIsShownOnComingBackUntilTapped()
 	{
 		Play.ToLobby();
+		Command("ABAssign stage_unlock_rewards Control");
 		Command("XPLevel 2");
 		Reenter();
 
@@ -418,6 +419,16 @@ public class LobbyTests
 		Click(Field<JButton>(TopModal<BoxPreviewModal>(), "startButton"));
 		Assert.Equal(Model.GiftBoxCell.GiftBoxCellStates.Active, cell.CellModel.GetBoxCellState());
 		return cell;
+	}
+
+	[Fact]
+	public void TheConsolesBoxCollectAllOpensTheBoxesOfTheFullCellsAndPassesTheEmptyOnes()
+	{
+		View.GiftBoxCell cell = BoxUnlocking();
+
+		Assert.True(PlatformUi.Command("BoxCollectAll"));
+		Assert.True(cell.CellModel.IsEmpty);
+		Assert.True(Field<BoxOpenView>(Current, "boxOpenView").IsActive);
 	}
 
 	[Fact]

@@ -31,11 +31,13 @@ public static class Play
 		SceneManager.LoadScene("Splash");
 	}
 
-	// Ends the program: every object goes and the database's writes end, as when the process ends.
+	// Ends the program: every object goes, the database's writes end and no guided step stays on, as when the process ends.
 	public static void Stop()
 	{
 		Engine.Reset();
 		Drain();
+		FTUEManager.ClearCallbacks();
+		FTUEManager.Abort();
 	}
 
 	// What a first start finds: the game keeps its database open across starts in one process, so its rows go.

@@ -120,6 +120,26 @@ public class RivalTests : IDisposable
 		Assert.DoesNotContain(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "rivals");
 	}
 
+	[Fact]
+	public void ARivalMatchedRightAfterALostGameOpensItsPage()
+	{
+		// two games won, then one lost at its first question: the rival's target follows the player's win rate, and may round to nothing
+		Play.ToLobby();
+		Player.PlayGame(6);
+		Player.PlayGame(6);
+		Player.PlayGame(0);
+		CommandHandlers.ExecuteCommand("EventStart rivals");
+		Player.ToLobby();
+		Player.CloseModals();
+		EventTests.OpenEventPage("Rivals");
+		CommandHandlers.ExecuteCommand("ItemGrant soft_currency 1000");
+
+		PickTheFirstBounty();
+
+		Assert.Equal(RivalEventHelper.State.ActiveRivalry, Rivals.GetState());
+		Assert.True(((Component)Scenes.Get(Object.FindObjectOfType<RivalEventPanel>(), "activeRivalryContent")).gameObject.activeInHierarchy);
+	}
+
 	// A player with a game behind them (a rival's target follows the player's record) starts the rivals event from the console
 	// and opens its page, which offers the bounties.
 	static void ToRivalsPage()

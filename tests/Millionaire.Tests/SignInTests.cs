@@ -74,6 +74,9 @@ public class SignInTests
 	public void ConnectPromptLinksFacebookToTheGuestAndGrantsTheReward()
 	{
 		PlatformUi.ToLobby();
+		// the offer comes first
+		GamePlay.CloseModals();
+		Play.Frames(30);
 		string userId = AuthenticationStore.UserId;
 		ConnectModal connect = PlatformUi.Shown<ConnectModal>();
 
@@ -240,9 +243,6 @@ public class SignInTests
 		Engine.ApplicationPause(false);
 		Play.Frames(10);
 		JButton indicator = (JButton)Scenes.Get(Object.FindObjectOfType<HomeView>(), "connectionIssueButton");
-		Assert.True(indicator.gameObject.activeInHierarchy);
-
-		PlatformUi.Reconnect();
 
 		Assert.Equal(AuthenticationStore.AuthRefreshStatus.Refreshed, AuthenticationStore.RefreshStatus);
 		Assert.True(AuthenticationStore.TokenIsValid);

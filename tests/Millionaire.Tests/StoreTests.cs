@@ -38,6 +38,7 @@ public class StoreTests
 	public void APaidPurchaseGrantsItsGemsAndEndsInterstitials()
 	{
 		Play.ToLobby();
+		Command("ABAssign vip Control");
 		long gems = User.ItemCount("hard_currency");
 
 		StoreStandIn.PayNextPurchaseForTest();
@@ -102,6 +103,8 @@ public class StoreTests
 	static RewardedAdButton FreeCoinsAdButton()
 	{
 		Command("PlayerStatsSetGameCount 3");
+		Command("ABAssign ad_theatre Control");
+		Command("ABAssign giftbox_grind Control");
 		Reenter();
 		GameObject button = Field<Utilities.PrefabInstantiator>(Object.FindObjectOfType<HomeView>(), "rewardedAdButtonInstantiator").InstantiatedObject;
 		return button == null || !button.activeInHierarchy ? null : button.GetComponent<RewardedAdButton>();
@@ -239,7 +242,8 @@ public class StoreTests
 		// back in the store, VIP is no longer on sale
 		Click(Field<JButton[]>(TopModal<ConfirmationModal>(), "closeButtons")[0]);
 		Tab<HomeView>();
-		Assert.False(Field<StoreSection>(Tab<StoreView>(), "offerSection").gameObject.activeSelf);
+		Tab<StoreView>();
+		Assert.False(Field<JButton>(Object.FindObjectOfType<StoreSectionContentOffer>(), "vipBanner").gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -268,9 +272,6 @@ public class StoreTests
 	static LTOPanel StarterPack()
 	{
 		Play.ToLobby();
-		Command("ABAssign lto");
-		Command("ForceCloseModals");
-		Reenter();
 		Assert.NotNull(TopModal<LTOModal>());
 		LTOPanel panel = Object.FindObjectOfType<LTOPanel>();
 		Assert.Equal("starter_pack", Field<Model.PlayerOffer>(panel, "playerOffer").OfferReference);
@@ -314,6 +315,7 @@ public class StoreTests
 	{
 		Play.ToLobby();
 		Command("ABAssign ad_theatre");
+		Command("ABAssign giftbox_grind Control");
 		Command("XPLevel 9");
 		Reenter();
 		Command("ForceCloseModals");

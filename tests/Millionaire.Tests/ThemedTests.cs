@@ -20,7 +20,6 @@ public class ThemedTests : IDisposable
 	public void ThemedRoomPlaysItsPacksQuestionsAtTheBetPickedAndItsStarsFillItsTiers()
 	{
 		Play.ToLobby();
-		DataTests.OnServer(server => server["Packs"] = new JArray(SpacePack()));
 		CommandHandlers.ExecuteCommand("EventStart space_room");
 		Play.Until(() => EventHelper.GetActiveEvents().Exists(evnt => evnt.Reference == "space_room"), 10, "the pack and the event");
 		Player.ToLobby();
@@ -65,24 +64,12 @@ public class ThemedTests : IDisposable
 	public void ThemedRoomStaysOffWhileItsPackIsNotOnTheServer()
 	{
 		Play.ToLobby();
+		DataTests.OnServer(server => server["Packs"] = new JArray());
 		CommandHandlers.ExecuteCommand("EventStart space_room");
 		Play.Frames(120);
 
 		Assert.False(QuestionStore.IsPackReady("theme_space"));
 		Assert.DoesNotContain(EventHelper.GetActiveEvents(), evnt => evnt.Reference == "space_room");
 		Assert.DoesNotContain(StageStore.GetActiveStages(Millionaire.Instance.User.Level), stage => stage.Reference == "stage_space");
-	}
-
-	// The Space Room's pack: a space question at each difficulty of the ladder.
-	static JObject SpacePack()
-	{
-		JArray questions = new JArray();
-		for (int difficulty = 1; difficulty <= 15; difficulty++)
-		{
-			JArray answers = new JArray();
-			foreach (string answer in new[] { "Yes", "No", "Maybe", "Never" }) answers.Add(new JObject { { "text", answer }, { "correct", answer == "Yes" } });
-			questions.Add(new JObject { { "reference", "space_" + difficulty }, { "text", "Space question " + difficulty + "?" }, { "subject", "Science" }, { "grade", difficulty.ToString() }, { "order", difficulty }, { "answers", answers } });
-		}
-		return new JObject { { "reference", "theme_space" }, { "locale", "en" }, { "id", 60 }, { "active_version", 1 }, { "global", false }, { "categories", new JArray(new JObject { { "questions", questions } }) } };
 	}
 }

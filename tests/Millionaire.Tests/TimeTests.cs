@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,6 +60,28 @@ public class TimeTests
 	}
 
 	[Fact]
+	public void BackFromTheBackgroundTheGameClockIsTheServersAgain()
+	{
+		try
+		{
+			Velrilix.Library.Web.ServerStandIn.ClockAhead = TimeSpan.FromHours(3);
+			PlatformUi.ToLobby();
+			Engine.ApplicationPause(true);
+			Assert.False(SystemTime.HasServerTime);
+			Engine.ApplicationPause(false);
+			Play.Frames(10);
+
+			Assert.True(SystemTime.HasServerTime);
+			Assert.InRange(SystemTime.Now - DateTime.UtcNow, new TimeSpan(2, 59, 0), new TimeSpan(3, 1, 0));
+			Assert.False(((JButton)Scenes.Get(Object.FindObjectOfType<HomeView>(), "connectionIssueButton")).gameObject.activeInHierarchy);
+		}
+		finally
+		{
+			Velrilix.Library.Web.ServerStandIn.ClockAhead = TimeSpan.Zero;
+		}
+	}
+
+	[Fact]
 	public void LeavingTheGameSchedulesRemindersUnlessTheyAreSwitchedOff()
 	{
 		PlatformUi.ToLobby();
@@ -70,8 +91,7 @@ public class TimeTests
 		Engine.ApplicationPause(false);
 		PlatformUi.Click(settings, "toggleNotifications");
 		GamePlay.Click(((JButton[])Scenes.Get(settings, "closeButtons"))[0]);
-		// back from the background the game has no server time until the player reconnects
-		PlatformUi.Reconnect();
+		Play.Frames(10);
 
 		string paused = PlatformUi.Output(() => Engine.ApplicationPause(true));
 		Assert.Contains("Local notification 600000 (player_inactive_1", paused);
@@ -84,7 +104,7 @@ public class TimeTests
 	{
 		PlatformUi.ToLobby();
 		PlatformUi.Command("DebugLoadScene Game");
-		Play.Until(() => Object.FindObjectsOfType<QuestionView>().Any(view => view.gameObject.activeInHierarchy), 30, "the first question");
+		GamePlay.UntilQuestion();
 		Text cash = (Text)Scenes.Get(Object.FindObjectOfType<QuestionView>(), "cashText");
 		Assert.Equal("100", cash.text);
 

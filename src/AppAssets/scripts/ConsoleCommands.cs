@@ -21,6 +21,7 @@ using Model;
 using Controller;
 using UnityEngine.SceneManagement;
 using GeekTools;
+using Debug = UnityEngine.Debug;
 
 public static class ConsoleCommands
 {
@@ -37,6 +38,7 @@ public static class ConsoleCommands
     [CommandHandler(Description="Print User Id")]
 	public static void PrintUserId()
     {
+		Debug.Log("User Id: " + AuthenticationStore.UserId);
     }
 
 	[CommandHandler(Description="Print Ad ID")]
@@ -44,6 +46,7 @@ public static class ConsoleCommands
 	{
         Adjust.getGoogleAdId(adId =>
 		{
+			Debug.Log("Ad Id: " + adId);
 		});
 	}
 
@@ -56,17 +59,20 @@ public static class ConsoleCommands
         keys.Sort();
 		foreach (var test in keys)
 		{
+			Debug.Log(test + ": " + assignments[test]);
 		}
 	}
 
 	[CommandHandler(Description = "Print purchase stats")]
 	public static void PrintPurchaseStats()
 	{
+		Debug.Log("Purchases: " + PlayerStats.GetUserInstance().PurchaseCount + ", total spent: " + PlayerStats.GetUserInstance().TotalSpent + ", largest: " + PlayerStats.GetUserInstance().LargestPurchase);
 	}
 
 	[CommandHandler(Description = "Print average payout tier")]
 	public static void PrintAvgCorrect()
 	{
+		Debug.Log("Average final tier: " + PlayerStats.GetUserInstance().AverageFinalTier + ", average correct questions: " + PlayerStats.GetUserInstance().AverageCorrectQuestions);
 	}
 
 	[CommandHandler(Description = "Force Close All Modals")]
@@ -82,11 +88,13 @@ public static class ConsoleCommands
     [CommandHandler(Description = "Print active purchases currently being processed by IAP Manager")]
     public static void IapPrintActivePurchases()
     {
+        Debug.Log("Active purchase: " + (IAPManager.Instance.ActivePurchase ?? "none"));
     }
 
     [CommandHandler(Description = "Print unmatched receipts in IAP Manager")]
     public static void IapPrintUnmatchedReceipts()
     {
+        Debug.Log("Unmatched receipts: " + string.Join(", ", IAPManager.Instance.UnmatchedReceipts));
     }
 
     [CommandHandler(Description = "Disable IAP validation, leaving all native receipts unclaimed")]
@@ -147,6 +155,7 @@ public static class ConsoleCommands
 		var goals = gp.AssociatedPlayerGoals.WhereActive.ToList();
 		foreach (var playerGoal in goals)
 		{
+			Debug.Log(playerGoal.GoalReference + ": " + playerGoal.Progress + "/" + playerGoal.ProgressRequirement + ", claimed: " + playerGoal.RewardClaimed + ", expires: " + playerGoal.ExpirationDate);
 		}
     }
 
@@ -156,6 +165,7 @@ public static class ConsoleCommands
 		var associatedGoals = PlayerGoalStore.GetAllAssociatedWithGoal(goalRef);
 		foreach (var playerGoal in associatedGoals)
 		{
+			Debug.Log(playerGoal.GoalPlacementReference + ": " + playerGoal.Progress + "/" + playerGoal.ProgressRequirement + ", claimed: " + playerGoal.RewardClaimed + ", expires: " + playerGoal.ExpirationDate);
 		}
 	}
 
@@ -455,7 +465,7 @@ public static class ConsoleCommands
 		var boxes = GiftBoxCellStore.All();
 		foreach (var box in boxes)
 		{
-			box.CollectRewards(Millionaire.Instance.User, "console");
+			if (!box.IsEmpty) box.CollectRewards(Millionaire.Instance.User, "console");
 		}
 	}
 
@@ -474,12 +484,14 @@ public static class ConsoleCommands
     [CommandHandler(Description = "Display the forced draws which will affect the next opened box")]
     public static void BoxPrintForcedDrawsForNextBox()
     {
+		Debug.Log("Forced draws for next box: " + string.Join(", ", GiftBoxForcedDrawTracker.GetForcedDrawsForNextBox().Select(draw => draw.ItemReference)));
     }
 
     [CommandHandler(Description = "Display some useful info about the Giftbox Extra Ad Card feature")]
     public static void BoxExtraAdCardPrintInfo()
     {
         var user = Millionaire.Instance.User;
+		Debug.Log("Bonus card from ad: " + GiftboxExtraAdCardHelper.EligibleForBonusCardFromAd(user) + ", from hard currency: " + GiftboxExtraAdCardHelper.EligibleForBonusCardFromHardCurrencySpend(user) + ", chance forced to 100: " + GiftboxExtraAdCardHelper.DebugAlwaysRollTrueForExtraCard);
     }
 
     [CommandHandler(Description = "Toggle whether or not to force the chances of drawing a bonus ad card in a giftbox to be 100.")]
@@ -552,6 +564,7 @@ public static class ConsoleCommands
 		}
 		foreach (var playerOffer in currentOffers)
 		{
+			Debug.Log(playerOffer.OfferReference + " expires in " + playerOffer.TimeRemaining);
 		}
     }
 
@@ -610,6 +623,7 @@ public static class ConsoleCommands
 
 		for (int i = 0; i < group.Triggers.Length; i++)
 		{
+			Debug.Log(reference + " is ready to activate on trigger " + group.Triggers[i]);
 		}
 	}
 
@@ -663,6 +677,7 @@ public static class ConsoleCommands
 	[CommandHandler(Description = "Print Event Progress")]
 	public static void EventPrintProgress([Autocomplete(typeof(PlayerEventProgressStore), "AllEventReferences")] string reference)
 	{
+		Debug.Log(reference + " progress: " + PlayerEventProgressStore.Get(reference).Progress + ", applied: " + PlayerEventProgressStore.Get(reference).AppliedProgress);
 	}
 
 	[CommandHandler(Description = "Reset Event Progress")]
@@ -784,6 +799,7 @@ public static class ConsoleCommands
     {
         var setting = SettingsStore.GetInt("target_blaster.final_tier_complete_behaviour");
         var setString = setting == 0 ? "reset_progress" : setting == 1 ? "maintain_top" : setting == 2 ? "end_event" : "invalid";
+		Debug.Log("target_blaster.final_tier_complete_behaviour: " + setString);
     }
 
     [CommandHandler(Description = "Reset progress for the rivals event of a given reference (reloads the scene).")]
@@ -826,6 +842,7 @@ public static class ConsoleCommands
 
         var teamColorSetting = SettingsStore.GetInt("rivals_event.team_color");
         var teamColorString = teamColorSetting == 0 ? "player_is_random_color" : teamColorSetting == 1 ? "player_blue" : teamColorSetting == 2 ? "player_red" : "invalid";
+		Debug.Log(reference + " state: " + state + ", rivals_event.team_color: " + teamColorString);
     }
 
 	[CommandHandler(Description = "Reset progress and stock for the shop event. Reloads the scene.")]
@@ -915,6 +932,7 @@ public static class ConsoleCommands
 	[CommandHandler(Description = "Displays interstitial ads status")]
 	public static void PrintAdsDisableStatus()
 	{
+		Debug.Log("Interstitial ads disabled: " + Ads.InterstitialAdsDisabled);
 	}
 
 	[CommandHandler(Description = "Toggles displaying correct answer during game")]
@@ -1011,6 +1029,7 @@ public static class ConsoleCommands
 	[CommandHandler(Description = "Get details about server connection")]
 	public static void AuthStatus()
 	{
+		Debug.Log("Auth status: " + AuthenticationStore.AuthStatus + ", authenticated: " + AuthenticationStore.IsAuthenticated + ", token expires in " + AuthenticationStore.SecondsUntilTokenExpires + "s");
 	}
 
     [CommandHandler(Description = "Expire the auth token")]
@@ -1045,6 +1064,7 @@ public static class ConsoleCommands
     [CommandHandler(Description = "Displays system time")]
     public static void ServerTimeDisplay()
     {
+		Debug.Log("System time: " + SystemTime.Now + ", server time: " + SystemTime.HasServerTime);
     }
 
     [CommandHandler(Description = "Forget server time")]
@@ -1139,11 +1159,13 @@ public static class ConsoleCommands
 	    
 		if (objects.Count == 0)
 		{
+			Debug.Log("No object named " + name);
 		}
 		else
 		{
 			foreach (var o in objects)
 			{
+				Debug.Log(o.name + " active: " + o.activeSelf);
 			}
 		}
 	}
@@ -1183,6 +1205,7 @@ public static class ConsoleCommands
 
 	    foreach (FieldInfo field in fields)
 	    {
+			Debug.Log(field.FieldType.Name + " " + field.Name);
 	    }
 	}
 
@@ -1199,6 +1222,7 @@ public static class ConsoleCommands
 
 		foreach (PropertyInfo property in properties)
 		{
+			Debug.Log(property.PropertyType.Name + " " + property.Name);
 		}
 	}
 
@@ -1218,11 +1242,13 @@ public static class ConsoleCommands
 	        var field = component.GetType().GetField(fieldName, InterestingFlags);
 	        if (field != null)
 	        {
+				Debug.Log(o.name + "." + componentName + "." + fieldName + " = " + field.GetValue(component));
 	        }
 
 	        var property = component.GetType().GetProperty(fieldName, InterestingFlags);
 	        if (property != null)
 	        {
+				Debug.Log(o.name + "." + componentName + "." + fieldName + " = " + property.GetValue(component, null));
 	        }
 	    }
 	}
@@ -1230,6 +1256,7 @@ public static class ConsoleCommands
 	[CommandHandler(Description = "Print the manufacturer's model identifier for the current device")]
 	public static void DebugPrintDeviceModel()
     {
+		Debug.Log("Device model: " + SystemInfo.deviceModel);
     }
 
 	[CommandHandler(Description = "Complete the FTUE, grant currency, set level to 10, set game count to 10, and load into the lobby.")]
@@ -1266,6 +1293,7 @@ public static class ConsoleCommands
     {
         PlayerNotificationVariantTracker.DebugGetListOfAllNotificationUsages().ForEach(line =>
         {
+			Debug.Log(line);
         });
     }
 
@@ -1273,6 +1301,7 @@ public static class ConsoleCommands
     public static void SafeAreaPrintDeviceProperties()
     {
         var deviceType = DeviceTypes.GetDeviceType();
+		Debug.Log("Safe area top margin: " + deviceType.SafeAreaTopMargin + ", bottom margin: " + deviceType.SafeAreaBottomMargin + ", canvas scaler match width or height: " + deviceType.CanvasScalerMatchWidthOrHeight + ", debug: " + deviceType.IsDebug);
     }
 
     [CommandHandler(Description = "Override the device properties used for safe area calculation. Reloads the scene.")]
@@ -1313,6 +1342,7 @@ public static class ConsoleCommands
     [CommandHandler(Description = "Print whether or not the current user is eligible for Leagues")]
     public static void LeaguesCheckEligible()
     {
+		Debug.Log("Eligible for leagues: " + LeaguesHelper.EligibleForLeagues(Millionaire.Instance.User.Level));
     }
 
     [CommandHandler(Description = "Post a score delta for the current user")]
@@ -1346,6 +1376,7 @@ public static class ConsoleCommands
         LeaguesHelper.GetLeagueDisplayData(
             displayData =>
             {
+				Debug.Log("League: " + displayData.League.Reference + ", tier: " + displayData.LeagueTier.Reference + ", entries: " + displayData.Entries.Count + ", season ends: " + displayData.SeasonEndTime);
             },
             () => { });
     }
@@ -1358,6 +1389,7 @@ public static class ConsoleCommands
             {
                 foreach (var entry in displayData.Entries)
                 {
+					Debug.Log(entry.Rank + ". " + entry.UserName + ": " + entry.Score);
                 }
             },
             () => { });
@@ -1524,6 +1556,7 @@ public static class ConsoleCommands
 		}
 		foreach (var entity in evnt.TugOfWarBoards.VsBoardScore.TopEntities)
 		{
+			Debug.Log(entity.EntityId + ": " + entity.Score);
 		}
 	}
 
@@ -1539,6 +1572,7 @@ public static class ConsoleCommands
 		var events = EventHelper.GetAllFtueEvents();
 		foreach (var evnt in events)
 		{
+			Debug.Log(evnt.Reference + " (ftue order " + evnt.FtueOrder + "): " + evnt.StartTime + " - " + evnt.EndTime);
 		}
 	}
 
@@ -1583,6 +1617,7 @@ public static class ConsoleCommands
 		foreach (FriendExpertManager.FriendExpertInfo expertInfo in FriendExpertManager.FriendExperts.Values)
 		{
 			FriendManager.SocialFriend friend = FriendManager.Friends.ContainsKey(expertInfo.UserId) ? FriendManager.Friends[expertInfo.UserId] : null;
+			Debug.Log(expertInfo.UserId + " (" + (friend != null ? friend.DisplayName : "not a friend") + "): " + expertInfo.TotalStars + " stars, last login " + expertInfo.LastLoginTime + ", last used " + expertInfo.LastTimeUsed);
 		}
 	}
 
@@ -1638,6 +1673,7 @@ public static class ConsoleCommands
        "Check the user's current eligibility for the daily calendar feature.")]
     public static void CalendarPrintEligibility()
     {
+		Debug.Log("Calendar eligibility: " + DailyCalendarHelper.EligibleForCalendar(Millionaire.Instance.User));
     }
 
     [CommandHandler(Description =
@@ -1646,6 +1682,7 @@ public static class ConsoleCommands
     {
         CalendarDisplayData displayData = DailyCalendarHelper.GetDisplayData();
         CalendarDisplayDataDay currentDayInfo = displayData.GetDayByNumber(displayData.CurrentDay);
+		Debug.Log("Calendar " + displayData.CalendarReference + ", day " + displayData.CurrentDay + ", claimed: " + currentDayInfo.IsClaimed + ", reward: " + currentDayInfo.Reward.Amount + " " + currentDayInfo.Reward.ItemReference + ", next day at " + displayData.DayRolloverTime);
     }
 
     [CommandHandler(Description =
@@ -1671,11 +1708,12 @@ public static class ConsoleCommands
     public static void VIPPrintInfo()
     {
         var vipIsActiveBasedOnExpiry = VIPHelper.CheckIfVipIsActiveAndUpdateExpiryTracking();
+		Debug.Log("VIP active: " + vipIsActiveBasedOnExpiry);
         var benefits = VIPHelper.GetActiveBenefits();
-        foreach (var t in benefits) { }
+        foreach (var t in benefits) { Debug.Log("VIP benefit: " + t.Reference + " (" + t.Type + ")"); }
 
         var targetedMessageTrackingLines = PlayerVIPTargetedMessagingTracker.DebugGetListOfAllMessageTrackingData();
-        foreach (var line in targetedMessageTrackingLines) { }
+        foreach (var line in targetedMessageTrackingLines) { Debug.Log(line); }
     }
 
     [CommandHandler(Description =
@@ -1917,6 +1955,7 @@ public static class ConsoleCommands
     [CommandHandler(Description = "Logs the amount of progress made on the grind giftbox system")]
     public static void GiftboxGrindLog()
     {
+		Debug.Log("Grind progress: " + GiftBoxGrind.ProgressMade + "/" + GiftBoxGrind.MaxProgress + ", cooldown ends: " + GiftBoxGrind.CooldownEndTime);
     }
 
     [CommandHandler(Description = "Grants specified amount of GiftBox progress as if played on specified stage")]
@@ -1957,6 +1996,7 @@ public static class ConsoleCommands
     public static void IapSegmentLog()
     {
 		var segment = IAPSegmentHelper.GetSegmentForShop(PlayerStats.GetUserInstance());
+		Debug.Log("IAP segment: " + (segment != null ? segment.Reference : "none"));
     }
 
 	[CommandHandler(Description = "Open the soft currency mini store.")]

@@ -119,6 +119,11 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 
 	private IEnumerator LoadDestinationScene(string destinationScene)
 	{
+		if (PlayerPrefs.GetInt("Debug_DontLoadNextScene") == 1)
+		{
+			PlayerPrefs.DeleteKey("Debug_DontLoadNextScene");
+			yield break;
+		}
 		yield return this.currentLoadSceneAsyncOperation = SceneManager.LoadSceneAsync(destinationScene);
 		this.SceneLoadInProgress = false;
 		this.currentLoadSceneAsyncOperation = null;

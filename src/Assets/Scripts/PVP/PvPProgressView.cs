@@ -39,7 +39,6 @@ public class PvPProgressView : MonoBehaviour
             tiers.Add(tier);
         }
 
-        opponentNameText.text = opponentData.Name;
         opponentContainer.SetActive(true);
         bankedCashText.text = TextFormatter.Cash(0);
         powerUpButtons.ForEach(button => button.Initialize(Millionaire.Instance.User, powerUpTracker));
@@ -50,6 +49,8 @@ public class PvPProgressView : MonoBehaviour
     public void Show()
     {
         gameObject.SetActive(true);
+        // the name the matchmaking gave, fetched after Initialize
+        opponentNameText.text = mode.OpponentData.Name;
     }
 
     public void Hide()

@@ -94,8 +94,8 @@ namespace Game
 
 			// Match up post times and scores and sort them
 			var newPostTimeScorePairs = new List<Pair<DateTime, int>>();
-			var latestsStorePostTimeTicks = new DateTime(postTimes.Map(time => time.Ticks).Max());
-			var earliestStorePostTimeTicks = new DateTime(postTimes.Map(time => time.Ticks).Min());
+			var latestsStorePostTimeTicks = new DateTime(postTimes.Map(time => time.Ticks).DefaultIfEmpty().Max());
+			var earliestStorePostTimeTicks = new DateTime(postTimes.Map(time => time.Ticks).DefaultIfEmpty().Min());
 		
 			for( int i = 0; i < postTimes.Count; i++ )
 			{

@@ -44,6 +44,15 @@ namespace Utilities
 		private bool loading;
 		private PendingPurchase pending;
 
+		// The purchase started here that the store has not answered yet, and the store's receipts for products no purchase here
+		// started (left unfinished with the store); the console prints them.
+		public string ActivePurchase
+		{
+			get { return pending == null ? null : pending.Purchase.Reference + " (" + pending.TransactionId + ")"; }
+		}
+
+		public readonly List<string> UnmatchedReceipts = new List<string>();
+
 		public void RegisterCallback(IAPCallbackType type, string identifier, Action<PurchaseDetails> callback)
 		{
 			if (!callbacks.ContainsKey(type))
@@ -141,6 +150,7 @@ namespace Utilities
 			{
 				// Not the purchase the player started here: it stays unfinished with the store, nothing is granted.
 				VerboseLog(product.transactionID, "purchase_unexpected", product.definition.id);
+				UnmatchedReceipts.Add(product.definition.id + " (" + product.transactionID + ")");
 				return PurchaseProcessingResult.Pending;
 			}
 

@@ -60,6 +60,8 @@ public class QuestionView : MonoBehaviour
             answers[i].UpdateAnswer(activeQuestion.Answers[i], isViaPowerup, i * 0.1f);
         }
         HideAnswers(activeQuestion.DisabledAnswers);
+        // the console's GameToggleCheats: the right answer shows as the sure pick
+        if (PlayerPrefs.GetInt("Debug_DisplayCorrectAnswer") == 1) ShowPercentages(activeQuestion.Answers.ConvertAll(answer => answer.Correct ? 1f : 0f));
         walkAwayButton.gameObject.SetActive(walkAwayEnabled);
         walkAwayButton.Interactable = walkAwayEnabled;
         // a power-up can be used once per question; a swapped question is still the same turn

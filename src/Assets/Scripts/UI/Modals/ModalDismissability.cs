@@ -1,4 +1,5 @@
-// Whether the user may close a modal (close button, back button). ModalView.ForceDismissAll closes it either way.
+// Whether a modal may be closed (close button, back button, ModalView.ForceDismissAll); one that may not (a guided step)
+// closes itself.
 public enum ModalDismissability
 {
 	Dismissable,

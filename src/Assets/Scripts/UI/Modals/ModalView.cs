@@ -37,12 +37,16 @@ public class ModalView : MonoBehaviour
 		return modal.Dismissability != ModalDismissability.NotDismissable && Dismiss(modal);
 	}
 
+	// Dismisses every modal that may be dismissed; one that may not (a guided step between its steps) stays until it dismisses itself.
 	public void ForceDismissAll()
 	{
 		var open = new List<IModal>(stack);
 		for (int i = open.Count - 1; i >= 0; i--)
 		{
-			Dismiss(open[i]);
+			if (open[i].Dismissability != ModalDismissability.NotDismissable)
+			{
+				Dismiss(open[i]);
+			}
 		}
 	}
 

@@ -221,6 +221,8 @@ public class Millionaire : EventListeningBehaviour
 		//Remove server time during backgrounding to refresh time on resume
 		if (paused)
 			SystemTime.RemoveServerTime();
+		else
+			AuthenticationStore.RefreshAuthToken(null);
 
 		if (RemoteDataUpdater.IsReadyForUpdate)
 		{

@@ -1,6 +1,6 @@
 using VelrilixServices.LitJson;
 
-// How many times the rating prompt has been shown, kept in the player data; reset with each new app version.
+// How many times the rating prompt has been shown (the count reset with each new app version), and when it was last shown; kept in the player data.
 [SQLiteModelName("rating_prompt_tracker")]
 public class RatingPromptTracker : PlayerData
 {
@@ -15,9 +15,17 @@ public class RatingPromptTracker : PlayerData
     [JsonAlias("appearance_count")]
     private int appearanceCount;
 
+    [JsonAlias("last_appearance_time")]
+    private System.DateTime lastAppearanceTime;
+
     public static int RatingPromptAppearanceCount
     {
         get { return instance.appearanceCount; }
+    }
+
+    public static System.DateTime LastAppearanceTime
+    {
+        get { return instance.lastAppearanceTime; }
     }
 
     public static void Load(bool force = false)
@@ -34,6 +42,7 @@ public class RatingPromptTracker : PlayerData
     public static void IncrementRatingPromptAppearanceCount()
     {
         instance.appearanceCount++;
+        instance.lastAppearanceTime = SystemTime.Now;
         instance.Write();
     }
 
