@@ -591,13 +591,17 @@ public static class Scenes
 		return controller;
 	}
 
-	// A modal's prefab: the modal and its close button (its own where it has one, a guided step's is its tap-anywhere button; the level up
-	// modal has none, its continue button closes it).
+	// A modal's prefab: the modal and its close button (its own where it has one; the level up modal and a guided step's have none: the
+	// continue button and the tap-anywhere button move them on).
 	static GameObject Modal(Type type, string name = null)
 	{
 		GameObject prefab = Prefab(name ?? type.ToString(), type);
-		if (type == typeof(LevelUpModal)) return prefab;
-		FieldInfo field = type.GetField(type == typeof(FTUEModal) ? "fullScreenButton" : "closeButton", BindingFlags.Instance | BindingFlags.NonPublic);
+		if (type == typeof(LevelUpModal) || type == typeof(FTUEModal))
+		{
+			Set(prefab.GetComponent(type), "closeButtons", new JButton[0]);
+			return prefab;
+		}
+		FieldInfo field = type.GetField("closeButton", BindingFlags.Instance | BindingFlags.NonPublic);
 		object own = field == null ? null : field.GetValue(prefab.GetComponent(type));
 		JButton close = own as JButton ?? (own is GameObject button ? button.AddComponent<JButton>() : Child<JButton>(prefab.transform, "CloseButton"));
 		Set(prefab.GetComponent(type), "closeButtons", new[] { close });

@@ -356,7 +356,7 @@ static class Player
 		{
 			GenericModal modal = PlatformUi.OnScreen<GenericModal>();
 			if (modal == null) return;
-			GamePlay.Click(((JButton[])Scenes.Get(modal, "closeButtons"))[0]);
+			GamePlay.Click(GamePlay.CloseButton(modal));
 			Play.Frames(120);
 		}
 	}

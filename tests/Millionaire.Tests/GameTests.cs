@@ -80,11 +80,17 @@ public static class GamePlay
 		}, 60, "the next question or the results");
 	}
 
-	// Taps each modal's close button (the level up modal has none: its continue button).
 	public static void CloseModals()
 	{
 		foreach (GenericModal modal in Object.FindObjectsOfType<GenericModal>())
-			if (modal.gameObject.activeInHierarchy) Click(((JButton[])Scenes.Get(modal, modal is LevelUpModal ? "continueButtons" : "closeButtons"))[0]);
+			if (modal.gameObject.activeInHierarchy) Click(CloseButton(modal));
+	}
+
+	// The button that closes a modal: its close button (the level up modal has none: its continue button; a guided step's: its tap anywhere).
+	public static JButton CloseButton(GenericModal modal)
+	{
+		if (modal is LevelUpModal) return ((JButton[])Scenes.Get(modal, "continueButtons"))[0];
+		return modal is FTUEModal ? (JButton)Scenes.Get(modal, "fullScreenButton") : ((JButton[])Scenes.Get(modal, "closeButtons"))[0];
 	}
 
 	// Taps the right or a wrong answer of the question on screen.
