@@ -1,4 +1,4 @@
-// Stand-in for Unity's networking and asset-bundle loading (UnityWebRequest, DownloadHandler(AssetBundle), WWW, AssetBundle; Unity engine, not available here): no address is contacted, every request answers as a failed network request (but those for the push service, which its in-process stand-in Velrilix.Library.Web.PushServiceStandIn answers) and no bundle exists, so the callers' error paths run.
+// Stand-in for Unity's networking and asset-bundle loading (UnityWebRequest, DownloadHandler(AssetBundle), WWW, AssetBundle; Unity engine, not available here): no address is contacted, every request answers as a failed network request (but those for the push service and the data-collection service, which their in-process stand-ins Velrilix.Library.Web.PushServiceStandIn and DataCollectionStandIn answer) and no bundle exists, so the callers' error paths run.
 using System;
 using System.Collections.Generic;
 
@@ -77,13 +77,16 @@ namespace UnityEngine
 		}
 	}
 
-	// A request that has failed at once: there is no network here.
+	// A request that has failed, as there is no network here; but for a post to the data-collection service, which its
+	// in-process stand-in answers. Either is done on the next frame, as a request never comes back in the frame it is made.
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) { }
-		public string error { get { return "Cannot connect to destination host"; } }
-		public string text { get { return ""; } }
-		public override bool keepWaiting { get { return false; } }
+		readonly string m_Text;
+		readonly int m_Frame = Time.frameCount;
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers) { Velrilix.Library.Web.DataCollectionStandIn.Answer(url, postData, out m_Text); }
+		public string error { get { return m_Text == null ? "Cannot connect to destination host" : null; } }
+		public string text { get { return m_Text ?? ""; } }
+		public override bool keepWaiting { get { return Time.frameCount == m_Frame; } }
 		public void Dispose() { }
 	}
 

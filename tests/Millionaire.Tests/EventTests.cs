@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using Xunit;
@@ -121,6 +122,37 @@ public class EventTests : IDisposable
 		Player.CloseModals();
 		Player.ToLobby();
 		Assert.Null(PlatformUi.OnScreen<EventEndingSoonModal>());
+	}
+
+	// An hour and a half before the shipped events end, each Lobby shows the next one's "ends soon", with what the player does in it.
+	[Fact]
+	public void EachShippedEventEndingSoonSaysWhatThePlayerDoesInIt()
+	{
+		Play.ToLobby();
+		CommandHandlers.ExecuteCommand("FTUEComplete");
+		CommandHandlers.ExecuteCommand("ServerTimeAdjust 0 " + (int)(new DateTime(2026, 1, 2, 22, 30, 0, DateTimeKind.Utc) - SystemTime.Now).TotalMinutes);
+		var shown = new System.Collections.Generic.List<string>();
+		for (string description; (description = EndingSoonOnEnteringTheLobby()) != null; ) shown.Add(description);
+
+		// all but Star Hunt, which runs for years yet
+		var ending = EventHelper.GetActiveEvents().FindAll(evnt => evnt.Reference != "star_hunt");
+		Assert.Equal(11, ending.Count);
+		Assert.Equal(ending.ConvertAll(evnt => TranslationStore.Format("event_ending_soon_modal.description", (string)evnt.Name, (string)evnt.ProgressionPhrase)).OrderBy(text => text), shown.OrderBy(text => text));
+	}
+
+	// The Lobby entered again: the text of the "ends soon" among its modals, if there is one; the modals are closed.
+	static string EndingSoonOnEnteringTheLobby()
+	{
+		Player.ToLobby();
+		string description = null;
+		GenericModal modal;
+		for (int round = 0; round < 10 && (modal = PlatformUi.OnScreen<GenericModal>()) != null; round++)
+		{
+			if (modal is EventEndingSoonModal) description = ((UnityEngine.UI.Text)Scenes.Get(modal, "description")).text;
+			GamePlay.Click(GamePlay.CloseButton(modal));
+			Play.Frames(120);
+		}
+		return description;
 	}
 
 	[Fact]

@@ -178,8 +178,9 @@ public class GameTests
 		Assert.Equal(TextFormatter.Cash(100), Text(GamePlay.QuestionScreen, "cashText"));
 	}
 
+	// Before the first answer, the ladder names the opponent and shows nothing banked.
 	[Fact]
-	public void TheLadderNamesTheOpponentTheMatchmakingFound()
+	public void TheLadderNamesTheOpponentTheMatchmakingFoundAndBanksNothingYet()
 	{
 		Play.ToLobby();
 		GamePlay.StartFromLobby();
@@ -187,6 +188,7 @@ public class GameTests
 		string name = Millionaire.Instance.GameParameters.Mode.OpponentData.Name;
 		Assert.False(string.IsNullOrEmpty(name));
 		Assert.Equal(name, Text(GamePlay.Ladder, "opponentNameText"));
+		Assert.Equal(TextFormatter.Cash(0), Text(GamePlay.Ladder, "bankedCashText"));
 	}
 
 	[Fact]

@@ -23,12 +23,40 @@ public class LanguageTests
 		PlatformUi.NewSession();
 	}
 
-	// Every text of the shipped English depot has its German entry: a key added to one language only fails here.
+	// Every text of the shipped English depot has its German entry and the other way round: a key added to one language only fails here.
 	[Fact]
-	public void EveryEnglishTextHasAGermanOne()
+	public void EveryTextHasItsEntryInBothLanguages()
 	{
 		Model.ReferenceData refData = JsonMapper.ToObject<Model.ReferenceData>(((TextAsset)Resources.Load("refData")).text);
-		Assert.Empty(refData.Translation_en.All().Select(text => text.Reference).Except(refData.Translation_de.All().Select(text => text.Reference)));
+		var english = refData.Translation_en.All().Select(text => text.Reference);
+		var german = refData.Translation_de.All().Select(text => text.Reference);
+		Assert.Empty(english.Except(german));
+		Assert.Empty(german.Except(english));
+	}
+
+	// A guest who played in German and comes back to English on a later start is a "Guest" again, with the same number.
+	[Fact]
+	public void BackInEnglishTheGuestIsAGuestAgain()
+	{
+		PlatformUi.ToLobby();
+		try
+		{
+			string number = AuthenticationStore.UserName.Substring("Guest ".Length);
+			PlatformUi.Click(ChooseInSettings("Deutsch"), "okButton");
+			Play.Until(() => Play.Scene == "Loader", 10, "the loader");
+			Play.UntilLobby();
+			Assert.Equal("Gast " + number, AuthenticationStore.UserName);
+			PlatformUi.Relaunch();
+			Play.UntilLobby();
+			GamePlay.CloseModals();
+
+			PlatformUi.Click(ChooseInSettings("English"), "okButton");
+			Play.Until(() => Play.Scene == "Loader", 10, "the loader");
+			Play.UntilLobby();
+
+			Assert.Equal("Guest " + number, AuthenticationStore.UserName);
+		}
+		finally { BackToEnglish(); }
 	}
 
 	[Fact]

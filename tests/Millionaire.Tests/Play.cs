@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -31,13 +32,16 @@ public static class Play
 		SceneManager.LoadScene("Splash");
 	}
 
-	// Ends the program: every object goes, the database's writes end and no guided step stays on, as when the process ends.
+	// Ends the program: every object goes, the database's writes end, no guided step stays on and the sign-in providers
+	// the game registered at its start go with the credentials read for them, as when the process ends.
 	public static void Stop()
 	{
 		Engine.Reset();
 		Drain();
 		FTUEManager.ClearCallbacks();
 		FTUEManager.Abort();
+		((List<IAuthProvider>)typeof(AuthenticationStore).GetField("providers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		typeof(AuthenticationStore).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	// What a first start finds: the game keeps its database open across starts in one process, so its rows go.

@@ -74,6 +74,7 @@ namespace Model
 				{
 					continue;
 				}
+				UnityEngine.Debug.Log(kvp.Key + ": " + kvp.Value.Watched + " watched, period ends " + kvp.Value.PeriodEnd);
 			}
 		}
 

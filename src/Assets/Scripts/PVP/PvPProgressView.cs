@@ -135,7 +135,7 @@ public class PvPProgressView : MonoBehaviour
         }
         if (!gameOver)
         {
-            ShowBanked(safeTierIndex);
+            ShowBanked(System.Math.Min(safeTierIndex, toIndex - 1));
         }
         foreach (View.PowerUpButton button in powerUpButtons)
         {
@@ -181,7 +181,7 @@ public class PvPProgressView : MonoBehaviour
         return tierIndex == tierInfos.Count - 1;
     }
 
-    // The cash the player keeps if the game ends now: that of the tier given, none below the first.
+    // The cash the player keeps if the game ends now: that of the tier given (a tier passed), none below the first.
     private void ShowBanked(int tierIndex)
     {
         bankedCashText.text = TextFormatter.Cash(tierIndex < 0 ? 0 : tierInfos[tierIndex].CashAmount);

@@ -30,6 +30,7 @@ public static class LocaleManager {
   }
 
   public static void LogLocaleDetails() {
+    Debug.Log("Language: " + LangKey + ", locale: " + Locale + ", device locale: " + DeviceLocale);
   }
 
   private static void UpdateLangKeyAndLocale() {
