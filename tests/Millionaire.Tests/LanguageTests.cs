@@ -16,6 +16,14 @@ public class LanguageTests
 		return PlatformUi.Shown<ConfirmationModal>();
 	}
 
+	// Picks the language in the settings modal and confirms it: the game reloads the Lobby in that language.
+	static void SwitchTo(string language)
+	{
+		PlatformUi.Click(ChooseInSettings(language), "okButton");
+		Play.Until(() => Play.Scene == "Loader", 10, "the loader");
+		Play.UntilLobby();
+	}
+
 	// The language a new process starts with again (it is kept in the prefs, which the next test's first start clears).
 	static void BackToEnglish()
 	{
@@ -42,17 +50,13 @@ public class LanguageTests
 		try
 		{
 			string number = AuthenticationStore.UserName.Substring("Guest ".Length);
-			PlatformUi.Click(ChooseInSettings("Deutsch"), "okButton");
-			Play.Until(() => Play.Scene == "Loader", 10, "the loader");
-			Play.UntilLobby();
+			SwitchTo("Deutsch");
 			Assert.Equal("Gast " + number, AuthenticationStore.UserName);
 			PlatformUi.Relaunch();
 			Play.UntilLobby();
 			GamePlay.CloseModals();
 
-			PlatformUi.Click(ChooseInSettings("English"), "okButton");
-			Play.Until(() => Play.Scene == "Loader", 10, "the loader");
-			Play.UntilLobby();
+			SwitchTo("English");
 
 			Assert.Equal("Guest " + number, AuthenticationStore.UserName);
 		}
