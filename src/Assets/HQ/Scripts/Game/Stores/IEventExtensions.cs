@@ -152,7 +152,7 @@ public static class IEventExtensions {
     ///</summary>
     public static bool ShouldLoadContent(this IEvent evt) {
         var now = SystemTime.Now;
-        if (!evt.Feature.Enabled || !evt.Feature.FilterCriteriaMet) {
+        if (evt.Feature != null && (!evt.Feature.Enabled || !evt.Feature.FilterCriteriaMet)) {
             return false;
         }
         if (now.AddHours(SettingsStore.GetInt("asset_bundle_preload_time_hours")) < evt.StartTime || now > evt.EndTime) {

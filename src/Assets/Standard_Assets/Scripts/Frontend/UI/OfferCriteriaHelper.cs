@@ -64,7 +64,7 @@ public class OfferCriteriaHelper : SingletonMonoBehaviour<OfferCriteriaHelper>
     }
 
     public static void RegisterNewEvent(IEvent evt) {
-        SingletonMonoBehaviour<OfferCriteriaHelper>.Instance.newEvents.Add(evt.Feature.Reference);
+        if (evt.Feature != null) SingletonMonoBehaviour<OfferCriteriaHelper>.Instance.newEvents.Add(evt.Feature.Reference);
     }
     #endregion // UpdateValues
 
