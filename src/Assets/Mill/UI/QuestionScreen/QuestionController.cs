@@ -252,7 +252,7 @@ public class QuestionController : EventListeningBehaviour, ISubViewController {
             expertPowerup = PowerUpStore.Get("powerup_expert_item");
             expertCost = this.powerUpTracker.CalcInGameCostForPowerup(expertPowerup);
             didConsume = Game.PowerUps.CanConsumePowerupItem(expertPowerup, user, expertCost);
-            didConsumeItem = Game.PowerUps.ConsumePowerupItemInGame(expertPowerup, this.powerUpTracker, user, expertCost,
+            didConsumeItem = didConsume && Game.PowerUps.ConsumePowerupItemInGame(expertPowerup, this.powerUpTracker, user, expertCost,
                 new Game.PowerUps.PowerupUsageLogInfo(this.mode.Stage.Reference, this.activeQuestion.Index, this.mode.LoggingRoundReference(), expertResponse.Expert));
         }
         if (!didConsume) {
