@@ -124,7 +124,7 @@ public static class QuestionStore
         if (result.Count < amount)
         {
             newPackRequired = true;
-            List<Question> secondary = Database.Query<Question>(string.Format(query, DefaultDifficultyConditionStr), new object[] {
+            List<Question> secondary = Database.Query<Question>(string.Format(query, DefaultDifficultyConditionStr + " AND (" + DifficultyConditionStr + ") IS NOT 1"), new object[] {
                 difficulty, LocaleManager.LangKey + '%', amount - result.Count
             });
             result.AddRange(secondary);
@@ -175,7 +175,7 @@ public static class QuestionStore
         });
         if (result.Count < amount && doFallback)
         {
-            List<Question> secondary = Database.Query<Question>(string.Format(query, DefaultDifficultyConditionStr), new object[]
+            List<Question> secondary = Database.Query<Question>(string.Format(query, DefaultDifficultyConditionStr + " AND (" + DifficultyConditionStr + ") IS NOT 1"), new object[]
             {
                 difficulty, pack, amount - result.Count
             });

@@ -160,6 +160,19 @@ public class DataTests
 	}
 
 	[Fact]
+	public void AskingAPackForMoreQuestionsThanItHoldsGivesEachOfItsQuestionsOnce()
+	{
+		Play.ToLobby();
+		OnServer(server => server["Packs"] = new JArray(Pack("theme_space_en", false, 1, "space_1:3", "space_2:3")));
+		Factory.Pack fetched = null;
+		QuestionStore.FetchPack("theme_space_en", pack => fetched = pack);
+		Play.Until(() => fetched != null, 5, "the pack");
+
+		var themed = QuestionStore.PickFromPack(3, "theme_space_en", 3);
+		Assert.Equal(new[] { "space_1", "space_2" }, themed.Select(q => q.Reference).OrderBy(r => r));
+	}
+
+	[Fact]
 	public void RunningLowOnQuestionsFetchesANewGlobalPackOfThePlayersLanguage()
 	{
 		Play.ToLobby();
