@@ -50,6 +50,7 @@ namespace Model
 				if(previousItemRef == reward.ItemReference){
 					break;
 				}
+				previousItemRef = reward.ItemReference;
 			}
 
 			return reward.ItemAmount;
