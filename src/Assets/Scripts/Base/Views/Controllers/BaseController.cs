@@ -136,7 +136,7 @@ public abstract class BaseController : EventListeningBehaviour
 
     protected void TriggerLTO(User user, OfferGroup.Trigger trigger, bool showCurrentlyActiveIfNoneNew, UnityEngine.Events.UnityAction callback, string parameter = null)
     {
-        if (FTUEManager.IsActive() || baseModals.NumberOfModalsOnStack > 0 || this.BoxOpenView.IsActive)
+        if (FTUEManager.IsActive() || baseModals.NumberOfModalsOnStack > 0 || (this.BoxOpenView != null && this.BoxOpenView.IsActive))
         {
             // Do not risk interfering with other UI
             callback.SafeInvoke();
@@ -345,6 +345,12 @@ public abstract class BaseController : EventListeningBehaviour
 
     protected void ShowExpertUnlockView(ExpertUpgradeView.UnlockAnimationData data)
     {
+        if (expertUpgradeView == null)
+        {
+            data.OnClose.SafeInvoke();
+            return;
+        }
+
         expertUpgradeView.gameObject.SetActive(true);
         expertUpgradeView.PlayUnlockAnimation(data);
     }
