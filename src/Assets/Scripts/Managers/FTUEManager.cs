@@ -70,7 +70,7 @@ public static class FTUEManager
                     ActiveTriggerParameter = value;
                     ActivateFTUE(ftue, suppressModalTrigger);
                 }
-                else if (ftue.Queue)
+                else if (ftue.Queue && ftue != ActiveFTUE && !queue.Contains(ftue))
                 {
                     queue.Enqueue(ftue);
                 }
