@@ -309,4 +309,15 @@ public class DataTests
 		Assert.True(after.UpsellShownAtLeastOnce);
 		Assert.True(after.VipTimeHasExpiredAndRenewModalNotShown);
 	}
+
+	[Fact]
+	public void APlayerDataRecordThatCannotBeReadDoesNotStopTheNextStartReachingTheLobby()
+	{
+		Play.ToLobby();
+		Play.Stop();
+		Database.Load();
+		Database.NonQuery("INSERT INTO player_data (model, reference, json) VALUES (@0, @1, @2)", "player_meta_goal", "x", "{");
+
+		Play.ToLobby(false);
+	}
 }

@@ -43,6 +43,10 @@ public class PlayerData
             {
                 var record = Database.ReadRow<DatabaseRecord>(data);
                 var playerData = record.DeserializeData<T>();
+                if (playerData == null)
+                {
+                    continue;
+                }
                 playerData.Reference = record.Reference;
                 dataRecords.Add(playerData);
             }
