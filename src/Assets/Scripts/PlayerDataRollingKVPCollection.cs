@@ -28,12 +28,13 @@ public class PlayerDataRollingKVPCollection<T> : IEnumerable<KeyValuePair<string
 
         lastAddedIndex = Math.Max(0, GetIntIndexForKey(LAST_ADDED));
 
-        foreach (var kv in keys)
+        for (int i = 1; i <= 50; i++)
         {
-            if (kv.Value == LAST_ADDED || !values.ContainsKey(kv.Key))
+            var slot = ((lastAddedIndex + i) % 50).ToString();
+            if (!keys.ContainsKey(slot) || keys[slot] == LAST_ADDED || !values.ContainsKey(slot))
                 continue;
 
-            dictionary[kv.Value] = values[kv.Key];
+            dictionary[keys[slot]] = values[slot];
         }
     }
 
@@ -50,7 +51,11 @@ public class PlayerDataRollingKVPCollection<T> : IEnumerable<KeyValuePair<string
         {
             SetKeyAndValueAtInternalIndex(lastAddedIndex, key, value);
             lastAddedIndex = lastAddedIndex >= 49 ? 0 : lastAddedIndex + 1;
+            var evictedIndex = lastAddedIndex.ToString();
+            var evicted = keys.ContainsKey(evictedIndex) ? keys[evictedIndex] : null;
             SetKeyAndValueAtInternalIndex(lastAddedIndex, LAST_ADDED, default(T));
+            if (evicted != null && evicted != LAST_ADDED && GetIndexForKey(evicted) == null)
+                dictionary.Remove(evicted);
             t.Commit();
         }
     }
