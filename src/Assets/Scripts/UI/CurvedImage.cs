@@ -141,7 +141,7 @@ public class CurvedImage : Image
 		}
 
 		var textureCoordinate = Vector2.Scale (spriteRect.size, t) + spriteRect.min;
-		textureCoordinate.y = 1f - textureCoordinate.y;
+		textureCoordinate.y = spriteRect.yMin + spriteRect.yMax - textureCoordinate.y;
 
 		vertHelper.AddVert (position, color, textureCoordinate);
 	}
