@@ -111,8 +111,8 @@ namespace View {
             var numObtainedExperts = 0;
             var regularItemObtained = false;
             for(var i = 0; i < this.expertList.Count; ++i) {
-                Model.PlayerExpert playerExpert = PlayerExpertStore.Get(this.expertList[i].Reference);
-                this.expertMenuItemList[i].Refresh((int) user.ItemCount(this.expertList[i].Reference));
+                Model.PlayerExpert playerExpert = PlayerExpertStore.Get(this.expertMenuItemList[i].Expert.Reference);
+                this.expertMenuItemList[i].Refresh((int) user.ItemCount(this.expertMenuItemList[i].Expert.Reference));
                 if(playerExpert != null) {
                     regularItemObtained = true;
                     if(!playerExpert.Expert.Legendary) {
