@@ -22,6 +22,9 @@ public class GradientImage : Image
 		var times = new SortedSet<float>();
 		foreach (var key in from.colorKeys) { times.Add(key.time); }
 		foreach (var key in to.colorKeys) { times.Add(key.time); }
+		var alphaTimes = new SortedSet<float>();
+		foreach (var key in from.alphaKeys) { alphaTimes.Add(key.time); }
+		foreach (var key in to.alphaKeys) { alphaTimes.Add(key.time); }
 
 		var colorKeys = new List<GradientColorKey>();
 		var alphaKeys = new List<GradientAlphaKey>();
@@ -29,7 +32,11 @@ public class GradientImage : Image
 		{
 			Color color = Color.Lerp(from.Evaluate(time), to.Evaluate(time), t);
 			colorKeys.Add(new GradientColorKey(color, time));
-			alphaKeys.Add(new GradientAlphaKey(color.a, time));
+		}
+		foreach (float time in alphaTimes)
+		{
+			float alpha = Mathf.Lerp(from.Evaluate(time).a, to.Evaluate(time).a, t);
+			alphaKeys.Add(new GradientAlphaKey(alpha, time));
 		}
 
 		var blend = new Gradient();
