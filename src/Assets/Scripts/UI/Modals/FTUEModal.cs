@@ -279,7 +279,7 @@ public class FTUEModal : GenericModal
       Raycaster = null;
       Destroy = false;
       Order = order;
-      OverrideSorting = true;
+      OverrideSorting = existingCanvas.overrideSorting;
     }
 
     public void CleanUp()
