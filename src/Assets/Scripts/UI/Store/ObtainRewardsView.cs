@@ -85,8 +85,7 @@ namespace View
                 break;
               }
 
-              gameObject.SetActive(false);
-              actionQueue.Enqueue(resume => EventManager.Trigger(EventKeys.ShowBoxOpenView,
+              actionQueue.Enqueue(resume => { gameObject.SetActive(false); EventManager.Trigger(EventKeys.ShowBoxOpenView,
                                                                  new BoxOpenView.Data(
                                                                    this.data.GrantedRewards,
                                                     onClose     : () =>
@@ -96,7 +95,7 @@ namespace View
                                                                                                             itemAmount.Value);
                                                                     resume();
                                                                   }),
-                                                                 toQueue: true));
+                                                                 toQueue: true); });
             }
 
             break;
