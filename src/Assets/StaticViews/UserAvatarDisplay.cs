@@ -86,6 +86,7 @@ public class UserAvatarDisplay : EventListeningBehaviour
 		EnableDefaultAvatarIcon();
 		SetCurrentLevelProgress(0f);
 		avatarLoaded = false;
+		DestroyDownloadedTexture();
 		discardAvatar = false;
 		fbId = null;
 		ToggleFrameSpin(false);
