@@ -1,3 +1,5 @@
+using System.IO;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // The player's progress that a game leaves: kept in the player data and read back by the next start of the program.
@@ -20,5 +22,21 @@ public class ProgressTests
 		Assert.Equal(50, Millionaire.Instance.User.ItemCount("xp"));
 		Assert.Equal(coins, Millionaire.Instance.User.ItemCount("soft_currency"));
 		Assert.Equal(1000, PlayerStageDataManager.GetCashTotalForStage("stage_01"));
+	}
+
+	[Fact]
+	public void APlayerAtTheTopLevelStillStartsAfterTheLevelCurveIsRaised()
+	{
+		Play.ToLobby();
+		PlatformUi.Command("XPLevel 29");
+		Assert.Equal(30, Millionaire.Instance.User.Level);
+		JObject refData = JObject.Parse(File.ReadAllText(ReferenceDataStore.RefDataPath));
+		refData["level22.0.0"]["entities"].Last["document"]["required_xp"] = 50000;
+		DataTests.OnServer(server => server["Depots"] = refData);
+
+		Play.ToLobby(false);
+
+		Assert.Equal(30, Millionaire.Instance.User.Level);
+		Assert.Equal(50000, Millionaire.Instance.User.ItemCount("xp"));
 	}
 }

@@ -326,6 +326,10 @@ namespace Model
         private long CalculateXPForLevel( int level, float progress )
         {
             var levels = LevelStore.All();
+            if( level >= levels.Count )
+            {
+                return levels[levels.Count - 1].RequiredXp;
+            }
             return levels[level - 1].RequiredXp + Gilbert.LerpLong( 0, levels[level].RequiredXp - levels[level - 1].RequiredXp, progress );
         }
 
