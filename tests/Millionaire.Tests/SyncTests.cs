@@ -88,6 +88,23 @@ public class SyncTests
 	}
 
 	[Fact]
+	public void AStoredDataChangeWithoutAnItemIsSkippedAndTheNextOneStillApplied()
+	{
+		Play.ToLobby();
+		DataTests.OnServer(server =>
+		{
+			var revisions = (JArray)server["Accounts"][AuthenticationStore.UserId]["Revisions"];
+			revisions.Add(new JObject { { "id", "mod-x" }, { "attribute", "quantity" }, { "value", 250 }, { "reason", 3 } });
+			revisions.Add(new JObject { { "id", "mod-1" }, { "item_reference", "player_item:hard_currency" }, { "attribute", "quantity" }, { "value", 250 }, { "reason", 3 } });
+		});
+
+		Play.ToLobby(false);
+
+		Assert.Contains("mod-x", PlayerDataReviser.AppliedRevisions);
+		Assert.Equal(250, Millionaire.Instance.User.ItemCount("hard_currency"));
+	}
+
+	[Fact]
 	public void ChangesMadeWhileOfflineGoUpWhenTheServerAnswersAgain()
 	{
 		Play.ToLobby();

@@ -120,7 +120,7 @@ public static class PlayerDataReviser
 			return false;
 		}
 
-		string[] items = revision.ItemReference.Split(':');
+		string[] items = revision.ItemReference == null ? new string[0] : revision.ItemReference.Split(':');
 		if (string.IsNullOrEmpty(revision.Attribute) || items.Length != 2 || string.IsNullOrEmpty(items[0]) && string.IsNullOrEmpty(items[1]))
 		{
 			LogInventoryAdjustmentError(revision, "invalid reference or attribute");
