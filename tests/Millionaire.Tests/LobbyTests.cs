@@ -478,8 +478,8 @@ public class LobbyTests
 		Click(Field<JButton>(Object.FindObjectsOfType<GoalEntry>().First(e => e.PlayerGoalData == goal), "claimButton"));
 		Assert.Equal(1, PlayerMetaGoalHelper.GetActiveMetaGoal().Progress);
 
-		// the meta goal full, its reward is claimed and the next one starts
-		Command("MetaGoalApplyProgress 2");
+		// the meta goal filled one point past its three, its reward is claimed and the next one starts with that point
+		Command("MetaGoalApplyProgress 3");
 		MetaGoalView meta = Object.FindObjectOfType<MetaGoalView>();
 		Play.Until(() => Field<JButton>(meta, "claimButton").gameObject.activeInHierarchy, 10f, "the meta goal's claim button");
 		long gems = User.ItemCount("hard_currency");
@@ -487,6 +487,9 @@ public class LobbyTests
 
 		Assert.Equal(gems + 10, User.ItemCount("hard_currency"));
 		Assert.Equal("weekly_2", PlayerMetaGoalHelper.GetActiveMetaGoal().Reference);
+		Assert.Equal(1, PlayerMetaGoalHelper.GetActiveMetaGoal().Progress);
+		Command("MetaGoalApplyProgress 1");
+		Assert.Equal(2, PlayerMetaGoalHelper.GetActiveMetaGoal().Progress);
 	}
 
 	[Fact]

@@ -117,7 +117,6 @@ public static class PlayerMetaGoalHelper
 
 		PlayerMetaGoalPool pool = ActiveMetaGoalPool;
 		MillionaireLogger.Instance.Goals.Progress(metaGoal.Reference, StartDateString(pool), metaGoal.MetaGoal.GoalRequirement, amount, metaGoal.Progress, metaGoal.StageReference, META_TAG, 0);
-		amount += pool.ExcessPoints;
 		metaGoal.Progress += amount;
 
 		if (metaGoal.Progress > metaGoal.MetaGoal.GoalRequirement)
@@ -197,6 +196,7 @@ public static class PlayerMetaGoalHelper
 		{
 			SetMetaGoalActive(pickedGoal.Reference, true, false);
 			pickedGoal.Progress += pool.ExcessPoints;
+			pool.SetExcessPoints(0);
 			pickedGoal.Write();
 
 			pool.ToggleActivation(true);
