@@ -171,6 +171,20 @@ public class TweenAnimator : MonoBehaviour
 				onComplete.SafeInvoke();
 			});
 		}
+		else
+		{
+			foreach (TweenAnimationItem item in animationItemList)
+			{
+				item.ResetOriginalState();
+
+				if (sourceObject == null || item.TweenItemType == TweenAnimationItem.TweenItemTypes.Instantiator)
+				{
+					item.ResetItem();
+				}
+			}
+
+			onComplete.SafeInvoke();
+		}
 	}
 
 	/* On Complete action would be invoked when all the transition animations has been completed, 
@@ -184,6 +198,10 @@ public class TweenAnimator : MonoBehaviour
 		if (transitionTweenCollection.Count > 0)
 		{
 			transitionTweenCollection.SetOnComplete(OnEnterTransitionComplete);
+		}
+		else
+		{
+			OnEnterTransitionComplete();
 		}
 	}
 
