@@ -57,7 +57,7 @@ public class TargetBlasterTierList : MonoBehaviour
 
 		tierList.AddItemsAndInit<TargetBlasterTierListEntry, TargetBlasterTier>(tiers.AsList(),
 			(TargetBlasterTierListEntry item, TargetBlasterTier data, int index) => {
-				SetupTier(item, data, index, currentTierIndex, firstUnclaimedRewardIndex, evnt.TargetBlasterTiers.Length);
+				SetupTier(item, data, index + firstUnclaimed, currentTierIndex, firstUnclaimedRewardIndex, evnt.TargetBlasterTiers.Length);
 			},
 			reuse: true);
 
