@@ -73,7 +73,10 @@ public class EventView : HomeSubView
   #region Overrides
   public override void OnShown()
   {
-    eventPanel.OnShown();
+    if (eventPanel != null)
+    {
+      eventPanel.OnShown();
+    }
   }
   #endregion
 
