@@ -473,10 +473,10 @@ namespace View {
             double lastRounded = Math.Round(lastVisible, 1);
             bool userEntryIndexBelowVisibleIndex = !this.userIsOnlyEntry && ((this.userIndex != 0 && (double)this.userIndex <= firstRounded) || (this.userIndex == 0 && (double)this.userIndex < firstRounded));
             bool userJustIndexAboveVisibleIndex = !this.userIsOnlyEntry && (double)this.userIndex >= lastRounded;
-            if (this.userInWinners) {
+            if (this.userInWinners && !this.userNotOnList) {
                 this.AnchorUserEntry(anchored: false);
             }
-            if (this.userNotOnList || userJustIndexAboveVisibleIndex) {
+            else if (this.userNotOnList || userJustIndexAboveVisibleIndex) {
                 this.AnchorUserEntry(anchored: true);
             }
             else if (userEntryIndexBelowVisibleIndex) {
