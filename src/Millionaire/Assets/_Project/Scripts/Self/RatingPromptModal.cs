@@ -315,7 +315,7 @@ public class RatingPromptModal : GenericModal
 
     private void CloseModalAndSetCloseReasonForLogging(CloseReason reason, UnityEngine.Events.UnityAction onComplete)
     {
-        LogModalClosed(reason, state);
+        closeReason = reason;
         Dismiss();
         onComplete.SafeInvoke();
     }
