@@ -492,6 +492,32 @@ public class LobbyTests
 		Assert.Equal(2, PlayerMetaGoalHelper.GetActiveMetaGoal().Progress);
 	}
 
+	// The stage carousel left on its last stage, an event's stage goes: the stages open again on the fewer stages left.
+	[Fact]
+	public void TheStagesOpenAgainWhenAnEventsStageWentWhileTheyWereLeftOnTheLast()
+	{
+		Play.ToLobby();
+		Command("EventStart target_blaster");
+		Play.Frames(60);
+		StageView stages = GamePlay.Stages();
+		GenericCarousel carousel = Field<GenericCarousel>(stages, "stageCarousel");
+		for (int i = carousel.CurrentCarouselIndex; i < carousel.NumberOfItems - 1; i++)
+		{
+			Click(Field<JButton>(carousel, "nextPanelArrow"));
+			Play.Frames(30);
+		}
+		Assert.False(Field<JButton>(carousel, "nextPanelArrow").gameObject.activeInHierarchy);
+		Click(Field<JButton>(stages, "backButton"));
+		Play.Frames(30);
+
+		Command("EventStop target_blaster");
+		Play.Frames(90);
+		stages = GamePlay.Stages();
+
+		Assert.True(stages.gameObject.activeInHierarchy);
+		Assert.Equal(StageStore.Get("stage_01").Name, Field<Text>(stages, "stageNameText").text);
+	}
+
 	[Fact]
 	public void AnAdTakesItsMinutesOffABoxsUnlockAndTheReadyBoxIsCollected()
 	{

@@ -79,6 +79,7 @@ public class GenericCarousel : MonoBehaviour, IDragHandler, IBeginDragHandler, I
         Cleanup();
 
         this.carouselItems = carouselItems;
+        CurrentCarouselIndex = Mathf.Min(CurrentCarouselIndex, carouselItems.Count - 1);
 
         if (scroolDirection == ScroolDirections.Horizontal)
         {
