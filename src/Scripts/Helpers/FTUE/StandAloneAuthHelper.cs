@@ -127,7 +127,7 @@ public static class StandAloneAuthHelper
             case LinkStatus.NotLinked_DoesntMatchLinkedAccount:
                 return new ConfirmationModal.Data(
                                                     title: TranslationStore.Get("auth.sign_in_error_title"),
-                                                    description: TranslationStore.Get("auth.sign_in_success"));
+                                                    description: TranslationStore.Get("generic_error"));
             default:
                 return new ConfirmationModal.Data(
                                                     title: TranslationStore.Get("auth.sign_in_error_title"),
