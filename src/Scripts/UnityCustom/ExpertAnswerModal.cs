@@ -121,6 +121,8 @@ public class ExpertAnswerModal : GenericModal
 
                     letterText1.text = letters[data.Weights[0]];
                     letterText2.text = letters[data.Weights[1]];
+                    letterText1.color = incorrectOptionColor;
+                    letterText2.color = incorrectOptionColor;
                     letterText1.gameObject.SetActive(true);
                     letterText2.gameObject.SetActive(true);
                 }
