@@ -134,7 +134,7 @@ public class MillionDollarWinnerView : EventListeningBehaviour
     private void FillWinners(List<LeaderboardManager.Entity> entityList, int count)
     {
         var fillList = new List<LeaderboardManager.Entity>();
-        for (var i = winnerList.Count; i < count; i++) fillList.Add(entityList[0]);
+        for (var i = scrollList.Items.Count; i < count && entityList.Count > 0; i++) fillList.Add(entityList[0]);
         scrollList.AddItemsAndInit<MillionDollarWinnerItem, LeaderboardManager.Entity>(fillList, (item, data, index) =>
         {
             item.Initialize(data);
