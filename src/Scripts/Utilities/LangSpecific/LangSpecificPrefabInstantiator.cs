@@ -14,6 +14,9 @@ public class LangSpecificPrefabInstantiator : MonoBehaviour {
   public T Instantiate<T>() {
     var locale = LocaleManager.LangKey;
     var instantiator = instantiatorsByLangKey.Find((sprite) => sprite.LangKey == locale);
+    if (instantiator == null) {
+      return default(T);
+    }
 
     usedInstantiator = instantiator.Instantiator;
     return usedInstantiator.Instantiate<T>();
