@@ -238,7 +238,7 @@ public class ItemIconHelper : MonoBehaviour {
         break;
     }
 
-    if (!string.IsNullOrEmpty(typeToUse)) {
+    if (!string.IsNullOrEmpty(typeToUse) && typeToUse != descriptor.IconType) {
       return GetSpecificReference(new IconDescriptor(descriptor.ItemReference, typeToUse));
     }
 
