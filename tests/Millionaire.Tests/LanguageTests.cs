@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -94,6 +95,28 @@ public class LanguageTests
 			Assert.Equal(1, PlayerStats.GetUserInstance().MillionDollarWins);
 		}
 		finally { BackToEnglish(); }
+	}
+
+	// A language key the game does not know falls back to the device's language: a device set to plain "de" plays in German.
+	[Fact]
+	public void AnUnknownLanguageFallsBackToTheDevicesGerman()
+	{
+		PlatformUi.ToLobby();
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("de");
+			Assert.True(PlatformUi.Command("SetLangKey xx"));
+			Play.UntilLobby();
+
+			Assert.Equal("de", LocaleManager.LangKey);
+			Assert.StartsWith("Gast ", AuthenticationStore.UserName);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+			BackToEnglish();
+		}
 	}
 
 	[Fact]

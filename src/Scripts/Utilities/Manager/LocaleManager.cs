@@ -40,7 +40,7 @@ public static class LocaleManager {
     }
     
     Locale = DeviceLocale;
-    string lang = Locale.Length > 2 ? Locale.Remove(2) : DEFAULT_LANG;
+    string lang = Locale.Length >= 2 ? Locale.Substring(0, 2) : DEFAULT_LANG;
 
     if (LangKey == null) {
       LangKey = SupportedLanguages.AllKeys.Contains(lang) ? lang : DEFAULT_LANG;
