@@ -32,12 +32,16 @@ public class PerspectiveDistortEffect : BaseMeshEffect {
     for (int i = 0; i < vh.currentVertCount; i++) {
       vh.PopulateUIVertex(ref vertex, i);
 
-      float xFactorY = 1f - ((max - vertex.position.y) / max * bottomDistortFactor) - ((min - vertex.position.y) / min * topDistortFactor);
-      float xFactorX = 1f - ((maxX - vertex.position.x) / maxX * rightDistortFactor) - ((minX - vertex.position.x) / minX * leftDistortFactor);
+      float xFactorY = 1f - (SafeDivide(max - vertex.position.y, max) * bottomDistortFactor) - (SafeDivide(min - vertex.position.y, min) * topDistortFactor);
+      float xFactorX = 1f - (SafeDivide(maxX - vertex.position.x, maxX) * rightDistortFactor) - (SafeDivide(minX - vertex.position.x, minX) * leftDistortFactor);
 
       vertex.position.Set(vertex.position.x * xFactorY, vertex.position.y * xFactorX, vertex.position.z);
 
       vh.SetUIVertex(vertex, i);
     }
+  }
+
+  private static float SafeDivide(float numerator, float denominator) {
+    return denominator == 0f ? 0f : numerator / denominator;
   }
 }
