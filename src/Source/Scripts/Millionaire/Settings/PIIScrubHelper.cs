@@ -77,6 +77,7 @@ public static class PIIScrubHelper
     private static void GuestifyUser()
     {
         //Log out as anything else and log in as a guest
+        UnityAction onGuestLinkComplete = scrubServicesTracker.GetNewKey();
         GuestAuth.AuthProvider.LinkAccount((linkStatus) =>
         {
             if (linkStatus == LinkStatus.Linked)
@@ -86,6 +87,11 @@ public static class PIIScrubHelper
 
                 MoPubAndroid.ForceGdprApplicable();
             }
+            else
+            {
+                lastScrubSuccess = false;
+            }
+            onGuestLinkComplete();
         });
     }
 
