@@ -69,7 +69,7 @@ public class EventBanner : MonoBehaviour
 
     private void SetUpSubtitleText(string subtitleText, bool showSubtitle)
     {
-        if (!showSubtitle || string.IsNullOrEmpty(subtitleText))
+        if (!showSubtitle || string.IsNullOrEmpty(subtitleText) || optionalSubtitleText == null)
         {
             if (optionalSubtitleText != null) { optionalSubtitleText.gameObject.SetActive(false); }
             return;
