@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -235,6 +236,23 @@ public class DataTests
 		Assert.Equal("Version 1.0.0", TranslationStore.Format("splash.version_id", UnityEngine.Application.version));
 		Assert.Equal("no.such.text", TranslationStore.Format("no.such.text"));
 		Assert.Equal(ReferenceDataStore.RefData.Item.Documents.Length, ItemStore.All().Count);
+	}
+
+	[Fact]
+	public void AFractionalSettingReadsTheSameOnADeviceWhoseLanguageWritesADecimalComma()
+	{
+		CultureInfo before = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Play.ToLobby();
+
+			Assert.Equal(0.9f, SettingsStore.GetFloat("splash.progress_bar_max"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = before;
+		}
 	}
 
 	[Fact]

@@ -4,6 +4,7 @@ using VelrilixServices;
 using VelrilixServices.LitJson;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using LeagueResponse = LeaguesManager.LeagueResponse;
@@ -442,8 +443,8 @@ public static class LeaguesHelper {
 
     const string RANK_STRATEGY_TOP_KEY = "RANK_PERCENTAGE_STRATEGY_TOP";
     const string RANK_STRATEGY_BOTTOM_KEY = "RANK_PERCENTAGE_STRATEGY_BOTTOM";
-    float percentPromote = float.Parse(leagueResponse.Tier.StrategyOptions[RANK_STRATEGY_TOP_KEY]);
-    float percentDemote = float.Parse(leagueResponse.Tier.StrategyOptions[RANK_STRATEGY_BOTTOM_KEY]);
+    float percentPromote = float.Parse(leagueResponse.Tier.StrategyOptions[RANK_STRATEGY_TOP_KEY], CultureInfo.InvariantCulture);
+    float percentDemote = float.Parse(leagueResponse.Tier.StrategyOptions[RANK_STRATEGY_BOTTOM_KEY], CultureInfo.InvariantCulture);
 
     var nextTier = percentPromote <= 0 ? null : activeLeague.GetTierByReference(leagueResponse.League.GetTierByIndex(leagueResponse.Tier.Index + 1).Name);
     var prevTier = percentDemote <= 0 ? null : activeLeague.GetTierByReference(leagueResponse.League.GetTierByIndex(leagueResponse.Tier.Index - 1).Name);

@@ -68,7 +68,7 @@ public static class SettingsStore
 	}
 	public static bool GetBool(string reference) { return SettingsStore.Get(reference).Value == "1"; }
 	public static int GetInt(string reference) { return Convert.ToInt32(SettingsStore.Get(reference).Value); }
-	public static float GetFloat(string reference) { return Convert.ToSingle(SettingsStore.Get(reference).Value); }
+	public static float GetFloat(string reference) { return Convert.ToSingle(SettingsStore.Get(reference).Value, System.Globalization.CultureInfo.InvariantCulture); }
 	public static string GetString(string reference) { return SettingsStore.Get(reference).Value; }
 	public static void SetValue(string reference, string value) { SettingsStore.Get(reference).Value = value; }
 	public static void SetBool(string reference, bool value) { SettingsStore.SetValue(reference, value ? "1" : "0"); }
