@@ -43,6 +43,6 @@ public class VelrilixAuthToken {
         RefreshToken = string.IsNullOrEmpty(response.RefreshToken) ? RefreshToken : response.RefreshToken;
         IssueTime = response.IssuedAt;
         ExpirationTime = response.ExpiresAt;
-        RefreshExpirationTime = response.RefreshExpiresAt;
+        RefreshExpirationTime = string.IsNullOrEmpty(response.RefreshToken) ? RefreshExpirationTime : response.RefreshExpiresAt;
     }
 }
