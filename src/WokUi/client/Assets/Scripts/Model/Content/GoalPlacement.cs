@@ -246,7 +246,7 @@ namespace Model
                     bool goalSegmentsOfSamePriorityAreEmpty = true;
                     foreach (GoalSegment goalSegment in goalSegmentsOfSamePriority)
                     {
-                        if (!applicableGoalsCategorizedBySegments.ContainsKey(goalSegment))
+                        if (!applicableGoalsCategorizedBySegments.ContainsKey(goalSegment) || !applicableGoalsCategorizedBySegments[goalSegment].Any())
                         {
                             continue;
                         }
