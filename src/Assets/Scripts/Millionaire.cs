@@ -55,9 +55,9 @@ public class GameController : BaseController
 	{
 		get
 		{
-			bool stringAndOnStartResponseGetBool = SettingsStore.GetBool("always_show_ministore_for_powerup_impulse_purchase");
+			bool alwaysShowMiniStoreForPowerupImpulsePurchase = SettingsStore.GetBool("always_show_ministore_for_powerup_impulse_purchase");
 			bool result;
-			if (stringAndOnStartResponseGetBool)
+			if (alwaysShowMiniStoreForPowerupImpulsePurchase)
 			{
 				result = false;
 			}
@@ -266,8 +266,8 @@ public class GameController : BaseController
 
 	private void PrepareForGameOver()
 	{
-		int num = this.logic.GetFinalSafeIndex();
-		int cashWonOnResults = (num < 0) ? 0 : this.logic.TierInfos[num].CashAmount;
+		int finalSafeIndex = this.logic.GetFinalSafeIndex();
+		int cashWonOnResults = (finalSafeIndex < 0) ? 0 : this.logic.TierInfos[finalSafeIndex].CashAmount;
 		ResultsData resultsData = new ResultsData(this.logic.NumberOfQuestionsAnsweredCorrectly, cashWonOnResults, this.justLevelled, this.parameters.Mode.Stage, this.parameters.Mode.ApplicableCollectionEvent, this.queuedMiniStoreData, this.parameters.Mode.GiftboxAffectedByVipMilestonePerk);
 		this.logic.Notify(delegate(ILogicSubscriber s)
 		{
@@ -363,8 +363,8 @@ public class GameController : BaseController
 	private void QueueShowMiniStore(MiniStoreData data)
 	{
 		bool doesPowerupImpulsePurchase = data.ContextData.Equals("powerup_milestone_maker");
-		bool flag = !doesPowerupImpulsePurchase && this.MinistorePopupLimitReached;
-		if (!flag)
+		bool blockedByPopupLimit = !doesPowerupImpulsePurchase && this.MinistorePopupLimitReached;
+		if (!blockedByPopupLimit)
 		{
 			this.queuedMiniStoreData = data;
 			bool flag2 = doesPowerupImpulsePurchase;
@@ -542,9 +542,9 @@ public class GameController : BaseController
 				bool flag3 = this.logic.TierInfos.Count > this.logic.ActiveQuestion.Index + 1;
 				if (flag3)
 				{
-					int num = this.logic.ActiveQuestion.Index + 1;
-					QuestionTierInfo questionTierInfo = this.logic.TierInfos[num];
-					this.logic.TierInfos[num] = new QuestionTierInfo(num, question, questionTierInfo.CashAmount, questionTierInfo.RewardTier, questionTierInfo.IsSafe, questionTierInfo.IsLastQuestion);
+					int nextIndex = this.logic.ActiveQuestion.Index + 1;
+					QuestionTierInfo questionTierInfo = this.logic.TierInfos[nextIndex];
+					this.logic.TierInfos[nextIndex] = new QuestionTierInfo(nextIndex, question, questionTierInfo.CashAmount, questionTierInfo.RewardTier, questionTierInfo.IsSafe, questionTierInfo.IsLastQuestion);
 				}
 			}
 		}
