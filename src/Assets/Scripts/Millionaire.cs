@@ -56,16 +56,14 @@ public class GameController : BaseController
 		get
 		{
 			bool alwaysShowMiniStoreForPowerupImpulsePurchase = SettingsStore.GetBool("always_show_ministore_for_powerup_impulse_purchase");
-			bool result;
 			if (alwaysShowMiniStoreForPowerupImpulsePurchase)
 			{
-				result = false;
+				return false;
 			}
 			else
 			{
-				result = this.automaticallyShowedMiniStoreThisGame;
+				return this.automaticallyShowedMiniStoreThisGame;
 			}
-			return result;
 		}
 	}
 
