@@ -85,8 +85,7 @@ public class GameController : BaseController
 
 	protected override void QuitAction()
 	{
-		bool flag = !PlayerAchievementStore.IsComplete("ftue_money_ladder_rules");
-		if (flag)
+		if (!PlayerAchievementStore.IsComplete("ftue_money_ladder_rules"))
 		{
 			this.ShowQuitOverlay("quit_modal.body", delegate
 			{
@@ -222,8 +221,7 @@ public class GameController : BaseController
 	private void OnProgressComplete()
 	{
 		this.logic.NextQuestion();
-		bool gameOver = this.logic.GameOver;
-		if (gameOver)
+		if (this.logic.GameOver)
 		{
 			this.FinishGame();
 		}
@@ -245,13 +243,11 @@ public class GameController : BaseController
 		{
 			s.QuestionComplete(this.logic);
 		});
-		bool flag = this.logic.ActiveQuestion.TierInfo.IsSafe && this.logic.MilestoneIndexOfLastSafeTierReached == 2;
-		if (flag)
+		if (this.logic.ActiveQuestion.TierInfo.IsSafe && this.logic.MilestoneIndexOfLastSafeTierReached == 2)
 		{
 			InstallAttribution.TrackEvent("n7baib");
 		}
-		bool flag2 = this.logic.HasNextQuestion();
-		if (flag2)
+		if (this.logic.HasNextQuestion())
 		{
 			this.ShowProgressViewAfterQuestion();
 		}
@@ -275,8 +271,7 @@ public class GameController : BaseController
 		QuestionStore.FetchPackIfRequired();
 		Millionaire.Instance.ResultsData = resultsData;
 		EventManager.Trigger<ResultsData>(EventKeys.OnGameOver, Millionaire.Instance.ResultsData, true);
-		bool isReadyForUpdate = RemoteDataUpdater.IsReadyForUpdate;
-		if (isReadyForUpdate)
+		if (RemoteDataUpdater.IsReadyForUpdate)
 		{
 			RemoteDataUpdater.UploadPlayerData(null);
 		}
@@ -285,11 +280,9 @@ public class GameController : BaseController
 	private void FinishGame()
 	{
 		ActionQueue actionQueue = new ActionQueue();
-		bool showCelebrationModalsOverMoneyTree = this.parameters.Mode.ShowCelebrationModalsOverMoneyTree;
-		if (showCelebrationModalsOverMoneyTree)
+		if (this.parameters.Mode.ShowCelebrationModalsOverMoneyTree)
 		{
-			bool flag = this.logic.NumberOfQuestionsAnsweredCorrectly == this.logic.TierInfos.Count;
-			if (flag)
+			if (this.logic.NumberOfQuestionsAnsweredCorrectly == this.logic.TierInfos.Count)
 			{
 				actionQueue.Enqueue(delegate(UnityAction resume)
 				{
@@ -298,8 +291,7 @@ public class GameController : BaseController
 			}
 			else
 			{
-				bool flag2 = this.isHighscoreOnStage;
-				if (flag2)
+				if (this.isHighscoreOnStage)
 				{
 					actionQueue.Enqueue(delegate(UnityAction resume)
 					{
@@ -308,8 +300,7 @@ public class GameController : BaseController
 				}
 			}
 		}
-		bool flag3 = this.qualificationsForRatingPrompt != null;
-		if (flag3)
+		if (this.qualificationsForRatingPrompt != null)
 		{
 			actionQueue.Enqueue(delegate(UnityAction resume)
 			{
@@ -339,15 +330,13 @@ public class GameController : BaseController
 
 	private void ShowVipNoAdsTargetedMessageIfEligible(UnityAction onComplete)
 	{
-		bool flag = !VIPTargetedMessagingHelper.EligibleToShowTargetedMessageForBenefitType(VIPBenefit.Types.RemoveAds);
-		if (flag)
+		if (!VIPTargetedMessagingHelper.EligibleToShowTargetedMessageForBenefitType(VIPBenefit.Types.RemoveAds))
 		{
 			onComplete.Invoke();
 		}
 		else
 		{
-			bool flag2 = !Ads.InterstitialAdIsReady || !Ads.EligibleForInterstitialAd;
-			if (flag2)
+			if (!Ads.InterstitialAdIsReady || !Ads.EligibleForInterstitialAd)
 			{
 				onComplete.Invoke();
 			}
@@ -365,8 +354,7 @@ public class GameController : BaseController
 		if (!blockedByPopupLimit)
 		{
 			this.queuedMiniStoreData = data;
-			bool flag2 = doesPowerupImpulsePurchase;
-			if (flag2)
+			if (doesPowerupImpulsePurchase)
 			{
 				this.FlushQueuedShowMiniStore(null, true);
 			}
@@ -375,8 +363,7 @@ public class GameController : BaseController
 
 	private void ShowPreviousSubView()
 	{
-		bool flag = this.previousSubView == null;
-		if (!flag)
+		if (this.previousSubView != null)
 		{
 			this.ShowSubView(this.previousSubView, null);
 		}
@@ -384,15 +371,13 @@ public class GameController : BaseController
 
 	private void ShowSubView(ISubViewController controller, object data = null)
 	{
-		bool flag = this.activeSubViewController != null && this.activeSubViewController != controller;
-		if (flag)
+		if (this.activeSubViewController != null && this.activeSubViewController != controller)
 		{
 			this.activeSubViewController.Hide();
 		}
 		this.previousSubView = this.activeSubViewController;
 		this.activeSubViewController = controller;
-		bool flag2 = controller == this.progressController;
-		if (flag2)
+		if (controller == this.progressController)
 		{
 			this.gameModals.CloseAll();
 		}
@@ -401,8 +386,7 @@ public class GameController : BaseController
 
 	private void FlushQueuedShowMiniStore(UnityAction onMiniStoreComplete, bool overrideShowLimit = false)
 	{
-		bool flag = this.queuedMiniStoreData == null || (!overrideShowLimit && this.MinistorePopupLimitReached) || this.logic.GameOver;
-		if (flag)
+		if (this.queuedMiniStoreData == null || (!overrideShowLimit && this.MinistorePopupLimitReached) || this.logic.GameOver)
 		{
 			onMiniStoreComplete.SafeInvoke();
 		}
@@ -447,8 +431,7 @@ public class GameController : BaseController
 		this.logic = new Logic(this.parameters.Mode, null);
 		this.powerUpTracker = new PowerUpTracker(() => this.logic.ActiveQuestion.Index);
 		this.logic.AddSubscribers(this.parameters.Mode.GetLogicSubscribers(user));
-		bool flag = !this.parameters.Mode.UseMatchmaking;
-		if (flag)
+		if (!this.parameters.Mode.UseMatchmaking)
 		{
 			this.ChargeForMatch();
 		}
@@ -456,16 +439,14 @@ public class GameController : BaseController
 
 	private void ChargeForMatch()
 	{
-		bool flag = this.freeGame;
-		if (!flag)
+		if (!this.freeGame)
 		{
 			Stage stage = this.parameters.Mode.Stage;
 			FlashEvent affectingFlashEventOfType = stage.GetAffectingFlashEventOfType(FlashEvent.Types.Rivals);
 			TransactionData transactionData = new TransactionData("match_start_spend", stage.Reference, null);
 			transactionData.Data.SetMatchId(null).SetLocation(this.parameters.Mode.LoggingSource).SetName((this.parameters.Mode.AffectedByRivalsEvent && affectingFlashEventOfType != null && RivalEventHelper.GetInstance(affectingFlashEventOfType).ActiveRivalryInProgress) ? "rivalry" : string.Empty);
 			IEvent eventForLoggingPurposes = this.parameters.Mode.MostImportantApplicableEventForLoggingPurposes;
-			bool flag2 = eventForLoggingPurposes != null;
-			if (flag2)
+			if (eventForLoggingPurposes != null)
 			{
 				transactionData.Data.SetEventReference(eventForLoggingPurposes.GetLoggingReference()).SetEventClass(eventForLoggingPurposes.GetLoggingClass());
 			}
@@ -475,8 +456,7 @@ public class GameController : BaseController
 
 	private void HandlePowerupUsageRequest(PowerUp powerup)
 	{
-		bool flag = powerup.Reference == "powerup_milestone_maker";
-		if (flag)
+		if (powerup.Reference == "powerup_milestone_maker")
 		{
 			this.progressController.HandlePowerupUsageRequest(powerup, this.logic);
 		}
@@ -492,8 +472,7 @@ public class GameController : BaseController
 		ActiveQuestion activeQuestion = this.logic.ActiveQuestion;
 		for (int i = 0; i < numberOfQuestions; i++)
 		{
-			bool flag = activeQuestion.Index >= this.logic.TierInfos.Count - 1;
-			if (flag)
+			if (activeQuestion.Index >= this.logic.TierInfos.Count - 1)
 			{
 				break;
 			}
@@ -511,8 +490,7 @@ public class GameController : BaseController
 		int numberOfQuestionsToSkip = tierCompleted - activeQuestion.Index - 1;
 		this.SkipQuestions(numberOfQuestionsToSkip);
 		activeQuestion = this.logic.ActiveQuestion;
-		bool flag = tierCompleted >= this.logic.TierInfos.Count;
-		if (flag)
+		if (tierCompleted >= this.logic.TierInfos.Count)
 		{
 			activeQuestion.SetAnswer(activeQuestion.Answers[activeQuestion.CorrectAnswerIndex]);
 		}
@@ -527,18 +505,15 @@ public class GameController : BaseController
 	private void QuestionForce(string reference)
 	{
 		Question question = QuestionStore.GetQuestion(reference);
-		bool flag = question == null;
-		if (!flag)
+		if (question != null)
 		{
-			bool flag2 = this.logic.ActiveQuestion.Result == QuestionResult.None;
-			if (flag2)
+			if (this.logic.ActiveQuestion.Result == QuestionResult.None)
 			{
 				this.logic.ActiveQuestion.SetQuestion(question);
 			}
 			else
 			{
-				bool flag3 = this.logic.TierInfos.Count > this.logic.ActiveQuestion.Index + 1;
-				if (flag3)
+				if (this.logic.TierInfos.Count > this.logic.ActiveQuestion.Index + 1)
 				{
 					int nextIndex = this.logic.ActiveQuestion.Index + 1;
 					QuestionTierInfo questionTierInfo = this.logic.TierInfos[nextIndex];
