@@ -143,12 +143,12 @@ public class GameController : BaseController
 		this.progressController.Initialize(this.logic, this.parameters.Mode, this.powerUpTracker);
 		this.matchmakingController.Initialize(this.parameters.Mode);
 		this.questionController.Initialize(this.gameModals, this.logic, this.parameters.Mode, this.powerUpTracker, this.logic.TierInfos.Count);
-		base.Listen(EventKeys.QuestionComplete, new UnityAction(this.OnQuestionComplete));
+		base.Listen(EventKeys.QuestionComplete, this.OnQuestionComplete);
 		base.Listen<string>(EventKeys.QuestionAnswerUiElementTapped, delegate(string answerText)
 		{
 			this.logic.LastTappedAnswerUiElementText = answerText;
 		});
-		base.Listen(EventKeys.ProgressComplete, new UnityAction(this.OnProgressComplete));
+		base.Listen(EventKeys.ProgressComplete, this.OnProgressComplete);
 		base.Listen<UsedPowerUpData>(EventKeys.PowerupUsed, delegate(UsedPowerUpData data)
 		{
 			this.logic.Notify(delegate(ILogicSubscriber s)
@@ -156,22 +156,22 @@ public class GameController : BaseController
 				s.PowerUpUsed(data, this.logic.ActiveQuestion);
 			});
 		});
-		base.Listen(EventKeys.LeaveMiniStore, new UnityAction(this.ShowPreviousSubView));
+		base.Listen(EventKeys.LeaveMiniStore, this.ShowPreviousSubView);
 		base.Listen<GoToStoreData>(EventKeys.GoToStore, delegate(GoToStoreData data)
 		{
 			this.ShowMiniStore(data.MiniStoreData);
 		});
-		base.Listen<MiniStoreData>(EventKeys.QueueShowMiniStore, new UnityAction<MiniStoreData>(this.QueueShowMiniStore));
+		base.Listen<MiniStoreData>(EventKeys.QueueShowMiniStore, this.QueueShowMiniStore);
 		base.Listen<UnityAction>(EventKeys.FlushQueuedShowMiniStore, delegate(UnityAction onMiniStoreComplete)
 		{
 			this.FlushQueuedShowMiniStore(onMiniStoreComplete, false);
 		});
-		base.Listen(EventKeys.MatchmakingComplete, new UnityAction(this.OnMatchmakingComplete));
+		base.Listen(EventKeys.MatchmakingComplete, this.OnMatchmakingComplete);
 		base.Listen<string>(EventKeys.HighscoreOnStage, delegate(string _)
 		{
 			this.isHighscoreOnStage = true;
 		});
-		base.Listen<PowerUp>(EventKeys.PowerupUseRequested, new UnityAction<PowerUp>(this.HandlePowerupUsageRequest));
+		base.Listen<PowerUp>(EventKeys.PowerupUseRequested, this.HandlePowerupUsageRequest);
 		base.RegisterIAPCallbacks("game");
 		LeaguesHelper.ReportScoreAndRankSeenAsMostRecentValues();
 		this.ShowFirstView(this.parameters.Mode);
@@ -313,7 +313,7 @@ public class GameController : BaseController
 
 	private void QueueShowResultsAfterAllModalsClosed(ActionQueue actionQueue)
 	{
-		actionQueue.Enqueue(new UnityAction<UnityAction>(this.ShowVipNoAdsTargetedMessageIfEligible), null);
+		actionQueue.Enqueue(this.ShowVipNoAdsTargetedMessageIfEligible, null);
 		actionQueue.EnqueueDelay(this, 2f, null);
 		actionQueue.EnqueueImmediateConsuming(delegate
 		{
