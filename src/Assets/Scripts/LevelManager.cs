@@ -33,20 +33,17 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 
 	public void FadeInToNextLevel(string destinationScene, TransitionScene transitionScene = TransitionScene.Loader)
 	{
-		bool sceneLoadInProgress = this.SceneLoadInProgress;
-		if (!sceneLoadInProgress)
+		if (!this.SceneLoadInProgress)
 		{
 			this.SceneLoadInProgress = true;
 			EventManager.ClearUnAwoken();
-			bool flag = transitionScene == TransitionScene.InterstitialAd && Ads.InterstitialAdIsReady && Ads.EligibleForInterstitialAd;
-			if (flag)
+			if (transitionScene == TransitionScene.InterstitialAd && Ads.InterstitialAdIsReady && Ads.EligibleForInterstitialAd)
 			{
 				base.StartCoroutine(this.DoTransitionWithAd(destinationScene, 3f));
 			}
 			else
 			{
-				bool flag2 = transitionScene == TransitionScene.InterstitialAd;
-				if (flag2)
+				if (transitionScene == TransitionScene.InterstitialAd)
 				{
 					transitionScene = TransitionScene.Loader;
 				}
@@ -58,8 +55,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 	private IEnumerator DoTransition(TransitionScene transitionScene, string destinationScene)
 	{
 		MillionaireLogger.Instance.LoadStart(destinationScene);
-		bool isNotTransitionScene = transitionScene != TransitionScene.Splash;
-		if (isNotTransitionScene)
+		if (transitionScene != TransitionScene.Splash)
 		{
 			yield return base.StartCoroutine(this.LoadTransitionScene(transitionScene));
 		}
@@ -108,8 +104,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 		yield return unloading;
 		GC.Collect();
 		FTUEManager.ClearCallbacks();
-		bool flag = FTUEManager.ActiveFTUE != null;
-		if (flag)
+		if (FTUEManager.ActiveFTUE != null)
 		{
 			Log.Exception("FTUE", FTUEManager.ActiveFTUE.Reference + " was active during scene transition to " + destinationScene);
 			FTUEManager.Abort();
