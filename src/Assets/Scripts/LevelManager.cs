@@ -62,7 +62,6 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 		yield return base.StartCoroutine(this.CleanupCurrentScene(destinationScene));
 		yield return base.StartCoroutine(this.LoadDestinationScene(destinationScene));
 		MillionaireLogger.Instance.LoadEnd(destinationScene);
-		yield break;
 	}
 
 	private IEnumerator DoTransitionWithAd(string destinationScene, float timeBeforeAd)
@@ -76,7 +75,6 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 			MillionaireLogger.Instance.InterstitialAdResponse(success ? AdStatus.Ready : AdStatus.Failed);
 			base.StartCoroutine(this.AfterInterstitialAd(destinationScene));
 		});
-		yield break;
 	}
 
 	private IEnumerator LoadTransitionScene(TransitionScene transitionScene)
@@ -86,7 +84,6 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 		yield return new WaitForEndOfFrame();
 		loadLoadingScene.allowSceneActivation = true;
 		yield return loadLoadingScene;
-		yield break;
 	}
 
 	private IEnumerator AfterInterstitialAd(string destinationScene)
@@ -94,7 +91,6 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 		MillionaireLogger.Instance.LoadStart(destinationScene);
 		yield return base.StartCoroutine(this.LoadDestinationScene(destinationScene));
 		MillionaireLogger.Instance.LoadEnd(destinationScene);
-		yield break;
 	}
 
 	private IEnumerator CleanupCurrentScene(string destinationScene)
@@ -109,7 +105,6 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 			Log.Exception("FTUE", FTUEManager.ActiveFTUE.Reference + " was active during scene transition to " + destinationScene);
 			FTUEManager.Abort();
 		}
-		yield break;
 	}
 
 	private IEnumerator LoadDestinationScene(string destinationScene)
@@ -122,6 +117,5 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 		yield return this.currentLoadSceneAsyncOperation = SceneManager.LoadSceneAsync(destinationScene);
 		this.SceneLoadInProgress = false;
 		this.currentLoadSceneAsyncOperation = null;
-		yield break;
 	}
 }
