@@ -261,30 +261,30 @@ namespace Game
         static List<float> GetAnswerWeights(ActiveQuestion activeQuestion, float correctWeight)
         {
             var answerWeights = new List<float>(new float[activeQuestion.Answers.Count]);
-            int correctQuestionIndex = activeQuestion.CorrectAnswerIndex;
+            int correctAnswerIndex = activeQuestion.CorrectAnswerIndex;
 
             //Set the base weight for the correct question
             Dictionary<int, float> answerWeightDic = new Dictionary<int, float>();
-            answerWeightDic[correctQuestionIndex] = correctWeight;
+            answerWeightDic[correctAnswerIndex] = correctWeight;
 
             //Determine how many other answers we need to give weight to (1 if the player used FiFi)
-            int questionsWithWeights = 3;
+            int answersLeftToWeight = 3;
             if (activeQuestion.UsedPowerUps.Contains("powerup_fifty_fifty"))
             {
-                answerWeightDic[correctQuestionIndex] += UnityEngine.Random.Range(0.25f, 0.75f) * (1f - answerWeightDic[correctQuestionIndex]);
-                questionsWithWeights = 1;
+                answerWeightDic[correctAnswerIndex] += UnityEngine.Random.Range(0.25f, 0.75f) * (1f - answerWeightDic[correctAnswerIndex]);
+                answersLeftToWeight = 1;
             }
 
             //Distribute the weight amongst the other answers
-            float lastAnswerWeight = answerWeightDic[correctQuestionIndex];
-            for (int i = 0; i < 4 && questionsWithWeights > 0 && lastAnswerWeight < 1f; i++)
+            float lastAnswerWeight = answerWeightDic[correctAnswerIndex];
+            for (int i = 0; i < 4 && answersLeftToWeight > 0 && lastAnswerWeight < 1f; i++)
             {
-                if (i == correctQuestionIndex || activeQuestion.DisabledAnswers.Contains(i))
+                if (i == correctAnswerIndex || activeQuestion.DisabledAnswers.Contains(i))
                 {
                     continue;
                 }
 
-                if (questionsWithWeights == 1)
+                if (answersLeftToWeight == 1)
                 {
                     answerWeightDic[i] = 1f - lastAnswerWeight;
                 }
@@ -296,7 +296,7 @@ namespace Game
                 }
 
                 lastAnswerWeight += answerWeightDic[i];
-                questionsWithWeights--;
+                answersLeftToWeight--;
             }
             
             //Distribute the votes based on the weight
