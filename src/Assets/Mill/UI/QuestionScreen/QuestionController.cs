@@ -261,7 +261,7 @@ public class QuestionController : EventListeningBehaviour, ISubViewController {
         }
         expertResponse.Expert.Use();
         List<int> showIndices = new List<int>();
-        List<int> wrongIndices = this.activeQuestion.GetWrongAnswerQuestionIndices();
+        List<int> wrongIndices = this.activeQuestion.GetWrongAnswerIndices();
         List<int> removeIndices = new List<int>();
 
         switch (expertResponse.Type) {
@@ -295,7 +295,7 @@ public class QuestionController : EventListeningBehaviour, ISubViewController {
     void UseFriendExpert(FriendExpertResponse friendResponse) {
         friendResponse.FriendExpert.MarkUsed();
         var showIndices = new List<int>();
-        var wrongIndices = this.activeQuestion.GetWrongAnswerQuestionIndices();
+        var wrongIndices = this.activeQuestion.GetWrongAnswerIndices();
         var removeIndices = new List<int>();
         switch (friendResponse.Response) {
             case ExpertResponseType.CORRECT:

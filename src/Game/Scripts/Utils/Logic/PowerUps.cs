@@ -26,7 +26,7 @@ namespace Game
 
         public static List<int> GetFiftyFiftyAnswerIndices(ActiveQuestion question)
         {
-            List<int> wrongIndices = question.GetWrongAnswerQuestionIndices();
+            List<int> wrongIndices = question.GetWrongAnswerIndices();
             int numberToRemove;
             
             if (SettingsStore.GetBool(ALWAYS_ENABLE_FIFTY_FIFTY))

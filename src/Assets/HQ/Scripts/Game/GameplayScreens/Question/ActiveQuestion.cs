@@ -58,7 +58,7 @@ namespace Game {
             return success;
         }
 
-        public List<int> GetWrongAnswerQuestionIndices() {
+        public List<int> GetWrongAnswerIndices() {
             return Answers.Filter<Answer>(answer => !answer.Correct && !DisabledAnswers.Contains(Answers.IndexOf(answer))).Map(answer => Answers.IndexOf(answer));
         }
 
