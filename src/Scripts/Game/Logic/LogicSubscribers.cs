@@ -90,10 +90,10 @@ namespace Game
             // so we can include that info in event rewards (`collection_event_tier_complete` for the event reward piggy)
             // and as such also the event results chest received after the rivals event is over
             FlashEvent rivalsEvent = stage.GetAffectingFlashEventOfType(FlashEvent.Types.Rivals);
-            string rivalsEventarted = gameIsAffectedByRivalsEvent && rivalsEvent != null && RivalEventHelper.GetInstance(rivalsEvent).ActiveRivalryInProgress ? "rivalry" : string.Empty;
+            string rivalryName = gameIsAffectedByRivalsEvent && rivalsEvent != null && RivalEventHelper.GetInstance(rivalsEvent).ActiveRivalryInProgress ? "rivalry" : string.Empty;
 
             TransactionData transactionData = new TransactionData("match_end_reward", stage.Reference, null);
-            transactionData.Data.SetQuestionNumber(questionIndex + 1).SetMatchId(null).SetEventReference(evnt.Reference).SetRoundReference(getRoundReference()).SetStage(stage.Reference).SetTime(evnt.Progress.CurrentTierLoop + 1).SetName(rivalsEventarted);
+            transactionData.Data.SetQuestionNumber(questionIndex + 1).SetMatchId(null).SetEventReference(evnt.Reference).SetRoundReference(getRoundReference()).SetStage(stage.Reference).SetTime(evnt.Progress.CurrentTierLoop + 1).SetName(rivalryName);
             VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.Transaction(evnt.CollectionPointReference, eventPointsEarned, oldProgress, transactionData);
         }
     }
