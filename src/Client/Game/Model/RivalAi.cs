@@ -94,15 +94,15 @@ namespace Game
 
 			// Match up post times and scores and sort them
 			var newPostTimeScorePairs = new List<Pair<DateTime, int>>();
-			var latestsStorePostTimeTicks = new DateTime(postTimes.Map(time => time.Ticks).DefaultIfEmpty().Max());
-			var earliestStorePostTimeTicks = new DateTime(postTimes.Map(time => time.Ticks).DefaultIfEmpty().Min());
+			var latestStorePostTime = new DateTime(postTimes.Map(time => time.Ticks).DefaultIfEmpty().Max());
+			var earliestStorePostTime = new DateTime(postTimes.Map(time => time.Ticks).DefaultIfEmpty().Min());
 		
 			for( int i = 0; i < postTimes.Count; i++ )
 			{
 				DateTime postTime = postTimes[i];
 				int postScore = Posts[i];
 
-				float pct = Gilbert.InverseLerpLong(latestsStorePostTimeTicks.Ticks, earliestStorePostTimeTicks.Ticks, postTime.Ticks);
+				float pct = Gilbert.InverseLerpLong(latestStorePostTime.Ticks, earliestStorePostTime.Ticks, postTime.Ticks);
 				DateTime adjustedPostTime = new DateTime(Gilbert.LerpLong(projectedEventStartTime.Ticks, projectedEventEndTime.Ticks, pct));
 
 				newPostTimeScorePairs.Add(new Pair<DateTime, int>(adjustedPostTime, postScore));
