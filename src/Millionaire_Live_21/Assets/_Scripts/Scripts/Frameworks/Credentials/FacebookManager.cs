@@ -277,8 +277,8 @@ public static class FacebookManager
             List<object> friends = (List<object>) dictionaryFromJson["data"];
             List<string> friendIds = friends.Map(friendData => {
                 object fbId;
-                var oredictData = (Dictionary<string, object>) friendData;
-                return oredictData.TryGetValue("id", out fbId) ? (string) fbId : string.Empty;
+                var friendDict = (Dictionary<string, object>) friendData;
+                return friendDict.TryGetValue("id", out fbId) ? (string) fbId : string.Empty;
             });
             success(friendIds);
         }, 
