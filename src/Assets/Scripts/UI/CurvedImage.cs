@@ -88,12 +88,12 @@ public class CurvedImage : Image
 	public void SetCornerInfo (Corner[] cornerInfo)
 	{
 		for (int i = 0; i < cornerInfo.Length; i++) {
-			var cornerie = corners [i];
+			var corner = corners [i];
 			var newCorner = cornerInfo [i];
-			cornerie.inTangent = newCorner.inTangent;
-			cornerie.outTangent = newCorner.outTangent;
-			cornerie.offset = newCorner.offset;
-			corners [i] = cornerie;
+			corner.inTangent = newCorner.inTangent;
+			corner.outTangent = newCorner.outTangent;
+			corner.offset = newCorner.offset;
+			corners [i] = corner;
 		}
 	}
 
