@@ -497,8 +497,7 @@ public static class ConsoleCommands
     [CommandHandler(Description = "Toggle whether or not to force the chances of drawing a bonus ad card in a giftbox to be 100.")]
     public static void BoxExtraAdCardToggleForceChanceToBe100()
     {
-        const bool flag = true;
-        GiftboxExtraAdCardHelper.DebugAlwaysRollTrueForExtraCard ^= flag;
+        GiftboxExtraAdCardHelper.DebugAlwaysRollTrueForExtraCard = !GiftboxExtraAdCardHelper.DebugAlwaysRollTrueForExtraCard;
     }
 
     [CommandHandler(Description =
