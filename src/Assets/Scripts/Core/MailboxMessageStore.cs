@@ -54,9 +54,9 @@ public static class MailboxMessageStore
     public static int UnseenCount()
     {
         int count = 0;
-        foreach (var mess in Messages.Values)
+        foreach (var message in Messages.Values)
         {
-            if (mess.Validate() && !mess.Seen)
+            if (message.Validate() && !message.Seen)
             {
                 count++;
             }
