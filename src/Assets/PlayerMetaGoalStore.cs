@@ -23,9 +23,9 @@ public static class PlayerMetaGoalStore
         FTUEStore.Load();
         Database.Load();
 
-        List<PlayerMetaGoal> soredMetaGoals    = PlayerData.ReadAllFromDB<PlayerMetaGoal>();
+        List<PlayerMetaGoal> storedMetaGoals    = PlayerData.ReadAllFromDB<PlayerMetaGoal>();
 
-        foreach(PlayerMetaGoal playerGoal in soredMetaGoals)
+        foreach(PlayerMetaGoal playerGoal in storedMetaGoals)
         {
             playerMetaGoals.Add(playerGoal.Reference, playerGoal);
         }
