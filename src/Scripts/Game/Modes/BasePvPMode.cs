@@ -83,7 +83,7 @@ namespace Game
             int extraLivesPerQuestion = SettingsStore.GetInt("extra_lives_per_question");
             int extraLivesPerMatch = SettingsStore.GetInt("extra_lives_per_game");
 
-            bool pervQuestionLimitReached =
+            bool perQuestionLimitReached =
                 extraLivesPerQuestion > 0 &&
                 extraLifeUsesThisQuestion >= extraLivesPerQuestion;
 
@@ -91,7 +91,7 @@ namespace Game
                 extraLivesPerMatch > 0 &&
                 extraLifeUsesThisMatch >= extraLivesPerMatch;
 
-            return (!pervQuestionLimitReached && !perMatchLimitReached) || isInFTUESafeZone;
+            return (!perQuestionLimitReached && !perMatchLimitReached) || isInFTUESafeZone;
         }
 
         #region Helpers
