@@ -109,13 +109,13 @@ public partial class ThemedEventPanel : EventListeningBehaviour, IEventPanel
 			currentApplyPointsResultData = currentApplyPointsResultData.Value.UpdateWithNewerResult(resultData);
 		}
 
-		int wallatAmt = resultData.InitialUnappliedProgress;
-		wallet.SetActive(wallatAmt > 0);
+		int walletAmount = resultData.InitialUnappliedProgress;
+		wallet.SetActive(walletAmount > 0);
 
-		if (wallatAmt > 0)
+		if (walletAmount > 0)
 		{
 			view.ToggleInput(false);
-			walletPointText.text = TextFormatter.Commas(wallatAmt);
+			walletPointText.text = TextFormatter.Commas(walletAmount);
 			tweenAnimator.PlayAnimationByName("show_wallet", onComplete: () =>
 			{
 				TweenPointsFromWallet(resultData);
