@@ -209,8 +209,8 @@ public class FinigachaMachineManager
 
     private List<FinigachaCapsuleViewData> GetCapsulesToVisualize(int husIndex)
     {
-        var unclaimedCapule = new List<FinigachaCapsuleViewData>();
-        var claimedCapule = new List<FinigachaCapsuleViewData>();
+        var unclaimedCapsules = new List<FinigachaCapsuleViewData>();
+        var claimedCapsules = new List<FinigachaCapsuleViewData>();
        
         //Model display type
         List<GiftBoxItem> filteredCapsules = null;
@@ -241,14 +241,14 @@ public class FinigachaMachineManager
             FinigachaCapsuleViewData vis = new FinigachaCapsuleViewData(capsule.Reference, capsuleReward, capsuleClaimed, ShouldHighlightItem(capsuleReward));
             if (capsuleClaimed && machineModel.DisplayEarnedItemsAtEndOfList)
             {
-                claimedCapule.Add(vis);
+                claimedCapsules.Add(vis);
             }
             else
             {
-                unclaimedCapule.Add(vis);
+                unclaimedCapsules.Add(vis);
             }
         }
-        return Gilbert.ConcatLists(unclaimedCapule, claimedCapule);
+        return Gilbert.ConcatLists(unclaimedCapsules, claimedCapsules);
     }
 
     private List<ItemAmountWithData> GetAllRemainingItemsInMachine(int husIndex)
