@@ -72,9 +72,9 @@ public class DailyCalendarModal : GenericModal
 	private void LogModal()
 	{
 		if (logCompleted) return;
-		var uncaimedState = DailyCalendarHelper.EligibleToClaimToday() ? "unclaimed" : "claimed";
+		var claimState = DailyCalendarHelper.EligibleToClaimToday() ? "unclaimed" : "claimed";
 		var autoTrigger = data.AutoTrigger ? "auto" : "manual";
-		Logger.Instance.DailyCalendarAppear(autoTrigger, calendarData.CurrentDay, "daily_calendar_" + calendarData.CalendarReference, uncaimedState);
+		Logger.Instance.DailyCalendarAppear(autoTrigger, calendarData.CurrentDay, "daily_calendar_" + calendarData.CalendarReference, claimState);
 		logCompleted = true;
 	}
 	
