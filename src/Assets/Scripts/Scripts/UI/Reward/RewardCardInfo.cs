@@ -216,18 +216,18 @@ public class RewardCardInfo : MonoBehaviour
 
         UnityAction<long> labelAction = null;
         GameObject countGameObject = null;
-        float intialScale = 0;
+        float initialScale = 0;
         switch (earnedItemType)
         {
             case Model.Item.Types.Expert:
                 labelAction = count => SetExpertCountLabel(count);
                 countGameObject = expertCountLabel.LabelObject;
-                intialScale = 1.07f;
+                initialScale = 1.07f;
                 break;
             case Model.Item.Types.PowerUp:
                 labelAction = count => SetLifelineCountLabel(count);
                 countGameObject = lifelineCountLabel.LabelObject;
-                intialScale = 1.2f;
+                initialScale = 1.2f;
                 break;
             case Model.Item.Types.Currency:
             case Model.Item.Types.CollectionPoint:
@@ -235,7 +235,7 @@ public class RewardCardInfo : MonoBehaviour
             case Model.Item.Types.VIPProduct:
                 labelAction = count => SetCurrencyCountLabel(count);
                 countGameObject = currencyCountLabel.LabelObject;
-                intialScale = 1.07f;
+                initialScale = 1.07f;
                 break;
             default:
                 break;
@@ -244,7 +244,7 @@ public class RewardCardInfo : MonoBehaviour
         TweenCollection tc = LeanTweenHelper.GrowAndTweenText(countGameObject, labelAction,
             earnedItemCountBeforeGrant,
             earnedItemCountAfterGrant,
-            Vector3.one * intialScale, 0.5f, () => { curRunningTweens = null; });
+            Vector3.one * initialScale, 0.5f, () => { curRunningTweens = null; });
         if (earnedItemType == Model.Item.Types.Expert)
         {
             LTDescr sliderTween = SetExpertCountSlider(earnedItemCountAfterGrant, true);
