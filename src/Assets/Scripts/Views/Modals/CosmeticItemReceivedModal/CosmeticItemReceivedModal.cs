@@ -46,7 +46,7 @@ public class CosmeticItemReceivedModal : GenericModal
 
     if (data.ItemReferences.Count > 1)
     {
-      InitializeForMutlipleItems();
+      InitializeForMultipleItems();
     }
     else
     {
@@ -83,7 +83,7 @@ public class CosmeticItemReceivedModal : GenericModal
     avatar.IgnoreAllEvents();
   }
 
-  private void InitializeForMutlipleItems()
+  private void InitializeForMultipleItems()
   {
     loggingItemReference = "multiple";
     loggingItemSlot = "multiple";
