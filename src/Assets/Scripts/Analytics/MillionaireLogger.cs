@@ -871,8 +871,8 @@ public class MillionaireLogger : VelrilixServices.SingletonMonoBehaviour<Million
 	// Abtests
 	//-----------------------------------------------------------------------
 
-	public void AbTestChanges(List<RefdataUpdater.ABAssignmentResponse> newAssigments, List<RefdataUpdater.ABAssignmentResponse> oldAssignments) {
-		foreach (var newAssignment in newAssigments) {
+	public void AbTestChanges(List<RefdataUpdater.ABAssignmentResponse> newAssignments, List<RefdataUpdater.ABAssignmentResponse> oldAssignments) {
+		foreach (var newAssignment in newAssignments) {
 			var oldAssignment = oldAssignments.Find(a => a.TestName == newAssignment.TestName);
 			if (oldAssignment == null) {
 				Send(new ABJoin(newAssignment.TestName, newAssignment.AssignedGroup), null);
