@@ -258,8 +258,8 @@ public class BoxPreviewModal : GenericModal {
             return;
         }
 
-        CollectionGiftBoxPoints collectionPointsContianedWithinBox = activeCollectionEvent.GetCollectionGiftBoxPointsForReference(data.giftBox.Reference);
-        if (collectionPointsContianedWithinBox == null) {
+        CollectionGiftBoxPoints collectionPointsContainedWithinBox = activeCollectionEvent.GetCollectionGiftBoxPointsForReference(data.giftBox.Reference);
+        if (collectionPointsContainedWithinBox == null) {
             backgroundImage.gameObject.SetActive(false);
             eventPointsContainGroup.SetActive(false);
             return;
