@@ -9,7 +9,7 @@ namespace Model
 		public static bool Loaded { get; private set; }
 		
 		static PlayerDataDictionary<string, string> equippedItemsBySlot;
-		static PlayerDataStringCollection newEquippapleItems;
+		static PlayerDataStringCollection newEquippableItems;
 
 		public static List<string> ItemsToShowPopUpFor { get; private set; }
 
@@ -21,7 +21,7 @@ namespace Model
 			}
 			SettingsStore.Load();
 			equippedItemsBySlot = PlayerData.Read<PlayerDataDictionary<string, string>>("equipped_items", new PlayerDataDictionary<string, string>("equipped_items"));
-			newEquippapleItems = new PlayerDataStringCollection("new_equippable_items", -1);
+			newEquippableItems = new PlayerDataStringCollection("new_equippable_items", -1);
 			ItemsToShowPopUpFor = new List<string>();
 			Loaded = true;
 		}
@@ -29,13 +29,13 @@ namespace Model
 		public static void Unload()
 		{
 			equippedItemsBySlot = null;
-			newEquippapleItems = null;
+			newEquippableItems = null;
 			Loaded = false;
 		}
 
 		static List<EquippableItem> NewEquippableItems
 		{
-			get { return newEquippapleItems.AsList().Map(EquippableItemStore.Get); }
+			get { return newEquippableItems.AsList().Map(EquippableItemStore.Get); }
 		}
 
 		public static int GetNewItemCount()
@@ -50,14 +50,14 @@ namespace Model
 		
 		public static void RecordNewItem(string itemReference)
 		{
-			newEquippapleItems.Add(itemReference);
+			newEquippableItems.Add(itemReference);
 			ItemsToShowPopUpFor.Add(itemReference);
 			EventManager.Trigger<string>(EventKeys.NewEquippapleItemRecieved, itemReference);
 		}
 
 		public static void RecordNewItemSeen(string itemReference)
 		{
-			newEquippapleItems.Remove(itemReference);
+			newEquippableItems.Remove(itemReference);
 		}
 
 		public static void RecordNewItemSeen(EquippableItem.Slots slot)
@@ -70,7 +70,7 @@ namespace Model
 
 		public static bool IsItemNew(string itemReference)
 		{
-			return !string.IsNullOrEmpty(itemReference) && newEquippapleItems.Contains(itemReference);
+			return !string.IsNullOrEmpty(itemReference) && newEquippableItems.Contains(itemReference);
 		}
 		
 		public static void EquipItem(EquippableItem item)
