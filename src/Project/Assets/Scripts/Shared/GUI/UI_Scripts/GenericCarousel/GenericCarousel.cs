@@ -62,7 +62,7 @@ public class GenericCarousel : MonoBehaviour, IDragHandler, IBeginDragHandler, I
 
     private bool hideArrows;
     private float carouselItemSize;
-    private float distanceTreshold = 100f; // This is how far the finger visually has to drag (not scaled for resolution) in order to trigger a panel slide
+    private float distanceThreshold = 100f; // This is how far the finger visually has to drag (not scaled for resolution) in order to trigger a panel slide
 
     public int CurrentCarouselIndex { get; private set; }
 
@@ -195,7 +195,7 @@ public class GenericCarousel : MonoBehaviour, IDragHandler, IBeginDragHandler, I
             return;
         }
 
-        if (Mathf.Abs(distance) > distanceTreshold)
+        if (Mathf.Abs(distance) > distanceThreshold)
         {
             MoveToNextPanel(temp > startingPointerPosition ? -1 : 1);
         }
@@ -216,7 +216,7 @@ public class GenericCarousel : MonoBehaviour, IDragHandler, IBeginDragHandler, I
 
         var distance = Mathf.Abs(temp - startingPointerPosition);
 
-        if (distance > distanceTreshold)
+        if (distance > distanceThreshold)
         {
             MoveToNextPanel(temp > startingPointerPosition ? -1 : 1);
         }
