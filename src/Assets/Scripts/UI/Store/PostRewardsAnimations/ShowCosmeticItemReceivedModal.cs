@@ -11,23 +11,23 @@ namespace PostRewardsAnimation
 {
   public class ShowCosmeticItemReceivedModal : IPostRewardsAnimation
   {
-    private Func<CosmeticItemReceivedModal.Data> getCosmeticItemRecievedModalData;
+    private Func<CosmeticItemReceivedModal.Data> getCosmeticItemReceivedModalData;
     private UnityAction<CosmeticItemReceivedModal.Data, UnityAction> showCosmeticItemReceivedModal;
 
-    public ShowCosmeticItemReceivedModal(Func<CosmeticItemReceivedModal.Data> getCosmeticItemRecievedModalData, UnityAction<CosmeticItemReceivedModal.Data, UnityAction> showCosmeticItemReceivedModal)
+    public ShowCosmeticItemReceivedModal(Func<CosmeticItemReceivedModal.Data> getCosmeticItemReceivedModalData, UnityAction<CosmeticItemReceivedModal.Data, UnityAction> showCosmeticItemReceivedModal)
     {
-      this.getCosmeticItemRecievedModalData = getCosmeticItemRecievedModalData;
+      this.getCosmeticItemReceivedModalData = getCosmeticItemReceivedModalData;
       this.showCosmeticItemReceivedModal = showCosmeticItemReceivedModal;
     }
 
     public bool EligibleToShow()
     {
-      return getCosmeticItemRecievedModalData().ItemReferences != null;
+      return getCosmeticItemReceivedModalData().ItemReferences != null;
     }
 
     public void Show(UnityAction onComplete)
     {
-      showCosmeticItemReceivedModal(getCosmeticItemRecievedModalData(), onComplete);
+      showCosmeticItemReceivedModal(getCosmeticItemReceivedModalData(), onComplete);
       EquippedItems.ItemsToShowPopUpFor.Clear();
     }
   }
