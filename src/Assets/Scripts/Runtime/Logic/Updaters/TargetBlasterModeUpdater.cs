@@ -30,7 +30,7 @@ namespace Game {
 
             resultsData.ResultType = targetBlasterResults.Won ? ResultTypes.Won : ResultTypes.Lost;
 
-            resultsData.AuxillaryGrantedRewardsNotYetAnimated.Append(targetBlasterResults.GrantedRewards);
+            resultsData.AuxiliaryGrantedRewardsNotYetAnimated.Append(targetBlasterResults.GrantedRewards);
 
             resultsData.EnqueueAdditionalAction(
                 new TargetBlasterRankChangeAndSaveStreakResultsAction(

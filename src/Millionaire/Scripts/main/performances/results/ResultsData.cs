@@ -14,7 +14,7 @@ public class ResultsData
         Stage = stage;
         PlayerRewards = new Game.Rewards();
         OpponentRewards = new Game.Rewards();
-        AuxillaryGrantedRewardsNotYetAnimated = new GrantedRewards();
+        AuxiliaryGrantedRewardsNotYetAnimated = new GrantedRewards();
         ActiveCollectionEvent = activeCollectionEvent;
         CollectionEventPoints = 0;
         QueuedMiniStoreDataAtGameEnd = queuedMiniStoreDataAtGameEnd;
@@ -28,7 +28,7 @@ public class ResultsData
     public Model.Stage Stage { get; private set; }
     public Game.Rewards PlayerRewards { get; set; }
     public Game.Rewards OpponentRewards { get; set; }
-    public GrantedRewards AuxillaryGrantedRewardsNotYetAnimated { get; set; }
+    public GrantedRewards AuxiliaryGrantedRewardsNotYetAnimated { get; set; }
     public int NumberOfQuestionsAnsweredCorrectly { get; private set; }
     public int FinalTierCash { get; private set; }
     public bool JustLevelled { get; set; }
@@ -47,20 +47,20 @@ public class ResultsData
 
     public int TotalSoftCurrency
     {
-        get { return PlayerRewards.Amounts.GetTotalAmount("soft_currency") + AuxillaryGrantedRewardsNotYetAnimated.GrantedItems.GetTotalAmount("soft_currency"); }
+        get { return PlayerRewards.Amounts.GetTotalAmount("soft_currency") + AuxiliaryGrantedRewardsNotYetAnimated.GrantedItems.GetTotalAmount("soft_currency"); }
     }
 
     public int TotalHardCurrency
     {
         get
         {
-            return (JustLevelled ? SettingsStore.GetInt("level_up_reward_hard_currency") : 0) + AuxillaryGrantedRewardsNotYetAnimated.GrantedItems.GetTotalAmount("hard_currency");
+            return (JustLevelled ? SettingsStore.GetInt("level_up_reward_hard_currency") : 0) + AuxiliaryGrantedRewardsNotYetAnimated.GrantedItems.GetTotalAmount("hard_currency");
         }
     }
 
     public int TotalXP
     {
-        get { return PlayerRewards.Amounts.GetTotalAmount("xp") + AuxillaryGrantedRewardsNotYetAnimated.GrantedItems.GetTotalAmount("xp"); }
+        get { return PlayerRewards.Amounts.GetTotalAmount("xp") + AuxiliaryGrantedRewardsNotYetAnimated.GrantedItems.GetTotalAmount("xp"); }
     }
 
     public int TotalEnergy
