@@ -111,8 +111,8 @@ namespace Model {
       var machineItems = GiftBoxItemStore.All((giftboxItem) => {
         return giftboxItem.Id == ItemPoolReference && giftboxItem.Weight > 0;
       });
-      if (machineItems.Count > 190) {
-        return machineItems.SliceInclusive(0, 189);
+      if (machineItems.Count > PlayerFinigachaMachine.MAX_CLAIMED_REWARDS) {
+        return machineItems.SliceInclusive(0, PlayerFinigachaMachine.MAX_CLAIMED_REWARDS - 1);
       } else {
         return machineItems;
       }
