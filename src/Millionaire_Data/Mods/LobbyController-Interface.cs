@@ -73,13 +73,13 @@ public class LobbyController : BaseController {
         RegisterIAPCallbacks("lobby");
         Utilities.IAPManager.Instance.Load();
         UpdateLeaderboards();
-        foreach (Model.IPlayerGoalScheduler current in Model.GoalPlacementSchedulerStore.All) {
-            current.UpdateIfNecessary(user, PlayerStats.GetUserInstance());
+        foreach (Model.IPlayerGoalScheduler scheduler in Model.GoalPlacementSchedulerStore.All) {
+            scheduler.UpdateIfNecessary(user, PlayerStats.GetUserInstance());
         }
         VelrilixServices.SingletonMonoBehaviour<SwrveManager>.Instance.SendCustomEvent("ui.lobby_screen_enter", null);
-        foreach (IEvent current2 in EventHelper.GetActiveEvents()) {
-            if (current2.FtueOrder != 0) {
-                VelrilixServices.SingletonMonoBehaviour<SwrveManager>.Instance.SendCustomEvent("event.ftue_" + current2.Reference, null);
+        foreach (IEvent activeEvent in EventHelper.GetActiveEvents()) {
+            if (activeEvent.FtueOrder != 0) {
+                VelrilixServices.SingletonMonoBehaviour<SwrveManager>.Instance.SendCustomEvent("event.ftue_" + activeEvent.Reference, null);
             }
         }
         Model.CollectionEvent activeCampaignCollectionEvent = EventHelper.GetActiveCampaignCollectionEvent();
@@ -209,8 +209,7 @@ public class LobbyController : BaseController {
         if (lobbyModals.NumberOfModalsOnStack > 0 || FTUEManager.IsActive(null) || this.BoxOpenView.IsActive) {
             return;
         }
-        bool flag = homePanel.CloseLeaderboardsViewIfActive();
-        if (flag) {
+        if (homePanel.CloseLeaderboardsViewIfActive()) {
             ShowLeagueSeasonResultsFlow(rolloverData, null);
         }
     }
@@ -219,27 +218,27 @@ public class LobbyController : BaseController {
         System.Collections.Generic.Queue<UnityEngine.Events.UnityAction> resultsFlow = new System.Collections.Generic.Queue<UnityEngine.Events.UnityAction>();
         if (rolloverData.PrevLeagueDisplayData.League != null && !rolloverData.DidNotParticipate) {
             resultsFlow.Enqueue((UnityEngine.Events.UnityAction)delegate {
-                LeagueKioskModal.Data.RevealInfo value0 = new LeagueKioskModal.Data.RevealInfo(false);
+                LeagueKioskModal.Data.RevealInfo revealInfo = new LeagueKioskModal.Data.RevealInfo(false);
                 GrantedRewards grantedRewards = LeaguesHelper.GrantRewards(rolloverData);
                 if (grantedRewards != null && !grantedRewards.IsEmpty) {
-                    value0.GrantRewardsAction = delegate(UnityEngine.Events.UnityAction onClose) {
+                    revealInfo.GrantRewardsAction = delegate(UnityEngine.Events.UnityAction onClose) {
                         ShowBoxOpenView(new BoxOpenView.Data(grantedRewards, onClose: () => {
-                            value0.AllowBoxOpenViewRevealImmediately = true;
+                            revealInfo.AllowBoxOpenViewRevealImmediately = true;
                             onClose();
                         }));
                     };
-                    value0.DismissActionFinished = delegate(UnityEngine.Events.UnityAction onClose) {
+                    revealInfo.DismissActionFinished = delegate(UnityEngine.Events.UnityAction onClose) {
                         onClose();
                         PlacementActions.TriggerPlacementAction("leagues_result");
                     };
                 }
-                EventManager.Trigger(EventKeys.ShowLeagueKioskModal, new LeagueKioskModal.Data(rolloverData.PrevLeagueDisplayData, rolloverData, null, resultsFlow.Consume, value0), true);
+                EventManager.Trigger(EventKeys.ShowLeagueKioskModal, new LeagueKioskModal.Data(rolloverData.PrevLeagueDisplayData, rolloverData, null, resultsFlow.Consume, revealInfo), true);
             });
         }
         resultsFlow.Enqueue(() => {
             LeaguesHelper.LeagueDisplayData nextLeague = LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.NewTier.Index);
-            LeagueKioskModal.Data value = new LeagueKioskModal.Data(nextLeague, null, rolloverData.DidNotParticipate ? new LeagueKioskModal.Data.NewInfo(null, rolloverData.PrevEndingScore) : new LeagueKioskModal.Data.NewInfo(rolloverData.TierIndexDelta, rolloverData.PrevEndingScore), resultsFlow.Consume, rolloverData.WouldHaveAdvancedRank > rolloverData.PrevTier.Index ? new LeagueKioskModal.Data.HypotheticalInfo(LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.WouldHaveAdvancedRank)) : null);
-            EventManager.Trigger(EventKeys.ShowLeagueKioskModal, value, true);
+            LeagueKioskModal.Data kioskData = new LeagueKioskModal.Data(nextLeague, null, rolloverData.DidNotParticipate ? new LeagueKioskModal.Data.NewInfo(null, rolloverData.PrevEndingScore) : new LeagueKioskModal.Data.NewInfo(rolloverData.TierIndexDelta, rolloverData.PrevEndingScore), resultsFlow.Consume, rolloverData.WouldHaveAdvancedRank > rolloverData.PrevTier.Index ? new LeagueKioskModal.Data.HypotheticalInfo(LeaguesHelper.GetLeagueDisplayDataForRank(rolloverData.WouldHaveAdvancedRank)) : null);
+            EventManager.Trigger(EventKeys.ShowLeagueKioskModal, kioskData, true);
         });
         if (rolloverData.IsValid) {
             resultsFlow.Enqueue(delegate {
@@ -312,11 +311,11 @@ public class LobbyController : BaseController {
     }
 
     private void QueueDailyCalendarModal(Model.User user) {
-        bool flag = DailyCalendarHelper.EligibleForCalendar(user) == DailyCalendarHelper.Eligibility.Eligible;
-        bool flag2 = DailyCalendarHelper.EligibleToClaimToday();
-        bool flag3 = !DailyCalendarHelper.CalendarModalAutomaticallyShownThisSession;
-        bool @bool = SettingsStore.GetBool("auto_show_daily_calendar");
-        if (!flag || !flag2 || !flag3 || !@bool) {
+        bool eligibleForCalendar = DailyCalendarHelper.EligibleForCalendar(user) == DailyCalendarHelper.Eligibility.Eligible;
+        bool eligibleToClaimToday = DailyCalendarHelper.EligibleToClaimToday();
+        bool notYetShownThisSession = !DailyCalendarHelper.CalendarModalAutomaticallyShownThisSession;
+        bool autoShowDailyCalendar = SettingsStore.GetBool("auto_show_daily_calendar");
+        if (!eligibleForCalendar || !eligibleToClaimToday || !notYetShownThisSession || !autoShowDailyCalendar) {
             return;
         }
         actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
@@ -337,10 +336,10 @@ public class LobbyController : BaseController {
                 resume();
                 return;
             }
-            string source = PurchaseExtensions.PriceString(simpleVIPPurchase);
+            string costText = PurchaseExtensions.PriceString(simpleVIPPurchase);
             VipUpsellModal.ShowReason reason = renew ? VipUpsellModal.ShowReason.RenewPrompt : VipUpsellModal.ShowReason.UpsellPrompt;
-            VipUpsellModalData obj = new VipUpsellModalData(renew ? VipUpsellModal.Type.Renew : VipUpsellModal.Type.Default, reason, source, VIPPurchaseData.ForPaidProduct(simpleVIPPurchase), resume, resume, resume);
-            ShowVIPUpsellModal(obj);
+            VipUpsellModalData upsellData = new VipUpsellModalData(renew ? VipUpsellModal.Type.Renew : VipUpsellModal.Type.Default, reason, costText, VIPPurchaseData.ForPaidProduct(simpleVIPPurchase), resume, resume, resume);
+            ShowVIPUpsellModal(upsellData);
         }, null);
     }
 
@@ -364,10 +363,10 @@ public class LobbyController : BaseController {
         Model.User user = Millionaire.Instance.User;
         int gameCount = PlayerStats.GetUserInstance().GameCount;
         if (gameCount < 3) {
-            long num = Millionaire.Instance.User.ItemCount("soft_currency");
-            long num2 = ItemStore.Get("soft_currency").InitialValue - PlayerStats.GetUserInstance().GameCount * StageStore.Get("stage_01").GetEventAdjustedCost(user.Level).Amount("soft_currency");
-            if (num2 > num) {
-                user.UnsafeGrant("soft_currency", new TransactionData("ftue_min_currency", "lobby", null), num2 - num);
+            long softCurrency = Millionaire.Instance.User.ItemCount("soft_currency");
+            long minimumSoftCurrency = ItemStore.Get("soft_currency").InitialValue - PlayerStats.GetUserInstance().GameCount * StageStore.Get("stage_01").GetEventAdjustedCost(user.Level).Amount("soft_currency");
+            if (minimumSoftCurrency > softCurrency) {
+                user.UnsafeGrant("soft_currency", new TransactionData("ftue_min_currency", "lobby", null), minimumSoftCurrency - softCurrency);
                 TopBar.UpdateValues(false);
             }
         }
@@ -456,11 +455,11 @@ public class LobbyController : BaseController {
     }
 
     private void QueueEventEndingSoonModal() {
-        System.Collections.Generic.List<IEvent> list = EventHelper.GetActiveEvents().FindAll(new System.Predicate<IEvent>(EventHelper.EligibleToShowEventEndingSoonModal)).Sorted(new EventEndTimeComparer(true));
-        if (list.IsEmpty<IEvent>()) {
+        System.Collections.Generic.List<IEvent> endingSoonEvents = EventHelper.GetActiveEvents().FindAll(new System.Predicate<IEvent>(EventHelper.EligibleToShowEventEndingSoonModal)).Sorted(new EventEndTimeComparer(true));
+        if (endingSoonEvents.IsEmpty<IEvent>()) {
             return;
         }
-        IEvent eventToShowFor = list[0];
+        IEvent eventToShowFor = endingSoonEvents[0];
         actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
             ShowEventEndingSoonModal(eventToShowFor, resume);
         }, null);
@@ -482,12 +481,12 @@ public class LobbyController : BaseController {
         if (!VerifyStageUnlocked(parameters.Stage)) {
             return;
         }
-        Game.IMode iMode = overrideMode ?? new Game.ModeFactory(Millionaire.Instance.User, parameters.Stage, "carousel", PlayerStats.GetUserInstance().GameCount, parameters.Bet).Get();
-        if (!VerifyStageAffordable(iMode.Cost, iMode.Stage.Reference)) {
+        Game.IMode mode = overrideMode ?? new Game.ModeFactory(Millionaire.Instance.User, parameters.Stage, "carousel", PlayerStats.GetUserInstance().GameCount, parameters.Bet).Get();
+        if (!VerifyStageAffordable(mode.Cost, mode.Stage.Reference)) {
             return;
         }
-        Millionaire.Instance.GameParameters = new Game.Parameters(iMode);
-        TransitionToScene("Game", iMode.TransitionSceneWhenComingInFromLobby);
+        Millionaire.Instance.GameParameters = new Game.Parameters(mode);
+        TransitionToScene("Game", mode.TransitionSceneWhenComingInFromLobby);
     }
 
     private bool VerifyStageUnlocked(Model.Stage stage) {
@@ -507,9 +506,9 @@ public class LobbyController : BaseController {
             return true;
         }
         System.Collections.Generic.ICollection<string> keys = cost.Keys;
-        foreach (string current in keys) {
-            if (user.ItemCount(current) < cost[current]) {
-                ShowOutOfCurrencyModal(OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost(current, OutOfCurrencyModal.Context.StageCost, stageReference, null, null));
+        foreach (string itemReference in keys) {
+            if (user.ItemCount(itemReference) < cost[itemReference]) {
+                ShowOutOfCurrencyModal(OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost(itemReference, OutOfCurrencyModal.Context.StageCost, stageReference, null, null));
                 break;
             }
         }
@@ -545,10 +544,10 @@ public class LobbyController : BaseController {
             TopBar.UpdateValues(true);
         });
         ShowExpertUpgradeView(upgradeAnimationData);
-        string text = (UnityEngine.Object)lobbyPanels.ActivePanel == (UnityEngine.Object)expertPanel ? "expert_tab" : " event_page";
-        expert.Upgrade(Millionaire.Instance.User, text);
+        string location = (UnityEngine.Object)lobbyPanels.ActivePanel == (UnityEngine.Object)expertPanel ? "expert_tab" : " event_page";
+        expert.Upgrade(Millionaire.Instance.User, location);
         TransactionData transactionData = new TransactionData("upgrade_expert_receive", expert.Reference, null);
-        transactionData.Data.SetLocation(text);
+        transactionData.Data.SetLocation(location);
         VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.Transaction(expert.Reference, 1L, 0L, transactionData);
         EventManager.Trigger(EventKeys.ExpertDataUpdated, false);
     }
@@ -565,29 +564,29 @@ public class LobbyController : BaseController {
 
     private void OnMysteryBoxPreview(MysteryBoxPreviewEventData data) {
         int maxUnlockedStageIndex = StageStore.GetMaxUnlockedStageIndex(Millionaire.Instance.User.Level);
-        BoxPreviewModal.Data obj = new BoxPreviewModal.Data(data.GiftBox, null, BoxPreviewModal.GiftPreviewType.Buy, data.Source, data.Location, maxUnlockedStageIndex);
-        ShowBoxPreviewModal(obj, null);
+        BoxPreviewModal.Data previewData = new BoxPreviewModal.Data(data.GiftBox, null, BoxPreviewModal.GiftPreviewType.Buy, data.Source, data.Location, maxUnlockedStageIndex);
+        ShowBoxPreviewModal(previewData, null);
     }
 
     private void OnMysteryBoxPurchase(BoxPreviewModal.BoxPurchaseData data) {
         Model.GiftBox giftBox = data.giftBox;
         Model.User user = Millionaire.Instance.User;
-        int num = giftBox.HardCurrencyCost;
+        int hardCurrencyCost = giftBox.HardCurrencyCost;
         if (FTUEManager.IsActive("ftue_lobby_gacha") || FTUEManager.IsActive("ftue_lobby_gacha_v2")) {
-            num = 0;
+            hardCurrencyCost = 0;
             giftBox = GiftBoxStore.Get("ftue_shop_bronze");
         }
-        if (user.CanAfford("hard_currency", (long)num)) {
+        if (user.CanAfford("hard_currency", (long)hardCurrencyCost)) {
             GrantedRewards grantedRewards;
             string boxId = System.Guid.NewGuid().ToString();
             TransactionData transactionData = new TransactionData("convert_to_gift_box", giftBox.Reference, null);
             transactionData.Data.SetBoxId(boxId);
-            TransactionData transactionData2 = new TransactionData("gift_box_purchase", "store", null);
-            transactionData2.Data.SetBoxId(boxId);
-            transactionData2.Data.SetLocation(data.loggingLocation);
+            TransactionData grantTransactionData = new TransactionData("gift_box_purchase", "store", null);
+            grantTransactionData.Data.SetBoxId(boxId);
+            grantTransactionData.Data.SetLocation(data.loggingLocation);
             using (Transaction transaction = new Transaction()) {
-                user.Consume("hard_currency", transactionData, (long)num);
-                grantedRewards = user.UnsafeGrant(giftBox.Reference, transactionData2, 1L);
+                user.Consume("hard_currency", transactionData, (long)hardCurrencyCost);
+                grantedRewards = user.UnsafeGrant(giftBox.Reference, grantTransactionData, 1L);
                 transaction.Commit();
             }
             ShowBoxOpenView(new BoxOpenView.Data(grantedRewards, null, null));
@@ -755,13 +754,13 @@ public class LobbyController : BaseController {
     }
 
     private void ShopEventBeginPurchaseFlow(ShopEventHelper.ShopItem shopItem) {
-        ShopEventHelper instance = ShopEventHelper.GetInstance(shopItem.AssociatedEvent);
+        ShopEventHelper shopEventHelper = ShopEventHelper.GetInstance(shopItem.AssociatedEvent);
         OutOfCurrencyModal.Data dataForGenericItemCost = OutOfCurrencyModal.Data.Factory.GetDataForGenericItemCost(new Model.ItemAmountWithData("shop_event_item", shopItem.Cost), OutOfCurrencyModal.Context.ShopEventPurchase, "out_of_currency_modal.description.shop_event");
         System.Func<GrantedRewards> purchaseAction = () => ShopEventHelper.GetInstance(shopItem.AssociatedEvent).MakePurchase(Millionaire.Instance.User, shopItem, true);
         UnityEngine.Events.UnityAction onSuccess = (UnityEngine.Events.UnityAction)(() => {
             EventManager.Trigger(EventKeys.ShopEventPurchaseSuccess, true);
         });
-        PurchaseConfirmationModalData data = PurchaseConfirmationModalData.Builder.BuilderForGenericContext(new Model.ItemAmountWithData("shop_event_item", shopItem.Cost), shopItem.Reward).SetRemainingQuantity(((int?)(!shopItem.Stock.IsInfinite ? (int?)shopItem.Stock.RemainingStock : default(int?)))).SetPurchaseButtonActionForGenericContext(instance.CanAfford(shopItem), dataForGenericItemCost, purchaseAction, onSuccess).Build();
+        PurchaseConfirmationModalData data = PurchaseConfirmationModalData.Builder.BuilderForGenericContext(new Model.ItemAmountWithData("shop_event_item", shopItem.Cost), shopItem.Reward).SetRemainingQuantity(((int?)(!shopItem.Stock.IsInfinite ? (int?)shopItem.Stock.RemainingStock : default(int?)))).SetPurchaseButtonActionForGenericContext(shopEventHelper.CanAfford(shopItem), dataForGenericItemCost, purchaseAction, onSuccess).Build();
         EventManager.Trigger<PurchaseConfirmationModalData>(EventKeys.ShowPurchaseConfirmationModal, data, true);
     }
 
