@@ -35,10 +35,9 @@ public class LobbyController : BaseController {
         base.Awake();
         EventHelper.PerformSetupForEvents();
         OfferHelper.PrepareAllContentForOffers();
-        FinigachaMachineStore.All(null).ForEach((System.Action<Model.FinigachaMachine>)((Model.FinigachaMachine machine) => {
+        FinigachaMachineStore.All(null).ForEach((Model.FinigachaMachine machine) => {
             machine.PrepareContent();
-            return;
-        }));
+        });
         lobbyPanels.Initialize();
     }
 
@@ -52,7 +51,7 @@ public class LobbyController : BaseController {
 
     protected override void Start() {
         base.Start();
-        Opencoding.CommandHandlerSystem.CommandHandlers.RegisterCommandHandlers((object)this);
+        Opencoding.CommandHandlerSystem.CommandHandlers.RegisterCommandHandlers(this);
         TopBar.Initialize();
         ObtainRewardsView = obtainRewardsView;
         FillReferences();
@@ -65,10 +64,10 @@ public class LobbyController : BaseController {
         storePanel.InitializeStore();
         obtainRewardsView.Initialize();
         InitializeMiniStoreController();
-        if (ABTests.IsActive("event_tab") && (UnityEngine.Object)eventPanel != (UnityEngine.Object)null) {
+        if (ABTests.IsActive("event_tab") && eventPanel != null) {
             eventPanel.InitializeEvents();
         }
-        ((UnityEngine.Component)lobbyPanels.GetNavigationBarCell<GachaView>()).gameObject.tag = "ftue_lobby_gacha";
+        lobbyPanels.GetNavigationBarCell<GachaView>().gameObject.tag = "ftue_lobby_gacha";
         RegisterEventListeners();
         RegisterIAPCallbacks("lobby");
         Utilities.IAPManager.Instance.Load();
@@ -92,88 +91,88 @@ public class LobbyController : BaseController {
     }
 
     private void RegisterEventListeners() {
-        this.Listen<Model.PlayerExpert>(EventKeys.ExpertUpgrade, new UnityEngine.Events.UnityAction<Model.PlayerExpert>(OnExpertUpgrade));
-        this.Listen<Model.Expert>(EventKeys.ShowExpertModal, new UnityEngine.Events.UnityAction<Model.Expert>(ShowExpertModal));
-        this.Listen(EventKeys.ShowLeaguesInfoModal, new UnityEngine.Events.UnityAction(ShowLeaguesInfoModal));
-        this.Listen<LeaguesAllTiersModal.Data>(EventKeys.ShowLeaguesAllTiersModal, new UnityEngine.Events.UnityAction<LeaguesAllTiersModal.Data>(ShowLeaguesAllTiersModal));
-        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowExpertInfoModal, new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(ShowExpertInfoModal));
-        this.Listen(EventKeys.ShowCustomizationInfoModal, new UnityEngine.Events.UnityAction(ShowCustomizationInfoModal));
-        this.Listen<CollectionEventCompletedModal.Data>(EventKeys.ShowCollectionEventCompletedModal, new UnityEngine.Events.UnityAction<CollectionEventCompletedModal.Data>(lobbyModals.ShowCollectionEventCompletedModal));
-        this.Listen<CollectionEventInfoModal.Data>(EventKeys.ShowCollectionEventInfoModal, new UnityEngine.Events.UnityAction<CollectionEventInfoModal.Data>(lobbyModals.ShowCollectionEventInfoModal));
-        this.Listen<CollectionEventInfoModal.Data>(EventKeys.ShowThemedEventInfoModal, new UnityEngine.Events.UnityAction<CollectionEventInfoModal.Data>(lobbyModals.ShowThemedEventInfoModal));
-        this.Listen<Game.PlayStageParameters>(EventKeys.PlayStage, (UnityEngine.Events.UnityAction<Game.PlayStageParameters>)((Game.PlayStageParameters parameters) => {
+        this.Listen<Model.PlayerExpert>(EventKeys.ExpertUpgrade, OnExpertUpgrade);
+        this.Listen<Model.Expert>(EventKeys.ShowExpertModal, ShowExpertModal);
+        this.Listen(EventKeys.ShowLeaguesInfoModal, ShowLeaguesInfoModal);
+        this.Listen<LeaguesAllTiersModal.Data>(EventKeys.ShowLeaguesAllTiersModal, ShowLeaguesAllTiersModal);
+        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowExpertInfoModal, ShowExpertInfoModal);
+        this.Listen(EventKeys.ShowCustomizationInfoModal, ShowCustomizationInfoModal);
+        this.Listen<CollectionEventCompletedModal.Data>(EventKeys.ShowCollectionEventCompletedModal, lobbyModals.ShowCollectionEventCompletedModal);
+        this.Listen<CollectionEventInfoModal.Data>(EventKeys.ShowCollectionEventInfoModal, lobbyModals.ShowCollectionEventInfoModal);
+        this.Listen<CollectionEventInfoModal.Data>(EventKeys.ShowThemedEventInfoModal, lobbyModals.ShowThemedEventInfoModal);
+        this.Listen<Game.PlayStageParameters>(EventKeys.PlayStage, (Game.PlayStageParameters parameters) => {
             StartGame(parameters, null);
-        }));
-        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxCellPreview, new UnityEngine.Events.UnityAction<Model.GiftBoxCell>(OnGiftBoxCellPreview));
-        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxUnlock, new UnityEngine.Events.UnityAction<Model.GiftBoxCell>(OnGiftBoxUnlock));
-        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxCollect, new UnityEngine.Events.UnityAction<Model.GiftBoxCell>(OnGiftBoxCollect));
-        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxQuickComplete, new UnityEngine.Events.UnityAction<Model.GiftBoxCell>(OnGiftBoxQuickComplete));
-        this.Listen<MysteryBoxPreviewEventData>(EventKeys.MysteryBoxPreview, new UnityEngine.Events.UnityAction<MysteryBoxPreviewEventData>(OnMysteryBoxPreview));
-        this.Listen<BoxPreviewModal.BoxPurchaseData>(EventKeys.MysteryBoxPurchase, new UnityEngine.Events.UnityAction<BoxPreviewModal.BoxPurchaseData>(OnMysteryBoxPurchase));
-        this.Listen<BoxPurchaseModal.Data>(EventKeys.ShowBoxPurchase, new UnityEngine.Events.UnityAction<BoxPurchaseModal.Data>(OnShowBoxPurchase));
-        this.Listen(EventKeys.ExpertDataUpdated, new UnityEngine.Events.UnityAction(UpdateExpertPanel));
-        this.Listen(EventKeys.ExpertTimerUpdated, new UnityEngine.Events.UnityAction(UpdateExpertTimers));
-        this.Listen<GoToStoreData>(EventKeys.GoToStore, new UnityEngine.Events.UnityAction<GoToStoreData>(GoToStore));
-        this.Listen(EventKeys.LeaveMiniStore, new UnityEngine.Events.UnityAction(HideMiniStore));
-        this.Listen(EventKeys.LobbyStoreDisableAdsBanner, new UnityEngine.Events.UnityAction(storePanel.DisableAdsBanner));
-        this.Listen<string>(EventKeys.GoToPanel, new UnityEngine.Events.UnityAction<string>(GoToPanel));
-        this.Listen<FacebookSignInModal.Data>(EventKeys.ShowFacebookSignInModal, new UnityEngine.Events.UnityAction<FacebookSignInModal.Data>(lobbyModals.ShowFacebookSignInModal));
-        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowGoals, new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(homePanel.ShowGoalsView));
-        this.Listen<LockedFeatureModal.Data>(EventKeys.ShowLockedFeatureModal, (UnityEngine.Events.UnityAction<LockedFeatureModal.Data>)((LockedFeatureModal.Data data) => {
+        });
+        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxCellPreview, OnGiftBoxCellPreview);
+        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxUnlock, OnGiftBoxUnlock);
+        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxCollect, OnGiftBoxCollect);
+        this.Listen<Model.GiftBoxCell>(EventKeys.GiftBoxQuickComplete, OnGiftBoxQuickComplete);
+        this.Listen<MysteryBoxPreviewEventData>(EventKeys.MysteryBoxPreview, OnMysteryBoxPreview);
+        this.Listen<BoxPreviewModal.BoxPurchaseData>(EventKeys.MysteryBoxPurchase, OnMysteryBoxPurchase);
+        this.Listen<BoxPurchaseModal.Data>(EventKeys.ShowBoxPurchase, OnShowBoxPurchase);
+        this.Listen(EventKeys.ExpertDataUpdated, UpdateExpertPanel);
+        this.Listen(EventKeys.ExpertTimerUpdated, UpdateExpertTimers);
+        this.Listen<GoToStoreData>(EventKeys.GoToStore, GoToStore);
+        this.Listen(EventKeys.LeaveMiniStore, HideMiniStore);
+        this.Listen(EventKeys.LobbyStoreDisableAdsBanner, storePanel.DisableAdsBanner);
+        this.Listen<string>(EventKeys.GoToPanel, GoToPanel);
+        this.Listen<FacebookSignInModal.Data>(EventKeys.ShowFacebookSignInModal, lobbyModals.ShowFacebookSignInModal);
+        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowGoals, homePanel.ShowGoalsView);
+        this.Listen<LockedFeatureModal.Data>(EventKeys.ShowLockedFeatureModal, (LockedFeatureModal.Data data) => {
             ShowLockedFeatureModal(data, null);
-        }));
-        this.Listen<LTOModal.Data>(EventKeys.ShowLTOModal, (UnityEngine.Events.UnityAction<LTOModal.Data>)((LTOModal.Data data) => {
+        });
+        this.Listen<LTOModal.Data>(EventKeys.ShowLTOModal, (LTOModal.Data data) => {
             ShowLTOModal(data, null);
-        }));
-        this.Listen(EventKeys.ShowSettingsModal, new UnityEngine.Events.UnityAction(ShowSettingsModal));
-        this.Listen<bool>(EventKeys.ShowCalendarModal, (UnityEngine.Events.UnityAction<bool>)((bool autoTrigger) => {
+        });
+        this.Listen(EventKeys.ShowSettingsModal, ShowSettingsModal);
+        this.Listen<bool>(EventKeys.ShowCalendarModal, (bool autoTrigger) => {
             ShowCalendarModal(autoTrigger, null);
-        }));
-        this.Listen<VipUpsellModalData>(EventKeys.ShowVipUpsellModal, new UnityEngine.Events.UnityAction<VipUpsellModalData>(ShowVIPUpsellModal));
-        this.Listen(EventKeys.ShowStageView, new UnityEngine.Events.UnityAction(homePanel.ShowStageView));
-        this.Listen<string>(EventKeys.ShowStageViewWithSpecificFocus, (UnityEngine.Events.UnityAction<string>)((string stageRef) => {
+        });
+        this.Listen<VipUpsellModalData>(EventKeys.ShowVipUpsellModal, ShowVIPUpsellModal);
+        this.Listen(EventKeys.ShowStageView, homePanel.ShowStageView);
+        this.Listen<string>(EventKeys.ShowStageViewWithSpecificFocus, (string stageRef) => {
             homePanel.ShowStageViewWithSpecificFocus(stageRef);
-        }));
-        this.Listen<EventView.Data>(EventKeys.ShowEventView, new UnityEngine.Events.UnityAction<EventView.Data>(ShowEventView));
-        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowLeaderboards, new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(ShowLeaderboardsView));
-        this.Listen<LeaguesHelper.LeagueSeasonRolloverData>(EventKeys.LeagueSeasonRollover, new UnityEngine.Events.UnityAction<LeaguesHelper.LeagueSeasonRolloverData>(OnLeagueSeasonRollover));
-        this.Listen<LeagueKioskModal.Data>(EventKeys.ShowLeagueKioskModal, new UnityEngine.Events.UnityAction<LeagueKioskModal.Data>(lobbyModals.ShowLeagueKioskModal));
-        this.Listen(EventKeys.LeaguesUpdated, new UnityEngine.Events.UnityAction(OnLeaguesUpdated));
-        this.Listen(EventKeys.OnReAuth, (UnityEngine.Events.UnityAction)delegate {
+        });
+        this.Listen<EventView.Data>(EventKeys.ShowEventView, ShowEventView);
+        this.Listen<UnityEngine.Events.UnityAction>(EventKeys.ShowLeaderboards, ShowLeaderboardsView);
+        this.Listen<LeaguesHelper.LeagueSeasonRolloverData>(EventKeys.LeagueSeasonRollover, OnLeagueSeasonRollover);
+        this.Listen<LeagueKioskModal.Data>(EventKeys.ShowLeagueKioskModal, lobbyModals.ShowLeagueKioskModal);
+        this.Listen(EventKeys.LeaguesUpdated, OnLeaguesUpdated);
+        this.Listen(EventKeys.OnReAuth, delegate {
             TransitionToScene("Lobby", LevelManager.TransitionScene.Loader);
         });
-        this.Listen<Model.TugOfWarBoardInfo.RewardData>(EventKeys.OnTugOfWarRewardsGranted, new UnityEngine.Events.UnityAction<Model.TugOfWarBoardInfo.RewardData>(ShowTugOfWarResults));
-        this.Listen(UtilitiesEventKeys.ServerTimeStateChange, new UnityEngine.Events.UnityAction(OnServerStateChanged));
-        this.Listen(EventKeys.AuthUpdate, new UnityEngine.Events.UnityAction(OnAuthUpdate));
-        this.Listen(EventKeys.EventBecameActiveOrInactive, new UnityEngine.Events.UnityAction(OnEventsUpdate));
-        this.Listen<RivalEventRewardsModal.Data>(EventKeys.ShowRivalEventRewardsModal, new UnityEngine.Events.UnityAction<RivalEventRewardsModal.Data>(ShowRivalEventRewardsModal));
-        this.Listen<ShopEventHelper.ShopItem>(EventKeys.ShopEventBeginPurchaseFlow, new UnityEngine.Events.UnityAction<ShopEventHelper.ShopItem>(ShopEventBeginPurchaseFlow));
-        this.Listen<Model.EquippableItem>(EventKeys.CosmeticItemBeginPurchaseFlow, new UnityEngine.Events.UnityAction<Model.EquippableItem>(CosmeticItemBeginPurchaseFlow));
-        this.Listen<string>(EventKeys.NewEquippapleItemRecieved, new UnityEngine.Events.UnityAction<string>(UpdateCustomizationPanel));
-        this.Listen(EventKeys.NewItemEquiped, new UnityEngine.Events.UnityAction(UpdateCustomizationPanelNotifications));
-        this.Listen<InactiveEventModal.Data>(EventKeys.ShowInactiveEventModal, new UnityEngine.Events.UnityAction<InactiveEventModal.Data>(lobbyModals.ShowInactiveEventModal));
-        this.Listen<View.StageUnlock.Data>(EventKeys.ShowStageUnlock, new UnityEngine.Events.UnityAction<View.StageUnlock.Data>(homePanel.ShowStageUnlock));
-        this.Listen(EventKeys.ShowGiftBoxGrindInfoModal, new UnityEngine.Events.UnityAction(lobbyModals.ShowGiftBoxGrindInfoModal));
-        this.Listen(EventKeys.ShowAdTheatreInfoModal, new UnityEngine.Events.UnityAction(lobbyModals.ShowAdTheatreInfoModal));
-        this.Listen<FinigachaInfoModal.Data>(EventKeys.ShowFinigachaInfoModal, new UnityEngine.Events.UnityAction<FinigachaInfoModal.Data>(lobbyModals.ShowFinigachaInfoModal));
+        this.Listen<Model.TugOfWarBoardInfo.RewardData>(EventKeys.OnTugOfWarRewardsGranted, ShowTugOfWarResults);
+        this.Listen(UtilitiesEventKeys.ServerTimeStateChange, OnServerStateChanged);
+        this.Listen(EventKeys.AuthUpdate, OnAuthUpdate);
+        this.Listen(EventKeys.EventBecameActiveOrInactive, OnEventsUpdate);
+        this.Listen<RivalEventRewardsModal.Data>(EventKeys.ShowRivalEventRewardsModal, ShowRivalEventRewardsModal);
+        this.Listen<ShopEventHelper.ShopItem>(EventKeys.ShopEventBeginPurchaseFlow, ShopEventBeginPurchaseFlow);
+        this.Listen<Model.EquippableItem>(EventKeys.CosmeticItemBeginPurchaseFlow, CosmeticItemBeginPurchaseFlow);
+        this.Listen<string>(EventKeys.NewEquippapleItemRecieved, UpdateCustomizationPanel);
+        this.Listen(EventKeys.NewItemEquiped, UpdateCustomizationPanelNotifications);
+        this.Listen<InactiveEventModal.Data>(EventKeys.ShowInactiveEventModal, lobbyModals.ShowInactiveEventModal);
+        this.Listen<View.StageUnlock.Data>(EventKeys.ShowStageUnlock, homePanel.ShowStageUnlock);
+        this.Listen(EventKeys.ShowGiftBoxGrindInfoModal, lobbyModals.ShowGiftBoxGrindInfoModal);
+        this.Listen(EventKeys.ShowAdTheatreInfoModal, lobbyModals.ShowAdTheatreInfoModal);
+        this.Listen<FinigachaInfoModal.Data>(EventKeys.ShowFinigachaInfoModal, lobbyModals.ShowFinigachaInfoModal);
     }
 
     protected override void OnDestroy() {
         base.OnDestroy();
         UnregisterIAPCallbacks("lobby");
-        Opencoding.CommandHandlerSystem.CommandHandlers.UnregisterCommandHandlers((object)this);
+        Opencoding.CommandHandlerSystem.CommandHandlers.UnregisterCommandHandlers(this);
     }
 
     protected override void ShowBoxOpenView(BoxOpenView.Data data) {
         actionQueue.Pause();
-        data.OnClose = (UnityEngine.Events.UnityAction)System.Delegate.Combine((System.Delegate)data.OnClose, (System.Delegate)new UnityEngine.Events.UnityAction(actionQueue.Unpause));
+        data.OnClose += actionQueue.Unpause;
         base.ShowBoxOpenView(data);
     }
 
     protected override CosmeticItemReceivedModal.Data GetCosmeticItemRecievedModalData() {
         CosmeticItemReceivedModal.Data cosmeticItemRecievedModalData = base.GetCosmeticItemRecievedModalData();
         if (cosmeticItemRecievedModalData.ItemReferences != null && cosmeticItemRecievedModalData.ItemReferences.Count > 1) {
-            cosmeticItemRecievedModalData.EquipAction = (UnityEngine.Events.UnityAction)delegate {
+            cosmeticItemRecievedModalData.EquipAction = delegate {
                 GoToPanel(customizationPanel.PanelName);
                 VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.CustomizeMenuAppear("item_unlocked_modal");
             };
@@ -217,7 +216,7 @@ public class LobbyController : BaseController {
     private void ShowLeagueSeasonResultsFlow(LeaguesHelper.LeagueSeasonRolloverData rolloverData, UnityEngine.Events.UnityAction onComplete = null) {
         System.Collections.Generic.Queue<UnityEngine.Events.UnityAction> resultsFlow = new System.Collections.Generic.Queue<UnityEngine.Events.UnityAction>();
         if (rolloverData.PrevLeagueDisplayData.League != null && !rolloverData.DidNotParticipate) {
-            resultsFlow.Enqueue((UnityEngine.Events.UnityAction)delegate {
+            resultsFlow.Enqueue(delegate {
                 LeagueKioskModal.Data.RevealInfo revealInfo = new LeagueKioskModal.Data.RevealInfo(false);
                 GrantedRewards grantedRewards = LeaguesHelper.GrantRewards(rolloverData);
                 if (grantedRewards != null && !grantedRewards.IsEmpty) {
@@ -260,7 +259,7 @@ public class LobbyController : BaseController {
         }
         if (rolloverData.IsValid) {
             VelrilixServices.SingletonMonoBehaviour<MillionaireLogger>.Instance.LeagueSeasonRollover(LeaguesHelper.SeasonLoggingReference(rolloverData.PrevSeasonEndTime), rolloverData);
-            lobbyModals.ShowLeagueSeasonResultsModal(rolloverData, (UnityEngine.Events.UnityAction)delegate {
+            lobbyModals.ShowLeagueSeasonResultsModal(rolloverData, delegate {
                 UnityActionExtensions.SafeInvoke(onComplete);
             });
         }
@@ -275,11 +274,11 @@ public class LobbyController : BaseController {
         QueueLeaguesOrGoalsView(user, playerGameStats);
         QueueDailyCalendarModal(user);
         QueueVIPUpsellModal(user);
-        actionQueue.Enqueue(new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(QueueLobbyEnterFTUEs), null);
+        actionQueue.Enqueue(QueueLobbyEnterFTUEs, null);
         QueuePushNotificationModal();
         QueueUnlockedFeatureModal();
         QueueLTOs(user);
-        actionQueue.EnqueueImmediateConsuming((UnityEngine.Events.UnityAction)homePanel.FTUEPulsePlayButton, null);
+        actionQueue.EnqueueImmediateConsuming(homePanel.FTUEPulsePlayButton, null);
         QueueEventEndingSoonModal();
         QueueActionqueueDependantActions();
         actionQueue.Start();
@@ -355,7 +354,7 @@ public class LobbyController : BaseController {
             return;
         }
         if (Utilities.GoalPlacementHelper.UpdateAndDetermineIfShouldShowCoreGoalsOnLobbyEnter(user, playerGameStats)) {
-            actionQueue.Enqueue(new UnityEngine.Events.UnityAction<UnityEngine.Events.UnityAction>(homePanel.ShowGoalsView), null);
+            actionQueue.Enqueue(homePanel.ShowGoalsView, null);
         }
     }
 
@@ -374,9 +373,9 @@ public class LobbyController : BaseController {
         if (Model.MoneyPot.IsReady && homePanel.FreeCoinsPanelActive) {
             FTUEManager.Trigger(Model.FTUE.Trigger.BankReady, gameCount, false);
         }
-        if (GiftBoxCellStore.All().Exists((System.Predicate<Model.GiftBoxCell>)((Model.GiftBoxCell cell) => {
+        if (GiftBoxCellStore.All().Exists((Model.GiftBoxCell cell) => {
             return !cell.IsEmpty && !cell.HasStarted;
-        })) && !GiftBoxCellStore.HasActiveCell()) {
+        }) && !GiftBoxCellStore.HasActiveCell()) {
             FTUEManager.Trigger(Model.FTUE.Trigger.LobbyWithGiftBox, -1, false);
         }
         Model.CollectionEvent activeCampaignCollectionEvent = EventHelper.GetActiveCampaignCollectionEvent();
@@ -394,11 +393,11 @@ public class LobbyController : BaseController {
     }
 
     private void QueuePushNotificationModal() {
-        if (!ABTests.IsActive("reduced_launch_new_users") || UserDataStore.GetBool("push_notification_modal_shown", (object)false) || PlayerStats.GetUserInstance().GameCount <= 1) {
+        if (!ABTests.IsActive("reduced_launch_new_users") || UserDataStore.GetBool("push_notification_modal_shown", false) || PlayerStats.GetUserInstance().GameCount <= 1) {
             return;
         }
         actionQueue.Enqueue(delegate(UnityEngine.Events.UnityAction resume) {
-            UserDataStore.Set("push_notification_modal_shown", (object)true, true);
+            UserDataStore.Set("push_notification_modal_shown", true, true);
             lobbyModals.ShowPushNotificationModal(default(PushNotificationModal.Data), resume);
         }, null);
     }
@@ -474,7 +473,7 @@ public class LobbyController : BaseController {
     }
 
     private bool CloseSubView() {
-        return (UnityEngine.Object)lobbyPanels.ActivePanel == (UnityEngine.Object)homePanel && homePanel.CloseSubView();
+        return lobbyPanels.ActivePanel == homePanel && homePanel.CloseSubView();
     }
 
     private void StartGame(Game.PlayStageParameters parameters, Game.IMode overrideMode = null) {
@@ -493,7 +492,7 @@ public class LobbyController : BaseController {
         if (stage.UnlockLevel <= Millionaire.Instance.User.Level) {
             return true;
         }
-        ConfirmationModal.Data data = new ConfirmationModal.Data((string)TranslationStore.Get("locked"), TranslationStore.Format("stage_locked", new object[] {
+        ConfirmationModal.Data data = new ConfirmationModal.Data(TranslationStore.Get("locked"), TranslationStore.Format("stage_locked", new object[] {
             stage.UnlockLevel
         }), null, null, null, null);
         ShowConfirmationModal(data);
@@ -539,12 +538,12 @@ public class LobbyController : BaseController {
             ShowOutOfCurrencyModal(OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost("soft_currency", OutOfCurrencyModal.Context.ExpertUpgrade, expert.Reference, null, null));
             return;
         }
-        ExpertUpgradeView.UpgradeAnimationData upgradeAnimationData = new ExpertUpgradeView.UpgradeAnimationData(expert, (UnityEngine.Events.UnityAction)delegate {
+        ExpertUpgradeView.UpgradeAnimationData upgradeAnimationData = new ExpertUpgradeView.UpgradeAnimationData(expert, delegate {
             expertPanel.UpdateDisplay();
             TopBar.UpdateValues(true);
         });
         ShowExpertUpgradeView(upgradeAnimationData);
-        string location = (UnityEngine.Object)lobbyPanels.ActivePanel == (UnityEngine.Object)expertPanel ? "expert_tab" : " event_page";
+        string location = lobbyPanels.ActivePanel == expertPanel ? "expert_tab" : " event_page";
         expert.Upgrade(Millionaire.Instance.User, location);
         TransactionData transactionData = new TransactionData("upgrade_expert_receive", expert.Reference, null);
         transactionData.Data.SetLocation(location);
@@ -576,7 +575,7 @@ public class LobbyController : BaseController {
             hardCurrencyCost = 0;
             giftBox = GiftBoxStore.Get("ftue_shop_bronze");
         }
-        if (user.CanAfford("hard_currency", (long)hardCurrencyCost)) {
+        if (user.CanAfford("hard_currency", hardCurrencyCost)) {
             GrantedRewards grantedRewards;
             string boxId = System.Guid.NewGuid().ToString();
             TransactionData transactionData = new TransactionData("convert_to_gift_box", giftBox.Reference, null);
@@ -585,7 +584,7 @@ public class LobbyController : BaseController {
             grantTransactionData.Data.SetBoxId(boxId);
             grantTransactionData.Data.SetLocation(data.loggingLocation);
             using (Transaction transaction = new Transaction()) {
-                user.Consume("hard_currency", transactionData, (long)hardCurrencyCost);
+                user.Consume("hard_currency", transactionData, hardCurrencyCost);
                 grantedRewards = user.UnsafeGrant(giftBox.Reference, grantTransactionData, 1L);
                 transaction.Commit();
             }
@@ -634,7 +633,7 @@ public class LobbyController : BaseController {
             return;
         }
         scheduledLeaguesUpdate = true;
-        MonoBehaviourExtensions.Schedule(this, SettingsStore.GetInt("lobby_leaderboard_update_period.seconds"), (UnityEngine.Events.UnityAction)delegate {
+        MonoBehaviourExtensions.Schedule(this, SettingsStore.GetInt("lobby_leaderboard_update_period.seconds"), delegate {
             if (AuthenticationStore.IsAuthenticated) {
                 LeaguesHelper.UpdateLeagues();
             }
@@ -648,7 +647,7 @@ public class LobbyController : BaseController {
             return;
         }
         checkingForLeagueSeasonRollover = true;
-        MonoBehaviourExtensions.Schedule(this, 1f, new UnityEngine.Events.UnityAction(CheckLeagueSeasonRollover));
+        MonoBehaviourExtensions.Schedule(this, 1f, CheckLeagueSeasonRollover);
     }
 
     private void CheckLeagueSeasonRollover() {
@@ -656,7 +655,7 @@ public class LobbyController : BaseController {
             checkingForLeagueSeasonRollover = false;
             LeaguesHelper.UpdateLeagues();
         } else {
-            MonoBehaviourExtensions.Schedule(this, 1f, new UnityEngine.Events.UnityAction(CheckLeagueSeasonRollover));
+            MonoBehaviourExtensions.Schedule(this, 1f, CheckLeagueSeasonRollover);
         }
     }
 
@@ -727,7 +726,7 @@ public class LobbyController : BaseController {
         GroupLock groupLock = new GroupLock();
         rewardData.Event.LoadAssetBundle(groupLock.GetNewKey());
         rewardData.Event.TugOfWarBoards.GetScores(rewardData.Event, groupLock.GetNewKey());
-        groupLock.OnUnlock += (UnityEngine.Events.UnityAction)delegate {
+        groupLock.OnUnlock += delegate {
             ShowTugOfWarRewardModal(rewardData);
         };
     }
@@ -757,16 +756,16 @@ public class LobbyController : BaseController {
         ShopEventHelper shopEventHelper = ShopEventHelper.GetInstance(shopItem.AssociatedEvent);
         OutOfCurrencyModal.Data dataForGenericItemCost = OutOfCurrencyModal.Data.Factory.GetDataForGenericItemCost(new Model.ItemAmountWithData("shop_event_item", shopItem.Cost), OutOfCurrencyModal.Context.ShopEventPurchase, "out_of_currency_modal.description.shop_event");
         System.Func<GrantedRewards> purchaseAction = () => ShopEventHelper.GetInstance(shopItem.AssociatedEvent).MakePurchase(Millionaire.Instance.User, shopItem, true);
-        UnityEngine.Events.UnityAction onSuccess = (UnityEngine.Events.UnityAction)(() => {
+        UnityEngine.Events.UnityAction onSuccess = () => {
             EventManager.Trigger(EventKeys.ShopEventPurchaseSuccess, true);
-        });
-        PurchaseConfirmationModalData data = PurchaseConfirmationModalData.Builder.BuilderForGenericContext(new Model.ItemAmountWithData("shop_event_item", shopItem.Cost), shopItem.Reward).SetRemainingQuantity(((int?)(!shopItem.Stock.IsInfinite ? (int?)shopItem.Stock.RemainingStock : default(int?)))).SetPurchaseButtonActionForGenericContext(shopEventHelper.CanAfford(shopItem), dataForGenericItemCost, purchaseAction, onSuccess).Build();
+        };
+        PurchaseConfirmationModalData data = PurchaseConfirmationModalData.Builder.BuilderForGenericContext(new Model.ItemAmountWithData("shop_event_item", shopItem.Cost), shopItem.Reward).SetRemainingQuantity(!shopItem.Stock.IsInfinite ? (int?)shopItem.Stock.RemainingStock : default(int?)).SetPurchaseButtonActionForGenericContext(shopEventHelper.CanAfford(shopItem), dataForGenericItemCost, purchaseAction, onSuccess).Build();
         EventManager.Trigger<PurchaseConfirmationModalData>(EventKeys.ShowPurchaseConfirmationModal, data, true);
     }
 
     private void CosmeticItemBeginPurchaseFlow(Model.EquippableItem item) {
         OutOfCurrencyModal.Data dataForCurrencyCost = OutOfCurrencyModal.Data.Factory.GetDataForCurrencyCost(item.PurchaseType, OutOfCurrencyModal.Context.CosmeticItemPurchase, item.Reference, null, null);
-        bool canAfford = Millionaire.Instance.User.CanAfford(item.PurchaseType, (long)item.PurchaseCost);
+        bool canAfford = Millionaire.Instance.User.CanAfford(item.PurchaseType, item.PurchaseCost);
         System.Func<GrantedRewards> purchaseAction = () => CosmeticItemHelper.MakePurchase(item);
         PurchaseConfirmationModalData data = PurchaseConfirmationModalData.Builder.BuilderForGenericContext(new Model.ItemAmountWithData(item.PurchaseType, item.PurchaseCost), new Model.ItemAmountWithData(item.Reference, 1)).SetPurchaseButtonActionForGenericContext(canAfford, dataForCurrencyCost, purchaseAction, null).Build();
         EventManager.Trigger<PurchaseConfirmationModalData>(EventKeys.ShowPurchaseConfirmationModal, data, true);
@@ -778,7 +777,7 @@ public class LobbyController : BaseController {
         }
         LeaderboardHelper.UpdateMillionDollarWinners();
         if (AuthenticationStore.FullyAuthenticatedWith(FacebookManager.AuthProvider)) {
-            FriendManager.LoadFacebookFriendsIfAvailable(new System.Action(AfterFriendFetch), new System.Action(AfterFriendFetch), new System.Action(AfterFriendFetch));
+            FriendManager.LoadFacebookFriendsIfAvailable(AfterFriendFetch, AfterFriendFetch, AfterFriendFetch);
         } else {
             AfterFriendFetch();
         }
@@ -812,7 +811,7 @@ public class LobbyController : BaseController {
 
     [Opencoding.CommandHandlerSystem.CommandHandler(Description = "Start a target blaster game with the specified number of questions. This is meant for debugging the mode separately from the event and is not guaranteed to work properly.")]
     private void TargetBlasterStartGame(int numQuestions) {
-        Model.FlashEvent flashEvent = FlashEventStore.All((System.Predicate<Model.FlashEvent>)((Model.FlashEvent candidate) => candidate.Type == Model.FlashEvent.Types.TargetBlaster)).First<Model.FlashEvent>();
+        Model.FlashEvent flashEvent = FlashEventStore.All((Model.FlashEvent candidate) => candidate.Type == Model.FlashEvent.Types.TargetBlaster).First<Model.FlashEvent>();
         Model.Stage stage = flashEvent.AffectedStages[0].Stage;
         Game.IMode targetBlasterMode = new Game.ModeFactory(Millionaire.Instance.User, stage, "debug", PlayerStats.GetUserInstance().GameCount, null).GetTargetBlasterMode(numQuestions, flashEvent);
         StartGame(new Game.PlayStageParameters(stage, null), targetBlasterMode);
@@ -827,7 +826,7 @@ public class LobbyController : BaseController {
 
     [Opencoding.CommandHandlerSystem.CommandHandler(Description = "Show the legendary expert upgrade view using the first legendary expert defined.")]
     private void ShowLegendaryExpertUpgradeView() {
-        ShowLegendaryExpertUpgradeView(ItemStore.All((System.Predicate<Model.Item>)((Model.Item item) => item.Type == Model.Item.Types.Expert && ExpertStore.Get(item.Reference).Legendary)).First<Model.Item>().Reference, null);
+        ShowLegendaryExpertUpgradeView(ItemStore.All((Model.Item item) => item.Type == Model.Item.Types.Expert && ExpertStore.Get(item.Reference).Legendary).First<Model.Item>().Reference, null);
     }
 
     [Opencoding.CommandHandlerSystem.CommandHandler(Description = "Show the expert unlock view.")]
