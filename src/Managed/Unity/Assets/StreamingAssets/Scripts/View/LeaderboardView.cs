@@ -347,11 +347,11 @@ namespace View {
             Model.Leaderboard leaderboard = LeaderboardStore.Get(this.CurrentLeaderboard.Reference);
             this.PopulateMiniInfoSection(leaderboard);
             this.PopulateInfoSection(leaderboard, entries);
-            int num = (showWinners ? this.winners.Count : 0);
-            for (int i = num; i < entries.Count && i < this.scrollList.ItemCount; i++) {
-                this.scrollList.GetItemAtIndex<LeaderboardEntry>(i - num).Refresh(entries[i], this.CurrentLeaderboard.Type);
+            int winnerCount = (showWinners ? this.winners.Count : 0);
+            for (int i = winnerCount; i < entries.Count && i < this.scrollList.ItemCount; i++) {
+                this.scrollList.GetItemAtIndex<LeaderboardEntry>(i - winnerCount).Refresh(entries[i], this.CurrentLeaderboard.Type);
             }
-            for (int j = Math.Max(0, entries.Count - num); j < this.scrollList.ItemCount; j++) {
+            for (int j = Math.Max(0, entries.Count - winnerCount); j < this.scrollList.ItemCount; j++) {
                 this.scrollList.GetItemAtIndex<LeaderboardEntry>(j).gameObject.SetActive(false);
             }
             this.userEntry.Refresh(separateSelfEntity.HasValue ? separateSelfEntity.Value : entries.Find(entry => entry.Entry.HasValue && entry.Entry.Value.IsSelf), this.CurrentLeaderboard.Type);
@@ -525,12 +525,12 @@ namespace View {
                 return;
             }
             if (top) {
-                RectTransform trans = this.userEntryInstantiator.transform as RectTransform;
-                trans.SetAnchorYs(1f);
+                RectTransform userEntryTransform = this.userEntryInstantiator.transform as RectTransform;
+                userEntryTransform.SetAnchorYs(1f);
             }
             else {
-                RectTransform trans2 = this.userEntryInstantiator.transform as RectTransform;
-                trans2.SetAnchorYs(0f);
+                RectTransform userEntryTransform = this.userEntryInstantiator.transform as RectTransform;
+                userEntryTransform.SetAnchorYs(0f);
             }
         }
     }
