@@ -486,7 +486,7 @@ namespace View {
                 this.AnchorUserEntry(anchored: false);
             }
             int visibleStart = Math.Max(this.lastAvatarLoaded, (int)firstRounded);
-            int visibleEnd = Math.Min(this.scrollList.ItemCount - 1, (int)lastRounded + 5);
+            int visibleEnd = Math.Min(this.scrollList.ItemCount - 1, (int)lastRounded + AVATAR_LOADING_LEAD);
             for (int i = visibleStart; i < visibleEnd; i++) {
                 LeaderboardEntry entry = this.scrollList.GetItemAtIndex<LeaderboardEntry>(i);
                 if (entry != null) {
