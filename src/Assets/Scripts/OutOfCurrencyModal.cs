@@ -126,7 +126,7 @@ public class OutOfCurrencyModal : GenericModal
     private void SetTimerText(TimeSpan timeRemaining)
     {
         string key = ((timeRemaining >= TimeSpan.Zero) ? "out_of_currency_modal.free_mystery_box_in" : "out_of_currency_modal.bank_ready");
-        replenishText.text = (string)TranslationStore.Get(key);
+        replenishText.text = TranslationStore.Get(key);
     }
 
     private void InitializeButtons(Data data)
@@ -179,7 +179,7 @@ public class OutOfCurrencyModal : GenericModal
     private void OnRewardedAdViewed()
     {
         Dismiss();
-        String ItemClaimTitleText = (string)TranslationStore.Get("item_claim_modal.title.rewarded_ad");
+        String ItemClaimTitleText = TranslationStore.Get("item_claim_modal.title.rewarded_ad");
         GrantedRewards AdReward = Ads.GrantRewardedAdSoftCurrency("pop-up");
         ItemClaimModal.Data ItemClaimData = new ItemClaimModal.Data(ItemClaimTitleText,
 										    AdReward, 
@@ -200,7 +200,7 @@ public class OutOfCurrencyModal : GenericModal
                 data.Item = item;
                 data.Context = context;
 
-                string contextText = (string)TranslationStore.Get(GetContextKey(data.Context));
+                string contextText = TranslationStore.Get(GetContextKey(data.Context));
                 string description = TranslationStore.Format(descriptionTextKey, item.Name, contextText);
                 data.Description = description;
                 ToggleSectionsForNonSoftCurrency(data);
@@ -224,7 +224,7 @@ public class OutOfCurrencyModal : GenericModal
                 };
 
                 string itemName = ItemStore.Get(itemReference).Name;
-                string contextText = (string)TranslationStore.Get(contextKey);
+                string contextText = TranslationStore.Get(contextKey);
                 
                 bool showFreeBox = ABTests.IsActive("out_of_coins_w_free_box") && Model.MoneyPot.IsReady;
                 string descriptionKey = showFreeBox ?

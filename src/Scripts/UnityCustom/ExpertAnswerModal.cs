@@ -86,7 +86,7 @@ public class ExpertAnswerModal : GenericModal
         {
             case ExpertResponseType.CORRECT:
                 {
-                    bodyText.text = (string)TranslationStore.Get("expert_answer_modal.answer");
+                    bodyText.text = TranslationStore.Get("expert_answer_modal.answer");
 
                     letterText1.text = letters[data.Weights[0]];
                     letterText1.color = correctOptionColor;
@@ -97,7 +97,7 @@ public class ExpertAnswerModal : GenericModal
 
             case ExpertResponseType.NO_ANSWER:
                 {
-                    bodyText.text = (string)TranslationStore.Get("expert_answer_modal.no_help");
+                    bodyText.text = TranslationStore.Get("expert_answer_modal.no_help");
 
                     letterText1.gameObject.SetActive(false);
                     letterText2.gameObject.SetActive(false);
@@ -106,7 +106,7 @@ public class ExpertAnswerModal : GenericModal
 
             case ExpertResponseType.REMOVE1:
                 {
-                    bodyText.text = (string)TranslationStore.Get("expert_answer_modal.remove");
+                    bodyText.text = TranslationStore.Get("expert_answer_modal.remove");
 
                     letterText1.text = letters[data.Weights[0]];
                     letterText1.color = incorrectOptionColor;
@@ -117,7 +117,7 @@ public class ExpertAnswerModal : GenericModal
 
             case ExpertResponseType.REMOVE2:
                 {
-                    bodyText.text = (string)TranslationStore.Get("expert_answer_modal.remove");
+                    bodyText.text = TranslationStore.Get("expert_answer_modal.remove");
 
                     letterText1.text = letters[data.Weights[0]];
                     letterText2.text = letters[data.Weights[1]];

@@ -29,7 +29,7 @@ namespace View
         {
             subjectText.text = subject.DisplayString();
             icon.sprite = subjectSpriteDictionary.Get(subject.ToString());
-            questionNumText.text = string.Format((string)TranslationStore.Get("player_profile.questions"), questionCount);
+            questionNumText.text = string.Format(TranslationStore.Get("player_profile.questions"), questionCount);
             percentageText.text = TextFormatter.Percent(correctRate);
             percentageSlider.value = correctRate;
         }

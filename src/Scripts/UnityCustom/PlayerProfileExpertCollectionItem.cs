@@ -11,7 +11,7 @@ namespace View
 
         public void UpdateDisplay(Item.Rarities rarity, int ownedAmount, int allAmount)
         {
-            rarityText.text = (string)TranslationStore.Get("item.card." + rarity.ToString().ToLowerInvariant());
+            rarityText.text = TranslationStore.Get("item.card." + rarity.ToString().ToLowerInvariant());
 
             amountText.text = TextFormatter.Fraction(ownedAmount, allAmount);
         }

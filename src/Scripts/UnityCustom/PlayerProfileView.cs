@@ -211,8 +211,8 @@ namespace View
 
                 TimeoutHelper.Instance.UnregisterTimeout("player_profile_loading");
 
-                var data = new ConfirmationModal.Data((string)TranslationStore.Get("offline_modal.title.failure"),
-                                                      (string)TranslationStore.Get("generic_error"),
+                var data = new ConfirmationModal.Data(TranslationStore.Get("offline_modal.title.failure"),
+                                                      TranslationStore.Get("generic_error"),
                                                       ForceGoBack, ForceGoBack, null, null);
                 EventManager.Trigger(EventKeys.ShowConfirmationModal, data);
             }

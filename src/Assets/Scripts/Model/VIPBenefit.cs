@@ -77,10 +77,10 @@ namespace Model {
                     case Types.BonusCoinsFromShop:
                         return TranslationStore.Format(RawDescriptionLongReference, TextFormatter.Percent(BonusCoinsFromShopMultiplier));
                     case Types.BonusCardsInShopBoxes:
-                        string pluralAffirmation = (string)TranslationStore.Get((BonusCardsInShopBoxesAmount > 1) ? "vip.bonus_card.plural" : "vip.bonus_card.singular");
+                        string pluralAffirmation = TranslationStore.Get((BonusCardsInShopBoxesAmount > 1) ? "vip.bonus_card.plural" : "vip.bonus_card.singular");
                         return TranslationStore.Format(RawDescriptionLongReference, BonusCardsInShopBoxesAmount, pluralAffirmation);
                     default:
-                        return (string)TranslationStore.Get(RawDescriptionLongReference);
+                        return TranslationStore.Get(RawDescriptionLongReference);
                 }
             }
         }

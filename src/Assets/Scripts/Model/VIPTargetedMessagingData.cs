@@ -59,7 +59,7 @@ namespace Model {
                 case VIPBenefit.Types.BonusCoinsFromShop: 
                 return TranslationStore.Format(RawDescriptionReference, TextFormatter.Percent(associatedBenefit.BonusCoinsFromShopMultiplier));
                 default:
-                return (string)TranslationStore.Get(RawDescriptionReference);
+                return TranslationStore.Get(RawDescriptionReference);
             }
         }
     }

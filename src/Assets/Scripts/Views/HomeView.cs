@@ -347,7 +347,7 @@ public class HomeView : LobbyNavigationPanel
             button.Initialize(placementReference: "lobby", location: "lobby", onAdViewed: () =>
             {
                 MillionaireLogger.Instance.BankRewardedAdButton(++rewardedAdViews);
-                var itemClaimModalData = new ItemClaimModal.Data((string)TranslationStore.Get("item_claim_modal.title.rewarded_ad"), Ads.GrantRewardedAdSoftCurrency("lobby"));
+                var itemClaimModalData = new ItemClaimModal.Data(TranslationStore.Get("item_claim_modal.title.rewarded_ad"), Ads.GrantRewardedAdSoftCurrency("lobby"));
                 EventManager.Trigger(EventKeys.ShowItemClaimModal, itemClaimModalData);
             });
         }

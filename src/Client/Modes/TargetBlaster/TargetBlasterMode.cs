@@ -38,7 +38,7 @@ namespace Game
 		public List<QuestionTierInfo> TierInfos { get; private set; }
 
 		public bool EligibleToPlayAgain { get { return eligibleToPlayAgain; } }
-		public string PlayAgainButtonLabel { get { return playAgainButtonLabel ?? (string)TranslationStore.Get("target_blaster.play_again_button.play"); } }
+		public string PlayAgainButtonLabel { get { return playAgainButtonLabel ?? TranslationStore.Get("target_blaster.play_again_button.play"); } }
 
 		public ItemAmounts Cost { get { return Stage.GetEventAdjustedCost(user.Level); } }
 		public GameOpponentData OpponentData { get { return null; } }

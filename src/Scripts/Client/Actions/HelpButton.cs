@@ -7,7 +7,7 @@ public class HelpButton : MonoBehaviour {
 
   private void Start() {
     var button = GetComponent<JButton>();
-    var confModData = new ConfirmationModal.Data((string)TranslationStore.Get(modalTitle), (string)TranslationStore.Get(modalDescription));
+    var confModData = new ConfirmationModal.Data(TranslationStore.Get(modalTitle), TranslationStore.Get(modalDescription));
     button.SetAction(EventManager.Action(EventKeys.ShowConfirmationModal, confModData));
   }
 }

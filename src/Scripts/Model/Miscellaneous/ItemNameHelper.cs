@@ -6,11 +6,11 @@ public static class ItemNameHelper {
 
 		switch (type) {
 			case Model.Item.Types.PowerUp:
-				return (string)TranslationStore.Get("item.lifeline");
+				return TranslationStore.Get("item.lifeline");
 			case Model.Item.Types.Expert:
-				return (string)TranslationStore.Get("item.expert");
+				return TranslationStore.Get("item.expert");
 			case Model.Item.Types.GiftBox:
-              return (string)TranslationStore.Get("item.gift_box");
+              return TranslationStore.Get("item.gift_box");
 			default:
 				return string.Empty;
 		}

@@ -39,7 +39,7 @@ public static class LeaderboardHelper {
     }
 
     public static EntityData DefaultData() {
-      return new EntityData((string)TranslationStore.Get("default_player_name"), string.Empty, null);
+      return new EntityData(TranslationStore.Get("default_player_name"), string.Empty, null);
     }
 
     public static EntityData SelfData() {

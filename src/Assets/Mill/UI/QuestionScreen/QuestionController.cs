@@ -131,8 +131,8 @@ public class QuestionController : EventListeningBehaviour, ISubViewController {
                     return;
                 }
             case "powerup_ask_friend": {
-                    string subject = (string)TranslationStore.Get("ask_friend_share_message_subject");
-                    string message = (string)TranslationStore.Get("ask_friend_share_message");
+                    string subject = TranslationStore.Get("ask_friend_share_message_subject");
+                    string message = TranslationStore.Get("ask_friend_share_message");
                     List<string> args = new List<string> {
                         subject,
                         this.activeQuestion.Question.Text

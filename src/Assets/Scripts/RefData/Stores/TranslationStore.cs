@@ -70,7 +70,7 @@ public static class TranslationStore
 
     public static string Format(string reference, params object[] parameters)
 	{
-		return string.Format((string)TranslationStore.Get(reference, reference), parameters);
+		return string.Format(TranslationStore.Get(reference, reference), parameters);
 	}
 
     public static Translation Get(string reference, string defaultString)

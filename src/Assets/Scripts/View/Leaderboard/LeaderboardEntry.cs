@@ -31,7 +31,7 @@ public class LeaderboardEntry : MonoBehaviour
 			LeaderboardHelper.EntityData entityData = isSelf
 				? LeaderboardHelper.EntityData.SelfData()
 				: LeaderboardHelper.EntityData.Parse(entity.Data);
-			string playerName = isSelf ? AuthenticationStore.UserName : (entityData.Name ?? (string)TranslationStore.Get("default_player_name"));
+			string playerName = isSelf ? AuthenticationStore.UserName : (entityData.Name ?? TranslationStore.Get("default_player_name"));
 			var league = LeaguesHelper.GetLeagueTierOrDefaultFromReference(entityData.LeagueTier);
 			return new Data(new EntryData(
 				EntryData.EntryType.Default,
@@ -284,7 +284,7 @@ public class LeaderboardEntry : MonoBehaviour
 			dividerRewardDisplay.Initialize(data.Reward, null, null, "single", false, true);
 			
 			if (!needsPromoteIcons && !needsDemoteIcons) {
-				dividerDescriptionText.text = (string)TranslationStore.Get("leagues_leaderboard_entry.divider.reward_only_description");
+				dividerDescriptionText.text = TranslationStore.Get("leagues_leaderboard_entry.divider.reward_only_description");
 				dividerRewardsPlus.SetActive(false);
 			}
 		} else {

@@ -97,7 +97,7 @@ namespace View
             }
 
             var data = new ItemClaimModal.Data(
-                (string)TranslationStore.Get("item_claim_modal.default_title"),
+                TranslationStore.Get("item_claim_modal.default_title"),
                 grantedRewards, 
                 body);
 

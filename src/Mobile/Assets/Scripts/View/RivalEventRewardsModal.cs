@@ -114,11 +114,11 @@ public class RivalEventRewardsModal : GenericModal
         }
 
         title.text = resultOutcome == ActiveRivalry.Outcome.Tie
-            ? (string)TranslationStore.Get("rivals_event.rewards_modal.title.tie")
+            ? TranslationStore.Get("rivals_event.rewards_modal.title.tie")
             : resultOutcome == ActiveRivalry.Outcome.PlayerWon
-                ? (string)TranslationStore.Get("rivals_event.rewards_modal.title.win")
+                ? TranslationStore.Get("rivals_event.rewards_modal.title.win")
                 : resultOutcome == ActiveRivalry.Outcome.PlayerLost
-                    ? (string)TranslationStore.Get("rivals_event.rewards_modal.title.loss")
+                    ? TranslationStore.Get("rivals_event.rewards_modal.title.loss")
                     : string.Empty;
 
         this.continueButton.SetAction(() =>

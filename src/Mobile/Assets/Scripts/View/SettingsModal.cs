@@ -148,7 +148,7 @@ public class SettingsModal : GenericModal
     void SetUpAuthButton(JButton button, Text buttonText, IAuthProvider authProvider, IAuthProvider secondaryAuthProvider)
     {
         var fullyAuthenticated = AuthenticationStore.FullyAuthenticatedWith(authProvider);
-        buttonText.text = (string)TranslationStore.Get(
+        buttonText.text = TranslationStore.Get(
             fullyAuthenticated
                 ? "sign_out"
                 : "connect");
@@ -185,7 +185,7 @@ public class SettingsModal : GenericModal
             description: TranslationStore.Format("settings_modal.language_confirmation_body", langKey),
             onCancel: OnlanguageChangeCancelled,
             onOk: () => this.OnLanguageChangeConfirmed(langKeyIndex),
-            okButtonText: (string)TranslationStore.Get("confirm"));
+            okButtonText: TranslationStore.Get("confirm"));
         EventManager.Trigger(EventKeys.ShowConfirmationModal, confirmationData);
     }
 

@@ -30,7 +30,7 @@ public class EventsStartingNotificationCreator : ILocalNotificationCreator {
   private void ScheduleEventStartingNotification(INotificationScheduler scheduler, IEvent evnt) {
     DateTime scheduledTime = evnt.StartTime;
     var variantKey = PlayerNotificationVariantTracker.GetVariantKeyAndRecordScheduled(evnt.EventStartingNotification, evnt.StartTime, 0);
-    var message = evnt.EventStartingNotificationNeedsEventNameSubbedIn ? TranslationStore.Format(variantKey, evnt.Name) : (string)TranslationStore.Get(variantKey);
+    var message = evnt.EventStartingNotificationNeedsEventNameSubbedIn ? TranslationStore.Format(variantKey, evnt.Name) : TranslationStore.Get(variantKey);
 
     scheduler.Schedule(this, message, variantKey, NOTIFICATION_GROUP_ID, scheduledTime);
   }

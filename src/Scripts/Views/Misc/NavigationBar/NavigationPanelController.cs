@@ -49,7 +49,7 @@ public abstract class NavigationPanelController<T> : MonoBehaviour where T : Nav
       Panels.Add(panel);
       panel.InitializePanel(UpdatePanelNotification);
       
-      string panelName = (string)TranslationStore.Get(panel.PanelNameTranslationKey);
+      string panelName = TranslationStore.Get(panel.PanelNameTranslationKey);
       navigationBar.AddCell(count, panelName, panel.UnselectedIcon, panel.SelectedIcon, panel.Visible);
     }
 

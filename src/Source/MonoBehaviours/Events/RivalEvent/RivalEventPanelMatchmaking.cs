@@ -96,7 +96,7 @@ public class RivalEventPanelMatchmaking : MonoBehaviour
         //countdown
         readyText.gameObject.SetActive(true);
         var matchReadyDelayTime = SettingsStore.GetFloat("pvp_opponent_search_finish_seconds");
-        StartCoroutine(CountDown((string)TranslationStore.Get("pvp.match_ready_desc"), (int)matchReadyDelayTime, onComplete));
+        StartCoroutine(CountDown(TranslationStore.Get("pvp.match_ready_desc"), (int)matchReadyDelayTime, onComplete));
     }
 
     IEnumerator CountDown(string message, int time, UnityAction onComplete)

@@ -84,7 +84,7 @@ public class GachaMenuItem : EventListeningBehaviour
     {
         if (isLastItem && FTUEManager.IsActive())
         {
-            costText.text = (string)TranslationStore.Get("free");
+            costText.text = TranslationStore.Get("free");
             buyButton.gameObject.tag = "ftue_lobby_gacha_select";
             EventManager.Trigger(EventKeys.FTUEHighlightObjectReady, true);
         } else

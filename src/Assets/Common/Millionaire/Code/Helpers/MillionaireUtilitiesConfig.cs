@@ -4,7 +4,7 @@ public class MillionaireUtilitiesConfig : UtilitiesConfig
 											   SettingsStore.GetString("facebook_app_token"),
 	                                           delegate(string key, object[] data)
 	                                           {
-	                                               return data == null ? (string)TranslationStore.Get(key) : TranslationStore.Format(key, data);
+	                                               return data == null ? TranslationStore.Get(key) : TranslationStore.Format(key, data);
 	                                           })
 	{
 	}

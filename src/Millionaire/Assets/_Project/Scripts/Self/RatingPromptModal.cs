@@ -203,8 +203,8 @@ public class RatingPromptModal : GenericModal
         closeButton.SetActive(true);
         defaultRateUsGraphic.SetActive(true);
         standaloneRateUsTitle.SetActive(true);
-        SetDescriptionText((string)TranslationStore.Get("rating_prompt.standalone_rate_us.description.line1"), (string)TranslationStore.Get("rating_prompt.standalone_rate_us.description.line2"), true);
-        SetPrimaryButton((string)TranslationStore.Get("rating_prompt.standalone_rate_us.action_button"), () =>
+        SetDescriptionText(TranslationStore.Get("rating_prompt.standalone_rate_us.description.line1"), TranslationStore.Get("rating_prompt.standalone_rate_us.description.line2"), true);
+        SetPrimaryButton(TranslationStore.Get("rating_prompt.standalone_rate_us.action_button"), () =>
         {
             CloseModalAndSetCloseReasonForLogging(CloseReason.ClosedAfterRatingFlowCompleted, onCloseComplete);
             RateUs();
@@ -217,13 +217,13 @@ public class RatingPromptModal : GenericModal
 
         HideAllGraphicsAndButtons();
         defaultRateUsGraphic.SetActive(true);
-        SetDescriptionText((string)TranslationStore.Get("rating_prompt.rating_filter.description.line1"), (string)TranslationStore.Get("rating_prompt.rating_filter.description.line2"));
-        SetPrimaryButton((string)TranslationStore.Get("rating_prompt.rating_filter.yes_button"), () =>
+        SetDescriptionText(TranslationStore.Get("rating_prompt.rating_filter.description.line1"), TranslationStore.Get("rating_prompt.rating_filter.description.line2"));
+        SetPrimaryButton(TranslationStore.Get("rating_prompt.rating_filter.yes_button"), () =>
         {
             MillionaireLogger.Instance.ReviewScreeningPromptButtonClick(trigger, ButtonAction.Accept);
             TransitionToState(State.AfterFilterRateUs);
         });
-        SetSecondaryButton((string)TranslationStore.Get("rating_prompt.rating_filter.no_button"), () =>
+        SetSecondaryButton(TranslationStore.Get("rating_prompt.rating_filter.no_button"), () =>
         {
             MillionaireLogger.Instance.ReviewScreeningPromptButtonClick(trigger, ButtonAction.Deny);
             TransitionToState(State.AfterFilterLeaveFeedback);
@@ -237,13 +237,13 @@ public class RatingPromptModal : GenericModal
         HideAllGraphicsAndButtons();
         closeButton.SetActive(true);
         rateUsGraphicWithStars.SetActive(true);
-        SetDescriptionText((string)TranslationStore.Get("rating_prompt.rating_filter.rate_us.description.line1"), (string)TranslationStore.Get("rating_prompt.rating_filter.rate_us.description.line2"));
-        SetPrimaryButton((string)TranslationStore.Get("rating_prompt.rating_filter.rate_us.action_button"), () =>
+        SetDescriptionText(TranslationStore.Get("rating_prompt.rating_filter.rate_us.description.line1"), TranslationStore.Get("rating_prompt.rating_filter.rate_us.description.line2"));
+        SetPrimaryButton(TranslationStore.Get("rating_prompt.rating_filter.rate_us.action_button"), () =>
         {
             CloseModalAndSetCloseReasonForLogging(CloseReason.ClosedAfterRatingFlowCompleted, onCloseComplete);
             RateUs();
         });
-        SetSecondaryButton((string)TranslationStore.Get("rating_prompt.rating_filter.rate_us.dismiss_button"), () =>
+        SetSecondaryButton(TranslationStore.Get("rating_prompt.rating_filter.rate_us.dismiss_button"), () =>
         {
             CloseModalAndSetCloseReasonForLogging(CloseReason.ClosedViaLaterButton, onCloseComplete);
         });
@@ -257,12 +257,12 @@ public class RatingPromptModal : GenericModal
         HideAllGraphicsAndButtons();
         closeButton.SetActive(true);
         leaveFeedbackContainer.SetActive(true);
-        SetDescriptionText((string)TranslationStore.Get("rating_prompt.rating_filter.feedback.description.line1"), (string)TranslationStore.Get("rating_prompt.rating_filter.feedback.description.line2"));
-        SetPrimaryButton((string)TranslationStore.Get("rating_prompt.rating_filter.feedback.action_button"), () =>
+        SetDescriptionText(TranslationStore.Get("rating_prompt.rating_filter.feedback.description.line1"), TranslationStore.Get("rating_prompt.rating_filter.feedback.description.line2"));
+        SetPrimaryButton(TranslationStore.Get("rating_prompt.rating_filter.feedback.action_button"), () =>
         {
             CloseModalAndSetCloseReasonForLogging(CloseReason.ClosedAfterRatingFlowCompleted, LeaveFeedback);
         });
-        SetSecondaryButton((string)TranslationStore.Get("rating_prompt.rating_filter.feedback.dismiss_button"), () =>
+        SetSecondaryButton(TranslationStore.Get("rating_prompt.rating_filter.feedback.dismiss_button"), () =>
         {
             CloseModalAndSetCloseReasonForLogging(CloseReason.ClosedViaLaterButton, onCloseComplete);
         });

@@ -71,7 +71,7 @@ public class SupportModal : GenericModal
         title.text = TranslationStore.Get(SUPPORT_PREFIX + TITLE);
         messagePlaceholder.text = TranslationStore.Get(SUPPORT_PREFIX + MESSAGE_PLACEHOLDER);
         emailPlaceholder.text = TranslationStore.Get(SUPPORT_PREFIX + EMAIL_PLACEHOLDER);
-        versionText.text = string.Format((string)TranslationStore.Get("splash.version_id"), Application.version);
+        versionText.text = string.Format(TranslationStore.Get("splash.version_id"), Application.version);
         faqButton.SetAction(SupportPlatformHelper.OpenFAQ);
         SetupCategories(data);
 
@@ -122,7 +122,7 @@ public class SupportModal : GenericModal
         foreach (string entry in Enum.GetNames(typeof(SupportPlatformHelper.HelpCategories)))
         {
             string categoryKey = SUPPORT_PREFIX + entry.ToLowerInvariant();
-            options.Add((string)TranslationStore.Get(categoryKey));
+            options.Add(TranslationStore.Get(categoryKey));
         }
 
         category.DropdownComponent.AddOptions(options);

@@ -45,7 +45,7 @@ public class MiniStoreController : MonoBehaviour, ISubViewController
 
 		string message = null;
 		if(miniStoreData.Currency == "soft_currency")
-			message = (string)TranslationStore.Get("store.mini.results_out_of_currency_message.soft_currency");
+			message = TranslationStore.Get("store.mini.results_out_of_currency_message.soft_currency");
 
 		view.Show(miniStoreData, message);
 		
