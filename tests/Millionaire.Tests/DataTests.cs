@@ -205,7 +205,7 @@ public class DataTests
 		Assert.True(QuestionStore.GetQuestion(seenOne.Reference).Seen);
 	}
 
-	static string ShippedRefData
+	internal static string ShippedRefData
 	{
 		get { return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "refData.json")); }
 	}

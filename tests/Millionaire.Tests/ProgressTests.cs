@@ -1,4 +1,3 @@
-using System.IO;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -30,7 +29,7 @@ public class ProgressTests
 		Play.ToLobby();
 		PlatformUi.Command("XPLevel 29");
 		Assert.Equal(30, Millionaire.Instance.User.Level);
-		JObject refData = JObject.Parse(File.ReadAllText(ReferenceDataStore.RefDataPath));
+		JObject refData = JObject.Parse(DataTests.ShippedRefData);
 		refData["level22.0.0"]["entities"].Last["document"]["required_xp"] = 50000;
 		DataTests.OnServer(server => server["Depots"] = refData);
 

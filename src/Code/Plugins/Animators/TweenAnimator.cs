@@ -148,35 +148,15 @@ public class TweenAnimator : MonoBehaviour
 			PlayAnimationForItem(item, newTweenCollection);
 		}
 
-		if (newTweenCollection.Count > 0)
+		UnityAction resetItemsAndComplete = () =>
 		{
-			isAnimating = true;
-			newTweenCollection.SetOnComplete(() =>
-			{
-				isAnimating = false;
-
-				//Reset tween animation items for next playback in case of named method.
-				foreach (TweenAnimationItem item in animationItemList)
-				{
-					item.ResetOriginalState();
-
-					//Reset the item when there is no source object present i.e normal playback
-					//or a Instantiator item is being played that source object has not been deactivated and destroyed by now
-					if (sourceObject == null || item.TweenItemType == TweenAnimationItem.TweenItemTypes.Instantiator)
-					{
-						item.ResetItem();
-					}
-				}
-
-				onComplete.SafeInvoke();
-			});
-		}
-		else
-		{
+			//Reset tween animation items for next playback in case of named method.
 			foreach (TweenAnimationItem item in animationItemList)
 			{
 				item.ResetOriginalState();
 
+				//Reset the item when there is no source object present i.e normal playback
+				//or a Instantiator item is being played that source object has not been deactivated and destroyed by now
 				if (sourceObject == null || item.TweenItemType == TweenAnimationItem.TweenItemTypes.Instantiator)
 				{
 					item.ResetItem();
@@ -184,6 +164,20 @@ public class TweenAnimator : MonoBehaviour
 			}
 
 			onComplete.SafeInvoke();
+		};
+
+		if (newTweenCollection.Count > 0)
+		{
+			isAnimating = true;
+			newTweenCollection.SetOnComplete(() =>
+			{
+				isAnimating = false;
+				resetItemsAndComplete();
+			});
+		}
+		else
+		{
+			resetItemsAndComplete();
 		}
 	}
 
