@@ -33,6 +33,22 @@ public class SyncTests
 	}
 
 	[Fact]
+	public void AChangeMadeWhileTheUploadIsOnItsWayGoesUpWithTheNextOne()
+	{
+		Play.ToLobby();
+		Background();
+		Engine.ApplicationPause(true);
+		Millionaire.Instance.User.UnsafeGrant("hard_currency", new TransactionData("test", "test"), 5);
+		Play.Frames(10);
+		Engine.ApplicationPause(false);
+		Play.Frames(10);
+		Assert.Equal(25, (int)ServerAccount()["Items"]["player_item:hard_currency"]["quantity"]);
+
+		Engine.ApplicationPause(true);
+		Play.Until(() => (int)ServerAccount()["Items"]["player_item:hard_currency"]["quantity"] == 30, 5, "the next upload");
+	}
+
+	[Fact]
 	public void AtStartTheDataAnotherDeviceSyncedReplacesTheLocalData()
 	{
 		Play.ToLobby();

@@ -104,6 +104,21 @@ public class PlayerData
         Database.UpdateAll<DatabaseRecord>(DIRTY, dirty ? 1 : 0);
     }
 
+    // Clears the flag of each uploaded entry that still holds what was uploaded; one changed since stays dirty.
+    public static void ClearDirtyFlags(Dictionary<string, string> uploadedJson)
+    {
+        foreach (var entry in uploadedJson)
+        {
+            int separator = entry.Key.IndexOf(MODEL_REFERENCE_SEPARATOR);
+            var record = ReadRecord(entry.Key.Remove(separator), entry.Key.Substring(separator + 1));
+            if (record != null && JsonMapper.ToJson(record.DeserializeData<Dictionary<string, object>>()) == entry.Value)
+            {
+                record.IsDirty = false;
+                Database.Save(record);
+            }
+        }
+    }
+
     public static void WriteEntries(List<Dictionary<string, object>> entries)
     {
         var records = entries

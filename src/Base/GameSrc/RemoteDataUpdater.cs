@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Model;
 using VelrilixServices;
+using VelrilixServices.LitJson;
 using UnityEngine.Events;
 using UnityEngine;
 
@@ -89,8 +90,12 @@ public static class RemoteDataUpdater
     {
         SingletonMonoBehaviour<MillionaireLogger>.Instance.SendRemoteData(RemotePlayerDataManager.InventoryToken);
 
+        var dirtyEntries = PlayerData.ReadAllDirty();
+        var uploadedJson = new Dictionary<string, string>();
+        foreach (var entry in dirtyEntries) { uploadedJson[entry.Key] = JsonMapper.ToJson(entry.Value); }
+
         RemotePlayerDataManager.SendInventory(
-            PlayerData.ReadAllDirty(),
+            dirtyEntries,
             success =>
             {
                 SingletonMonoBehaviour<MillionaireLogger>.Instance.SendRemoteDataResponse(success, RemotePlayerDataManager.InventoryToken);
@@ -102,7 +107,7 @@ public static class RemoteDataUpdater
                         PlayerDataReviser.ClearAppliedRevisions();
                     }
 
-                    PlayerData.SetAllDirtyFlags(false);
+                    PlayerData.ClearDirtyFlags(uploadedJson);
                     callback.SafeInvoke();
                 }
             },
