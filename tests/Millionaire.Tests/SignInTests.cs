@@ -183,6 +183,25 @@ public class SignInTests
 	}
 
 	[Fact]
+	public void HelpOnTheSplashStillOffersContactUsAfterAMessageWasTypedAndLeft()
+	{
+		SplashView splash = PlatformUi.ToSignInButtons();
+		PlatformUi.Click(splash, "helpButton");
+		Play.Frames(10);
+		SupportModal support = PlatformUi.Shown<SupportModal>();
+		PlatformUi.Click(support, "contactUsButton");
+		Play.Frames(10);
+		((InputField)Scenes.Get(support, "message")).text = "The studio lights flicker.";
+		GamePlay.Click(((JButton[])Scenes.Get(support, "closeButtons"))[0]);
+		GamePlay.Click(((JButton[])Scenes.Get(support, "closeButtons"))[0]);
+		Play.Frames(10);
+
+		PlatformUi.Click(splash, "helpButton");
+		Play.Frames(10);
+		Assert.True(((JButton)Scenes.Get(PlatformUi.Shown<SupportModal>(), "contactUsButton")).Interactable);
+	}
+
+	[Fact]
 	public void FreshStartOfflineShowsTheSignInErrorThenSignsInOnceOnline()
 	{
 		PlatformUi.NewSession();

@@ -76,6 +76,7 @@ public class SupportModal : GenericModal
         SetupCategories(data);
 
         message.onValueChanged.RemoveAllListeners();
+        ClearInputText();
         message.onValueChanged.AddListener(VerifyMessage);
 
         if (data.OpenContactUsSection)
@@ -86,8 +87,6 @@ public class SupportModal : GenericModal
         {
             ShowOptionContainer(() => { Dismiss(); data.OnClose.SafeInvoke(); });
         }
-
-        ClearInputText();
     }
 
     private void OnEnable()
