@@ -155,7 +155,8 @@ public static class QuestionStore
         List<Question> result = preferLocal ? PickLocal(difficulty, amount) : PickGlobal(difficulty, amount, allowSeen);
         if (preferLocal && result.Count < amount)
         {
-            result.AddRange(PickGlobal(difficulty, amount - result.Count, allowSeen));
+            List<Question> global = PickGlobal(difficulty, amount, allowSeen).FindAll(question => !result.Exists(local => local.Reference == question.Reference));
+            result.AddRange(global.GetRange(0, Math.Min(global.Count, amount - result.Count)));
         }
         
         return result;

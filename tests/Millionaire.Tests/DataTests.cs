@@ -174,6 +174,22 @@ public class DataTests
 	}
 
 	[Fact]
+	public void PreferringLocalQuestionsWhenTooFewAreLocalGivesEachQuestionOnce()
+	{
+		Play.ToLobby();
+		JObject local = Pack("questions_local", true, 1, "local_1:3");
+		local["locale"] = LocaleManager.Locale;
+		OnServer(server => server["Packs"] = new JArray(local));
+		Factory.Pack fetched = null;
+		QuestionStore.FetchPack("questions_local", pack => fetched = pack);
+		Play.Until(() => fetched != null, 5, "the local pack");
+
+		var picked = QuestionStore.Pick(3, 10, true);
+		Assert.Equal(QuestionStore.UnseenQuestionCount(3), picked.Count);
+		Assert.Equal(picked.Count, picked.Select(q => q.Reference).Distinct().Count());
+	}
+
+	[Fact]
 	public void RunningLowOnQuestionsFetchesANewGlobalPackOfThePlayersLanguage()
 	{
 		Play.ToLobby();
