@@ -1,10 +1,11 @@
-// Stand-in for UnityEngine.Application (Unity engine, not available here): the data folder (set by the host), version, identifier, Quit (sets QuitRequested) and OpenURL (printed).
+// Stand-in for UnityEngine.Application (Unity engine, not available here): the data folder (set by the host), version, identifier, platform (the host is an Android device), Quit (sets QuitRequested) and OpenURL (printed).
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum RuntimePlatform { Android = 11 }
 
 	public static class Application
 	{
@@ -13,6 +14,7 @@ namespace UnityEngine
 		public static string version { get { return "1.0.0"; } }
 		public static string identifier { get { return "com.velrilix.millionaire"; } }
 		public static bool isEditor { get { return false; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 

@@ -7,7 +7,7 @@ namespace Com.Velrilix.Platform.Push {
 
         public Push(IPushConfig config) {
             this.apiClient = new APIClient(config);
-            notificationProvider = new AndroidNotificationProvider(config);
+            notificationProvider = UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android ? new AndroidNotificationProvider(config) : (INotificationProvider)new EditorNotificationProvider();
         }
 
         public void RequestPermission() {
